@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.Reactive.Disposables;
+using Gtk;
+using Velbebex.MVVM.GTK;
+using GarraRio.GTK.Helpers.Theme;
+using Velbebex.ViewModels.Awg.Toolbar;
+using GarraRio.GTK.Controls.Themed;
+using GarraRioViews;
+
+namespace GarraRio.GTK.Awg.ToolBar;
+
+/// <summary>
+/// Redo button that sends its clicks to the view model's Redo command. The whole grid resizes to 40
+/// or 80 as the label collapses.
+/// </summary>
+public class AwgRedoView : Grid
+{
+    private readonly CompositeDisposable _disposables = new();
+    private readonly string _redoTooltip = "SigGen.AwgRedo";
+    private readonly string _redoButton = "IconsImages.Awg_Redo_104x64";
+    private readonly int _buttonImageHeight = 24;
+    private readonly int _imageWidth = 16;
+    private readonly int _collapsedWidth = 40;
+    private readonly int _maxWidth = 80;
+
+    private readonly AwgRedoViewModel _vm;
+
+    private ThemedImageLabelButton _redo;
+
+    private readonly string _css = @"
+@define-color fb_fg_normal {{ButtonNormalForegroundColor}};
+@define-color fb_bg_normal {{ButtonNormalBackgroundColor}};
+@define-color fb_border_normal {{ButtonNormalBorderColor}};
+@define-color fb_fg_hover {{ButtonHoverForegroundColor}};
+@define-color fb_bg_hover {{ButtonHoverBackgroundColor}};
+@define-color fb_fg_pressed {{ButtonPressedForegroundColor}};
+@define-color fb_bg_pressed {{ButtonPressedBackgroundColor}};
+
+.icon_button,
+.icon_button * {
+  border-radius: {{$normalCornerRadius}};
+  border-width: 1px;
+  border-style: solid;
+  font-size: {{$mediumFont}};
+  color: @fb_fg_normal;
+  background-color: @fb_bg_normal;
+  border-color: @fb_border_normal;
+}
+
+.icon_button:hover,
+.icon_button:hover * {
+  color: @fb_fg_hover;
+  background-color: @fb_bg_hover;
+}
+
+.icon_button:active,
+.icon_button:active * {
+  color: @fb_fg_pressed;
+  background-color: @fb_bg_pressed;
+}
+
+.icon_button:{{$disabled}},
+.icon_button:{{$disabled}} * {
+  border-color: {{ButtonDisabledBorderColor}};
+}";
+
+    public AwgRedoView(AwgRedoViewModel vm)
+    {
+        _vm = vm;
+        // Styling and wiring read _redo, so the button must be created first.
+        InitializeButtons();
+        InitializeStyling();
+        WireUpViewModel();
+        
+        // Invalidate comes after wiring, so the initial state reaches the attached button.
+        _vm.Invalidate();
+    }
+
+    private void InitializeButtons()
+    {
+        _redo = new ThemedImageLabelButton(_redoTooltip, _redoButton, PositionType.Right, false,  _buttonImageHeight, _imageWidth)
+        {
+            Rounded = true,
+            HeightRequest = 22,
+            Hexpand = true
+        };
+        _disposables.Add(_redo);
+        Attach(_redo, 0, 0, 1, 1);
+        _redo.LabelCollapseChanged += Redo_LabelCollapseChanged;
+        // Registered after the button, so unsubscribing runs after the button has been disposed.
+        _disposables.Add(Disposable.Create(PerformCleanUp));
+    }
+
+    private void Redo_LabelCollapseChanged(bool collapsed)
+    {
+        // Sets the grid's width, not the button's; the button follows because it expands.
+        WidthRequest = collapsed ? _collapsedWidth : _maxWidth;
+    }
+
+    private void InitializeStyling()
+    {
+        VariableSubstitutionEngine substitution = new VariableSubstitutionEngine();
+        // "insensitive" is used for GTK up to 3.18 and "disabled" for later versions.
+        substitution.Define("disabled", new List<VariableMapping>
+        {
+            new VariableMapping(new GtkVersion(3, 18), "insensitive"),
+            new VariableMapping(null, "disabled")
+        });
+        ThemeCssProvider styling = new(_css, substitution);
+        _disposables.Add(styling);
+        styling.ThemeWidget(_redo,"icon_button", propertyNeedsContext:false);
+    }
+
+    private void WireUpViewModel()
+    {
+        _disposables.Add(_redo!.AttachObserver(_vm.Redo));
+    }
+    
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            _disposables.Dispose();
+        }
+
+        base.Dispose(disposing);
+    }
+
+    private void PerformCleanUp()
+    {
+        // Removes the collapse handler added in InitializeButtons.
+        _redo.LabelCollapseChanged -= Redo_LabelCollapseChanged;
+    }
+}

@@ -1,0 +1,33 @@
+using Velbebex.ViewModels.MoreTools.Toolbar;
+using System;
+using GarraRio.GTK.Controls;
+
+namespace GarraRio.GTK.MoreTools {
+	/// <summary>
+	/// Tile that opens the "more tools" panel. It calls ShowPanel directly instead of binding a
+	/// command.
+	/// </summary>
+	public class MoreToolsToolbarView : MoreToolsWidget {
+		readonly MoreToolsToolbarViewModel viewModel;
+		public MoreToolsToolbarView (MoreToolsToolbarViewModel vm) : base("Toolbars.MoreTools.Label", "IconsImages.MoreTools_More_alpha_216x88", "IconsImages.BetaIcon_216x88", 54, 22) {
+			this.viewModel = vm ?? throw new ArgumentNullException(nameof(vm));
+		}
+		/// <summary>
+		/// Subscribing after base.InitializeComponents ensures that ThemedButton exists.
+		/// </summary>
+		protected override void InitializeComponents () {
+			base.InitializeComponents();
+			this.ThemedButton.Clicked += this.OnThemedButtonClicked;
+		}
+		void OnThemedButtonClicked (object sender, EventArgs e) {
+			this.viewModel.ShowPanel.Execute(null);
+		}
+		protected override void Dispose (bool disposing) {
+			if (disposing) {
+				// The handler is detached so the button no longer holds a reference to this view.
+				this.ThemedButton.Clicked -= this.OnThemedButtonClicked;
+			}
+			base.Dispose(disposing);
+		}
+	}
+}
