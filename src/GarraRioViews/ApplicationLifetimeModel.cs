@@ -6,9 +6,9 @@ namespace GarraRioViews
     {
         public void Exit()
         {
-            // Quit only ends the GTK main loop; Shutdown is the separate step that calls
-            // Bootstrap.ShutDown.
-            Gtk.Application.Quit();
+            // Hiding the main window on the GTK thread runs the shutdown in Program's Hidden
+            // handler, which then quits the GTK main loop.
+            Gtk.Application.Invoke(delegate { (Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>().MainView as Gtk.Window)?.Hide(); });
         }
 
         public void Shutdown()

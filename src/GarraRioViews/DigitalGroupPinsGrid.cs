@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Reactive.Disposables;
 using Gtk;

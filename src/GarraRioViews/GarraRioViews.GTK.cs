@@ -225,7 +225,7 @@ namespace GarraRioViews
             viewLocator.Register<ViewModels.Graph.RulersMeasurementViewModel, RulersMeasurementView>();
             viewLocator.Register<ViewModels.Graph.SingleRulerMeasurementViewModel, SingleRulerMeasurementView>();
             viewLocator.Register<ViewModels.Graph.RulerCrossingPointsViewModel, GTK.Graph.RulerCrossingPointsView>();
-            viewLocator.Register<ViewModels.Graph.FrequencyRulerMeasurementViewModel, GTK.Graph.FrequencyRulerMeasurementView>();
+            viewLocator.Register<ViewModels.Graph.FrequencyRulerMeasurementViewModel, GTK.Graph.RulerCrossingPointsView>();
             viewLocator.Register<ViewModels.Graph.ZoomOverviewViewModel, ZoomOverviewView>();
             viewLocator.Register<ViewModels.ChannelOptions.ChannelGroupViewModel, GTK.ChannelOptions.ChannelGroupView>();
             viewLocator.Register<ViewModels.ChannelOptions.ChannelOptionsViewModel, GTK.ChannelOptions.ChannelOptionsView>();
@@ -281,7 +281,7 @@ namespace GarraRioViews
             viewLocator.Register<ViewModels.MainWindow.PropertiesSheetViewModel, PropertiesSheetView>();
             viewLocator.Register<ViewModels.Toolbars.ResolutionToolbarViewModel, ResolutionToolbarView>();
             viewLocator.Register<ViewModels.Toolbars.TimebaseToolbarViewModel, GTK.Toolbars.TimebaseToolbarView>();
-            viewLocator.Register<ViewModels.Timebase.TimebaseCollectionConfigOptionPanelViewModel,
+            viewLocator.Register<ViewModels.Timebase.TimebaseCollectionConfigViewModel,
                 TimebaseCollectionConfigView>();
             viewLocator.Register<ViewModels.Timebase.TimebaseSampleConfigViewModel,
                 TimebaseSampleConfigView>();
@@ -427,6 +427,8 @@ namespace GarraRioViews
                 GTK.MoreTools.WaveformManagerToolbarView>();
             viewLocator.Register<ViewModels.MoreTools.Toolbar.SetupWizardToolbarViewModel,
                 GTK.MoreTools.SetupWizardToolbarView>();
+            viewLocator.Register<ViewModels.MoreTools.Toolbar.SetupByChannelLabelToolbarViewModel,
+                GTK.MoreTools.SetupByChannelLabelToolbarView>();
             viewLocator.Register<ViewModels.MoreTools.Toolbar.DefaultSetupToolbarViewModel,
                 GTK.MoreTools.DefaultSetupToolbarView>();
 
@@ -887,6 +889,8 @@ namespace GarraRioViews
                 FeedbackDialog>();
             viewLocator.Register<ViewModels.Dialogs.ColorPicker.ColorViewModel,
                 ColorPickerDialog>();
+            viewLocator.Register<ViewModels.Dialogs.ColorPicker.ColorPickerViewModel,
+                GTK.Dialogs.ColorPickerDialogView>();
 
             viewLocator.Register<ViewModels.Dialogs.GuidedFlow.TabbedLightboxViewModel,
                 TabbedLightboxView>();

@@ -95,12 +95,12 @@ namespace GarraRioViews
 			var button = new ThemedImageLabelButton(
 				labelResource,
 				imageResource,
-				rOrientation: PositionType.Bottom,
-				imageFirst: false,
+				labelPosition: PositionType.Bottom,
+				isInverted: false,
 				GarraRio.GTK.Helpers.Definitions.Dimensions.ImageButtonSize.Width,
 				GarraRio.GTK.Helpers.Definitions.Dimensions.ImageButtonSize.Height,
-				hAlign: Align.Center,
-				vAlign:Align.Center
+				gridHorizontalAlign: Align.Center,
+				gridVerticalAlign: Align.Center
 			);
 			// Buttons are owned by this view and disposed with it.
 			_disposables.Add(button);

@@ -115,8 +115,8 @@ namespace GarraRioViews
 				_mainListBox.Attach(MasksWindowOptionsPanelContentView, 0, 0, 1, 1);
 			}
 
-			// Any non-null content makes the panel visible, even if ShowPanel was false.
-			Visible = true;
+			// New content keeps the visibility that ShowPanel asks for.
+			Visible = vm.ShowPanel;
 		}
 
 		protected override void Dispose(bool disposing)

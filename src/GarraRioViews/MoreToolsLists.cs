@@ -37,7 +37,7 @@ namespace GarraRioViews
     /// Takes the general view-model base, so any more-tools view model can drive this tile.
     /// </summary>
     public VehicleDetailsTool(MoreToolsViewModelBase viewModel)
-      : base(viewModel, "VehicleDetails.VehicleDetails", "IconsImages.MoreTools_VehicleDetails_alpha_216x88")
+      : base(viewModel, "VehicleDetails.VehicleDetails", "IconsImages.MoreTools_VehicleDetails_alpha_216x136")
     {
     }
   }

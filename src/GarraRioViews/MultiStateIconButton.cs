@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Gtk;
 using Velbebex.Common.Types.Collections.Extensions;
 using Velbebex.Services.Themes;
 using GarraRio.GTK.Controls.Themed;

@@ -90,7 +90,7 @@ namespace GarraRioViews
         private void ReapplyPanelPosition()
         {
             // A 5 pixel right gap is used only when the panels sit on the left.
-            MarginRight = LayoutPreferences.Instance.PanelsPosition == PanelPosition.Left ? 5 : 0;
+            MarginRight = LayoutPreferences.Instance.PanelsPosition == PanelPosition.Left_Vertical ? 5 : 0;
         }
 
         private void OnWindowButtonReleaseEvent(object o, ButtonReleaseEventArgs args)

@@ -318,7 +318,7 @@ namespace GarraRioViews
             var styling = new ThemeCssProvider(STYLE, null);
 
             // Add the style to the widget
-            styling.ThemeWidget(_headerBox, new[] { "tab_tray" }, refreshParent: false);
+            styling.ThemeWidget(_headerBox, new[] { "tab_tray" }, suppressDefaultClasses: false);
 
             // Add to our disposables
             _disposables.Add(styling);

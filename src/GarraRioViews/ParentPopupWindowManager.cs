@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using Gtk;
+using Action = System.Action;
 using GarraRio.GTK.Controls.Themed;
 using GarraRio.GTK.Helpers.Extensions;
 using GarraRio.GTK.Helpers.PopupService;

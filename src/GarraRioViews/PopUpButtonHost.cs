@@ -2,6 +2,7 @@ using System;
 using System.Reactive.Disposables;
 using Velbebex.MVVM.Resources;
 using Gtk;
+using Action = System.Action;
 using GarraRio.GTK.Controls.Themed;
 using Gdk;
 

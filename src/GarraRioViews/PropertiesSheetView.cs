@@ -194,6 +194,10 @@ internal sealed class PropertiesSheetView : Layout
       // Maths Channels
       _mathsChannelPanel = CreateVBox();
       _mainContent.Attach(_mathsChannelPanel, 0, 4, 1, 1);
+      foreach (var mathsChannel in _viewModel.MathsChannelList)
+      {
+        AddGroup(mathsChannel.VirtualChannelGroupViewModel);
+      }
 
       _referenceWaveformPanel = CreateVBox();
       _mainContent.Attach(_referenceWaveformPanel, 0, 5, 1, 1);
@@ -228,14 +232,19 @@ internal sealed class PropertiesSheetView : Layout
       _maskPanel = CreateVBox();
       _mainContent.Attach(_maskPanel, 0, 9, 1, 1);
 
-      // Action groups also arrive only through ActionList changes. The mask loop below fills only
-      // the mask panel.
+      // The actions that exist before the view is built are added after the masks, and later
+      // ones arrive through ActionList changes.
       _actionPanel = CreateVBox();
       _mainContent.Attach(_actionPanel, 0, 10, 1, 1);
 
       foreach (var maskGroup in _viewModel.MaskGroupList)
       {
         AddGroup(maskGroup);
+      }
+
+      foreach (var action in _viewModel.ActionList)
+      {
+        AddGroup(action);
       }
 
       mainContent.Add(_mainContent);

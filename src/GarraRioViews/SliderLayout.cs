@@ -123,7 +123,7 @@ internal sealed class SliderLayout : Layout
         // Example: for an allocation of 400 and a footer of 60, a child wanting 500 gets 340, and
         // one wanting 200 keeps 200. If the footer is taller than the allocation, the result is
         // negative.
-        int childViewHeight = int.Min(untruncatedChildViewHeight, containerHeight);
+        int childViewHeight = System.Math.Min(untruncatedChildViewHeight, containerHeight);
 
         if (HasBottomContainer)
         {

@@ -73,7 +73,7 @@ namespace GarraRioViews
 			subscriptions.Add(viewModel.AttachMethodUp(()=>viewModel.IsSelected,selected=>filebutton.IsSelected=selected));
 			subscriptions.Add(filebutton.AttachObserver(viewModel.Select));
 			// Shows the file name, or the localized default text when no file name is set.
-			subscriptions.Add(filenamelabel.Localize(()=>filenamelabel.ContentText,viewModel,new Expression<Func<object>>[] { ()=>viewModel.Filename }, _ => "{}" + (string.IsNullOrWhiteSpace(viewModel.Filename) ? localizer.GetString(viewModel.DefaultResourceId) : viewModel.Filename)));
+			subscriptions.Add(filenamelabel.Localize(()=>filenamelabel.ContentText,viewModel,new Expression<Func<object>>[] { ()=>viewModel.Filename }, _ => "\\{}" + (string.IsNullOrWhiteSpace(viewModel.Filename) ? localizer.GetString(viewModel.DefaultResourceId) : viewModel.Filename)));
 			subscriptions.Add(openbutton.AttachObserver(viewModel.SelectFile));
 		}
 		private void SizeAllocated(object o, Gtk.SizeAllocatedArgs args)

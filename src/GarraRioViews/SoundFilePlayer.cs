@@ -29,7 +29,7 @@ internal sealed class SoundFilePlayer : ISound
 
         this.aplayProcess.StartInfo = new ("aplay")
         {
-            ArgumentList = { "-q", filePathFull },
+            Arguments = "-q \"" + filePathFull.Replace("\"", "\\\"") + "\"",
             RedirectStandardOutput = true,
             RedirectStandardError = true,
             RedirectStandardInput = true,

@@ -209,7 +209,7 @@ internal sealed class ViewportGridView : Grid
 
         switch (splitterState.State)
         {
-            case Velbebex.Common.Types.Views.SplitterHandleState.Selected:
+            case Velbebex.Common.Types.Views.SplitterHandleState.Start:
                 // Setting _isResizing before showing the overlay stops OnSizeAllocated from
                 // repositioning items while the splitter is held.
                 _isResizing = true;
@@ -219,7 +219,7 @@ internal sealed class ViewportGridView : Grid
                 _splitterLayout.Visible = true;
                 break;
 
-            case Velbebex.Common.Types.Views.SplitterHandleState.Unselected:
+            case Velbebex.Common.Types.Views.SplitterHandleState.Stop:
                 _isResizing = false;
                 OnSizeChange(AllocatedWidth, AllocatedHeight);
                 var position = GetSplitterPosition(splitter, AllocatedWidth, AllocatedHeight);

@@ -536,7 +536,7 @@ namespace GarraRioViews
                 return;
             }
 
-            source.Window.Cursor = CursorFactory.GetCursor(Window.Display, cursor);
+            source.Window.Cursor = CursorFactory.CreateCursor(Window.Display, cursor);
         }
 
         /// <summary>
@@ -729,9 +729,9 @@ namespace GarraRioViews
             }
 
             Point p = new Point((int)ev.X, (int)ev.Y);
-            // Primary is combined with the physical button, so the view model sees a press
+            // Down is combined with the physical button, so the view model sees a press
             // together with which button caused it.
-            _vm.MouseEvent.Execute(new MouseInput(p, MouseButtons.Primary | Convert(ev), 0));
+            _vm.MouseEvent.Execute(new MouseInput(p, MouseButtons.Down | Convert(ev), 0));
 
             return base.OnButtonPressEvent(ev);
         }
@@ -739,7 +739,7 @@ namespace GarraRioViews
         protected override bool OnButtonReleaseEvent(EventButton ev)
         {
             Point p = new Point((int)ev.X, (int)ev.Y);
-            _vm.MouseEvent.Execute(new MouseInput(p, MouseButtons.Release | Convert(ev), 0));
+            _vm.MouseEvent.Execute(new MouseInput(p, MouseButtons.Up | Convert(ev), 0));
             // The release is always reported to the view model and always marked handled, so the
             // base panel never receives button releases.
             return true;
@@ -758,8 +758,8 @@ namespace GarraRioViews
                 return;
             }
 
-            _height = width;
-            _width = height;
+            _height = height;
+            _width = width;
 
             // The size check and the background dispatch are taken under one lock, so two
             // allocations running together cannot both see a mismatch and queue competing resizes.
@@ -807,11 +807,11 @@ namespace GarraRioViews
             switch (ev.Button)
             {
                 case 1:
-                    return MouseButtons.LeftButton;
+                    return MouseButtons.Left;
                 case 2:
-                    return MouseButtons.MiddleButton;
+                    return MouseButtons.Middle;
                 case 3:
-                    return MouseButtons.RightButton;
+                    return MouseButtons.Right;
                 default:
                     return MouseButtons.None;
             }

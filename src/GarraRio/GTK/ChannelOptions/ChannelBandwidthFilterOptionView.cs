@@ -65,8 +65,8 @@ public class ChannelBandwidthFilterOptionView : Grid
             vm => vm.BwFilterChoices,
             "Toolbars.Bandwidth{0}Label",
             orientation: MultiStateListOrientation.Horizontal,
-            isBind2WayPropEnabled: true,
-            choiceCount: 3
+            automaticallyFill: true,
+            widthInChildren: 3
         )
         {
             Halign = Align.Fill,

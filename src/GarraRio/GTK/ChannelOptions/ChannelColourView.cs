@@ -2,6 +2,7 @@ using System.Reactive.Disposables;
 using Gtk;
 using Pango;
 using Velbebex.Common.Types.Drawing;
+using Color = Velbebex.Common.Types.Drawing.Color;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using Velbebex.ViewModels.ChannelOptions;

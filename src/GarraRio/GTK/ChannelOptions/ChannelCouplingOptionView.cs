@@ -53,8 +53,8 @@ public class ChannelCouplingOptionView : Grid
             vm => vm.CouplingChoices,
             "Toolbars.ChannelCoupling{0}Text",
             orientation: MultiStateListOrientation.Horizontal,
-            isBind2WayPropEnabled: true,
-            choiceCount: 3
+            automaticallyFill: true,
+            widthInChildren: 3
         )
         {
             Halign = Align.Fill,

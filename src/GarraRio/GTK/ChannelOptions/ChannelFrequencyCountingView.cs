@@ -76,7 +76,7 @@ public class ChannelFrequencyCountingView : Grid
       // Selectivity and measurement rate
       Widget rangesView = this.viewModel.RangesViewModel != null
          ? this.viewLocator.CreateView(this.viewModel.RangesViewModel.GetType(), this.viewModel.RangesViewModel) as Widget
-         : new Widget(IntPtr.Zero);
+         : new EventBox();
       rangesView.MarginTop = 15;
       this.disposables.Add(rangesView);
 

@@ -43,15 +43,10 @@ namespace GarraRio.GTK.ChannelOptions
 
     private void SetupComponents()
     {
-      var requiresValidation = false;
-      // Once any channel requires validation, it and every later channel get the marker column,
-      // which keeps their name columns aligned.
+      // Each channel decides on its own whether its row gets the validation marker.
       foreach (var channelViewModel in _channelsCollection)
       {
-        if (channelViewModel.RequireValidation != null)
-        {
-          requiresValidation = true;
-        }
+        var requiresValidation = channelViewModel.RequireValidation != null;
 
         AddChannelView(channelViewModel, requiresValidation);
       }
@@ -133,8 +128,7 @@ namespace GarraRio.GTK.ChannelOptions
       switch (collectionChangedEventArgs.Action)
       {
       case NotifyCollectionChangedAction.Add:
-        // Unlike SetupComponents, each added channel decides validation on its own, so the marker
-        // column can differ from existing rows.
+        // As in SetupComponents, each added channel decides validation on its own.
         foreach (var o in collectionChangedEventArgs.NewItems!)
         {
           var channel = o as ChannelLabelInformationViewModel;
@@ -164,13 +158,14 @@ namespace GarraRio.GTK.ChannelOptions
         break;
 
       case NotifyCollectionChangedAction.Reset:
-        // Reset detaches every known view but leaves the map intact, so views return if the same
-        // models come back.
+        // Reset detaches every known view but leaves the map intact, then shows the rows of the
+        // collection's current contents again.
         foreach (var pair in _channelModelToViewMap)
         {
           RemoveInformationView(pair.Key);
         }
 
+        SetupComponents();
         ShowAll();
 
         break;

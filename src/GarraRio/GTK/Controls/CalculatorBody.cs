@@ -265,25 +265,25 @@ namespace GarraRio.GTK.Controls
 			this.sliderSpacer = new EventBox() { WidthRequest = 10 };
 			this.topSpacer = new EventBox() { HeightRequest = 5 };
 			this.magnitudeSpacer = new EventBox() { WidthRequest = 5 };
-			this.button0 = new FixedButton(child: new Label("0"), wrapContent: true, wrapHeight: true) { Name = "Button0", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.button1 = new FixedButton(child: new Label("1"), wrapContent: true, wrapHeight: true) { Name = "Button1", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.button2 = new FixedButton(child: new Label("2"), wrapContent: true, wrapHeight: true) { Name = "Button2", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.button3 = new FixedButton(child: new Label("3"), wrapContent: true, wrapHeight: true) { Name = "Button3", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.button4 = new FixedButton(child: new Label("4"), wrapContent: true, wrapHeight: true) { Name = "Button4", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.button5 = new FixedButton(child: new Label("5"), wrapContent: true, wrapHeight: true) { Name = "Button5", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.button6 = new FixedButton(child: new Label("6"), wrapContent: true, wrapHeight: true) { Name = "Button6", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.button7 = new FixedButton(child: new Label("7"), wrapContent: true, wrapHeight: true) { Name = "Button7", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.button8 = new FixedButton(child: new Label("8"), wrapContent: true, wrapHeight: true) { Name = "Button8", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.button9 = new FixedButton(child: new Label("9"), wrapContent: true, wrapHeight: true) { Name = "Button9", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.backspaceButton = new ThemedImageButton(embeddedResourcePath: "IconsImages.Backspace_alpha_144x104", rotated: false, imageWidth: 36, imageHeight: 26, contentAlignmentX: Align.Center, contentAlignmentY: Align.Center) { Name = "ButtonBackspace", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.dotButton = new FixedButton(child: new Label(DecimalSeparator), wrapContent: true, wrapHeight: true) { Name = "ButtonDot", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.magnitudeButton0 = new CalculatorMagnitudeButton(label: "µV") { Name = "ButtonM0", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.magnitudeButton1 = new CalculatorMagnitudeButton(label: "mV") { Name = "ButtonM1", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.magnitudeButton2 = new CalculatorMagnitudeButton(label: "V") { Name = "ButtonM2", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.magnitudeButton3 = new CalculatorMagnitudeButton(label: "kV") { Name = "ButtonM3", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
-			this.negateButton = new FixedButton(child: new Label("±"), wrapContent: true, wrapHeight: true) { Name = "ButtonNeg", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button0 = new FixedButton(child: new Label("0"), keepWidth: true, keepHeight: true) { Name = "Button0", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button1 = new FixedButton(child: new Label("1"), keepWidth: true, keepHeight: true) { Name = "Button1", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button2 = new FixedButton(child: new Label("2"), keepWidth: true, keepHeight: true) { Name = "Button2", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button3 = new FixedButton(child: new Label("3"), keepWidth: true, keepHeight: true) { Name = "Button3", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button4 = new FixedButton(child: new Label("4"), keepWidth: true, keepHeight: true) { Name = "Button4", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button5 = new FixedButton(child: new Label("5"), keepWidth: true, keepHeight: true) { Name = "Button5", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button6 = new FixedButton(child: new Label("6"), keepWidth: true, keepHeight: true) { Name = "Button6", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button7 = new FixedButton(child: new Label("7"), keepWidth: true, keepHeight: true) { Name = "Button7", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button8 = new FixedButton(child: new Label("8"), keepWidth: true, keepHeight: true) { Name = "Button8", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.button9 = new FixedButton(child: new Label("9"), keepWidth: true, keepHeight: true) { Name = "Button9", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.backspaceButton = new ThemedImageButton(maskResourceId: "IconsImages.Backspace_alpha_144x104", isInverted: false, width: 36, height: 26, gridHorizontalAlign: Align.Center, gridVerticalAlign: Align.Center) { Name = "ButtonBackspace", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.dotButton = new FixedButton(child: new Label(DecimalSeparator), keepWidth: true, keepHeight: true) { Name = "ButtonDot", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.magnitudeButton0 = new CalculatorMagnitudeButton(stockId: "µV") { Name = "ButtonM0", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.magnitudeButton1 = new CalculatorMagnitudeButton(stockId: "mV") { Name = "ButtonM1", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.magnitudeButton2 = new CalculatorMagnitudeButton(stockId: "V") { Name = "ButtonM2", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.magnitudeButton3 = new CalculatorMagnitudeButton(stockId: "kV") { Name = "ButtonM3", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
+			this.negateButton = new FixedButton(child: new Label("±"), keepWidth: true, keepHeight: true) { Name = "ButtonNeg", WidthRequest = 50, HeightRequest = 50, CanFocus = false };
 			this.slider = new Scale(Orientation.Vertical, -1, 1, 0.01f) { Name = "CalculatorSlider", DrawValue = false, Vexpand = true, Valign = Align.Fill, ValuePos = PositionType.Right, Inverted = true, CanFocus = false };
-			this.sliderMaxLabel = new Label(label: "10 V") { Valign = Align.Start, CanFocus = false };
+			this.sliderMaxLabel = new Label(str: "10 V") { Valign = Align.Start, CanFocus = false };
 			this.sliderMinLabel = new Label("-10 V") { Valign = Align.End, CanFocus = false };
 			this.Localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
 			this.Synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
@@ -1236,8 +1236,10 @@ namespace GarraRio.GTK.Controls
 			if (options == null) return;
 
 			// Presets are laid out in columns of up to eight rows. For example, 10 options give
-			// rows = (10-1)/8+1 = 2, and the first option (counter 0) goes to column 0, row 0.
-			var rows = (options.Length - 1) / 8 + 1;
+			// columns = (10-1)/8+1 = 2 of rows = (10-1)/2+1 = 5, and the first option (counter 0)
+			// goes to column 0, row 0.
+			var columns = (options.Length - 1) / 8 + 1;
+			var rows = (options.Length - 1) / columns + 1;
 
 			foreach (var option in options)
 			{
@@ -1250,8 +1252,8 @@ namespace GarraRio.GTK.Controls
 				{
 					widget.WidthRequest = 50;
 
-					var column = counter % rows;
-					var row = counter / rows;
+					var column = counter / rows;
+					var row = counter % rows;
 
 					this.presetGrid.Attach(widget, column, row, 1, 1);
 				}
@@ -1314,19 +1316,19 @@ namespace GarraRio.GTK.Controls
 		{
 			var engine = new VariableSubstitutionEngine();
 
-			// Chooses the slider CSS by GTK version. The older node-less selectors apply from 3.18
-			// on and the node-based sheet is used otherwise, as set by the mappings below.
+			// Chooses the slider CSS by GTK version. The older node-less selectors apply up to 3.18
+			// and the node-based sheet is used otherwise, as set by the mappings below.
 			engine.Define("slider", new List<VariableMapping>
 			{
 				new VariableMapping
 				(
-					min: new GtkVersion(3, 18),
-					content: LegacySliderStyleSheet
+					lastValidVersion: new GtkVersion(3, 18),
+					value: LegacySliderStyleSheet
 				),
 				new VariableMapping
 				(
-					min: null,
-					content: SliderStyleSheet
+					lastValidVersion: null,
+					value: SliderStyleSheet
 				)
 			});
 
@@ -1336,12 +1338,12 @@ namespace GarraRio.GTK.Controls
 
 			themer.ThemeWidget
 			(
-				widget: this.slider,
-				extraClasses: new[]
+				w: this.slider,
+				cssClasses: new[]
 				{
 					"velbebex_slider"
 				},
-				onlyDark: false
+				suppressDefaultClasses: false
 			);
 
 			themer.ApplyThemeToWidgetTree
@@ -1372,12 +1374,12 @@ namespace GarraRio.GTK.Controls
 
 			themer.ThemeWidget
 			(
-				widget: this.backspaceButton,
-				extraClasses: new[]
+				w: this.backspaceButton,
+				cssClasses: new[]
 				{
 					"fc_calcbutton", "velbebex_calculator_font_size"
 				},
-				onlyDark: false
+				suppressDefaultClasses: false
 			);
 
 			// Starts with the no-error border so that the entry has a visible frame before any

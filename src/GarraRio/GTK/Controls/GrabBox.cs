@@ -1,3 +1,4 @@
+using System;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Services.PopupService;
 

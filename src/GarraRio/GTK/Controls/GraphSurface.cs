@@ -235,8 +235,8 @@ namespace GarraRio.GTK.Controls
 
         // Offsets centre the image; an image larger than the surface gives negative offsets and is
         // clipped evenly on both sides, e.g. (200 - 300) / 2 = -50.
-        int xCenterLocation = (_viewmodel.Size.Width - _viewmodel.Image.Width) / 2;
-        int yCenterLocation = (_viewmodel.Size.Height - _viewmodel.Image.Height) / 2;
+        int xCenterLocation = (_viewmodel.Size.Width - _pixbufCache.Width) / 2;
+        int yCenterLocation = (_viewmodel.Size.Height - _pixbufCache.Height) / 2;
 
         CairoHelper.SetSourcePixbuf(cr, _pixbufCache, xCenterLocation, yCenterLocation);
         cr.Paint();

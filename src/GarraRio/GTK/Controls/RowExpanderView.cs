@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Immutable;
 using System.Collections.Specialized;
 using System.Dynamic;
 using System.Linq;
@@ -82,7 +81,7 @@ public class RowExpanderView : Grid
 		// A 3-column box sits under the buttons in row 0. The buttons are attached over it in the
 		// same cells.
 		Attach(new Box(Orientation.Horizontal, 0), 0, 0, 3, 1);
-		ImmutableList<ViewModelBase> immutableList = viewModel.ButtonRowViewModels.Current;
+		IReadOnlyList<ViewModelBase> immutableList = viewModel.ButtonRowViewModels.Current;
 		int count = immutableList.Count;
 		for (int i = 0; i < count; i++)
 		{
@@ -116,9 +115,8 @@ public class RowExpanderView : Grid
 					themedGridButton.Hexpand = true;
 					int row = i / 3;
 					int column = i % 3;
-					// Here row is 0-based while rowCount is a count, so row == rowCount is never
-					// true, and the isLastRow argument is always false.
-					ApplyButtonCorners(rowCount, themedGridButton, i == collapsibleViewModels.Count - 1 || i == 2, column == 0, row == 0, (double)row == rowCount);
+					// Row is 0-based while rowCount is a count, so the last row is rowCount - 1.
+					ApplyButtonCorners(rowCount, themedGridButton, i == collapsibleViewModels.Count - 1 || i == 2, column == 0, row == 0, (double)row == rowCount - 1);
 					collapsibleGrid.Attach(themedGridButton, column, row, 1, 1);
 				}
 			}

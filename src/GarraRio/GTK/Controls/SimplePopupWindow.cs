@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Reactive.Disposables;
+using Gtk;
 using GarraRio.GTK.Helpers.PopupService;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services;

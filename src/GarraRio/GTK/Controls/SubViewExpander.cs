@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Reactive.Disposables;
+using Gtk;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.Resources;

@@ -1,3 +1,6 @@
+using System;
+using System.Reactive.Disposables;
+using Gtk;
 using Velbebex.Common.Types.Collections;
 using Velbebex.ViewModels.Base;
 using GarraRioViews;

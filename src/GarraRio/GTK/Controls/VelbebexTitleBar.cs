@@ -5,6 +5,7 @@ using Gdk;
 using Gtk;
 using GarraRio.GTK.Helpers.Theme;
 using GarraRioViews;
+using Action = System.Action;
 
 namespace GarraRio.GTK.Controls
 {

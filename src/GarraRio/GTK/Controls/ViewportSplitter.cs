@@ -6,6 +6,7 @@ using Gdk;
 using System;
 using System.Globalization;
 using System.Reactive.Disposables;
+using Action = System.Action;
 
 namespace GarraRio.GTK.Controls
 {

@@ -146,7 +146,7 @@ namespace GarraRio.GTK.Dialogs
             // since GTK widgets must be touched from the main thread.
             this.disposables.Add(this.vm.WhenDisposing
                 .ObserveOn(this.synchronizer.MainScheduler)
-                .Subscribe(this.Dispose));
+                .Subscribe(_ => this.Dispose()));
         }
 
         private void ChkTickbox_Clicked(object sender, EventArgs e)

@@ -297,9 +297,8 @@ namespace GarraRio.GTK.Dialogs
 
         private void UpdateDialogOpen(bool arg)
         {
-            // A DialogOpen change to false while the view model still reports it open closes the
-            // dialog through CloseCommand.
-            if (!arg && _vm.DialogOpen)
+            // A DialogOpen change to false closes the dialog through CloseCommand.
+            if (!arg)
             {
                 _vm.CloseCommand.Execute(null);
             }

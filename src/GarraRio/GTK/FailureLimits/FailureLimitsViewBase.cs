@@ -55,7 +55,7 @@ namespace GarraRio.GTK.FailureLimits
             
             // The plus/minus group is sensitive only while the model reports a threshold as
             // available.
-            _disposables.Add(_plusMinusGroup.AttachPropertyUp(_model, ()=> Sensitive, ()=>_model.ThresholdAvailable));
+            _disposables.Add(_plusMinusGroup.AttachPropertyUp(_model, ()=> _plusMinusGroup.Sensitive, ()=>_model.ThresholdAvailable));
         }
 
         #region Private methods

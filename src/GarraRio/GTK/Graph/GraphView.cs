@@ -231,9 +231,8 @@ namespace GarraRio.GTK.Graph
       var width = allo.Width = allo.Width > minimumWidth ? allo.Width : minimumWidth;
       var height = allo.Height = allo.Height > minimumHeight ? allo.Height : minimumHeight;
 
-      // Width is compared with the stored height and height with the stored width, so the early
-      // return only happens when the clamped size equals the previous size transposed.
-      if (width == lastHeight && height == lastWidth)
+      // The early return only happens when the clamped size equals the previous size.
+      if (width == lastWidth && height == lastHeight)
       {
         return;
       }

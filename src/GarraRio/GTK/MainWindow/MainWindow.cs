@@ -163,9 +163,9 @@ namespace GarraRio.GTK.MainWindow
             else if (AppFeatures.FeatureSupported(AppFeatures.DataWillBeLostWarningFeatureName, false))
             {
                 ConfirmClosingViaUserFileRequest(args);
-                // The quit is queued through Task.Run rather than run inside the confirmation
-                // callback.
-                ConfirmClosingViaUserFileRequest(() => Task.Run(() => Gtk.Application.Quit()));
+                // Yes hides the window on the GTK thread, so the Hidden handler in Program runs
+                // the shutdown and then quits the main loop.
+                ConfirmClosingViaUserFileRequest(() => Gtk.Application.Invoke(delegate { Hide(); }));
             }
         }
 
@@ -173,7 +173,7 @@ namespace GarraRio.GTK.MainWindow
         {
             ConfirmClosingViaUserFileRequest(args);
 
-            ConfirmClearingOfBusyToolbox(() => Task.Run(() => Gtk.Application.Quit()));
+            ConfirmClearingOfBusyToolbox(() => Gtk.Application.Invoke(delegate { Hide(); }));
         }
 
         void ConfirmClearingOfBusyToolbox(Action yesAction)

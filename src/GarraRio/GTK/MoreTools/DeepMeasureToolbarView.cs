@@ -6,7 +6,7 @@ namespace GarraRio.GTK.MoreTools {
 	/// </summary>
 	public class DeepMeasureToolbarView: MoreToolsItemControl {
 		public DeepMeasureToolbarView (MoreToolsViewModelBase vm)
-			: base(vm, "Toolbars.DeepMeasureToolbarView.Label", "IconsImages.MoreTools_DeepMeasureToolbarView_alpha_216x88") {
+			: base(vm, "Toolbars.DeepMeasure.Label", "IconsImages.MoreTools_DeepMeasure_alpha_216x88") {
 		}
 	}
 }

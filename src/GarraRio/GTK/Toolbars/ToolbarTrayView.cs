@@ -89,10 +89,11 @@ namespace GarraRio.GTK.Toolbars
                 return;
             }
             // The notification logo view is moved into a second box attached to the same grid
-            // cell, so it overlays the toolbar row. It is already in _disposables from the loop,
-            // so it is added twice.
+            // cell, so it overlays the toolbar row. It leaves the first box before it is packed
+            // into the second, since a widget can have only one parent.
             var eBox = new HBox();
 
+            hBox.Remove(nlv);
             eBox.PackStart(nlv, true, true, 5);
 
             Attach(eBox, 0, 0, 1, 1);

@@ -20,10 +20,10 @@ namespace GarraRio.GTK.ChannelOptions.Probes
 				viewModel.IconResourceId,
 				PositionType.Bottom,
 				false,
-				imageButtonWidth: 54,
-				height: 34,
-				hAlign: Align.Center,
-				vAlign: Align.Center
+				imageWidth: 54,
+				imageHeight: 34,
+				gridHorizontalAlign: Align.Center,
+				gridVerticalAlign: Align.Center
 			)
 		{
 			_viewModel = viewModel;

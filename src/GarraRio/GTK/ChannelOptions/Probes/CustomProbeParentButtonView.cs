@@ -22,10 +22,10 @@ namespace GarraRio.GTK.ChannelOptions.Probes
 				HardwareGroupLocalizations.ToImageResourceString(viewModel.HardwareGroup),
 				PositionType.Bottom,
 				false,
-				imageButtonWidth:54,height:34,
-				hAlign: Align.Center,
-				vAlign: Align.Center,
-				true
+				imageWidth: 54,imageHeight: 34,
+				gridHorizontalAlign: Align.Center,
+				gridVerticalAlign: Align.Center,
+				multiLine: true
 			)
 		{
 			_viewModel = viewModel;

@@ -14,7 +14,7 @@ namespace GarraRio.GTK.ChannelOptions.Probes;
 /// Parent button for a hardware group; its label and image come from the group's localization
 /// resources.
 /// </summary>
-public class X1ProbeParentButtonView : ThemedImageLabelButton
+public class X1ProbeParentButtonView : GarraRio.GTK.Controls.OptionPanelButton.ThemedImageLabelButton
 {
     private readonly X1ProbeParentButtonViewModel mViewModel;
 

@@ -2,7 +2,6 @@ using System;
 using Gtk;
 using Velbebex.Common.Types.DataPresentation;
 using Velbebex.Interfaces.Table;
-using Pango = Pango;
 
 namespace GarraRio.GTK.Controls.Table
 {

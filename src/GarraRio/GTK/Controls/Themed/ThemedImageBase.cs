@@ -167,10 +167,10 @@ namespace GarraRio.GTK.Controls.Themed
             }
             else
             {
-                // The branch is reached for a null pixbuf or one with a zero or negative
-                // dimension; the source pixbuf is only disposed here, while in the scaling branch
-                // it is left undisposed.
-                pixbuf.Dispose();
+                // The branch is reached for a null pixbuf (missing icon) or one with a zero or
+                // negative dimension; the source pixbuf is only disposed here, while in the scaling
+                // branch it is left undisposed.
+                pixbuf?.Dispose();
             }
         }
 

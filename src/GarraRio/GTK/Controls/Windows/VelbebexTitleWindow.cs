@@ -13,6 +13,7 @@ using MessageType = Velbebex.Common.Types.Messaging.MessageType;
 using Point = Velbebex.Common.Types.Drawing.Point;
 using Window = Gtk.Window;
 using WindowType = Gtk.WindowType;
+using Action = System.Action;
 
 namespace GarraRio.GTK.Controls.Windows
 {

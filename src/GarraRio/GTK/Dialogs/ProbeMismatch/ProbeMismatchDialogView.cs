@@ -9,7 +9,7 @@ using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
-using Velbebex.ViewModels.Dialogs.Device.ProbeMismatch;
+using Velbebex.ViewModels.Dialogs.ProbeMismatch;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Controls.Themed;
 using GarraRio.GTK.DialogService;

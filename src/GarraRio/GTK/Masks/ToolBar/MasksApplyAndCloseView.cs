@@ -84,8 +84,8 @@ namespace GarraRio.GTK.Masks.ToolBar
 
 		private void InitView()
 		{
-			// The caption is chosen once at construction as "Apply" while editing, otherwise
-			// "Apply and close"; a later change of IsEditing does not update it.
+			// The caption is "Apply" while editing, otherwise "Apply and close"; Bind keeps it in
+			// step with IsEditing.
 			_mainArea = new FixedButton(
 				Localizer.GetString(vm.IsEditing
 					? MasksApply
@@ -121,6 +121,7 @@ namespace GarraRio.GTK.Masks.ToolBar
 			// Clicks are routed to the view model's ApplyAndClose observer until the view is
 			// disposed.
 			disposable.Add(_mainArea!.AttachObserver(vm.ApplyAndClose));
+			disposable.Add(vm.AttachMethodUp(() => vm.IsEditing, editing => _mainArea!.Label = Localizer.GetString(editing ? MasksApply : MasksApplyAndClose)));
 		}
 
 		protected override void Dispose(bool disposing)

@@ -104,8 +104,8 @@ namespace GarraRio.GTK.Masks.Toolbar
 		private void InitView()
 		{
 			buttonChannel = CreateButton("Masks.Toolbar.MasksInteractionMode.Channel", "IconsImages.Awg_FromChannel_104x64");
-			// NoShowAll keeps a parent's ShowAll from making the button visible.
-			buttonChannel.NoShowAll = true;
+			// The only mode button is always shown.
+			buttonChannel.Visible = true;
 			Attach(buttonChannel, 0, 0, 1, 1);
 
 			buttonChannel.LabelCollapseChanged += ButtonChannel_LabelCollapseChanged;

@@ -184,9 +184,9 @@ public class ViewportGridSplitterView : ViewportSplitter
             var startLength = _vm.IsHorizontal ? MinStartLength / _resolution.Width : MinStartLength / _resolution.Height;
             var endLength = _vm.IsHorizontal ? MinEndLength / _resolution.Width : MinEndLength / _resolution.Height;
 
-            // Clamped to [lower + endLength, upper - startLength]; e.g. lower 0, upper 1, minimum
-            // lengths 100 and 200 on a 1000-pixel width give [0.2, 0.9].
-            var boundValue = Math.Max(_lowerValue + endLength, Math.Min(_upperValue - startLength, value));
+            // Clamped to [lower + startLength, upper - endLength]; e.g. lower 0, upper 1, minimum
+            // lengths 100 and 200 on a 1000-pixel width give [0.1, 0.8].
+            var boundValue = Math.Max(_lowerValue + startLength, Math.Min(_upperValue - endLength, value));
 
             // The view model is told the ratio was set by hand before the new value is applied.
             _vm.UserSetRatioManually.Execute(null);

@@ -103,7 +103,7 @@ namespace GarraRio.GTK.Masks.OptionsPanel.Channel
         /// The label's maximum width follows the allocated width, so the middle ellipsis is
         /// computed against the real size.
         /// </summary>
-        protected override void OnSizeAllocated(Rectangle allocation)
+        protected override void OnSizeAllocated(Gdk.Rectangle allocation)
         {
             LabelMaxWidth = allocation.Width;
 

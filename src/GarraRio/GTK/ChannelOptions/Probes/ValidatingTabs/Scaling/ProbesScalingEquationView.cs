@@ -342,7 +342,7 @@ public class ProbesScalingEquationView : VBox
 
         // --- output
         var lblOpt = new Label { HeightRequest = HEIGHT, WidthRequest = WIDTH, Ellipsize = EllipsizeMode.End};
-        _cd.Add(lblInpt.Localize("Probes.ScalingEquationOutput"));
+        _cd.Add(lblOpt.Localize("Probes.ScalingEquationOutput"));
         _cd.Add(lblOpt.AttachPropertyUp(rowVm, () => lblOpt.Text, () => rowVm.OutputValue));
         _th.ThemeWidget(lblOpt, new[] { "label" });
 

@@ -1,0 +1,61 @@
+// Minimal shell of the associated-file handling, so that the start-up path compiles; the files
+// issue (12) fills it in.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using Velbebex.Common.Types.Tracer;
+
+namespace PPS
+{
+    /// <summary>
+    /// Associated files: files of kinds that are not loaded as data but handed to the part of the
+    /// program that owns their kind. A kind is associated by registering its extension.
+    /// </summary>
+    public static class ake
+    {
+        private static readonly Dictionary<string, Action<string>> Handlers =
+            new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Makes files with the extension (with its dot, e.g. ".xyz") associated, opened by the handler.</summary>
+        public static void Register(string extension, Action<string> open)
+        {
+            lock (Handlers)
+            {
+                Handlers[extension] = open;
+            }
+        }
+
+        /// <summary>Whether the path is an associated file.</summary>
+        public static bool a(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return false;
+            }
+
+            lock (Handlers)
+            {
+                return Handlers.ContainsKey(Path.GetExtension(path));
+            }
+        }
+
+        /// <summary>Opens an associated file with its handler.</summary>
+        public static void b(string path)
+        {
+            Action<string> open;
+            lock (Handlers)
+            {
+                Handlers.TryGetValue(Path.GetExtension(path ?? string.Empty), out open);
+            }
+
+            if (open == null)
+            {
+                ReactiveTracer.WriteLine(TraceLevel.Warning, "Not an associated file: " + path, "Files");
+                return;
+            }
+
+            open(path);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.MVVM.IoC;
+using Velbebex.Stubs.DemoDevice;
+
+namespace Velbebex.GarraRio
+{
+    public static partial class Bootstrap
+    {
+        /// <summary>
+        /// Creates the device controller (the capture session registered by the view models'
+        /// RegisterCaptureModels, or a new one on the demo driver), joins it to the trigger and
+        /// channel models when they are registered, opens the first device found and starts
+        /// capturing.
+        /// </summary>
+        public static CaptureSession CreateDeviceController()
+        {
+            var ioc = VelbebexIoC.Default;
+            CaptureSession session;
+            if (ioc.IsRegistered<CaptureSession>())
+            {
+                session = ioc.Resolve<CaptureSession>();
+            }
+            else
+            {
+                session = new CaptureSession(new DemoDeviceDriver());
+                ioc.RegisterInstance(session);
+            }
+
+            if (ioc.IsRegistered<ITriggerLocator>())
+            {
+                session.Engine.TriggerLocator = ioc.Resolve<ITriggerLocator>();
+            }
+
+            if (ioc.IsRegistered<IChannelSettingsSource>())
+            {
+                session.Engine.Channels = ioc.Resolve<IChannelSettingsSource>();
+            }
+
+            session.Devices.Refresh();
+            if (session.Devices.Device == null && session.Devices.OpenFirst())
+            {
+                session.Engine.Start();
+            }
+
+            return session;
+        }
+    }
+}

@@ -1,0 +1,186 @@
+using System;
+using System.Threading;
+
+namespace Velbebex.GarraRio.Model.Capture
+{
+    /// <summary>
+    /// The capture loop. While running it repeatedly asks the current device for a block at the
+    /// timebase's interval and count, finds the trigger through <see cref="ITriggerLocator"/>,
+    /// scales each enabled channel by its settings, and adds the buffer to the
+    /// <see cref="BufferStore"/>.
+    /// </summary>
+    public sealed class CaptureEngine : IDisposable
+    {
+        private readonly DeviceController _device;
+        private readonly TimebaseModel _timebase;
+        private readonly BufferStore _store;
+        private readonly object _lock = new object();
+        private Thread _thread;
+        private volatile bool _running;
+
+        public CaptureEngine(DeviceController device, TimebaseModel timebase, BufferStore store)
+        {
+            _device = device;
+            _timebase = timebase;
+            _store = store;
+            _device.DeviceChanged += (s, e) =>
+            {
+                if (_device.State == DeviceState.Lost || _device.Device == null) Stop();
+            };
+        }
+
+        /// <summary>Raised when running starts or stops.</summary>
+        public event EventHandler RunningChanged;
+
+        /// <summary>Raised on the capture thread after each buffer is stored.</summary>
+        public event EventHandler<CaptureBuffer> BufferCaptured;
+
+        /// <summary>Raised when a capture fails (e.g. the device went away).</summary>
+        public event EventHandler<Exception> CaptureFailed;
+
+        public ITriggerLocator TriggerLocator { get; set; } = new NoTriggerLocator();
+
+        public IChannelSettingsSource Channels { get; set; } = new DefaultChannelSettingsSource();
+
+        /// <summary>Shortest time between blocks, so that fast timebases do not flood the UI.</summary>
+        public TimeSpan MinimumBlockPeriod { get; set; } = TimeSpan.FromMilliseconds(50);
+
+        public bool IsRunning => _running;
+
+        public bool CanRun => _device.Device != null && _device.State == DeviceState.Open;
+
+        public void Start()
+        {
+            lock (_lock)
+            {
+                if (_running || !CanRun) return;
+                _running = true;
+                _thread = new Thread(Loop) { IsBackground = true, Name = "Capture" };
+                _thread.Start();
+            }
+
+            RunningChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Stop()
+        {
+            Thread thread;
+            lock (_lock)
+            {
+                if (!_running) return;
+                _running = false;
+                thread = _thread;
+                _thread = null;
+            }
+
+            if (thread != null && thread != Thread.CurrentThread)
+            {
+                thread.Join(2000);
+            }
+
+            RunningChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Toggle()
+        {
+            if (_running) Stop(); else Start();
+        }
+
+        /// <summary>Captures one block now and stores it; null when there is no device or no trigger.</summary>
+        public CaptureBuffer CaptureOnce()
+        {
+            var device = _device.Device;
+            if (device == null) return null;
+
+            int channelCount = device.Info.AnalogChannels.Count;
+            var settings = new ChannelCaptureSettings[channelCount];
+            int enabled = 0;
+            for (int i = 0; i < channelCount; i++)
+            {
+                settings[i] = Channels.GetChannelSettings(i) ?? new ChannelCaptureSettings();
+                if (settings[i].Enabled) enabled++;
+            }
+
+            _timebase.EnabledChannels = Math.Max(1, enabled);
+            var block = device.GetBlock(_timebase.SampleCount, _timebase.SampleInterval, _timebase.ResolutionBits);
+            int trigger = (TriggerLocator ?? new NoTriggerLocator()).FindTrigger(block);
+            if (trigger < 0) return null;
+
+            var buffer = Scale(block, settings, trigger);
+            _store.Add(buffer);
+            BufferCaptured?.Invoke(this, buffer);
+            return buffer;
+        }
+
+        /// <summary>
+        /// Applies each channel's settings to the raw volts: AC coupling removes the mean, the
+        /// offset is added, the value is clipped to the range, inverted if asked, then multiplied
+        /// by the probe scale. Disabled channels get null.
+        /// </summary>
+        public static CaptureBuffer Scale(CaptureBlock block, ChannelCaptureSettings[] settings, int triggerIndex)
+        {
+            var samples = new float[settings.Length][];
+            for (int ch = 0; ch < settings.Length && ch < block.Samples.Length; ch++)
+            {
+                var s = settings[ch];
+                if (!s.Enabled) continue;
+                var raw = block.Samples[ch];
+                double mean = 0;
+                if (s.AcCoupled && raw.Length > 0)
+                {
+                    foreach (var v in raw) mean += v;
+                    mean /= raw.Length;
+                }
+
+                var data = new float[raw.Length];
+                double range = s.RangeVolts;
+                for (int i = 0; i < raw.Length; i++)
+                {
+                    double v = raw[i] - mean + s.OffsetVolts;
+                    if (v > range) v = range;
+                    else if (v < -range) v = -range;
+                    if (s.Invert) v = -v;
+                    data[i] = (float)(v * s.ProbeScale);
+                }
+
+                samples[ch] = data;
+            }
+
+            return new CaptureBuffer(samples, settings, block.SampleInterval, triggerIndex,
+                block.StartTime + triggerIndex * block.SampleInterval, block.CaptureTime);
+        }
+
+        private void Loop()
+        {
+            while (_running)
+            {
+                var started = DateTime.UtcNow;
+                try
+                {
+                    CaptureOnce();
+                }
+                catch (Exception ex)
+                {
+                    _running = false;
+                    _device.ReportLost();
+                    CaptureFailed?.Invoke(this, ex);
+                    RunningChanged?.Invoke(this, EventArgs.Empty);
+                    return;
+                }
+
+                // A block takes at least its own collection time, as on the real device.
+                var period = TimeSpan.FromSeconds(Math.Min(_timebase.CollectionTime, 5));
+                if (period < MinimumBlockPeriod) period = MinimumBlockPeriod;
+                var wait = period - (DateTime.UtcNow - started);
+                while (_running && wait > TimeSpan.Zero)
+                {
+                    var step = wait < TimeSpan.FromMilliseconds(50) ? wait : TimeSpan.FromMilliseconds(50);
+                    Thread.Sleep(step);
+                    wait -= step;
+                }
+            }
+        }
+
+        public void Dispose() => Stop();
+    }
+}

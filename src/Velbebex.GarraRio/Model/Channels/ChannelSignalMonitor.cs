@@ -1,0 +1,65 @@
+using System;
+using Velbebex.GarraRio.Model.Capture;
+
+namespace Velbebex.GarraRio.Model.Channels
+{
+    /// <summary>
+    /// Watches the captured buffers: keeps each channel's latest DC level and peak (volts at the
+    /// input) for zero offset and auto setup, and steps the range of channels in Auto mode.
+    /// </summary>
+    public sealed class ChannelSignalMonitor : IDisposable
+    {
+        private readonly ChannelSettingsModel _model;
+        private readonly CaptureEngine _engine;
+        private readonly double?[] _dc;
+        private readonly double?[] _peak;
+
+        public ChannelSignalMonitor(ChannelSettingsModel model, CaptureEngine engine)
+        {
+            _model = model;
+            _engine = engine;
+            _dc = new double?[model.Channels.Count];
+            _peak = new double?[model.Channels.Count];
+            _model.MeasureDcLevel = i => i >= 0 && i < _dc.Length ? _dc[i] : null;
+            _model.MeasurePeakLevel = i => i >= 0 && i < _peak.Length ? _peak[i] : null;
+            _engine.BufferCaptured += OnBufferCaptured;
+        }
+
+        private void OnBufferCaptured(object sender, CaptureBuffer buffer) => Observe(buffer);
+
+        /// <summary>Takes one buffer: input levels are recovered by undoing the probe scale, inversion, offset and zero correction.</summary>
+        public void Observe(CaptureBuffer buffer)
+        {
+            for (var ch = 0; ch < _dc.Length && ch < buffer.Samples.Length; ch++)
+            {
+                var data = buffer.Samples[ch];
+                var s = buffer.Channels != null && ch < buffer.Channels.Length ? buffer.Channels[ch] : null;
+                if (data == null || data.Length == 0 || s == null || s.ProbeScale == 0)
+                {
+                    _dc[ch] = null;
+                    _peak[ch] = null;
+                    continue;
+                }
+
+                double sum = 0;
+                double peak = 0;
+                var zero = _model.Channels[ch].IsZeroOffsetActive ? _model.Channels[ch].ZeroOffsetVolts : 0;
+                foreach (var sample in data)
+                {
+                    var v = sample / s.ProbeScale;
+                    if (s.Invert) v = -v;
+                    v -= s.OffsetVolts;
+                    v -= zero;
+                    sum += v;
+                    peak = Math.Max(peak, Math.Abs(v));
+                }
+
+                _dc[ch] = sum / data.Length;
+                _peak[ch] = peak;
+                _model.AutoRange(ch, peak);
+            }
+        }
+
+        public void Dispose() => _engine.BufferCaptured -= OnBufferCaptured;
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velbebex.GarraRio.Model.Capture;
+
+namespace Velbebex.GarraRio.Model.Masks
+{
+    /// <summary>
+    /// Draws a channel's waveform with a mask band over it: the band in a light tint, the
+    /// waveform as a line in the channel colour.
+    /// </summary>
+    public static class MaskGraphRenderer
+    {
+        public static RgbaImage Render(IReadOnlyList<float> samples, double sampleInterval, int triggerIndex, Mask mask, int width, int height, uint colour)
+        {
+            width = Math.Max(1, width);
+            height = Math.Max(1, height);
+            byte[] pixels = new byte[width * height * 4];
+            Fill(pixels, 0xFFFFFF);
+            int count = samples?.Count ?? 0;
+            double tStart = count > 0 ? -triggerIndex * sampleInterval : mask?.Points.FirstOrDefault().Time ?? 0;
+            double tEnd = count > 0 ? (count - 1 - triggerIndex) * sampleInterval : mask?.Points.LastOrDefault().Time ?? 1;
+            if (tEnd <= tStart)
+            {
+                tEnd = tStart + 1;
+            }
+            double min = double.MaxValue;
+            double max = double.MinValue;
+            for (int i = 0; i < count; i++)
+            {
+                min = Math.Min(min, samples[i]);
+                max = Math.Max(max, samples[i]);
+            }
+            if (mask != null)
+            {
+                foreach (MaskPoint p in mask.Points)
+                {
+                    min = Math.Min(min, p.Lower);
+                    max = Math.Max(max, p.Upper);
+                }
+            }
+            if (min > max)
+            {
+                min = -1;
+                max = 1;
+            }
+            double margin = Math.Max((max - min) * 0.05, 1e-9);
+            min -= margin;
+            max += margin;
+            int Y(double v) => (int)Math.Round((max - v) / (max - min) * (height - 1));
+            if (mask != null)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    double t = tStart + (tEnd - tStart) * x / Math.Max(1, width - 1);
+                    if (mask.TryGetBand(t, out double lower, out double upper))
+                    {
+                        for (int y = Math.Max(0, Y(upper)); y <= Math.Min(height - 1, Y(lower)); y++)
+                        {
+                            Set(pixels, width, x, y, 0xC8D7F0);
+                        }
+                    }
+                }
+            }
+            int previousY = -1;
+            for (int x = 0; x < width && count > 0; x++)
+            {
+                int i = (int)Math.Round((double)x / Math.Max(1, width - 1) * (count - 1));
+                int y = Math.Max(0, Math.Min(height - 1, Y(samples[i])));
+                int from = previousY < 0 ? y : Math.Min(previousY, y);
+                int to = previousY < 0 ? y : Math.Max(previousY, y);
+                for (int yy = from; yy <= to; yy++)
+                {
+                    Set(pixels, width, x, yy, colour);
+                }
+                previousY = y;
+            }
+            return new RgbaImage(width, height, pixels);
+        }
+
+        private static void Fill(byte[] pixels, uint rgb)
+        {
+            for (int i = 0; i < pixels.Length; i += 4)
+            {
+                pixels[i] = (byte)(rgb >> 16);
+                pixels[i + 1] = (byte)(rgb >> 8);
+                pixels[i + 2] = (byte)rgb;
+                pixels[i + 3] = 255;
+            }
+        }
+
+        private static void Set(byte[] pixels, int width, int x, int y, uint rgb)
+        {
+            int i = (y * width + x) * 4;
+            pixels[i] = (byte)(rgb >> 16);
+            pixels[i + 1] = (byte)(rgb >> 8);
+            pixels[i + 2] = (byte)rgb;
+            pixels[i + 3] = 255;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.Awg.OptionsPanel.Edit
+{
+    public class AwgNumberOfSamplesViewModel : ViewModelBase
+    {
+    }
+}

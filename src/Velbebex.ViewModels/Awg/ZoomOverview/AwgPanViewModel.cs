@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.Awg.ZoomOverview
+{
+    public class AwgPanViewModel : ViewModelBase
+    {
+    }
+}

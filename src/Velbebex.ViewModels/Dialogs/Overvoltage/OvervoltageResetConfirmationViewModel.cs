@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using Velbebex.Interfaces.UI;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Commands;
+
+namespace Velbebex.ViewModels.Dialogs.Overvoltage
+{
+    /// <summary>
+    /// The overvoltage trip dialog: the channels whose 50 Ω input tripped. "Switch to 50 Ω"
+    /// resets the trips (the <see cref="ResetRequested"/> handler re-arms the inputs); Cancel
+    /// leaves them tripped. Either closes the dialog.
+    /// </summary>
+    public class OvervoltageResetConfirmationViewModel : ViewModelBase, ILightboxViewModel
+    {
+        private bool _isOpen = true;
+
+        public OvervoltageResetConfirmationViewModel(IEnumerable<ChannelOvervoltageTripItemViewModel> statuses)
+        {
+            Statuses = statuses.ToList();
+            SwitchTo50Ohm = new RelayCommand(() =>
+            {
+                foreach (var s in Statuses) s.IsTripped = false;
+                ResetRequested?.Invoke(this, EventArgs.Empty);
+                IsOpen = false;
+            });
+            Cancel = new RelayCommand(() => IsOpen = false);
+        }
+
+        /// <summary>Raised when the user asks to reset the tripped inputs.</summary>
+        public event EventHandler ResetRequested;
+
+        public IReadOnlyList<ChannelOvervoltageTripItemViewModel> Statuses { get; }
+
+        public string TitleResourceString => "Overvoltage.TripTitle";
+
+        public bool IsOpen
+        {
+            get => _isOpen;
+            private set => SetProperty(ref _isOpen, value);
+        }
+
+        public ICommand SwitchTo50Ohm { get; }
+
+        public ICommand Cancel { get; }
+    }
+}

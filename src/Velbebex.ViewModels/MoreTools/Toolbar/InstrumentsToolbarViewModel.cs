@@ -1,0 +1,10 @@
+namespace Velbebex.ViewModels.MoreTools.Toolbar
+{
+    /// <summary>
+    /// Toolbar button of the Instruments tool. Pressing it opens the tool through the action registered under the tool key
+    /// (see Bootstrap.RegisterCaptureModels); the star makes it a favourite.
+    /// </summary>
+    public class InstrumentsToolbarViewModel : MoreToolsViewModelBase
+    {
+    }
+}

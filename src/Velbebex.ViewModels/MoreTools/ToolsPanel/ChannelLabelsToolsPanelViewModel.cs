@@ -1,0 +1,10 @@
+namespace Velbebex.ViewModels.MoreTools.ToolsPanel
+{
+    /// <summary>
+    /// Tile of the channel labels tool in the tools panel. Pressing it runs the action that
+    /// Bootstrap.RegisterChannelsModels registers under the tool key.
+    /// </summary>
+    public class ChannelLabelsToolsPanelViewModel : MoreToolsViewModelBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.MoreTools.ToolsPanel
+{
+    public class SerialDecodingToolsPanelViewModel : ViewModelBase
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Velbebex.ViewModels.MoreTools.ToolsPanel
+{
+    /// <summary>
+    /// Tile of the WaveformLibrary tool in the tools panel; it opens the tool through the action registered
+    /// under the tool key.
+    /// </summary>
+    public class WaveformLibraryToolsPanelViewModel : MoreToolsViewModelBase
+    {
+    }
+}

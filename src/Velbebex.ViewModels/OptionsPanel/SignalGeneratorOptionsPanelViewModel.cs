@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.OptionsPanel
+{
+    public class SignalGeneratorOptionsPanelViewModel : ViewModelBase
+    {
+    }
+}

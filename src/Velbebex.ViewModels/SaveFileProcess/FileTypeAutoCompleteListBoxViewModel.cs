@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.SaveFileProcess
+{
+    public class FileTypeAutoCompleteListBoxViewModel : ViewModelBase
+    {
+    }
+}

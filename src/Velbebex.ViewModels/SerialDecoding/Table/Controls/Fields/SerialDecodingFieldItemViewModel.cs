@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Fields
+{
+    public class SerialDecodingFieldItemViewModel : ViewModelBase
+    {
+    }
+}

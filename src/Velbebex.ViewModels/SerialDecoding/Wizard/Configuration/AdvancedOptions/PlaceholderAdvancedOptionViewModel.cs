@@ -1,0 +1,6 @@
+namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions
+{
+    public class PlaceholderAdvancedOptionViewModel : AdvancedOptionViewModelBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource
+{
+    public class EdgeDecoderInputViewModel : ThresholdDecoderInputViewModel
+    {
+    }
+}

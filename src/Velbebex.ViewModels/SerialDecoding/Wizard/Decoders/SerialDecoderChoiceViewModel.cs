@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.SerialDecoding.Wizard.Decoders
+{
+    public class SerialDecoderChoiceViewModel : ViewModelBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Velbebex.ViewModels.SerialDecoding.Wizard.Display
+{
+    public class TablePacketDisplayFormatViewModel : PacketDisplayFormatViewModelBase
+    {
+    }
+}

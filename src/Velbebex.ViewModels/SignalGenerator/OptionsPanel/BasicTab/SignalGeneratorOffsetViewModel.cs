@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab
+{
+    public class SignalGeneratorOffsetViewModel : ViewModelBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.SweepTab
+{
+    public class SignalGeneratorSweepTabViewModel : ViewModelBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.TriggersTab
+{
+    public class SignalGeneratorExtTriggerTypeChoiceViewModel : ViewModelBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.SignalGenerator
+{
+    public class SignalGeneratorGroupViewModel : ViewModelBase
+    {
+    }
+}

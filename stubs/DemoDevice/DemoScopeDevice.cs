@@ -1,0 +1,91 @@
+// Stand-in for the oscilloscope hardware and its driver: the real device cannot be had here, so
+// this demo device computes its samples from the demo-signal settings of each channel plus a
+// little noise.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using Velbebex.GarraRio.Model.Capture;
+
+namespace Velbebex.Stubs.DemoDevice
+{
+    /// <summary>The demo oscilloscope: four analog channels A..D, two digital ports.</summary>
+    public sealed class DemoScopeDevice : IScopeDevice
+    {
+        private readonly DemoSignalSettings[] _signals;
+        private readonly Random _random = new Random(1234);
+        private readonly Stopwatch _clock = new Stopwatch();
+        private readonly object _lock = new object();
+
+        public DemoScopeDevice(ScopeDeviceInfo info)
+        {
+            Info = info;
+            _signals = info.AnalogChannels.Select((c, i) => CreateDefaultSignal(i)).ToArray();
+        }
+
+        public ScopeDeviceInfo Info { get; }
+
+        public bool IsOpen { get; private set; }
+
+        public IReadOnlyList<DemoSignalSettings> DemoSignals => _signals;
+
+        public void Open()
+        {
+            IsOpen = true;
+            _clock.Start();
+        }
+
+        public void Close()
+        {
+            IsOpen = false;
+            _clock.Stop();
+        }
+
+        public CaptureBlock GetBlock(int sampleCount, double sampleIntervalSeconds, int resolutionBits)
+        {
+            if (!IsOpen)
+            {
+                throw new InvalidOperationException("The demo device is not open.");
+            }
+
+            sampleCount = Math.Max(0, sampleCount);
+            double start = _clock.Elapsed.TotalSeconds;
+            var samples = new float[_signals.Length][];
+            // One code step of the chosen resolution on the largest range, as quantisation noise.
+            double lsb = 40.0 / Math.Pow(2, Math.Max(8, resolutionBits));
+            lock (_lock)
+            {
+                for (int ch = 0; ch < _signals.Length; ch++)
+                {
+                    var signal = _signals[ch];
+                    var data = new float[sampleCount];
+                    double noise = Math.Abs(signal.Amplitude) * 0.005 + 0.0005 + lsb;
+                    for (int i = 0; i < sampleCount; i++)
+                    {
+                        double t = start + i * sampleIntervalSeconds;
+                        double v = signal.WaveType == DemoWaveType.WhiteNoise
+                            ? signal.Offset + signal.Amplitude * (2 * _random.NextDouble() - 1)
+                            : signal.ValueAt(t);
+                        data[i] = (float)(v + noise * (_random.NextDouble() + _random.NextDouble() - 1));
+                    }
+
+                    samples[ch] = data;
+                }
+            }
+
+            return new CaptureBlock(samples, sampleIntervalSeconds, start, DateTime.Now);
+        }
+
+        private static DemoSignalSettings CreateDefaultSignal(int channel)
+        {
+            // A: 1 kHz sine 1 V; B: 500 Hz square 2 V; C: 2 kHz triangle 0.5 V; D: 100 Hz ramp 1 V.
+            switch (channel)
+            {
+                case 0: return new DemoSignalSettings { WaveType = DemoWaveType.Sine, Frequency = 1000, Amplitude = 1 };
+                case 1: return new DemoSignalSettings { WaveType = DemoWaveType.Square, Frequency = 500, Amplitude = 2 };
+                case 2: return new DemoSignalSettings { WaveType = DemoWaveType.Triangle, Frequency = 2000, Amplitude = 0.5 };
+                default: return new DemoSignalSettings { WaveType = DemoWaveType.RampUp, Frequency = 100, Amplitude = 1 };
+            }
+        }
+    }
+}
