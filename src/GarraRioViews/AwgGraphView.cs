@@ -6,6 +6,7 @@ using Velbebex.Common.Helpers;
 using Velbebex.Common.Helpers.Keyboard;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Drawing.Interfaces;
+using Velbebex.Common.Types.Mouse;
 using Velbebex.Interfaces.Drawing;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK.Binding;

@@ -223,7 +223,7 @@ internal sealed class FormulaEntryBox: HBox
     // only covers the localization and the button.
     this.disposables.Add(clearTextBox);
     IDisposable localization = clearTextBox.Localize(() => clearTextBox.ContentText, "MathsChannels.EditorClearFormula");
-    this.clearFormulaButton = new FixedButton(clearTextBox, expand: true, fitToContent: true) { MarginLeft = 4, WidthRequest = 45, HeightRequest = 22 };
+    this.clearFormulaButton = new FixedButton(clearTextBox, keepWidth: true, keepHeight: true) { MarginLeft = 4, WidthRequest = 45, HeightRequest = 22 };
     this.PackStart(this.clearFormulaButton, expand: false, fill: true, padding: 0);
     return Disposable.Create(() => {
       localization.Dispose();
@@ -236,12 +236,12 @@ internal sealed class FormulaEntryBox: HBox
   /// </summary>
   private IDisposable DefineBackspaceButton() {
     this.backspaceButton = new ThemedImageButton(
-      imageLookupId: "IconsImages.Backspace_alpha_88x64",
-      useAtkRelations: false,
-      imageWidth: 22,
-      imageHeight: 16,
-      halign: Align.Center,
-      valign: Align.Center) { MarginLeft = 4, WidthRequest = 45, HeightRequest = 22 };
+      maskResourceId: "IconsImages.Backspace_alpha_88x64",
+      isInverted: false,
+      width: 22,
+      height: 16,
+      gridHorizontalAlign: Align.Center,
+      gridVerticalAlign: Align.Center) { MarginLeft = 4, WidthRequest = 45, HeightRequest = 22 };
     this.PackStart(this.backspaceButton, expand: false, fill: true, padding: 0);
     return this.backspaceButton;
   }
@@ -250,7 +250,7 @@ internal sealed class FormulaEntryBox: HBox
   /// Defines the context help button.
   /// </summary>
   private IDisposable DefineHelpButton() {
-    var widget = new ContextHelpButton(contextHelpResourceKey: "ContextHelp.MathsChannelWizard", themedImageResourceKey: "IconsImages.General_InfoButton_alpha_40x40", contextHelpLink: this.viewModel.MathsChannelKnowledgeBaseLink) { Halign = Align.Start, Hexpand = true, Valign = Align.Center, MarginLeft = 8 };
+    var widget = new ContextHelpButton(messageResourceId: "ContextHelp.MathsChannelWizard", iconResourceId: "IconsImages.General_InfoButton_alpha_40x40", link: this.viewModel.MathsChannelKnowledgeBaseLink) { Halign = Align.Start, Hexpand = true, Valign = Align.Center, MarginLeft = 8 };
     this.PackStart(widget, expand: false, fill: true, padding: 0);
     return widget;
   }

@@ -62,10 +62,10 @@ namespace GarraRioViews
 
         private void SetupThemes()
         {
-            // Both providers are disposed when this method returns, unlike the import view, which
-            // keeps its provider until disposal.
-            using var provider = new ThemedCssProvider();
-            using var nameInvalid = new ThemeCssProvider(@"
+            // Both providers are kept until the view is disposed, so the invalid-name border can show.
+            var provider = new ThemedCssProvider();
+            this.disposables.Add(provider);
+            var nameInvalid = new ThemeCssProvider(@"
         .invalidName {
           border-color: {{TextBoxErrorBorderColor}};
           border-style: solid;
@@ -84,6 +84,7 @@ namespace GarraRioViews
           padding: 1
         }
       ", null);
+            this.disposables.Add(nameInvalid);
             provider.ThemeWidget(this.maskNameLabel);
             // The entry starts styled as valid until the first IsValid update arrives.
             nameInvalid.ThemeWidget(this.maskNameEntry, "validName", false);

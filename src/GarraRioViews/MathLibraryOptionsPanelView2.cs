@@ -455,7 +455,7 @@ namespace GarraRioViews
                     // Only the tiles in this container are searched, so a channel missing from it
                     // is skipped and keeps its map entry.
                     var widget = libraryTileViews
-                        .FirstOrDefault(x => ReferenceEquals(x._viewModel, channel));
+                        .FirstOrDefault(x => ReferenceEquals(x.ViewModel, channel));
 
                     if (widget != null)
                     {

@@ -207,7 +207,7 @@ internal sealed class MathsChannelRangeEditor : VBox
                 _siDecimalPlaces,
                 _sigFigures,
                 PositionType.Bottom,
-                isLayoverNeeded: true )
+                forcePosNeg: true )
         {
             Halign = Align.Start,
             WidthRequest = widthCalcEntry,
@@ -261,7 +261,7 @@ internal sealed class MathsChannelRangeEditor : VBox
                 _siDecimalPlaces,
                 _sigFigures,
                 PositionType.Bottom,
-                isLayoverNeeded: true )
+                forcePosNeg: true )
         {
             Halign = Align.Start,
             WidthRequest = widthCalcEntry,
@@ -316,10 +316,10 @@ internal sealed class MathsChannelRangeEditor : VBox
         // subscription removes the Clicked handler.
         _childDisposable.Add( _resetToBestGuessRangeButton.AttachObserver( _viewModel.ResetToBestGuessRangeCommand, resetToBestGuessRangeButtonObservable, ()=> _resetToBestGuessRangeButton.Sensitive ));
 
-        // Both the Min and the Max flag feed the same handler, so a change to either one restyles
-        // both fields. The most recent report decides the look of the pair.
-        _childDisposable.Add( _viewModel.AttachMethodUp( () => _viewModel.IsRangeMinValid, IsRangeMinMaxValid ) );
-        _childDisposable.Add( _viewModel.AttachMethodUp( () => _viewModel.IsRangeMaxValid, IsRangeMinMaxValid ) );
+        // A change to either flag restyles both fields from both flags, so the pair shows valid
+        // only when Min and Max are both valid.
+        _childDisposable.Add( _viewModel.AttachMethodUp( () => _viewModel.IsRangeMinValid, _ => IsRangeMinMaxValid( _viewModel.IsRangeMinValid && _viewModel.IsRangeMaxValid ) ) );
+        _childDisposable.Add( _viewModel.AttachMethodUp( () => _viewModel.IsRangeMaxValid, _ => IsRangeMinMaxValid( _viewModel.IsRangeMinValid && _viewModel.IsRangeMaxValid ) ) );
     }
 
 

@@ -103,7 +103,7 @@ namespace GarraRioViews
             _disposables.Add(_addFailureLimitBtn);
             Attach(_addFailureLimitBtn, 0, 0, 1, 1);
 
-            _showFailedWaveformBtn = new FixedButton(rounded: true)
+            _showFailedWaveformBtn = new FixedButton(keepWidth: false, keepHeight: true)
             {
                 HeightRequest = 22,
                 Hexpand = true,

@@ -21,7 +21,7 @@ namespace GarraRioViews
     public MeasurementsLoggingFileDialog(MeasurementsLoggingFilePathDialogViewModel viewModel, object owner) : base(viewModel, owner)
     {
       FileDialogs.SetCommonOptions(this);
-      FileDialogs.SetSaveOptions(this, SaveFilters.CompatibilityTestSuite);
+      FileDialogs.SetSaveOptions(this, SaveFilters.MeasurementLog);
       string directoryName = Path.GetDirectoryName(viewModel.FilePath);
       string fileName = Path.GetFileName(viewModel.FilePath);
 

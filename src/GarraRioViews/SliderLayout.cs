@@ -1,3 +1,5 @@
+using Gtk;
+using System.Reactive.Disposables;
 using GarraRio.GTK.Controls.Themed;
 using GarraRio.GTK.Helpers.Extensions;
 

@@ -131,8 +131,8 @@ namespace GarraRioViews
                     viewModel => viewModel.ScopeChoices,
                     "Measurements.{0}",
                     orientation: MultiStateListOrientation.Horizontal,
-                    columnsPerRow: 2,
-                    heightRequest: 22);
+                    widthInChildren: 2,
+                    iconHeight: 22);
 
             disposable.Add(scopeChoicesOption);
 

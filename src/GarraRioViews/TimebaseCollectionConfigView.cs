@@ -233,7 +233,7 @@ namespace GarraRioViews
             // ObserveOn the current synchronization context makes the handler run on the thread
             // that created the binding. That is the GTK thread, so widget properties can be
             // changed from the handler.
-            IObservable<string> obs = ((NotifyPropertyChanges)viewModel).WhenPropertyChanged.Where(((string propertyName) => properties.Contains(propertyName))).ObserveOn(SynchronizationContext.Current);
+            IObservable<string> obs = ((ViewModelBase)viewModel).WhenPropertyChanged.Where(((string propertyName) => properties.Contains(propertyName))).ObserveOn(SynchronizationContext.Current);
             disposables.Add(obs.Subscribe(delegate(string propertyName)
             {
                 button.Sensitive = ((TimebaseViewModelBase)viewModel).IsAvailable;

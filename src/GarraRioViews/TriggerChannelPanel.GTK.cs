@@ -153,29 +153,44 @@ internal sealed class TriggerChannelPanel
 		// and the separate row is hidden.
 		if (isVisible)
 		{
-			// Removing a widget that is not a child of this box is expected to do nothing, so this
-			// step is harmless on the first call when hysteresis still sits in its own row.
-			this.thresholdsBox!.Remove(this.triggerHysteresisWidget!);
-			this.thresholdsBox!.PackEnd(this.triggerThreshold2Widget!, false, false, 0);
+			// A widget can have only one parent, so each widget is moved only when it is not
+			// already in the box it belongs to.
+			if (this.triggerHysteresisWidget!.Parent == this.thresholdsBox)
+			{
+				this.thresholdsBox!.Remove(this.triggerHysteresisWidget!);
+			}
+			if (this.triggerThreshold2Widget!.Parent == null)
+			{
+				this.thresholdsBox!.PackEnd(this.triggerThreshold2Widget!, false, false, 0);
+			}
 			this.triggerThreshold2Widget!.ShowAll();
 
 			// The hysteresis row is only shown when the hysteresis widget itself is visible, so an
 			// empty row does not take space.
-			this.hysteresisBox!.PackStart(this.triggerHysteresisWidget!, false, false, 0);
-
-			if (this.triggerHysteresisWidget!.Visible)
+			if (this.triggerHysteresisWidget!.Parent == null)
 			{
-				this.hysteresisBox!.ShowAll();
+				this.hysteresisBox!.PackStart(this.triggerHysteresisWidget!, false, false, 0);
 			}
+
+			this.hysteresisBox!.Visible = this.triggerHysteresisWidget!.Visible;
 		}
 		else
 		{
-			this.thresholdsBox!.Remove(this.triggerThreshold2Widget!);
+			if (this.triggerThreshold2Widget!.Parent == this.thresholdsBox)
+			{
+				this.thresholdsBox!.Remove(this.triggerThreshold2Widget!);
+			}
 
 			// A widget can have only one parent, so hysteresis is taken out of its own row before
 			// it is packed into the threshold row.
-			this.hysteresisBox!.Remove(this.triggerHysteresisWidget!);
-			this.thresholdsBox!.PackEnd(this.triggerHysteresisWidget!, false, false, 0);
+			if (this.triggerHysteresisWidget!.Parent == this.hysteresisBox)
+			{
+				this.hysteresisBox!.Remove(this.triggerHysteresisWidget!);
+			}
+			if (this.triggerHysteresisWidget!.Parent == null)
+			{
+				this.thresholdsBox!.PackEnd(this.triggerHysteresisWidget!, false, false, 0);
+			}
 
 			this.hysteresisBox!.Hide();
 
@@ -216,10 +231,9 @@ internal sealed class TriggerChannelPanel
 	/// </summary>
 	private void OnTriggerAnalogSourceVisibilityChanged(bool isVisible)
 	{
-		// The analog and pulse sources share one slot: exactly one of them is shown, whichever
-		// handler ran last.
+		// The analog and pulse sources share one slot; each follows its own view model, so both
+		// can be hidden.
 		this.triggerAnalogSourceWidget!.Visible = isVisible;
-		this.triggerPulseSourceWidget!.Visible = !isVisible;
 	}
 
 	/// <summary>
@@ -228,7 +242,6 @@ internal sealed class TriggerChannelPanel
 	private void OnTriggerPulseSourceVisibilityChanged(bool isVisible)
 	{
 		this.triggerPulseSourceWidget!.Visible = isVisible;
-		this.triggerAnalogSourceWidget!.Visible = !isVisible;
 	}
 
 	/// <summary>
@@ -267,6 +280,11 @@ internal sealed class TriggerChannelPanel
 	private void OnTriggerHysteresisVisibilityChanged(bool isVisible)
 	{
 		this.triggerHysteresisWidget!.Visible = isVisible;
+		// Its own row is shown again with it while hysteresis sits there.
+		if (this.triggerHysteresisWidget!.Parent == this.hysteresisBox)
+		{
+			this.hysteresisBox!.Visible = isVisible;
+		}
 	}
 
 	#endregion

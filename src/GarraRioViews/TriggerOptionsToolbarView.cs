@@ -479,11 +479,12 @@ namespace GarraRioViews
                 // Applies any HasThreshold2 change that was skipped while the trigger was off.
                 OnHasThreshold2Changed(viewModel.HasThreshold2);
             }
-            directionImage.Visible = isTriggerOn;
-            // This can override the choice made by UpdateThresholdVisibility, which hides the
-            // thresholds for digital or logic triggers. Whichever handler runs last decides.
-            thresholdBox.Visible = isTriggerOn;
-            sourceText.Visible = isTriggerOn;
+            // Digital and logic triggers keep their threshold box, source and direction arrow
+            // hidden, as UpdateThresholdVisibility and UpdateTriggerImages choose.
+            bool hasSource = !viewModel.IsDigitalTrigger && !viewModel.IsLogicTrigger;
+            directionImage.Visible = isTriggerOn && hasSource;
+            thresholdBox.Visible = isTriggerOn && hasSource && !viewModel.SourceIsDigital;
+            sourceText.Visible = isTriggerOn && hasSource;
             preTriggerLabel.Visible = isTriggerOn;
             typeLabel.Visible = isTriggerOn;
             thresholdBox.QueueDraw();
@@ -627,9 +628,9 @@ namespace GarraRioViews
                     Halign = Align.End
                 };
                 imageGrid.Attach(directionImage, 1, 0, 1, 1);
-                // The new image is only shown when the trigger is on, matching the visibility that
-                // OnIsTriggerOnChanged sets.
-                if (viewModel.IsTriggerOn)
+                // The new image is only shown when the trigger is on and is not a digital or logic
+                // trigger, matching the visibility that OnIsTriggerOnChanged sets.
+                if (viewModel.IsTriggerOn && !viewModel.IsDigitalTrigger && !viewModel.IsLogicTrigger)
                 {
                     directionImage.Show();
                 }

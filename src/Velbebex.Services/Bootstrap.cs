@@ -1,9 +1,11 @@
 using Velbebex.Common.Types.Drawing.Interfaces;
 using Velbebex.Interfaces.Analytics;
+using Velbebex.Interfaces.UI.UIMessages;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Analytics;
 using Velbebex.Services.Drawing;
 using Velbebex.Services.EventPublishers;
+using Velbebex.Services.Messaging;
 
 namespace Velbebex.Services
 {
@@ -34,6 +36,11 @@ namespace Velbebex.Services
             if (!container.IsRegistered<IAnalytics>())
             {
                 container.Register<IAnalytics>().Factory(_ => AnalyticsReporter.Analytics);
+            }
+
+            if (!container.IsRegistered<IMessageService>())
+            {
+                container.Register<IMessageService, MessageService>();
             }
         }
     }

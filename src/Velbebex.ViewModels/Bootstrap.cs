@@ -14,6 +14,7 @@ using Velbebex.MVVM.ViewLocation;
 using Velbebex.Services.Feedback;
 using Velbebex.Services.Layouts;
 using Velbebex.Services.OptionsPanel;
+using Velbebex.ViewModels.MoreTools;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Services.Lifetime;
 
@@ -31,7 +32,7 @@ namespace Velbebex.ViewModels
         public const string OemName = "Velbebex";
 
         private static readonly object Sync = new object();
-        private static readonly TracingExceptionHandler ExceptionHandler = new TracingExceptionHandler();
+        private static readonly LoggingExceptionHandler ExceptionHandler = new LoggingExceptionHandler();
         private static bool _loggingSetUp;
         private static bool _initialised;
         private static bool _begun;
@@ -202,6 +203,11 @@ namespace Velbebex.ViewModels
             if (!tools.CanOpen("MoreTools"))
             {
                 tools.RegisterOpenAction("MoreTools", MoreToolsOptionsPanelViewModel.Toggle);
+            }
+
+            if (!tools.CanOpen("FullscreenMode"))
+            {
+                tools.RegisterOpenAction("FullscreenMode", FullscreenMode.Toggle);
             }
 
             ReactiveTracer.WriteLine(TraceLevel.Info, "View models started", "Application");

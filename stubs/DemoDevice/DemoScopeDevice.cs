@@ -51,15 +51,15 @@ namespace Velbebex.Stubs.DemoDevice
             sampleCount = Math.Max(0, sampleCount);
             double start = _clock.Elapsed.TotalSeconds;
             var samples = new float[_signals.Length][];
-            // One code step of the chosen resolution on the largest range, as quantisation noise.
-            double lsb = 40.0 / Math.Pow(2, Math.Max(8, resolutionBits));
+            // One code step of the chosen resolution across the signal's swing, as quantisation noise.
+            double codes = Math.Pow(2, Math.Max(8, resolutionBits));
             lock (_lock)
             {
                 for (int ch = 0; ch < _signals.Length; ch++)
                 {
                     var signal = _signals[ch];
                     var data = new float[sampleCount];
-                    double noise = Math.Abs(signal.Amplitude) * 0.005 + 0.0005 + lsb;
+                    double noise = Math.Abs(signal.Amplitude) * (0.005 + 2 / codes) + 0.0005;
                     for (int i = 0; i < sampleCount; i++)
                     {
                         double t = start + i * sampleIntervalSeconds;

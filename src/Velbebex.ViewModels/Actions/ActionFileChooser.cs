@@ -1,27 +1,41 @@
-using System;
 using Velbebex.MVVM.IoC;
+using Velbebex.Services.Dialogs;
+using Velbebex.ViewModels.Dialogs.File;
 
 namespace Velbebex.ViewModels.Actions
 {
     /// <summary>
-    /// Asks for a file for a callback (where to save, which sound or program to use). The main
-    /// window's file dialogs register the choosers as named Func&lt;string, string&gt; instances
-    /// ("Actions.ChooseOpen", "Actions.ChooseSave"), which take the current path and return the
-    /// chosen one; without them nothing is chosen.
+    /// Asks for a file for a callback (where to save, which sound or program to use) through the
+    /// dialog service's file dialogs. Returns null when cancelled or when no dialog service is
+    /// registered.
     /// </summary>
     public static class ActionFileChooser
     {
-        public const string OpenName = "Actions.ChooseOpen";
-        public const string SaveName = "Actions.ChooseSave";
+        public static string ChooseOpen(string current)
+        {
+            string chosen = null;
+            var directory = string.IsNullOrWhiteSpace(current) ? null : System.IO.Path.GetDirectoryName(current);
+            return Show(new SelectFileOpenDialogViewModel(path => chosen = path, null, directory)) ? chosen : null;
+        }
 
-        public static string ChooseOpen(string current) => Choose(OpenName, current);
+        public static string ChooseSave(string current)
+        {
+            string chosen = null;
+            return Show(new SaveFileActionDialogViewModel(path => chosen = path, current)) ? chosen : null;
+        }
 
-        public static string ChooseSave(string current) => Choose(SaveName, current);
-
-        private static string Choose(string name, string current)
+        private static bool Show(FileDialogViewModelBase dialog)
         {
             var ioc = VelbebexIoC.Default;
-            return ioc.IsRegistered<Func<string, string>>(name) ? ioc.Resolve<Func<string, string>>(name)?.Invoke(current) : null;
+            if (!ioc.IsRegistered<IDialogService>())
+            {
+                return false;
+            }
+            using (dialog)
+            {
+                ioc.Resolve<IDialogService>().ShowModal(dialog);
+            }
+            return true;
         }
     }
 }

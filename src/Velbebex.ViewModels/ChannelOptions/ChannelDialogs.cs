@@ -1,12 +1,16 @@
 using System;
+using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.Interfaces.UI;
 using Velbebex.MVVM.Base;
+using Velbebex.MVVM.IoC;
+using Velbebex.Services.Dialogs;
 
 namespace Velbebex.ViewModels.ChannelOptions
 {
     /// <summary>
-    /// Shows the channel area's dialogs (zero offset, probe mismatch, channel setup). The start-up
-    /// code sets <see cref="Presenter"/> to the dialog service; without one, <see cref="Show"/>
-    /// returns false and the caller goes on without asking.
+    /// Shows the channel area's dialogs (zero offset, probe mismatch, channel setup, probe editor)
+    /// through <see cref="Presenter"/> when set, else lightboxes through the lightbox model and other dialogs through the registered dialog service; without
+    /// either, <see cref="Show"/> returns false and the caller goes on without asking.
     /// </summary>
     public static class ChannelDialogs
     {
@@ -16,8 +20,20 @@ namespace Velbebex.ViewModels.ChannelOptions
         public static bool Show(ViewModelBase dialogViewModel)
         {
             var presenter = Presenter;
-            if (presenter == null) return false;
-            presenter(dialogViewModel);
+            if (presenter != null)
+            {
+                presenter(dialogViewModel);
+                return true;
+            }
+
+            if (dialogViewModel is ILightboxViewModel lightbox)
+            {
+                LightboxModel.Instance.Open(lightbox);
+                return true;
+            }
+
+            if (!VelbebexIoC.Default.IsRegistered<IDialogService>()) return false;
+            VelbebexIoC.Default.Resolve<IDialogService>().Show(dialogViewModel);
             return true;
         }
     }

@@ -49,7 +49,10 @@ namespace Velbebex.ViewModels.Dialogs
         public bool IsOpen
         {
             get => _isOpen;
-            private set => SetProperty(ref _isOpen, value);
+            private set
+            {
+                if (SetProperty(ref _isOpen, value) && !value) Lightbox.Close();
+            }
         }
 
         public ICommand Cancel { get; }

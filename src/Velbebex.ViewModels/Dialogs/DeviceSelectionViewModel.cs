@@ -6,6 +6,7 @@ using Velbebex.GarraRio.Reactive.Enums;
 using Velbebex.Interfaces.UI;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.ViewModels.CaptureSupport;
 
 namespace Velbebex.ViewModels.Dialogs
 {
@@ -23,7 +24,7 @@ namespace Velbebex.ViewModels.Dialogs
         {
             _session = session;
             RefreshCommand = new RelayCommand(Refresh);
-            CloseCommand = new RelayCommand(() => DialogOpen = false);
+            CloseCommand = new RelayCommand(Close);
             Refresh();
         }
 
@@ -46,6 +47,14 @@ namespace Velbebex.ViewModels.Dialogs
         public ICommand RefreshCommand { get; }
 
         public ICommand CloseCommand { get; }
+
+        /// <summary>Closes the dialog (once).</summary>
+        public void Close()
+        {
+            if (!DialogOpen) return;
+            DialogOpen = false;
+            Lightbox.Close();
+        }
 
         /// <summary>Lists the devices again.</summary>
         public void Refresh()
@@ -79,7 +88,7 @@ namespace Velbebex.ViewModels.Dialogs
             }
 
             Opening = false;
-            if (ok) DialogOpen = false;
+            if (ok) Close();
         }
     }
 }

@@ -1,26 +1,40 @@
-using System;
+using Velbebex.Common.Types.File;
 using Velbebex.MVVM.IoC;
+using Velbebex.Services.Dialogs;
+using Velbebex.ViewModels.Dialogs.File;
 
 namespace Velbebex.ViewModels.Masks
 {
     /// <summary>
-    /// Asks for a mask file to open or save. The main window's file dialogs register the two
-    /// choosers (as named Func&lt;string&gt; instances "Masks.ChooseOpen" / "Masks.ChooseSave");
-    /// without them nothing is chosen.
+    /// Asks for a mask file to open or save through the dialog service's file dialogs. Returns
+    /// null when cancelled or when no dialog service is registered.
     /// </summary>
     public static class MaskFileChooser
     {
-        public const string OpenName = "Masks.ChooseOpen";
-        public const string SaveName = "Masks.ChooseSave";
+        public static string ChooseOpen()
+        {
+            string chosen = null;
+            Show(new OpenMaskFileDialogViewModel(path => chosen = path));
+            return chosen;
+        }
 
-        public static string ChooseOpen() => Choose(OpenName);
+        public static string ChooseSave()
+        {
+            string chosen = null;
+            Show(new SaveFileActionDialogViewModel(path => chosen = path, null, SaveFilters.Masks));
+            return chosen;
+        }
 
-        public static string ChooseSave() => Choose(SaveName);
-
-        private static string Choose(string name)
+        private static void Show(FileDialogViewModelBase dialog)
         {
             var ioc = VelbebexIoC.Default;
-            return ioc.IsRegistered<Func<string>>(name) ? ioc.Resolve<Func<string>>(name)?.Invoke() : null;
+            if (ioc.IsRegistered<IDialogService>())
+            {
+                using (dialog)
+                {
+                    ioc.Resolve<IDialogService>().ShowModal(dialog);
+                }
+            }
         }
     }
 }

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Velbebex.MVVM.IoC;
 
 namespace Velbebex.ViewModels.MoreTools
 {
     /// <summary>
     /// Finds the "more tools" tiles that exist: every public, non-abstract
-    /// <see cref="MoreToolsViewModelBase"/> with a parameterless constructor in a given namespace
+    /// <see cref="MoreToolsViewModelBase"/> in a given namespace
     /// (...MoreTools.Toolbar, ...MoreTools.OptionsPanel or ...MoreTools.ToolsPanel), so a tool
     /// appears as soon as its area writes its tile.
     /// </summary>
@@ -59,7 +60,7 @@ namespace Velbebex.ViewModels.MoreTools
             return types
                 .Where(t => t.Namespace == @namespace && t.IsClass && !t.IsAbstract && t.IsPublic
                             && typeof(MoreToolsViewModelBase).IsAssignableFrom(t)
-                            && t.GetConstructor(Type.EmptyTypes) != null)
+                            && t.GetConstructors().Length > 0)
                 .OrderBy(t => OrderOf(MoreToolsViewModelBase.KeyFromTypeName(t.Name)))
                 .ThenBy(t => t.Name, StringComparer.Ordinal)
                 .ToList();
@@ -90,18 +91,47 @@ namespace Velbebex.ViewModels.MoreTools
             return tiles;
         }
 
-        /// <summary>Creates a tile of the given type, or returns null when its constructor fails.</summary>
+        /// <summary>
+        /// Creates a new tile of the given type through its public constructor with the most
+        /// parameters that the container can all supply (a parameterless one supplies none).
+        /// Returns null when no constructor can be used or it fails.
+        /// </summary>
         public static MoreToolsViewModelBase Create(Type type)
         {
-            try
+            foreach (var constructor in type.GetConstructors().OrderByDescending(c => c.GetParameters().Length))
             {
-                return (MoreToolsViewModelBase)Activator.CreateInstance(type);
+                var parameters = constructor.GetParameters();
+                var arguments = new object[parameters.Length];
+                var usable = true;
+                for (var i = 0; i < parameters.Length && usable; i++)
+                {
+                    try
+                    {
+                        arguments[i] = VelbebexIoC.Default.Resolve(parameters[i].ParameterType);
+                    }
+                    catch (Exception)
+                    {
+                        usable = false;
+                    }
+                }
+
+                if (!usable)
+                {
+                    continue;
+                }
+
+                try
+                {
+                    return (MoreToolsViewModelBase)constructor.Invoke(arguments);
+                }
+                catch (TargetInvocationException e)
+                {
+                    System.Diagnostics.Trace.WriteLine($"More tools: {type.Name} could not be created: {e.InnerException?.Message}");
+                    return null;
+                }
             }
-            catch (TargetInvocationException e)
-            {
-                System.Diagnostics.Trace.WriteLine($"More tools: {type.Name} could not be created: {e.InnerException?.Message}");
-                return null;
-            }
+
+            return null;
         }
 
         private static int OrderOf(string key)

@@ -8,6 +8,7 @@ using System;
 using Pango;
 using GarraRio.GTK.Controls.Themed;
 using GarraRioViews;
+using GarraRio.GTK.DialogService;
 
 namespace GarraRio.GTK.Dialogs
 {

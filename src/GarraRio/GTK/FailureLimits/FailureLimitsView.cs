@@ -11,7 +11,7 @@ using Velbebex.Services.Engineering.NumberFormat;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers.Theme;
-using Color = Velbebex.Common.Types.Definitions.Color;
+using Color = Velbebex.Common.Types.Drawing.Color;
 
 namespace GarraRio.GTK.FailureLimits
 {

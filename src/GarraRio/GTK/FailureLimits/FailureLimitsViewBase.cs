@@ -12,7 +12,7 @@ using Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers.Theme;
 using GarraRioViews;
-using Color = Velbebex.Common.Types.Definitions.Color;
+using Color = Velbebex.Common.Types.Drawing.Color;
 
 namespace GarraRio.GTK.FailureLimits
 {

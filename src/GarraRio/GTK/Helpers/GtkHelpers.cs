@@ -103,7 +103,7 @@ namespace GarraRio.GTK.Helpers
         /// GDK numbers the buttons 1 to 3; any other button, such as extra side buttons, maps to
         /// None.
         /// </summary>
-        public static Velbebex.Common.Types.Mouse.MouseButtons WhichButtonPressed(EventButton e)
+        public static Velbebex.Common.Types.Mouse.MouseButtons WhichButtonPressed(this EventButton e)
         {
             switch (e.Button)
             {

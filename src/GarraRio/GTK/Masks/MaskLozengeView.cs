@@ -578,6 +578,8 @@ namespace GarraRio.GTK.Masks
       compositeDisposable.Add( topLeftCorner );
       var innerCorner = new Gtk.Layout( null, null ) { Name = "InnerAdj", WidthRequest = adjustmentWidth, HeightRequest = 2 };
       compositeDisposable.Add( innerCorner );
+      var innerCornerLower = new Gtk.Layout( null, null ) { Name = "InnerAdj", WidthRequest = adjustmentWidth, HeightRequest = 2 };
+      compositeDisposable.Add( innerCornerLower );
       var bottomRightCorner = new Gtk.Layout( null, null ) { Name = "BR", WidthRequest = 2, HeightRequest = 2 };
       compositeDisposable.Add( bottomRightCorner );
 
@@ -600,7 +602,7 @@ namespace GarraRio.GTK.Masks
       imageAndNameWrapper.AttachNextTo( verticalLineSep, img, PositionType.Bottom, 1, 1 );
 
       imageAndNameWrapper.Attach( lowerPart, 1, 3, 3, 1 );
-      imageAndNameWrapper.Attach( innerCorner, 3, 4, 1, 1 );
+      imageAndNameWrapper.Attach( innerCornerLower, 3, 4, 1, 1 );
       imageAndNameWrapper.Attach( bottomRightCorner, 4, 4, 1, 1 );
 
       imageAndNameWrapper.Hexpand = true;

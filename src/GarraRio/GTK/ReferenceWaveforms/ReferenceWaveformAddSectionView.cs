@@ -98,7 +98,7 @@ public class ReferenceWaveformAddSectionView : VBox
     foreach (AddButtonViewModelBase addButtonViewModel in _viewModel.AddButtons)
     {
       // The Ellipsize setting in the initializer is overwritten right after by Middle.
-      FixedTextButton addButton = new FixedTextButton(headerButtonSize: true)
+      FixedTextButton addButton = new FixedTextButton(keepWidth: true, keepHeight: true)
       {
         HeightRequest = 22,
         WidthRequest = 45,

@@ -135,7 +135,7 @@ namespace GarraRio.GTK.ReferenceWaveforms
             _compositeDisposable.Add(_buttonsLayout);
             Add(_buttonsLayout);
             
-            _saveButton = new FixedButton(applyLightBackground: true, applyLightBorder: true)
+            _saveButton = new FixedButton(keepWidth: true, keepHeight: true)
             {
                 MarginLeft = 9,
                 HeightRequest = 22,
@@ -145,7 +145,7 @@ namespace GarraRio.GTK.ReferenceWaveforms
             _compositeDisposable.Add(_saveButton.Localize("ReferenceWaveforms.Save"));
             _buttonsLayout.Add(_saveButton);
 
-            _removeButton = new FixedButton(applyLightBackground: true, applyLightBorder: true)
+            _removeButton = new FixedButton(keepWidth: true, keepHeight: true)
             {
                 MarginLeft = 6,
                 HeightRequest = 22,

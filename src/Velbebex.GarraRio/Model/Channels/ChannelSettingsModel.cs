@@ -32,6 +32,7 @@ namespace Velbebex.GarraRio.Model.Channels
         private int _deviceResolutionBits = 8;
         private bool _hasBandwidthLimit = true;
         private int _openChannelIndex = -1;
+        private int _digitalPortCount;
         private int _nextGroupNumber = 1;
 
         public ChannelSettingsModel()
@@ -86,6 +87,13 @@ namespace Velbebex.GarraRio.Model.Channels
             set => SetProperty(ref _hasBandwidthLimit, value);
         }
 
+        /// <summary>How many of the digital ports the device has (0 for a scope without digital inputs).</summary>
+        public int DigitalPortCount
+        {
+            get => _digitalPortCount;
+            set => SetProperty(ref _digitalPortCount, Math.Max(0, Math.Min(DigitalPorts.Count, value)));
+        }
+
         /// <summary>The channel whose options panel is open, or -1.</summary>
         public int OpenChannelIndex
         {
@@ -135,6 +143,7 @@ namespace Velbebex.GarraRio.Model.Channels
             var couplings = info.Couplings?.Select(ParseCoupling).Where(c => c != Coupling.Unknown).Distinct();
             var bits = info.ResolutionsBits != null && info.ResolutionsBits.Count > 0 ? info.ResolutionsBits.Max() : 0;
             SetDeviceCapabilities(info.InputRangesVolts, couplings, bits);
+            DigitalPortCount = info.DigitalPorts?.Count ?? 0;
             for (var i = 0; i < Channels.Count; i++)
                 Channels[i].IsAvailable = info.AnalogChannels == null || info.AnalogChannels.Count == 0 || i < info.AnalogChannels.Count;
         }

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Velbebex.Interfaces.UI;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.ViewModels.CaptureSupport;
 
 namespace Velbebex.ViewModels.Dialogs.Overvoltage
 {
@@ -39,7 +40,10 @@ namespace Velbebex.ViewModels.Dialogs.Overvoltage
         public bool IsOpen
         {
             get => _isOpen;
-            private set => SetProperty(ref _isOpen, value);
+            private set
+            {
+                if (SetProperty(ref _isOpen, value) && !value) Lightbox.Close();
+            }
         }
 
         public ICommand SwitchTo50Ohm { get; }

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Reactive.Probes;
 using Velbebex.Interfaces.Probes;
 using Velbebex.Interfaces.UI;
@@ -55,7 +56,11 @@ namespace Velbebex.ViewModels.Dialogs.ProbeMismatch
         public bool HasFinished
         {
             get => _hasFinished;
-            private set => SetProperty(ref _hasFinished, value);
+            private set
+            {
+                if (!SetProperty(ref _hasFinished, value) || !value) return;
+                if (ReferenceEquals(LightboxModel.Instance.Current, this)) LightboxModel.Instance.Close();
+            }
         }
 
         private void Apply()

@@ -34,9 +34,6 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings
             }
         }
 
-        /// <summary>Creates the failure-limits part for a measurement; set by the failure-limits area.</summary>
-        public static Func<ActiveMeasurement, FailureLimitsViewModel> FailureLimitsFactory { get; set; }
-
         protected MeasurementsModel Model { get; }
 
         public ActiveMeasurement Measurement { get; }
@@ -50,7 +47,7 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings
 
         public MeasurementShortcutsSectionViewModel MeasurementShortcutsSection { get; }
 
-        public FailureLimitsViewModel FailureLimitsViewModel => _failureLimits ??= FailureLimitsFactory?.Invoke(Measurement);
+        public FailureLimitsViewModel FailureLimitsViewModel => _failureLimits ??= new FailureLimitsViewModel(Measurement);
 
         /// <summary>The settings view model for a measurement: spectrum measurements get the spectrum editors.</summary>
         public static ViewModelBase Create(MeasurementsModel model, ActiveMeasurement measurement, RulersModel rulers)

@@ -1,8 +1,10 @@
-using Velbebex.MVVM.Base;
-
 namespace Velbebex.ViewModels.MoreTools.ToolsPanel
 {
-    public class SerialDecodingToolsPanelViewModel : ViewModelBase
+    /// <summary>
+    /// Tile of the serial decoding tool in the tools panel. Pressing it runs the action that
+    /// Bootstrap.RegisterSerialModels registers under the tool key (opens the decoder wizard).
+    /// </summary>
+    public class SerialDecodingToolsPanelViewModel : MoreToolsViewModelBase
     {
     }
 }

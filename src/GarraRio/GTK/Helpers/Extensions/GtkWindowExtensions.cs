@@ -1,4 +1,3 @@
-using System.Diagnostics.Metrics;
 using System.Runtime.CompilerServices;
 using Velbebex.Common.Types.Drawing;
 using Gtk;

@@ -312,7 +312,7 @@ namespace GarraRio.GTK.MathsChannel.ValidatingTabs
 
             _propertyDisposables.Add(_resetButtonLabel);
 
-            _resetButton = new FixedButton(_resetButtonLabel)
+            _resetButton = new FixedButton(_resetButtonLabel, true, true)
             {
                 HeightRequest = 22,
                 WidthRequest = 92,

@@ -49,15 +49,15 @@ namespace GarraRio.GTK.Rulers.Phase
 
 		private void InitialisePartitionsEditBox()
 		{
-			// The incrementor is bound to Previous and the decrementor to Next, so plus steps
-			// backwards through the view model's values.
+			// Previous is the decrement and Next the increment, as in the upper boundary view.
 			lpmvbPartitions = new LabelledPlusMinusValueBox<PhaseRulersPartitionsOptionViewModel>(
 
-			viewModel: this.viewModel,
-			bindingNumber: vm => vm.PartitionsValue,
-			bindingRange: vm => vm.Range,
-			valueIncrementor: this.viewModel.Previous,
-			valueDecrementor: this.viewModel.Next);
+			homogeneous: false, spacing: 0,
+			calculatorValueSourceViewModel: this.viewModel,
+			calculatorValueExpression: vm => vm.PartitionsValue,
+			calculatorRangeExpression: vm => vm.Range,
+			valueDecrementCommand: this.viewModel.Previous,
+			valueIncrementCommand: this.viewModel.Next);
 
 			disposables.Add(lpmvbPartitions);
 			lpmvbPartitions.CaptionLabel.MarginBottom = 5;

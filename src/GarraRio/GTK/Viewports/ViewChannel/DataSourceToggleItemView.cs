@@ -86,7 +86,7 @@ public class DataSourceToggleItemView : FixedTextButton
         _eventHandlers.Add(this.AttachObserver(_vm.Toggle));
     }
 
-    protected override void OnSizeAllocated(Rectangle allocation)
+    protected override void OnSizeAllocated(Gdk.Rectangle allocation)
     {
         // Caps the label width at the allocated width, so long names get ellipsized in the middle
         // rather than widening the button.

@@ -1,4 +1,4 @@
-using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 
 namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs
 {
@@ -6,15 +6,14 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs
     /// Ranges tab of the custom probe editor. The probe's ranges are the device's ranges through its
     /// scaling, so there is nothing to set here; the tab is always valid.
     /// </summary>
-    public class ProbeRangesViewModel : ViewModelBase
+    public class ProbeRangesViewModel : ValidatingTabViewModelBase
     {
         public ProbeRangesViewModel(CustomProbeDraft draft)
+            : base("Probes.TabRanges", "IconsImages.TabIcons_ChannelProbes_alpha_152x72")
         {
             Draft = draft;
         }
 
         public CustomProbeDraft Draft { get; }
-
-        public bool IsValid => true;
     }
 }

@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 using Velbebex.MVVM.Commands;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
 
@@ -8,19 +8,21 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs
     /// <summary>
     /// Scaling tab of the custom probe editor: by equation (y = m·x + b) or by table.
     /// </summary>
-    public class ProbeScalingViewModel : ViewModelBase
+    public class ProbeScalingViewModel : ValidatingTabViewModelBase
     {
         private readonly CustomProbeDraft _draft;
 
         public ProbeScalingViewModel(CustomProbeDraft draft)
+            : base("Probes.TabScaling", "IconsImages.TabIcons_ChannelProbes_alpha_152x72")
         {
             _draft = draft;
             ProbesScalingEquationViewModel = new ProbesScalingEquationViewModel(draft);
             ProbesScalingTableViewModel = new ProbesScalingTableViewModel(draft);
             ShowEquationCommand = new RelayCommand(() => SetTable(false));
             ShowTableCommand = new RelayCommand(() => SetTable(true));
-            ProbesScalingEquationViewModel.PropertyChanged += (s, e) => RaisePropertyChanged(nameof(IsValid));
-            ProbesScalingTableViewModel.PropertyChanged += (s, e) => RaisePropertyChanged(nameof(IsValid));
+            ProbesScalingEquationViewModel.PropertyChanged += (s, e) => Validate();
+            ProbesScalingTableViewModel.PropertyChanged += (s, e) => Validate();
+            Validate();
         }
 
         public ProbesScalingEquationViewModel ProbesScalingEquationViewModel { get; }
@@ -35,13 +37,18 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs
 
         public bool TableVisible => _draft.UseTable;
 
-        /// <summary>Next and Finish are allowed while the shown scaling is valid.</summary>
-        public bool IsValid => _draft.UseTable ? ProbesScalingTableViewModel.IsTableValid : ProbesScalingEquationViewModel.IsEquationValid;
+        /// <summary>The tab is valid (Next and Finish allowed) while the shown scaling is.</summary>
+        public override bool Validate()
+        {
+            IsValid = _draft.UseTable ? ProbesScalingTableViewModel.IsTableValid : ProbesScalingEquationViewModel.IsEquationValid;
+            return IsValid;
+        }
 
         private void SetTable(bool useTable)
         {
             _draft.UseTable = useTable;
-            RaisePropertiesChanged(nameof(EquationVisible), nameof(TableVisible), nameof(IsValid));
+            RaisePropertiesChanged(nameof(EquationVisible), nameof(TableVisible));
+            Validate();
         }
 
         protected override void Dispose(bool disposing)

@@ -1,8 +1,16 @@
-using Velbebex.MVVM.Base;
+using Velbebex.GarraRio.Model.SignalGenerator;
 
 namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.SweepTab
 {
-    public class SignalGeneratorSweepTypeChoiceViewModel : ViewModelBase
+    /// <summary>One sweep direction button.</summary>
+    public class SignalGeneratorSweepTypeChoiceViewModel : SignalGeneratorChoiceViewModelBase
     {
+        public SignalGeneratorSweepTypeChoiceViewModel(SignalGeneratorSettings s, SweepType value)
+            : base("SigGen.SweepType." + value, ImageFor("Sweep" + value), () => s.SweepType == value, () => s.SweepType = value)
+        {
+            Value = value;
+        }
+
+        public SweepType Value { get; }
     }
 }

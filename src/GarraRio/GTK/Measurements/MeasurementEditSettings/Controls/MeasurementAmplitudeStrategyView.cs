@@ -52,10 +52,10 @@ namespace GarraRio.GTK.Measurements.MeasurementEditSettings.Controls
                 v => v.StrategyChoices,
                 "CommonTerms.AmplitudeStrategy.{0}",
                 orientation: MultiStateListOrientation.Horizontal,
-                columnsPerRow: choiceCount,
-                columnSpacing: -1,
-                heightRequest: 20,
-                expand: true)
+                widthInChildren: choiceCount,
+                iconWidth: -1,
+                iconHeight: 20,
+                columnHomogeneous: true)
                 {
                     Halign = Align.Fill,
                     Hexpand = true

@@ -53,15 +53,15 @@ namespace GarraRio.GTK.Rulers.Phase.Custom
 
 		private void InitialiseLowerBoundaryEditBox()
 		{
-			// The incrementor is bound to Previous and the decrementor to Next, so plus steps
-			// backwards through the view model's values.
+			// Previous is the decrement and Next the increment, as in the upper boundary view.
 			lpmvbLowerBoundary = new LabelledPlusMinusValueBox<PhaseRulersLowerOptionViewModel>(
 
-			viewModel: this.viewModel,
-			bindingNumber: vm => vm.BoundaryValue,
-			bindingRange: vm => vm.Range,
-			valueIncrementor: this.viewModel.Previous,
-			valueDecrementor: this.viewModel.Next);
+			homogeneous: false, spacing: 0,
+			calculatorValueSourceViewModel: this.viewModel,
+			calculatorValueExpression: vm => vm.BoundaryValue,
+			calculatorRangeExpression: vm => vm.Range,
+			valueDecrementCommand: this.viewModel.Previous,
+			valueIncrementCommand: this.viewModel.Next);
 
 			disposables.Add(lpmvbLowerBoundary);
 			lpmvbLowerBoundary.CaptionLabel.MarginBottom = 5;

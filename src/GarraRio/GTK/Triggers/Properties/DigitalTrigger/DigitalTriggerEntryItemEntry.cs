@@ -100,11 +100,11 @@ public class DigitalTriggerEntryItemEntry<TViewModel> : Entry where TViewModel :
   protected override bool OnKeyPressEvent(Gdk.EventKey evnt) {
     switch (evnt.Key) {
       case Gdk.Key.BackSpace:
-        var previousText = _textProperty.GetValue(_viewModel).ToString();
+        var previousText = _textProperty.GetValue(_viewModel) as string;
         _textProperty.SetValue(_viewModel, string.Empty);
-        // Focus moves back only if the cell held a single space; clearing any other value keeps
-        // focus here.
-        if (previousText == " ")
+        // Focus moves back (clearing the previous cell) only if this cell was already empty, as
+        // Space leaves it; clearing a value keeps focus here.
+        if (string.IsNullOrWhiteSpace(previousText))
           PassFocus(false, true);
         return true;
       case Gdk.Key.Delete:

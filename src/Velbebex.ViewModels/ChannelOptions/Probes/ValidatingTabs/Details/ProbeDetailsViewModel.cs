@@ -1,5 +1,5 @@
 using System.Linq;
-using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 
 namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Details
 {
@@ -7,15 +7,17 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Details
     /// Details tab of the custom probe editor: the name (not blank, at most 40 characters, no tab or
     /// line break) and the unit.
     /// </summary>
-    public class ProbeDetailsViewModel : ViewModelBase
+    public class ProbeDetailsViewModel : ValidatingTabViewModelBase
     {
         private readonly CustomProbeDraft _draft;
 
         public ProbeDetailsViewModel(CustomProbeDraft draft)
+            : base("Probes.TabDetails", "IconsImages.TabIcons_ChannelProbes_alpha_152x72")
         {
             _draft = draft;
             ProbeDetailsUnitsViewModel = new ProbeDetailsUnitsViewModel(draft);
-            ProbeDetailsUnitsViewModel.PropertyChanged += (s, e) => RaisePropertyChanged(nameof(IsValid));
+            ProbeDetailsUnitsViewModel.PropertyChanged += (s, e) => Validate();
+            Validate();
         }
 
         public string Name
@@ -25,7 +27,8 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Details
             {
                 if (_draft.Name == value) return;
                 _draft.Name = value;
-                RaisePropertiesChanged(nameof(Name), nameof(IsNameValid), nameof(IsValid));
+                RaisePropertiesChanged(nameof(Name), nameof(IsNameValid));
+                Validate();
             }
         }
 
@@ -36,8 +39,12 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Details
 
         public ProbeDetailsUnitsViewModel ProbeDetailsUnitsViewModel { get; }
 
-        /// <summary>Next and Finish are allowed while this is true.</summary>
-        public bool IsValid => IsNameValid && ProbeDetailsUnitsViewModel.IsUnitValid;
+        /// <summary>The tab is valid (Next and Finish allowed) while the name and the unit are.</summary>
+        public override bool Validate()
+        {
+            IsValid = IsNameValid && ProbeDetailsUnitsViewModel.IsUnitValid;
+            return IsValid;
+        }
 
         protected override void Dispose(bool disposing)
         {

@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 using Velbebex.MVVM.Commands;
 
 namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Options
@@ -8,11 +8,12 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Options
     /// Options tab of the custom probe editor: bandwidth limit, coupling, auto range, software filter
     /// and its low cutoff frequency. Always valid.
     /// </summary>
-    public class ProbeOptionsViewModel : ViewModelBase
+    public class ProbeOptionsViewModel : ValidatingTabViewModelBase
     {
         private readonly CustomProbeDraft _draft;
 
         public ProbeOptionsViewModel(CustomProbeDraft draft)
+            : base("Probes.TabOptions", "IconsImages.TabIcons_ChannelProbes_alpha_152x72")
         {
             _draft = draft;
             BandwidthFilterOptionViewModel = new ChannelBandwidthFilterOptionViewModel(draft.OptionsChannel);
@@ -38,8 +39,6 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Options
         public bool AutoRangeActive => _draft.AutoRange;
 
         public bool AutoRangeInactive => !_draft.AutoRange;
-
-        public bool IsValid => true;
 
         private void SetAutoRange(bool on)
         {

@@ -1,12 +1,9 @@
 namespace Velbebex.ViewModels.MathsChannels.FormulaEditor.InsertItemsSections.InsertableItems
 {
-    /// <summary>
-    /// An empty cell of the insert panel's grid, which keeps the buttons after it in their
-    /// columns; it inserts nothing.
-    /// </summary>
+    /// <summary>A blank cell that keeps a row of insert buttons aligned.</summary>
     public class EmptyInsertableItemViewModel : InsertableItemViewModel
     {
-        public EmptyInsertableItemViewModel() : base(string.Empty, string.Empty, null)
+        public EmptyInsertableItemViewModel() : base(null, string.Empty, string.Empty)
         {
         }
     }

@@ -1,30 +1,27 @@
-using System;
 using System.Windows.Input;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.ViewModels.MathsChannels.FormulaEditor;
 
 namespace Velbebex.ViewModels.MathsChannels.FormulaEditor.InsertItemsSections.InsertableItems
 {
-    /// <summary>
-    /// A button of the formula editor's insert panel: its label (localisation key) and the text
-    /// that pressing it inserts into the formula.
-    /// </summary>
+    /// <summary>One button of the insert sections: inserts its text into the formula at the cursor.</summary>
     public class InsertableItemViewModel : ViewModelBase
     {
-        private readonly Action<string> _insert;
-
-        public InsertableItemViewModel(string displayedTextResourceId, string insertText, Action<string> insert)
+        public InsertableItemViewModel(MathsFormulaEntryViewModel entry, string caption, string insertText)
         {
-            DisplayedTextResourceId = displayedTextResourceId;
+            Caption = caption;
             InsertText = insertText;
-            _insert = insert;
-            Insert = new RelayCommand(() => _insert?.Invoke(InsertText), () => _insert != null && !string.IsNullOrEmpty(InsertText));
+            Insert = entry == null ? new RelayCommand(() => { }) : new RelayCommand(() => entry.Insert(InsertText));
         }
 
-        public string DisplayedTextResourceId { get; }
+        public string Caption { get; }
 
-        /// <summary>The text inserted into the formula.</summary>
+        /// <summary>The text put into the formula.</summary>
         public string InsertText { get; }
+
+        /// <summary>The button's caption, shown literally.</summary>
+        public string DisplayedTextResourceId => "{}" + Caption;
 
         public ICommand Insert { get; }
     }

@@ -1,38 +1,20 @@
 using System.Collections.Generic;
-using System.Linq;
 using Velbebex.MVVM.Base;
 
 namespace Velbebex.ViewModels.MathsChannels.FormulaEditor.InsertItemsSections.Sections
 {
-    /// <summary>
-    /// A titled section of the insert panel (functions, operators, channels, ...), collapsible or
-    /// not, holding rows of insert buttons.
-    /// </summary>
+    /// <summary>A titled group of insert rows (channels, operators, functions), optionally collapsible.</summary>
     public class InsertSectionViewModel : ViewModelBase
     {
         public InsertSectionViewModel(string titleResourceId, bool collapsible, IEnumerable<InsertableItemRowViewModel> items)
         {
             TitleResourceId = titleResourceId;
             Collapsible = collapsible;
-            Items = items.ToList();
+            Items = new List<InsertableItemRowViewModel>(items);
         }
 
         public string TitleResourceId { get; }
-
         public bool Collapsible { get; }
-
         public IReadOnlyList<InsertableItemRowViewModel> Items { get; }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                foreach (var item in Items)
-                {
-                    item.Dispose();
-                }
-            }
-            base.Dispose(disposing);
-        }
     }
 }

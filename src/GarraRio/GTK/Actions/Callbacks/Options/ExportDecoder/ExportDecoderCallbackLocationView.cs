@@ -124,7 +124,9 @@ public class ExportDecoderCallbackLocationView : Grid {
         // A click starts the view model's file selection.
         _disposables.Add(_button.AttachObserver(_vm.SelectFile));
 
-        _content.LocalizeContentText("Actions.Callback_ExportData_FileLocation_Text");
+        // Shows the chosen path, or the caption while no path is chosen.
+        _disposables.Add(_content.Localize(_vm, new System.Linq.Expressions.Expression<Func<object>>[] { () => _vm.FileLocation },
+            _ => string.IsNullOrWhiteSpace(_vm.FileLocation) ? "Actions.Callback_ExportData_FileLocation_Text" : "\\{}" + _vm.FileLocation));
     }
 
     protected override void Dispose(bool disposing) {

@@ -124,7 +124,9 @@ public class SaveCallbackLocationView : Grid {
         // dispose.
         _disposables.Add(_button.AttachObserver(_vm.SelectFile));
 
-        _content.LocalizeContentText("Actions.Callback_Save_FileLocation");
+        // Shows the chosen path, or the caption while no path is chosen.
+        _disposables.Add(_content.Localize(_vm, new System.Linq.Expressions.Expression<Func<object>>[] { () => _vm.FileLocation },
+            _ => string.IsNullOrWhiteSpace(_vm.FileLocation) ? "Actions.Callback_Save_FileLocation" : "\\{}" + _vm.FileLocation));
     }
 
     protected override void Dispose(bool disposing) {

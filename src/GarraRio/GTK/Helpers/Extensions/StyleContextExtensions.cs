@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using Gtk;
+
+namespace GarraRio.GTK.Helpers.Extensions
+{
+    /// <summary>Adds several CSS classes to a widget's style context at once.</summary>
+    public static class StyleContextExtensions
+    {
+        public static void AddClasses(this StyleContext context, params string[] classNames) =>
+            AddClasses(context, (IEnumerable<string>)classNames);
+
+        public static void AddClasses(this StyleContext context, IEnumerable<string> classNames)
+        {
+            if (context == null || classNames == null) return;
+            foreach (var name in classNames)
+            {
+                if (!string.IsNullOrEmpty(name)) context.AddClass(name);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Velbebex.GarraRio.Model.SignalGenerator
+{
+    /// <summary>How the AWG editor makes or changes its waveform.</summary>
+    public enum AwgInteractionMode
+    {
+        Standard,
+        Draw,
+        FromChannel,
+        BitStream,
+        Edit
+    }
+}

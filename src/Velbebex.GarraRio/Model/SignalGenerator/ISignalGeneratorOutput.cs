@@ -1,0 +1,15 @@
+namespace Velbebex.GarraRio.Model.SignalGenerator
+{
+    /// <summary>
+    /// The seam between the generator settings and the device: the device stand-in (or a real
+    /// driver) implements it to receive every change the user makes.
+    /// </summary>
+    public interface ISignalGeneratorOutput
+    {
+        /// <summary>Called with the settings after each change (and when an arbitrary waveform is applied).</summary>
+        void Apply(SignalGeneratorSettings settings);
+
+        /// <summary>A software ("Trigger now") trigger.</summary>
+        void TriggerNow();
+    }
+}

@@ -1,8 +1,0 @@
-using Velbebex.MVVM.Base;
-
-namespace Velbebex.ViewModels.OptionsPanel
-{
-    public class SignalGeneratorOptionsPanelViewModel : ViewModelBase
-    {
-    }
-}

@@ -1,0 +1,40 @@
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Linq;
+using Velbebex.GarraRio.Model.Maths;
+using Velbebex.MVVM.Base;
+
+namespace Velbebex.ViewModels.ReferenceWaveforms
+{
+    /// <summary>The add section: one button per source that can be snapshotted.</summary>
+    public class ReferenceWaveformAddSectionViewModel : ViewModelBase
+    {
+        private readonly ReferenceWaveformsModel _model;
+
+        public ReferenceWaveformAddSectionViewModel(ReferenceWaveformsModel model)
+        {
+            _model = model;
+            foreach (var s in _model.SourceNames) AddButtons.Add(new ReferenceWaveformAddDataSourceButtonViewModel(_model, s));
+            _model.SourceNames.CollectionChanged += OnSourcesChanged;
+        }
+
+        public ObservableCollection<AddButtonViewModelBase> AddButtons { get; } = new ObservableCollection<AddButtonViewModelBase>();
+
+        private void OnSourcesChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (var s in _model.SourceNames.Where(s => AddButtons.All(b => b.Name != s)).ToList())
+                AddButtons.Add(new ReferenceWaveformAddDataSourceButtonViewModel(_model, s));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _model.SourceNames.CollectionChanged -= OnSourcesChanged;
+                foreach (var b in AddButtons) b.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+    }
+}

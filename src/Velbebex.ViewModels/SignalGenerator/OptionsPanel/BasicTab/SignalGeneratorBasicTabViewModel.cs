@@ -1,8 +1,0 @@
-using Velbebex.MVVM.Base;
-
-namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab
-{
-    public class SignalGeneratorBasicTabViewModel : ViewModelBase
-    {
-    }
-}
