@@ -124,8 +124,7 @@ namespace GarraRioViews
                            1);
             }
 
-            // Forced visible even if ShowPanel is false, until the binding next updates it.
-            Visible = true;
+            Visible = viewModel.ShowPanel;
         }
 
         protected override void Dispose(bool disposing)

@@ -84,7 +84,7 @@ namespace GarraRioViews
 			#endregion
 
 			// The header colour follows the channel colour.
-			this.compositeDisposable.Add (this.AttachPropertyUp (this.viewModel, () => this.HeaderBackgroundColor, () => this.viewModel.ChannelColor));
+			this.compositeDisposable.Add (this.AttachPropertyUp (this.viewModel, () => this.PanelColor, () => this.viewModel.ChannelColor));
 		}
 
 

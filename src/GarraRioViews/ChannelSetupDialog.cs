@@ -13,6 +13,7 @@ using Velbebex.MVVM.ViewLocation;
 
 using Velbebex.Helpers.Messaging;
 using Velbebex.Common.Types.Messaging;
+using MessageType = Velbebex.Common.Types.Messaging.MessageType;
 using Velbebex.ViewModels.Dialogs.ChannelSetup;
 
 using GarraRio.GTK.Controls;

@@ -108,7 +108,7 @@ internal sealed class FrequencyCountingRangesView : Grid
          WidthRequest = 92
       };
       // Loads the resource at 92 by 79 to match the size requested above.
-      this.disposables.Add(image.Localize(imageResourceName: "IconsImages.FrequencyCounting_ThresholdImage_368x316", 92, 79));
+      this.disposables.Add(image.Localize(key: "IconsImages.FrequencyCounting_ThresholdImage_368x316", 92, 79));
       this.disposables.Add(image);
 
       return image;
@@ -151,10 +151,10 @@ internal sealed class FrequencyCountingRangesView : Grid
       Label valueLabel = new Label();
       // With no input range yet the label is localized with "{}" instead of a formatted range, so
       // it never receives a null key.
-      this.disposables.Add(valueLabel.Localize(resourceKey: this.viewModel.InputRange?.ToResourceString(3, true) ?? "{}"));
+      this.disposables.Add(valueLabel.Localize(key: this.viewModel.InputRange?.ToResourceString(3, true) ?? "{}"));
       // Each range change adds a new localization subscription to the disposables, so these pile
       // up for the life of the view and are released only on dispose.
-      this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.InputRange, range => this.disposables.Add(valueLabel.Localize(resourceKey: range?.ToResourceString(3, true) ?? "{}"))));
+      this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.InputRange, range => this.disposables.Add(valueLabel.Localize(key: range?.ToResourceString(3, true) ?? "{}"))));
 
       this.themeCssProvider.ThemeWidget(valueLabel, cssClass: "content_label_colour");
 
@@ -239,7 +239,7 @@ internal sealed class FrequencyCountingRangesView : Grid
          HeightRequest = 15,
          MarginBottom = 5
       };
-      this.disposables.Add(label.Localize(resourceKey: labelId));
+      this.disposables.Add(label.Localize(key: labelId));
       this.themeCssProvider.ThemeWidget(label, cssClass: "title_label_colour");
 
       return label;

@@ -31,7 +31,7 @@ namespace GarraRioViews
 		private Grid                                                  _lozengeList;
 		private ThemedImageLabelButton                                _resetAllMeasurementStatisticsButton;
 
-		private ValueLozengeStyle                                     _previousValueLozengeStyle                    = ValueLozengeStyle.Plus_Min_Mean;
+		private ValueLozengeStyle                                     _previousValueLozengeStyle                    = ValueLozengeStyle.Large;
 		private int                                                   _numberOfLozengesInRow                        = DefaultNumberOfLozengesInRow;
 		private int                                                   _previousNumberOfLozengesInRow;
 
@@ -165,7 +165,7 @@ namespace GarraRioViews
                                                                               Align.Start, 
                                                                               10, 
                                                                               0, 
-                                                                              fontStyle:"largeFont")
+                                                                              labelSize:"largeFont")
 			{
 				Vexpand = false,
 				Valign = Align.End,
@@ -273,10 +273,10 @@ namespace GarraRioViews
 			bool result = false;
 			if (currentValue != _previousValueLozengeStyle)
 			{
-				// A relayout is needed only when crossing into or out of Plus_Min_Mean. Switching
+				// A relayout is needed only when crossing into or out of Large. Switching
 				// between the other styles only records the new value.
-				result = (currentValue != ValueLozengeStyle.Plus_Min_Mean && _previousValueLozengeStyle == ValueLozengeStyle.Plus_Min_Mean)
-						 || (currentValue == ValueLozengeStyle.Plus_Min_Mean && _previousValueLozengeStyle != ValueLozengeStyle.Plus_Min_Mean);
+				result = (currentValue != ValueLozengeStyle.Large && _previousValueLozengeStyle == ValueLozengeStyle.Large)
+						 || (currentValue == ValueLozengeStyle.Large && _previousValueLozengeStyle != ValueLozengeStyle.Large);
 
 				_previousValueLozengeStyle = currentValue;
 			}
@@ -440,26 +440,26 @@ namespace GarraRioViews
 
 			// Heights come from the first lozenge, so all lozenges are assumed to share its size.
 			// The guard above ensures the list is not empty.
-			int lozengeSingleHeight = _lozenges[0].GetHeightOfView(ValueLozengeStyle.None);
-			int lozengeDoubleHeight = _lozenges[0].GetHeightOfView(ValueLozengeStyle.Plus_Min);
+			int lozengeSingleHeight = _lozenges[0].GetHeightOfView(ValueLozengeStyle.Compact);
+			int lozengeDoubleHeight = _lozenges[0].GetHeightOfView(ValueLozengeStyle.Complex);
 
 			long heightOfLozengeArea = lozengeDoubleHeight * DoubleLining + _lozengeList.RowSpacing;
 
 			switch (_viewModel.ValueLozengeStyle)
 			{
-				case ValueLozengeStyle.None:
+				case ValueLozengeStyle.Compact:
 					divisionBy = numberOfRows == AllTwoRowsPlusSpacing
 									? lozengeSingleHeight
 									: numberOfRows == DoubleLining
 											? lozengeDoubleHeight
 											: heightOfLozengeArea;
 					break;
-				case ValueLozengeStyle.Plus_Min:
+				case ValueLozengeStyle.Complex:
 					divisionBy = numberOfRows >= DoubleLining
 									? heightOfLozengeArea
 									: lozengeDoubleHeight;
 					break;
-				case ValueLozengeStyle.Plus_Min_Mean:
+				case ValueLozengeStyle.Large:
 					divisionBy = heightOfLozengeArea;
 					break;
 				default:

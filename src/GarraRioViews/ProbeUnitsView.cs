@@ -179,8 +179,8 @@ internal sealed class ProbeUnitsView
     /// </summary>
     private void SetupBindings()
     {
-        _disposables.Add(presetUnitsLabel.Localize<string>("Probes.PresetUnits"));
-        _disposables.Add(customUnitsLabel.Localize<string>("Probes.CustomUnits"));
+        _disposables.Add(presetUnitsLabel.Localize("Probes.PresetUnits"));
+        _disposables.Add(customUnitsLabel.Localize("Probes.CustomUnits"));
         var changeUnitsTextBox = Observable.FromEventPattern<EventHandler, EventArgs>(
               h => unitsEntry.Changed += h,
               h => unitsEntry.Changed -= h

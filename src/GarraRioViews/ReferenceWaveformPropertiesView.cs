@@ -12,7 +12,6 @@ using Velbebex.MVVM.GTK;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers.Extensions;
 using GarraRio.GTK.ReferenceWaveforms;
-using Hotkeys =  Velbebex.Interfaces.Hotkeys;
 using Localization =  Velbebex.Interfaces.Localization;
 
 namespace GarraRioViews;

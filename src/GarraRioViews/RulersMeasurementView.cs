@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Reactive;
 using System.Reactive.Disposables;
@@ -263,8 +265,8 @@ internal sealed class RulersMeasurementView : FloatingPanel
 
     private void RemoveView(SingleRulerMeasurementViewModel viewModel)
     {
-        // Views are matched by channel index, so only the first view with that channel is removed.
-        var item = _rulerViews.FirstOrDefault(a => a.ChannelIndex == viewModel.ChannelIndex);
+        // Views are matched by their view model, so rulers that share a channel keep their own rows.
+        var item = _rulerViews.FirstOrDefault(a => a.ViewModel == viewModel);
         if (item == null) return;
         _rulerViews.Remove(item);
 

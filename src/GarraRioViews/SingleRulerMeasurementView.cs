@@ -56,6 +56,8 @@ namespace GarraRioViews
             }
         }
 
+        public SingleRulerMeasurementViewModel ViewModel => this.viewModel;
+
         public SingleRulerMeasurementView(SingleRulerMeasurementViewModel viewModel)
         {
             this.viewModel = viewModel;

@@ -261,8 +261,7 @@ namespace GarraRioViews
             // This call also sets the first style class on TbCollectionTime; without it the label
             // would have neither normal_label nor warning_label.
             UpdateIsCollectionTimeWarningRequired(viewModel.IsCollectionTimeWarningRequired);
-            // IsTimeGateVisible gets no first call here, so the time gate row stays as it is until
-            // that property first changes.
+            UpdateIsTimeGateVisible(viewModel.IsTimeGateVisible);
             UpdateIsNumberOfBinsVisible(viewModel.IsNumberOfBinsVisible);
         }
 

@@ -6,6 +6,7 @@ using Velbebex.Services.Analytics;
 using Velbebex.Services.Drawing;
 using Velbebex.Services.EventPublishers;
 using Velbebex.Services.Messaging;
+using Velbebex.Services.Viewports;
 
 namespace Velbebex.Services
 {
@@ -41,6 +42,11 @@ namespace Velbebex.Services
             if (!container.IsRegistered<IMessageService>())
             {
                 container.Register<IMessageService, MessageService>();
+            }
+
+            if (!container.IsRegistered<IFullscreenModeService>())
+            {
+                container.Register<IFullscreenModeService, FullscreenModeService>();
             }
         }
     }

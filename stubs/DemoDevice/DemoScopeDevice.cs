@@ -13,6 +13,7 @@ namespace Velbebex.Stubs.DemoDevice
     public sealed class DemoScopeDevice : IScopeDevice
     {
         private readonly DemoSignalSettings[] _signals;
+        private readonly Func<double, double>[] _routes;
         private readonly Random _random = new Random(1234);
         private readonly Stopwatch _clock = new Stopwatch();
         private readonly object _lock = new object();
@@ -21,6 +22,7 @@ namespace Velbebex.Stubs.DemoDevice
         {
             Info = info;
             _signals = info.AnalogChannels.Select((c, i) => CreateDefaultSignal(i)).ToArray();
+            _routes = new Func<double, double>[_signals.Length];
         }
 
         public ScopeDeviceInfo Info { get; }
@@ -41,6 +43,15 @@ namespace Velbebex.Stubs.DemoDevice
             _clock.Stop();
         }
 
+        public void RouteSignal(int channel, Func<double, double> signal)
+        {
+            if (channel < 0 || channel >= _routes.Length) return;
+            lock (_lock)
+            {
+                _routes[channel] = signal;
+            }
+        }
+
         public CaptureBlock GetBlock(int sampleCount, double sampleIntervalSeconds, int resolutionBits)
         {
             if (!IsOpen)
@@ -58,14 +69,17 @@ namespace Velbebex.Stubs.DemoDevice
                 for (int ch = 0; ch < _signals.Length; ch++)
                 {
                     var signal = _signals[ch];
+                    var route = _routes[ch];
                     var data = new float[sampleCount];
                     double noise = Math.Abs(signal.Amplitude) * (0.005 + 2 / codes) + 0.0005;
                     for (int i = 0; i < sampleCount; i++)
                     {
                         double t = start + i * sampleIntervalSeconds;
-                        double v = signal.WaveType == DemoWaveType.WhiteNoise
-                            ? signal.Offset + signal.Amplitude * (2 * _random.NextDouble() - 1)
-                            : signal.ValueAt(t);
+                        double v = route != null
+                            ? route(t)
+                            : signal.WaveType == DemoWaveType.WhiteNoise
+                                ? signal.Offset + signal.Amplitude * (2 * _random.NextDouble() - 1)
+                                : signal.ValueAt(t);
                         data[i] = (float)(v + noise * (_random.NextDouble() + _random.NextDouble() - 1));
                     }
 

@@ -58,7 +58,7 @@ public class ChannelFrequencyCountingView : Grid
       // Title and context help button
       HBox titleBox = new HBox();
       this.titleLabel = new Label { Valign = Align.Center };
-      ContextHelpButton helpButton = new ContextHelpButton(helpId: this.viewModel.TooltipId, containerImageResourceName: "IconsImages.General_InfoButton_alpha_40x40", string.Empty);
+      ContextHelpButton helpButton = new ContextHelpButton(messageResourceId: this.viewModel.TooltipId, iconResourceId: "IconsImages.General_InfoButton_alpha_40x40", string.Empty);
       this.disposables.Add(helpButton);
       // Puts the tooltip text on the help button right away instead of waiting for a later update.
       helpButton.UpdateMessageLabel(this.viewModel.TooltipId);
@@ -105,7 +105,7 @@ public class ChannelFrequencyCountingView : Grid
       var csspm = new ThemedCssProvider();
       this.disposables.Add(csspm);
 
-      csspm.ThemeWidget(widget: this.titleLabel, cssClass: "velbebex_medium_font_size");
+      csspm.ThemeWidget(w: this.titleLabel, cssClass: "velbebex_medium_font_size");
    }
 
    private void SetupBindings()
@@ -117,7 +117,7 @@ public class ChannelFrequencyCountingView : Grid
       this.disposables.Add(this.buttonPanel.AttachPropertyUp(this.viewModel, () => this.buttonPanel.Sensitive, () => this.viewModel.IsAvailable));
 
       // Title of the view.
-      this.disposables.Add(this.titleLabel.Localize(resourceKey: "Toolbars.ChannelFrequencyCountingLabel"));
+      this.disposables.Add(this.titleLabel.Localize(key: "Toolbars.ChannelFrequencyCountingLabel"));
    }
 
    protected override void Dispose(bool disposing)

@@ -9,7 +9,6 @@ using System.Reactive.Disposables;
 using Velbebex.ViewModels.MathsChannels;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
-using GarraRio.GTK.Accessibility;
 using System.Linq.Expressions;
 using GarraRioViews;
 

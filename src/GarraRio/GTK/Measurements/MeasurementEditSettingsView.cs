@@ -205,7 +205,7 @@ namespace GarraRio.GTK.Measurements
     private Box CreateThresholdSourceControl()
     {
       Box customThresholdLevelControl = new Box(Orientation.Vertical, 0);
-      Label label = this.CreateLabel("Measurements._thresholdlabel1.Text");
+      Label label = this.CreateLabel("Measurements._thresholdlabel2.Text");
       customThresholdLevelControl.Add((Widget)label);
       ButtonPanel<MeasurementEditSettingsViewModel> buttonRowWithIndicator = new ButtonPanel<MeasurementEditSettingsViewModel>(this.viewModel)
       {

@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using System.Reactive.Disposables;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers.Definitions;
-using GarraRio.GTK.Helpers.Interfaces;
 using GarraRio.GTK.Helpers.Theme;
 using GarraRioViews;
 using Gtk;

@@ -83,8 +83,7 @@ public class SignalGeneratorGroupView : Grid {
         // the order the items were added.
         disposables.Add(System.Reactive.Disposables.Disposable.Create(DetachEventBoxHandlers));
 
-        // The up/down group is built around the event box, and its button actions are also
-        // attached as observers in BindViewModel.
+        // The up/down group is built around the event box and binds its button actions itself.
         upDownGroup = new DoubleUpDownGroup(eventBox, viewModel.PreviousFrequency, viewModel.NextFrequency, viewModel.PreviousAmplitude, viewModel.NextAmplitude, 20, true, false) {
             WidthRequest = UpDownGroupDimensions.NormalWidth, HeightRequest = UpDownGroupDimensions.NormalHeight, Halign = Align.Start, Vexpand = false, Hexpand = false, Margin = 0
         };
@@ -209,11 +208,6 @@ public class SignalGeneratorGroupView : Grid {
 
     private void BindViewModel()
     {
-        disposables.Add(upDownGroup.TopUpButton.AttachObserver(viewModel.NextFrequency));
-        disposables.Add(upDownGroup.TopDownButton.AttachObserver(viewModel.PreviousFrequency));
-        disposables.Add(upDownGroup.BottomUpButton.AttachObserver(viewModel.NextAmplitude));
-        disposables.Add(upDownGroup.BottomDownButton.AttachObserver(viewModel.PreviousAmplitude));
-
         disposables.Add(viewModel.AttachMethodUp(() => viewModel.SignalGeneratorAvailable, OnSignalGeneratorAvailableChanged));
         disposables.Add(viewModel.AttachMethodUp(() => viewModel.IsPanelOpen, OnIsPanelOpenChanged));
 

@@ -139,9 +139,13 @@ namespace Velbebex.GarraRio.Model.Capture
                 bool started = false;
                 for (int px = 0; px < width; px++)
                 {
+                    // The largest bin under the pixel column, so narrow peaks stay visible.
                     int bin = (int)((x0 + px * vw / width) * mags.Length);
                     if (bin >= mags.Length) break;
-                    double db = 20 * Math.Log10(Math.Max(1e-12, mags[bin]));
+                    int end = Math.Min(mags.Length - 1, Math.Max(bin, (int)((x0 + (px + 1) * vw / width) * mags.Length) - 1));
+                    double peak = mags[bin];
+                    for (int k = bin + 1; k <= end; k++) peak = Math.Max(peak, mags[k]);
+                    double db = 20 * Math.Log10(Math.Max(1e-12, peak));
                     double frac = (SpectrumTopDb - db) / (SpectrumTopDb - SpectrumBottomDb);
                     double y = (frac - y0) / vh * (height - 1);
                     if (!started) { cr.MoveTo(px, y); started = true; } else cr.LineTo(px, y);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Velbebex.GarraRio.Model.Capture
@@ -18,6 +19,13 @@ namespace Velbebex.GarraRio.Model.Capture
         /// for a real device.
         /// </summary>
         IReadOnlyList<DemoSignalSettings> DemoSignals { get; }
+
+        /// <summary>
+        /// Routes a signal (volts as a function of device time in seconds), such as the signal
+        /// generator's output, into analog channel <paramref name="channel"/> in place of what the
+        /// channel would otherwise measure; null removes the route.
+        /// </summary>
+        void RouteSignal(int channel, Func<double, double> signal);
 
         /// <summary>
         /// Captures one block: <paramref name="sampleCount"/> samples per analog channel, spaced by

@@ -4,7 +4,8 @@ using Velbebex.GarraRio.Model.Capture;
 namespace Velbebex.GarraRio.Model.Channels
 {
     /// <summary>
-    /// Watches the captured buffers: keeps each channel's latest DC level and peak (volts at the
+    /// Watches the captured buffers: applies each channel's DSP (deskew, low-pass filter, resolution
+    /// enhancement) to its samples, keeps each channel's latest DC level and peak (volts at the
     /// input) for zero offset and auto setup, and steps the range of channels in Auto mode.
     /// </summary>
     public sealed class ChannelSignalMonitor : IDisposable
@@ -40,6 +41,9 @@ namespace Velbebex.GarraRio.Model.Channels
                     _peak[ch] = null;
                     continue;
                 }
+
+                if (ch < _model.Channels.Count && ChannelDsp.IsActive(_model.Channels[ch]))
+                    ChannelDsp.Process(_model.Channels[ch], data, buffer.SampleInterval);
 
                 double sum = 0;
                 double peak = 0;

@@ -14,11 +14,19 @@ namespace Velbebex.GarraRio.Model.Triggers
     {
         private readonly TriggerSettings _settings;
         private readonly TriggerFinder _finder;
+        private volatile bool _singleDone;
 
         public TriggerLocator(TriggerSettings settings)
         {
             _settings = settings ?? throw new ArgumentNullException(nameof(settings));
             _finder = new TriggerFinder(settings);
+            _settings.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(TriggerSettings.Mode))
+                {
+                    Rearm();
+                }
+            };
         }
 
         /// <summary>Raised when Single mode has captured its one buffer; the capture should stop.</summary>
@@ -27,8 +35,19 @@ namespace Velbebex.GarraRio.Model.Triggers
         /// <summary>Number of blocks kept without a trigger in Auto mode since the last trigger.</summary>
         public int AutoTriggeredBlocks { get; private set; }
 
+        /// <summary>Lets Single mode capture its one buffer again (when a capture starts).</summary>
+        public void Rearm()
+        {
+            _singleDone = false;
+        }
+
         public int FindTrigger(CaptureBlock block)
         {
+            if (_settings.Mode == TriggerMode.Single && _singleDone)
+            {
+                // Single mode has its buffer: later blocks are dropped until the capture restarts.
+                return -1;
+            }
             if (block == null || block.SampleCount == 0)
             {
                 return -1;
@@ -46,6 +65,7 @@ namespace Velbebex.GarraRio.Model.Triggers
                 AutoTriggeredBlocks = 0;
                 if (_settings.Mode == TriggerMode.Single)
                 {
+                    _singleDone = true;
                     SingleCaptureCompleted?.Invoke(this, EventArgs.Empty);
                 }
                 return index;

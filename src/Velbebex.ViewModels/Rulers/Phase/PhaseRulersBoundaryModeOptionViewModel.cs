@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.ViewModels.Rulers.Base;
 
 namespace Velbebex.ViewModels.Rulers.Phase
 {

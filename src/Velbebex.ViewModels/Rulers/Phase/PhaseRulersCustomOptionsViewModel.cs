@@ -1,4 +1,5 @@
 using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.ViewModels.Rulers.Base;
 using Velbebex.ViewModels.Rulers.Phase.Custom;
 
 namespace Velbebex.ViewModels.Rulers.Phase

@@ -1,5 +1,6 @@
 using System.Windows.Input;
 using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.ViewModels.Rulers.Base;
 using Velbebex.MVVM.Commands;
 
 namespace Velbebex.ViewModels.Rulers.Phase

@@ -138,8 +138,8 @@ namespace GarraRio.GTK.Awg.ToolBar
             };
 
             var styleEngine = new VariableSubstitutionEngine();
-            styleEngine.Define(variableName: "disabled",
-                variableMapping: percentageVariableMappings);
+            styleEngine.Define(variable: "disabled",
+                maps: percentageVariableMappings);
 
             var provider = new ThemeCssProvider(StyleSheetTemplate, styleEngine);
             d.Add(provider);

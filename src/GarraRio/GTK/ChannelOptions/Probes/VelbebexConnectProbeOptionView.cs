@@ -52,7 +52,7 @@ public class VelbebexConnectProbeOptionView : VBox
         mDisposables.Add (mViewModel.AttachMethodUp (() => mViewModel.IsCalibrationAvailable, x => mButtonCalibrate.Visible = x));
         // The probe name is not shown directly; it becomes part of a localization key, and the
         // label shows the localized text for that key.
-        mDisposables.Add (((Object) mLabelProbeName).Localize (() => mLabelProbeName.Text, mViewModel, [() => mViewModel.ProbeName], FormatProbeName));
+        mDisposables.Add (mLabelProbeName.Localize (() => mLabelProbeName.Text, mViewModel, [() => mViewModel.ProbeName], FormatProbeName));
         mDisposables.Add (mViewModel.AttachMethodUp (() => mViewModel.IsAvailable, x =>
         {
             if (x)

@@ -2,7 +2,6 @@ using System.Reactive.Disposables;
 using Gtk;
 using GarraRio.GTK.Measurements;
 using Velbebex.MVVM.GTK;
-using Velbebex.ViewModels.FailureLimits;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
 using GarraRio.GTK.FailureLimits;
 using GarraRio.GTK.Helpers.Theme;

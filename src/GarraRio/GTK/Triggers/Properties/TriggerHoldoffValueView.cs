@@ -1,5 +1,4 @@
 using Gtk;
-using Velbebex.Common.Types.Extensions;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.IoC;

@@ -3,6 +3,7 @@ using System.Windows.Input;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
 using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.ViewModels.Rulers.Base;
 using Velbebex.MVVM.Commands;
 
 namespace Velbebex.ViewModels.Rulers.Phase.Custom

@@ -56,11 +56,11 @@ namespace GarraRio.GTK.Awg.OptionsPanel.Edit
         "SigGen.AwgEditType.FlipHorizontal", 
         "IconsImages.Awg_FlipHorizontal_104x64", 
         PositionType.Right,
-        isCircular: false,
-        imageHeight: 24, imageWidth: 16,
-        xAlignment: Align.Center, yAlignment: Align.Fill,
-        horizontalGap: 5, imageStartX: 10,
-        fontSize: "mediumFont")
+        isInverted: false,
+        width: 24, height: 16,
+        gridHorizontalAlign: Align.Center, gridVerticalAlign: Align.Fill,
+        outerPadding: 5, imagePadding: 10,
+        labelSize: "mediumFont")
       {
         Halign = Align.Start,
         Hexpand = false,

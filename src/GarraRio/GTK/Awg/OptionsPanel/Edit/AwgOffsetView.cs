@@ -138,10 +138,7 @@ public class AwgOffsetView : Grid
   private void SetupBindings()
   {
     this.disposables.Add(this.offsetLabel.Localize("SigGen.OffsetLabel"));
-    // The plus/minus buttons get the same commands here that were also passed to the
-    // PlusMinusGroup constructor.
-    this.disposables.Add(this.upDownControl.DownButton.AttachObserver(this.viewModel.OffsetDown));
-    this.disposables.Add(this.upDownControl.UpButton.AttachObserver(this.viewModel.OffsetUp));
+    // The plus/minus buttons are bound by the PlusMinusGroup constructor.
     // Visibility is driven one way from IsAvailable, so the whole widget hides when offset does
     // not apply.
     this.disposables.Add(this.AttachPropertyUp<bool>(this.viewModel, () => this.Visible, () => this.viewModel.IsAvailable));

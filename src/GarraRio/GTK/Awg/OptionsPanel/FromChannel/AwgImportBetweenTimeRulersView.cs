@@ -44,7 +44,7 @@ public class AwgImportBetweenTimeRulersView : Grid
 	{
 		// The caption is looked up once and does not follow a later language change, unlike labels
 		// tied through Localize.
-		_importBetweenTimeRulersButton = new FixedButton(_localizer.GetString(_labelText), buttonSizeFixed: true, marginFixed: true)
+		_importBetweenTimeRulersButton = new FixedButton(_localizer.GetString(_labelText), keepWidth: true, keepHeight: true)
 		{
 			Halign = Align.Start,
 			Hexpand = false,

@@ -65,7 +65,7 @@ namespace GarraRio.GTK.Awg.OptionsPanel.Standard
             // The event box, not the bare entry, goes between the Previous and Next buttons, so
             // clicks anywhere on the field reach the handler.
             plusMinusGroup = new PlusMinusGroup(calculatorEventBox, viewModel.Previous, viewModel.Next,
-                UpDownGroupDimensions.ButtonWidth, 11, hasSpinner: false, true)
+                UpDownGroupDimensions.ButtonWidth, 11, largeRadius: false, true)
             {
                 HeightRequest = 22,
                 Halign = Align.Start,

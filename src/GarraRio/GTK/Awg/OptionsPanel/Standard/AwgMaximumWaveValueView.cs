@@ -65,7 +65,7 @@ namespace GarraRio.GTK.Awg.OptionsPanel.Standard
             // Previous and Next on the view model step the value down and up from the buttons
             // either side of the field.
             plusMinusGroup = new PlusMinusGroup(calculatorEventBox, viewModel.Previous, viewModel.Next,
-                UpDownGroupDimensions.ButtonWidth, 11, hasSpinner: false, true)
+                UpDownGroupDimensions.ButtonWidth, 11, largeRadius: false, true)
             {
                 HeightRequest = 22,
                 Halign = Align.Start,

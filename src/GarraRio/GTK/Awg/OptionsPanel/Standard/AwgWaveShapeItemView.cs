@@ -41,7 +41,7 @@ public class AwgWaveShapeItemView : Grid
 		// Icon resource names follow the wave shape type, so every WaveShapeType value needs a
 		// matching image resource.
 		string iconName = $"IconsImages.Awg_{_viewModel.WaveShapeType}_104x64";
-		_image = new ThemedImageButton(iconName, isAsset: false, 26, 16, Align.Center, Align.Center)
+		_image = new ThemedImageButton(iconName, isInverted: false, 26, 16, Align.Center, Align.Center)
 		{
 			Halign = Align.Start,
 			Hexpand = true,

@@ -116,17 +116,16 @@ namespace GarraRio.GTK.Measurements.MeasurementEditSettings.Controls
             _disposables.Add(
                 Disposable.Create(() => { headerButton.ButtonReleaseEvent -= OnChartLabelButtonReleaseEvent; }));
             
-            // Only the bottom button is shown; decrease and increase go straight to the view
-            // model.
+            // Decrease and increase go straight to the view model.
             return new PlusMinusGroup(
                 headerButton,
                 
                 _viewModel.Decrease,
                 _viewModel.Increase,
-                buttonWidth: 20,
-                buttonHeight: 11,
-                showTopButton: false,
-                showBottomButton: true)
+                plusMinusButtonWidth: 20,
+                plusMinusImageSize: 11,
+                largeRadius: false,
+                showBorder: true)
             {
                 Halign = Gtk.Align.Fill,
                 HeightRequest = 22,

@@ -54,6 +54,7 @@ public class SignalGeneratorEnabledView : Grid
         // The button panel is disposed with this view, which releases whatever it subscribed to on
         // the view model.
         Disposables.Add(radiobuttongroup);
+        Disposables.Add(radiobuttongroup.AttachPropertyUp(ViewModel, () => radiobuttongroup.Sensitive, () => ViewModel.IsAvailable));
         radiobuttongroup.CreateButton(ViewModel.Off, vm => vm.IsOff, OffRadioButtonResourceId, -1, true, false, -1, -1, false, true).HeightRequest = 22;
         radiobuttongroup.CreateButton(ViewModel.On, vm => vm.IsOn, OnRadioButtonResourceId, -1, false, true, -1, -1, false, true).HeightRequest = 22;
 

@@ -38,11 +38,11 @@ public class SignalGeneratorWaveTypeChoiceView : Grid
             false,
             Dimensions.ImageButtonSize.Width,
             Dimensions.ImageButtonSize.Height,
-            IconAlignment: Align.Center,
-            ImageYAlign: Align.Center,
-            ImageYOffset: 5,
-            LabelYOffset: 5,
-            LabelResourceStyle: "smallFont"
+            gridVerticalAlign: Align.Center,
+            gridHorizontalAlign: Align.Center,
+            outerPadding: 5,
+            imagePadding: 5,
+            labelSize: "smallFont"
         )
         {
             IsSelected = ViewModel.IsSelected,

@@ -120,7 +120,7 @@ namespace GarraRio.GTK.SignalGenerator.OptionsPanel.BasicTab
 
         private void SetupWaveControls() 
         {
-            // Sensitivity is read once here; later changes to ChangeTypeEnabled are not bound.
+            // Sensitivity follows ChangeTypeEnabled through the binding below.
             switchBtn = new FixedButton("", false, true)
             {
                 Hexpand = true,
@@ -129,6 +129,7 @@ namespace GarraRio.GTK.SignalGenerator.OptionsPanel.BasicTab
                 Sensitive = vm.ChangeTypeEnabled
             };
             dispose.Add(switchBtn);
+            dispose.Add(switchBtn.AttachPropertyUp(vm, () => switchBtn.Sensitive, () => vm.ChangeTypeEnabled));
             switchBtn.ButtonReleaseEvent += SwitchBtn_ButtonReleaseEvent;
             // Unhooks the release handler when the view is disposed, so the button no longer
             // refers back to this view.

@@ -89,7 +89,7 @@ namespace GarraRio.GTK.SignalGenerator.OptionsPanel.TriggersTab
 			Label notAvailableMessageLabel = new Label
 			{
 				LineWrap = true,
-				LineWrapMode = WrapMode.Word,
+				LineWrapMode = Pango.WrapMode.Word,
 				Xalign = 0.0f,
 				Halign = Align.Start,
 				HeightRequest = 15,

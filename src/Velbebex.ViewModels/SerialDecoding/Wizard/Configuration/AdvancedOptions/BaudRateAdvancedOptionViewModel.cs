@@ -1,6 +1,12 @@
+using Velbebex.GarraRio.Model.SerialDecoding;
+
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions
 {
-    public class BaudRateAdvancedOptionViewModel : AdvancedOptionViewModelBase
+    /// <summary>A BaudRate option with its presets.</summary>
+    public class BaudRateAdvancedOptionViewModel : NumericAdvancedOptionViewModelBase
     {
+        public BaudRateAdvancedOptionViewModel(DecoderOption option) : base(option, "Baud")
+        {
+        }
     }
 }

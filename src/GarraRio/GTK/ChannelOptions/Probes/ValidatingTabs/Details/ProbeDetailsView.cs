@@ -132,7 +132,7 @@ public class ProbeDetailsView : VBox
 
     private void SetupBindings()
     {
-        _disposables.Add(channelNameLabel.Localize<string>("Probes.ProbeName"));
+        _disposables.Add(channelNameLabel.Localize("Probes.ProbeName"));
 
         var changeNameTextboxObservable = Observable.FromEventPattern<EventHandler, EventArgs>(
         h => channelNameEntry.Changed += h,

@@ -1,8 +1,0 @@
-using Velbebex.MVVM.Base;
-
-namespace Velbebex.ViewModels.Awg.OptionsPanel.FromChannel
-{
-    public class AwgSelectChannelViewModel : ViewModelBase
-    {
-    }
-}

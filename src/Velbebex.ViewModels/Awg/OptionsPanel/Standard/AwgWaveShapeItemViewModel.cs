@@ -1,8 +1,0 @@
-using Velbebex.MVVM.Base;
-
-namespace Velbebex.ViewModels.Awg.OptionsPanel.Standard
-{
-    public class AwgWaveShapeItemViewModel : ViewModelBase
-    {
-    }
-}

@@ -1,0 +1,10 @@
+namespace Velbebex.ViewModels.MoreTools.ToolsPanel
+{
+    /// <summary>
+    /// Tile of the copy as text tool in the tools panel. Pressing it opens the tool through the action the files and settings areas
+    /// register under the tool key; the star makes it a favourite.
+    /// </summary>
+    public class CopyAsTextToolsPanelViewModel : MoreToolsViewModelBase
+    {
+    }
+}

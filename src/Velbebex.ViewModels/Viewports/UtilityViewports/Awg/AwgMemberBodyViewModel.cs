@@ -1,8 +1,0 @@
-using Velbebex.MVVM.Base;
-
-namespace Velbebex.ViewModels.Viewports.UtilityViewports.Awg
-{
-    public class AwgMemberBodyViewModel : ViewModelBase
-    {
-    }
-}
