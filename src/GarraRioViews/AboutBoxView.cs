@@ -205,11 +205,9 @@ namespace GarraRioViews
             // "Close" is only the initial text; localisation replaces it with the OK term.
             Disposables.Add(_closeLabel.Localize("CommonTerms.OK"));
 
-            // The close button is bound to CloseCommand through AttachObserver and also executes
-            // it from the Clicked handler.
+            // The close button is bound to CloseCommand through AttachObserver, which runs it once
+            // per click.
             Disposables.Add(_closeButton.AttachObserver(_vm.CloseCommand));
-            _closeButton.Clicked += HandleCloseButtonClicked;
-            Disposables.Add(Disposable.Create(UnhookCloseButton));
             if (_updateFeatureAvailable)
             {
                 _updateCheckButton.Clicked += HandleUpdateButtonClicked;

@@ -6,7 +6,6 @@ using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.VehicleDetails.Properties;
-using Velbebex.ViewModels.VehicleDetails.Properties.FireInfo;
 using Rectangle = Cairo.Rectangle;
 
 namespace GarraRioViews

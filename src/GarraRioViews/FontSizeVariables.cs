@@ -66,6 +66,12 @@ namespace GarraRioViews
     public static double MeasurementLargeMinSizeFontSize { get; private set; }
     public static double AutoCompleteListBoxFontSize { get; private set; }
 
+    /// <summary>The size of fixed-size text such as the settings titles: the medium size.</summary>
+    public static double FixedTextMaxFontSize => MediumFontSize > 0 ? MediumFontSize : Fonts.Medium - 1;
+
+    /// <summary>The size of text that sets no size of its own: the medium size.</summary>
+    public static double DefaultFontSize => MediumFontSize > 0 ? MediumFontSize : Fonts.Medium - 1;
+
     public static void DefineFontSizeVariables(VariableSubstitutionEngine engine)
     {      
       // The extra-small size is reduced by one except on openSUSE and Windows.
@@ -105,10 +111,11 @@ namespace GarraRioViews
 
       void DefineFontSize(string name, double size)
       {
-        // The 3.20 bound matches sinceVersion, so the unit always agrees with use_pixels.
+        // The first argument is the last valid version: up to 3.19 the unit is "px", as
+        // use_pixels says, and from 3.20 on "pt".
         engine.Define(name, new List<VariableMapping> {
-            new VariableMapping(sinceVersion, size + "pt"), 
-            new VariableMapping(null, size + "px")});
+            new VariableMapping(new GtkVersion(3, 19), size + "px"), 
+            new VariableMapping(null, size + "pt")});
       }
     }
 

@@ -91,15 +91,13 @@ namespace GarraRioViews
             _cd.Add(shortcutsLabel.Localize("Toolbars.Settings.Preferences.Shortcuts"));
 
             var substitutionEngine = new VariableSubstitutionEngine();
-            // Maps the "disabled" CSS variable to "insensitive" from GTK 3.18 upward and to
-            // "disabled" below that; this CSS does not use the variable.
+            // Maps the "disabled" CSS variable to "insensitive" up to GTK 3.18 and to "disabled"
+            // after that; this CSS does not use the variable.
             substitutionEngine.Define(
                 "disabled",
                 new List<VariableMapping> {
-                    new VariableMapping(
-                        minInclusiveVersion: new GtkVersion(3, 18),
-                        replacement: "insensitive"),
-                    new VariableMapping(replacement: "disabled") });
+                    new VariableMapping(new GtkVersion(3, 18), "insensitive"),
+                    new VariableMapping(null, "disabled") });
 
             var labelThemeProvider = new ThemeCssProvider(ThemeCss, substitutionEngine);
             _cd.Add(labelThemeProvider);

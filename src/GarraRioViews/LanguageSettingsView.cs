@@ -100,12 +100,12 @@ namespace GarraRioViews
         #region Draw
 
         /// <summary>
-        /// Minimum width follows WidthRequest (GTK uses -1 when unset); natural width is fixed at
+        /// Minimum width follows WidthRequest (0 while it is unset, -1 in GTK); natural width is fixed at
         /// 192.
         /// </summary>
         protected override void OnGetPreferredWidth(out int minimumWidth, out int naturalWidth)
         {
-            minimumWidth = WidthRequest;
+            minimumWidth = System.Math.Max(WidthRequest, 0);
             naturalWidth = 192;
         }
         #endregion

@@ -9,7 +9,7 @@ namespace GarraRioViews
     /// </summary>
     internal sealed class LongEnumAutoCompleteListBox : AutoCompleteListBox
     {
-        public LongEnumAutoCompleteListBox(LongEnumAutoCompleteListBoxViewModel vm) : base(vm, hideHeader: false, hideSearch: false, hideBorder: false, showParameterTypeColumn: false)
+        public LongEnumAutoCompleteListBox(LongEnumAutoCompleteListBoxViewModel vm) : base(vm, showFilter: false, showAddRemove: false, showClear: false, sortItems: false)
         {
         }
     }

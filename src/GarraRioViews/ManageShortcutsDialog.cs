@@ -71,8 +71,8 @@ internal sealed class ManageShortcutsDialog : LightBoxView
   }
   
   /// <summary>
-  /// Starts at 30 and doubles the running total at each step. Example: 2 categories and 10
-  /// shortcuts give 30+30+44 = 104, then 104+104+160 = 368. The result is capped at 800.
+  /// 30 for the frame, 22 per category and 16 per shortcut. Example: 2 categories and 10
+  /// shortcuts give 30+44+160 = 234. The result is capped at 800.
   /// </summary>
   private int CalculateHeight()
   {
@@ -80,8 +80,8 @@ internal sealed class ManageShortcutsDialog : LightBoxView
     foreach (ShortcutsCategoryViewModel category in this.viewModel.Categories)
       shortcutCount += category.Shortcuts.Count;
     int height = 30;
-    height += height + this.viewModel.Categories.Count * 22;
-    height += height + shortcutCount * 16;
+    height += this.viewModel.Categories.Count * 22;
+    height += shortcutCount * 16;
     return height > 800 ? 800 : height;
   }
   
@@ -157,9 +157,9 @@ internal sealed class ManageShortcutsDialog : LightBoxView
   }
   
   /// <summary>
-  /// OK runs the Cancel command, so closing the dialog keeps no separate accepted state.
+  /// OK runs the Ok command, which closes the dialog keeping the chosen configuration.
   /// </summary>
-  private void OkButton_Clicked(object sender, EventArgs e) => this.viewModel.Cancel.Execute(null);
+  private void OkButton_Clicked(object sender, EventArgs e) => this.viewModel.Ok.Execute(null);
   
   protected override void Dispose(bool disposing)
   {

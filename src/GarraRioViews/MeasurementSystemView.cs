@@ -69,9 +69,9 @@ namespace GarraRioViews
                 "disabled",
                 new List<VariableMapping> {
                     new VariableMapping(
-                        minInclusiveVersion: new GtkVersion(3, 18),
-                        replacement: "insensitive"),
-                    new VariableMapping(replacement: "disabled") });
+                        new GtkVersion(3, 18),
+                        "insensitive"),
+                    new VariableMapping(null, "disabled") });
 
             var labelThemeProvider = new ThemeCssProvider(ThemeCss, substitutionEngine);
             _cd.Add(labelThemeProvider);

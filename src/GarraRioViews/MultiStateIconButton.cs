@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Gtk;
 using Velbebex.Common.Types.Collections.Extensions;
 using Velbebex.Services.Themes;

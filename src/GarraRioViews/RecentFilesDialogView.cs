@@ -141,13 +141,8 @@ sealed class RecentFilesDialogView : LightBoxView
         // 'Cancel' button.
         Disposables.Add(_cancelButton.AttachObserver(_viewModel.CloseCommand));
 
-        // Cancel both feeds the close command to the attached observer and executes it directly on
-        // click.
-        _cancelButton.Clicked += OnCloseButtonClicked;
-        // Each handler is removed on dispose so the view model does not keep calling into a
-        // disposed widget.
-        Disposables.Add(Disposable.Create(() => _cancelButton.Clicked -= OnCloseButtonClicked));
-
+        // The attached observer runs the close command once per click of Cancel. Each handler is
+        // removed on dispose so the view model does not keep calling into a disposed widget.
         _browseButton.Clicked += OnBrowseButtonClicked;
         Disposables.Add(Disposable.Create(() => _browseButton.Clicked -= OnBrowseButtonClicked));
 

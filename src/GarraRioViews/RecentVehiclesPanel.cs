@@ -10,9 +10,7 @@ using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.ViewModels.VehicleDetails;
 using Velbebex.ViewModels.VehicleDetails.Properties;
-using Velbebex.ViewModels.VehicleDetails.Properties.FireInfo;
 using Rectangle = Cairo.Rectangle;
-using TextAlignment=Gtk.TextAlignment;
 using Window = Gtk.Window;
 
 

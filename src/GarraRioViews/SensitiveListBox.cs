@@ -22,13 +22,14 @@ internal sealed class SensitiveListBox : AutoCompleteListBox
 {
     private readonly CompositeDisposable _disposable = new ();
     /// <summary>
-    /// The operator box starts insensitive until something enables it.
+    /// The operator box starts insensitive until the view model's IsVisible enables it.
     /// </summary>
     public SensitiveListBox(Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter.Setup.Options.SerialDecodingFilterOperatorViewModel vm)
-        : base(vm, arrowStyle: false, clickToOpen: false)
+        : base(vm, showFilter: false, showAddRemove: false)
     {
         Sensitive = false;
         HeightRequest = 22;
+        _disposable.Add(Velbebex.MVVM.Base.ViewModelBaseExtensions.AttachMethodUp<bool>(vm, () => vm.IsVisible, VisibilityChanged));
     }
     /// <summary>
     /// Mirrors a visibility flag onto sensitivity, so a hidden state also blocks input.

@@ -86,7 +86,7 @@ internal sealed class SerialDecodingFilterAddView : ThemedImageLabelButton
     {
         // Enter only adds when the Add command allows it; otherwise the key is ignored and the
         // popover stays open.
-        if (args.Event.Key != Key.Return || !viewModel.Add.CanExecute(null))
+        if (args.Event.Key != Gdk.Key.Return || !viewModel.Add.CanExecute(null))
         {
             return;
         }
@@ -116,7 +116,7 @@ internal sealed class SerialDecodingFilterAddView : ThemedImageLabelButton
 
     private FixedButton CreateAddButton()
     {
-        FixedButton fixedButton = new FixedButton(hasLabel: true, rounded: true)
+        FixedButton fixedButton = new FixedButton(keepWidth: true, keepHeight: true)
         {
             Valign = Align.End,
             Vexpand = false,

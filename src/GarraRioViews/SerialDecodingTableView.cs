@@ -190,7 +190,7 @@ button:active,
 
 
     // Without a table backend the constructor returns early, leaving every view field unset and no
-    // observers registered.
+    // observers registered; OnSizeAllocated then only allocates the base.
     _tableBackend = _tableBackendStore.GetOrCreateTableBackend(_serialDecodingTableViewModel.MemberId) as TableBackend;
     if (_tableBackend == null) return;
 
@@ -503,6 +503,7 @@ button:active,
   /// </summary>
   protected override void OnSizeAllocated(Gdk.Rectangle allocation)
   {
+    if (_topRowGrid == null) { base.OnSizeAllocated(allocation); return; }
     _topRowGrid.WidthRequest =
       allocation.Width - _topRowGridOffsetWidth;
 

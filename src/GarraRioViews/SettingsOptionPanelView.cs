@@ -60,7 +60,7 @@ internal sealed class SettingsOptionPanelView : OptionsPanelViewBase<SettingsOpt
     {
         Gtk.Widget? widget = viewLocator.CreateView(settingsViewModel.SettingsPreferencesViewModel.GetType(), settingsViewModel.SettingsPreferencesViewModel) as Gtk.Widget;
         // Each early return leaves the panel with no content and no tab subscription; later steps
-        // assume the tray exists.
+        // assume the tray exists. The calibration view is optional.
         if (widget == null)
         {
             return;
@@ -82,12 +82,12 @@ internal sealed class SettingsOptionPanelView : OptionsPanelViewBase<SettingsOpt
         // The calibration view is created here but not added as a tab;
         // OnCalibrationVisibilityChanged decides that.
         Gtk.Widget? widget3 = viewLocator.CreateView(settingsViewModel.SettingsCalibrationTabViewModel.GetType(), settingsViewModel.SettingsCalibrationTabViewModel) as Gtk.Widget;
-        if (widget3 == null)
+        // A missing calibration view only leaves out the Calibration tab.
+        if (widget3 != null)
         {
-            return;
+            calibrationView = widget3;
+            disposables.Add(widget3);
         }
-		calibrationView = widget3;
-        disposables.Add(widget3);
         SetContent(tabTray);
         disposables.Add(Observable.FromEvent<Action<OptionsPanelTabButton>, OptionsPanelTabButton>(AddTabSelectedHandler, RemoveTabSelectedHandler).Subscribe(OnTabSelected));
         disposables.Add(tabTray);
@@ -149,7 +149,7 @@ internal sealed class SettingsOptionPanelView : OptionsPanelViewBase<SettingsOpt
 	{
 		// Checks by content reference so a repeated true value does not add a second calibration
 		// tab.
-		if (isVisible && tabTray.Tabs.All((OptionsPanelTabButton t) => t.Content != calibrationView))
+		if (isVisible && calibrationView != null && tabTray.Tabs.All((OptionsPanelTabButton t) => t.Content != calibrationView))
 		{
             tabTray.AddTab("Toolbars.Settings.Calibration.Heading", CalibrationIcon, calibrationView, true);
 		}

@@ -192,7 +192,7 @@ namespace GarraRioViews
             {
                 // Button creation stops once the view model is disposed, so no bindings are made
                 // against a dead model.
-                if (((Disposable)viewModel).IsDisposed)
+                if (((ViewModelBase)viewModel).IsDisposed)
                 {
                     break;
                 }
@@ -221,7 +221,7 @@ namespace GarraRioViews
         private void BindButtonStyle(FixedButton button, EngineeringNumber number)
         {
             // No subscription is added for a disposed view model.
-            if (((Disposable)viewModel).IsDisposed)
+            if (((ViewModelBase)viewModel).IsDisposed)
             {
                 return;
             }

@@ -1,21 +1,35 @@
-// Minimal shell of the associated-file handling, so that the start-up path compiles; the files
-// issue (12) fills it in.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Velbebex.Common.Types.Tracer;
+using Velbebex.GarraRio.Reactive.SaveLoad;
+using Velbebex.Helpers.Files;
 
 namespace PPS
 {
     /// <summary>
-    /// Associated files: files of kinds that are not loaded as data but handed to the part of the
-    /// program that owns their kind. A kind is associated by registering its extension.
+    /// Associated files: files of kinds handed to the part of the program that owns their kind. A
+    /// kind is associated by registering its extension. The program's own data and settings files
+    /// are associated from the start, so that a second launch with one hands it to the running
+    /// instance, which opens it through the file loader.
     /// </summary>
     public static class ake
     {
         private static readonly Dictionary<string, Action<string>> Handlers =
-            new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase);
+            new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase)
+            {
+                { "." + GarraRioFileType.Data.GetExtension(), OpenWithLoader },
+                { "." + GarraRioFileType.Settings.GetExtension(), OpenWithLoader },
+            };
+
+        private static void OpenWithLoader(string path)
+        {
+            if (!Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.gu(LoadFileSettings.CreateFromProgress(path, true), out _, false))
+            {
+                ReactiveTracer.WriteLine(TraceLevel.Warning, "File not opened: " + path, "Files");
+            }
+        }
 
         /// <summary>Makes files with the extension (with its dot, e.g. ".xyz") associated, opened by the handler.</summary>
         public static void Register(string extension, Action<string> open)

@@ -12,7 +12,7 @@ namespace Velbebex.ViewModels.DeepMeasure
     {
         private readonly DeepMeasureModel _model;
 
-        public CycleDecoderInputViewModel(DeepMeasureModel model)
+        public CycleDecoderInputViewModel(DeepMeasureModel model) : base(model.Input)
         {
             _model = model;
         }

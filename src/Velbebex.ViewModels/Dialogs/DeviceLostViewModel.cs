@@ -28,6 +28,7 @@ namespace Velbebex.ViewModels.Dialogs
             ImageId = info?.ImageId ?? "";
             Cancel = new RelayCommand(() =>
             {
+                RecoveryStage = DeviceRecoveryStage.Cancelled;
                 IsOpen = false;
                 _session.Devices.Close();
             });

@@ -9,6 +9,7 @@ namespace Velbebex.ViewModels.Dialogs
         ConflictEncountered,
         ReconnectSuccessful,
         OpenSucessful,
-        RecoveryFailed
+        RecoveryFailed,
+        Cancelled
     }
 }

@@ -128,7 +128,9 @@ namespace Velbebex.ViewModels.Timebase
         {
             UiThread.Run(() =>
             {
-                if (!IsDisposed) Invalidate();
+                if (IsDisposed) return;
+                RaisePropertiesChanged(nameof(CurrentSampleMode), nameof(IsTargetNoSamples), nameof(IsTargetSampleRate),
+                    nameof(TargetNoSamples), nameof(MaxNumberOfSamplesRange), nameof(SampleRate), nameof(SampleRateRange));
             });
         }
 

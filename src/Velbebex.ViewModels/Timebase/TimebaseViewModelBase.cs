@@ -43,11 +43,22 @@ namespace Velbebex.ViewModels.Timebase
 
         public bool IsAvailable => Session.Timebase.IsAvailable;
 
+        /// <summary>
+        /// Raises the properties that follow the model (not <see cref="Choices"/>, which never
+        /// changes, so the views keep their buttons).
+        /// </summary>
         protected virtual void OnModelChanged(object sender, EventArgs e)
         {
             UiThread.Run(() =>
             {
-                if (!IsDisposed) Invalidate();
+                if (IsDisposed) return;
+                foreach (var property in GetType().GetProperties())
+                {
+                    if (property.Name != nameof(Choices) && property.GetIndexParameters().Length == 0)
+                    {
+                        RaisePropertyChanged(property.Name);
+                    }
+                }
             });
         }
 

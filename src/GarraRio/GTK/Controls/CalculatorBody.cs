@@ -1041,51 +1041,51 @@ namespace GarraRio.GTK.Controls
 					break;
 
 				case Gdk.Key.KP_0:
-				case Gdk.Key._0:
+				case Gdk.Key.Key_0:
 					this.button0.Click();
 					break;
 
-				case Gdk.Key._1:
+				case Gdk.Key.Key_1:
 				case Gdk.Key.KP_1:
 					this.button1.Click();
 					break;
 
-				case Gdk.Key._2:
+				case Gdk.Key.Key_2:
 				case Gdk.Key.KP_2:
 					this.button2.Click();
 					break;
 
-				case Gdk.Key._3:
+				case Gdk.Key.Key_3:
 				case Gdk.Key.KP_3:
 					this.button3.Click();
 					break;
 
-				case Gdk.Key._4:
+				case Gdk.Key.Key_4:
 				case Gdk.Key.KP_4:
 					this.button4.Click();
 					break;
 
-				case Gdk.Key._5:
+				case Gdk.Key.Key_5:
 				case Gdk.Key.KP_5:
 					this.button5.Click();
 					break;
 
-				case Gdk.Key._6:
+				case Gdk.Key.Key_6:
 				case Gdk.Key.KP_6:
 					this.button6.Click();
 					break;
 
-				case Gdk.Key._7:
+				case Gdk.Key.Key_7:
 				case Gdk.Key.KP_7:
 					this.button7.Click();
 					break;
 
-				case Gdk.Key._8:
+				case Gdk.Key.Key_8:
 				case Gdk.Key.KP_8:
 					this.button8.Click();
 					break;
 
-				case Gdk.Key._9:
+				case Gdk.Key.Key_9:
 				case Gdk.Key.KP_9:
 					this.button9.Click();
 					break;

@@ -1,5 +1,6 @@
 using Gdk;
 using Gtk;
+using Key = Gdk.Key;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.MVVM.Base;

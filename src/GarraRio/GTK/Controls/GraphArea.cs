@@ -6,6 +6,7 @@ using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using GarraRio.GTK.Helpers;
 using Image = Gtk.Image;
+using CairoHelper = Gdk.CairoHelper;
 
 namespace GarraRio.GTK.Controls
 {

@@ -238,7 +238,7 @@ namespace GarraRio.GTK.Controls
         int xCenterLocation = (_viewmodel.Size.Width - _pixbufCache.Width) / 2;
         int yCenterLocation = (_viewmodel.Size.Height - _pixbufCache.Height) / 2;
 
-        CairoHelper.SetSourcePixbuf(cr, _pixbufCache, xCenterLocation, yCenterLocation);
+        Gdk.CairoHelper.SetSourcePixbuf(cr, _pixbufCache, xCenterLocation, yCenterLocation);
         cr.Paint();
       }
 

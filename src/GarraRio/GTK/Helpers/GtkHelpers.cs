@@ -41,7 +41,7 @@ namespace GarraRio.GTK.Helpers
         /// Wraps the widget in a Layout of fixed width. A height of -1 leaves the height request
         /// unset.
         /// </summary>
-        public static Layout AddToLayout(Widget innerWidget, int widthRequest, bool rightAlign = false, int heightRequest = -1)
+        public static Layout AddToLayout(this Widget innerWidget, int widthRequest, bool rightAlign = false, int heightRequest = -1)
         {
             var result = new Layout(null, null) { WidthRequest = widthRequest };
             if (heightRequest != -1)

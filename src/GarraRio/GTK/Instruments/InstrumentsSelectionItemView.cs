@@ -3,6 +3,7 @@ using System.Reactive.Disposables;
 using Gtk;
 using Velbebex.Helpers.Extensions;
 using Velbebex.MVVM;
+using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.Resources;
 using Velbebex.ViewModels.Instruments;

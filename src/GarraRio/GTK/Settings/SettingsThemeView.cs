@@ -73,15 +73,12 @@ namespace GarraRio.GTK.Settings
             _cd.Add(label.Localize("Toolbars.Settings.Preferences.ThemeLabel"));
 
             var substitutionEngine = new VariableSubstitutionEngine();
-            // From GTK 3.18 the state selector becomes "insensitive"; below that it stays
-            // "disabled".
+            // Up to GTK 3.18 the state selector is "insensitive"; later versions use "disabled".
             substitutionEngine.Define(
                 "disabled",
                 new List<VariableMapping> {
-                    new VariableMapping(
-                        minInclusiveVersion: new GtkVersion(3, 18),
-                        replacement: "insensitive"),
-                    new VariableMapping(replacement: "disabled") });
+                    new VariableMapping(new GtkVersion(3, 18), "insensitive"),
+                    new VariableMapping(null, "disabled") });
 
             var labelThemeProvider = new ThemeCssProvider(ThemeCss, substitutionEngine);
             _cd.Add(labelThemeProvider);

@@ -26,6 +26,9 @@ namespace Velbebex.GarraRio.Model.Channels
             _engine.BufferCaptured += OnBufferCaptured;
         }
 
+        /// <summary>Runs an action on the UI thread (range changes reach the views); inline when unset.</summary>
+        public Action<Action> MainThread { get; set; }
+
         private void OnBufferCaptured(object sender, CaptureBuffer buffer) => Observe(buffer);
 
         /// <summary>Takes one buffer: input levels are recovered by undoing the probe scale, inversion, offset and zero correction.</summary>
@@ -60,7 +63,13 @@ namespace Velbebex.GarraRio.Model.Channels
 
                 _dc[ch] = sum / data.Length;
                 _peak[ch] = peak;
-                _model.AutoRange(ch, peak);
+                if (_model.Channels[ch].Mode == ChannelMode.Auto)
+                {
+                    var channelIndex = ch;
+                    var peakVolts = peak;
+                    if (MainThread != null) MainThread(() => _model.AutoRange(channelIndex, peakVolts));
+                    else _model.AutoRange(channelIndex, peakVolts);
+                }
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Velbebex.GarraRio.Model.SerialDecoding;
 
 namespace Velbebex.GarraRio.Model.Measurements
 {
@@ -30,13 +31,20 @@ namespace Velbebex.GarraRio.Model.Measurements
     {
         public bool Enabled { get; set; }
         public string Name { get; set; } = "DeepMeasure";
-        public int SourceIndex { get; set; }
+        /// <summary>The source channel with its threshold and hysteresis, as a decoder input.</summary>
+        public DecoderInput Input { get; } = new DecoderInput("Source", true, 0) { Threshold = 0, Hysteresis = 0.05 };
 
-        /// <summary>Threshold as an absolute level; null means the automatic mid level.</summary>
-        public double? Threshold { get; set; }
+        public int SourceIndex
+        {
+            get => Input.Source;
+            set => Input.Source = value;
+        }
 
-        /// <summary>Hysteresis in the source's unit; null means 1.5 % of the amplitude.</summary>
-        public double? Hysteresis { get; set; }
+        /// <summary>Threshold level in the source's unit.</summary>
+        public double Threshold => Input.Threshold;
+
+        /// <summary>Hysteresis in the source's unit.</summary>
+        public double Hysteresis => Input.Hysteresis;
 
         /// <summary>10/90 or 20/80 transitions for rise and fall times.</summary>
         public string RiseFallThreshold { get; set; } = "10/90";
@@ -57,10 +65,8 @@ namespace Velbebex.GarraRio.Model.Measurements
             if (end < 0 || end > samples.Length) end = samples.Length;
             var input = new MeasurementInput(samples, sampleInterval) { Start = start, End = end };
             if (input.Count < 2) return Cycles;
-            var levels = MeasurementEngine.Levels(input);
-            double amplitude = levels.High - levels.Low;
-            double level = Threshold ?? (levels.High + levels.Low) / 2;
-            double hysteresis = Hysteresis ?? Math.Max(amplitude * 0.015, 1e-12);
+            double level = Threshold;
+            double hysteresis = Math.Max(Hysteresis, 1e-12);
             double fraction = RiseFallThreshold == "20/80" ? 0.2 : 0.1;
             var crossings = MeasurementEngine.Crossings(input, level, hysteresis);
             var rising = crossings.Where(c => c.Rising).ToList();

@@ -304,8 +304,14 @@ namespace Velbebex.GarraRio.Model.Measurements
 
         // ---- spectrum ----
 
-        private static double[] Bins(MeasurementInput i, out double binWidth) =>
-            Spectrum.Compute(i.Samples, Math.Max(0, i.Start), i.Count, i.Window, out binWidth, i.SampleInterval);
+        private static double[] Bins(MeasurementInput i, out double binWidth)
+        {
+            // Bins are scaled so that sums of their squares are band powers.
+            var bins = Spectrum.Compute(i.Samples, Math.Max(0, i.Start), i.Count, i.Window, out binWidth, i.SampleInterval);
+            double scale = 1 / Math.Sqrt(Spectrum.NoiseBandwidth(i.Window, i.Count));
+            for (int k = 0; k < bins.Length; k++) bins[k] *= scale;
+            return bins;
+        }
 
         private const int PeakHalfWidth = 3;
 

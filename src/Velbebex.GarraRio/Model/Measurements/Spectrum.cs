@@ -3,9 +3,10 @@ using System;
 namespace Velbebex.GarraRio.Model.Measurements
 {
     /// <summary>
-    /// Single-sided amplitude spectrum by FFT: the samples are windowed, zero-padded to a power of
-    /// two and transformed; each bin holds the RMS amplitude of its frequency, corrected for the
-    /// coherent gain of the window.
+    /// Single-sided amplitude spectrum by FFT: the largest power-of-two run of the samples is
+    /// windowed and transformed; each bin holds the RMS amplitude of its frequency, corrected for
+    /// the coherent gain of the window. Sums of squared bins are powers once divided by
+    /// <see cref="NoiseBandwidth"/>.
     /// </summary>
     public static class Spectrum
     {
@@ -41,20 +42,19 @@ namespace Velbebex.GarraRio.Model.Measurements
         }
 
         /// <summary>
-        /// RMS amplitude per bin, bins 0..N/2, with N the padded length. Bin k is at
-        /// k / (N * sampleInterval) hertz.
+        /// RMS amplitude per bin, bins 0..N/2, with N the largest power of two not above count.
+        /// Bin k is at k / (N * sampleInterval) hertz.
         /// </summary>
         public static double[] Compute(double[] samples, int start, int count, WindowFunction window, out double binWidth,
             double sampleInterval)
         {
-            int n = 1;
-            while (n < Math.Max(2, count)) n <<= 1;
+            int n = FftLength(count);
             var re = new double[n];
             var im = new double[n];
             double gain = 0;
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < n && i < count; i++)
             {
-                double w = WindowValue(window, i, count);
+                double w = WindowValue(window, i, n);
                 gain += w;
                 re[i] = samples[start + i] * w;
             }
@@ -71,6 +71,32 @@ namespace Velbebex.GarraRio.Model.Measurements
 
             binWidth = 1.0 / (n * sampleInterval);
             return result;
+        }
+
+        /// <summary>The largest power of two not above count (at least 2).</summary>
+        public static int FftLength(int count)
+        {
+            int n = 2;
+            while (n * 2 <= count) n <<= 1;
+            return n;
+        }
+
+        /// <summary>
+        /// Equivalent noise bandwidth of the window in bins, N·Σw²/(Σw)²: a sum of squared bins
+        /// divided by it is the power of that band.
+        /// </summary>
+        public static double NoiseBandwidth(WindowFunction window, int count)
+        {
+            int n = FftLength(count);
+            double sum = 0, sumSquares = 0;
+            for (int i = 0; i < n; i++)
+            {
+                double w = WindowValue(window, i, n);
+                sum += w;
+                sumSquares += w * w;
+            }
+
+            return sum == 0 ? 1 : n * sumSquares / (sum * sum);
         }
 
         /// <summary>In-place iterative radix-2 FFT; the length must be a power of two.</summary>

@@ -34,6 +34,9 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings
             }
         }
 
+        /// <summary>Creates the failure-limits part for a measurement; the failure-limits area sets it to watch the limits.</summary>
+        public static Func<ActiveMeasurement, FailureLimitsViewModel> FailureLimitsFactory { get; set; }
+
         protected MeasurementsModel Model { get; }
 
         public ActiveMeasurement Measurement { get; }
@@ -47,7 +50,7 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings
 
         public MeasurementShortcutsSectionViewModel MeasurementShortcutsSection { get; }
 
-        public FailureLimitsViewModel FailureLimitsViewModel => _failureLimits ??= new FailureLimitsViewModel(Measurement);
+        public FailureLimitsViewModel FailureLimitsViewModel => _failureLimits ??= FailureLimitsFactory?.Invoke(Measurement) ?? new FailureLimitsViewModel(Measurement);
 
         /// <summary>The settings view model for a measurement: spectrum measurements get the spectrum editors.</summary>
         public static ViewModelBase Create(MeasurementsModel model, ActiveMeasurement measurement, RulersModel rulers)

@@ -2,7 +2,7 @@ using Gtk;
 using Velbebex.MVVM.GTK;
 using Velbebex.ViewModels.Viewports.ViewsOptionsPanel;
 using GarraRio.GTK.Controls.Themed;
-using GarraRio.GTK.Helpers.Definitions.Dimensions;
+using static GarraRio.GTK.Helpers.Definitions.Dimensions;
 
 namespace GarraRio.GTK.Viewports.Views
 {

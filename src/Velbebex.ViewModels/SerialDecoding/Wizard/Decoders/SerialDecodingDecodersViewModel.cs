@@ -1,8 +1,34 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.Base;
 
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Decoders
 {
+    /// <summary>Wizard page 1: the protocols on offer (UART, I²C, parallel bus).</summary>
     public class SerialDecodingDecodersViewModel : ViewModelBase
     {
+        private readonly SerialDecodingModel _model;
+
+        public SerialDecodingDecodersViewModel(SerialDecodingModel model)
+        {
+            _model = model;
+            SerialDecoders = new ObservableCollection<SerialDecoderChoiceViewModel>(SerialDecoderConfiguration.Protocols.Select(p => new SerialDecoderChoiceViewModel(model, p)));
+            _model.EditingChanged += OnEditingChanged;
+        }
+
+        public ObservableCollection<SerialDecoderChoiceViewModel> SerialDecoders { get; }
+
+        private void OnEditingChanged(object sender, EventArgs e)
+        {
+            foreach (var d in SerialDecoders) d.Invalidate();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) _model.EditingChanged -= OnEditingChanged;
+            base.Dispose(disposing);
+        }
     }
 }

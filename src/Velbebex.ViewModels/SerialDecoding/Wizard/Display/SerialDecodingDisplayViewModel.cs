@@ -1,8 +1,28 @@
+using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.Base;
 
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Display
 {
+    /// <summary>Wizard page 3: name, packet formats, table contents and between rulers.</summary>
     public class SerialDecodingDisplayViewModel : ViewModelBase
     {
+        public SerialDecodingDisplayViewModel(SerialDecodingModel model)
+        {
+            SerialDecodingNameOptionViewModel = new SerialDecodingNameOptionViewModel(model);
+            GraphDisplayFormatViewModel = new GraphPacketDisplayFormatViewModel(model);
+            TableDisplayFormatViewModel = new TablePacketDisplayFormatViewModel(model);
+            TableContentsViewModel = new SerialDecodingTableContentsViewModel(model);
+            TimeRulers = new SerialDecodingTimeRulersViewModel(model);
+        }
+
+        public SerialDecodingNameOptionViewModel SerialDecodingNameOptionViewModel { get; }
+
+        public GraphPacketDisplayFormatViewModel GraphDisplayFormatViewModel { get; }
+
+        public TablePacketDisplayFormatViewModel TableDisplayFormatViewModel { get; }
+
+        public SerialDecodingTableContentsViewModel TableContentsViewModel { get; }
+
+        public SerialDecodingTimeRulersViewModel TimeRulers { get; }
     }
 }

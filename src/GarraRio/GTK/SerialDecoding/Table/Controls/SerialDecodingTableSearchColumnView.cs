@@ -23,6 +23,11 @@ public class SerialDecodingTableSearchColumnView : AutoCompleteListBox
 
   public event Action<string>? SelectedColumnChanged;
 
+  public SerialDecodingTableSearchColumnView(SerialDecodingTableSearchColumnViewModel vm) : base(vm)
+  {
+    _compositeDisposable.Add(Velbebex.MVVM.Base.ViewModelBaseExtensions.AttachMethodUp<AutoCompleteListBoxListItem>(vm, () => vm.SelectedItem, item => { if (item != null) AutoCompleteSelected(item); }));
+  }
+
 
   private void AutoCompleteSelected
     (AutoCompleteListBoxListItem selectedItem)

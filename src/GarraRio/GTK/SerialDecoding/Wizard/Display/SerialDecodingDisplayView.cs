@@ -87,8 +87,6 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Display
       var timeRulersView = _viewLocator.CreateView(_viewModel.TimeRulers.GetType(),
                                                    new object[] { _viewModel.TimeRulers }) as Widget;
 
-      // This re-attaches tableContentsView, which was already placed in contentsArea at row 2.
-      Attach(tableContentsView, 0, 3, 1, 1);
       Attach(timeRulersView, 0, 4, 1, 1);
 
       SetMargins(_graphView, true);

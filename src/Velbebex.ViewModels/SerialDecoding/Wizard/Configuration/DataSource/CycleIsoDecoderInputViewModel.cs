@@ -1,6 +1,12 @@
+using Velbebex.GarraRio.Model.SerialDecoding;
+
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource
 {
-    public class CycleIsoDecoderInputViewModel : ThresholdDecoderInputViewModel
+    /// <summary>A cycleiso decoder input: channel, threshold, hysteresis and inversion.</summary>
+    public class CycleIsoDecoderInputViewModel : EdgeDecoderInputViewModel
     {
+        public CycleIsoDecoderInputViewModel(DecoderInput input) : base(input)
+        {
+        }
     }
 }

@@ -1,6 +1,12 @@
+using Velbebex.GarraRio.Model.SerialDecoding;
+
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource
 {
-    public class EdgeDecoderInputViewModel : ThresholdDecoderInputViewModel
+    /// <summary>A edge decoder input: channel, threshold, hysteresis and inversion.</summary>
+    public class EdgeDecoderInputViewModel : AnalogDecoderInputViewModel
     {
+        public EdgeDecoderInputViewModel(DecoderInput input) : base(input)
+        {
+        }
     }
 }

@@ -67,7 +67,7 @@ public class SerialDecodingFilterItemView : Grid
         ((Widget)this).Hexpand = false;
         ((Widget)this).Vexpand = false;
         // The label starts with the raw name; BindViewModel replaces it with the localized text.
-        filterButton = new FixedTextButton(viewModel.Name, rounded: false, hasLabelWidth: true)
+        filterButton = new FixedTextButton(viewModel.Name, keepWidth: false, keepHeight: true)
         {
             Hexpand = true,
             Vexpand = true,
@@ -80,7 +80,7 @@ public class SerialDecodingFilterItemView : Grid
             Ellipsize = EllipsizeMode.End,
             LabelMargin = 4
         };
-        ThemedImage widget = new ThemedImage("IconsImages.Measurements_Delete_alpha_48x64", isButtonImage: true, 12, 16);
+        ThemedImage widget = new ThemedImage("IconsImages.Measurements_Delete_alpha_48x64", isInverted: true, 12, 16);
         deleteButton = new Button
         {
             WidthRequest = 25,
@@ -135,7 +135,7 @@ public class SerialDecodingFilterItemView : Grid
     private void OnPopoverKeyReleased(object _, KeyReleaseEventArgs e)
     {
         // Enter only closes the popover; the setup changes are not applied here.
-        if (e.Event.Key == Key.Return)
+        if (e.Event.Key == Gdk.Key.Return)
         {
             this.HidePopover();
         }

@@ -145,7 +145,7 @@ public class SerialDecodingLookupView : ThemedImageLabelButton
     vw.MarginRight = 5;
     vw.MarginBottom = 10;
 
-    _loadTemplateButton = new FixedTextButton(false)
+    _loadTemplateButton = new FixedTextButton(false, true)
     {
       Hexpand = true,
       Vexpand = true,
@@ -162,7 +162,7 @@ public class SerialDecodingLookupView : ThemedImageLabelButton
     _disposables.Add(_loadTemplateButton);
     _popupGrid.Attach(_loadTemplateButton, 0, 2, 1, 1);
 
-    _createTemplateButton = new FixedTextButton(false)
+    _createTemplateButton = new FixedTextButton(false, true)
     {
       Hexpand = true,
       Vexpand = true,

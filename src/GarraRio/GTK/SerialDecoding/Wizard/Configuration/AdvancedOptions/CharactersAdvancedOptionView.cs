@@ -6,6 +6,7 @@ using Velbebex.MVVM.IoC;
 using Velbebex.Helpers.IoC;
 using Velbebex.MVVM.GTK;
 using System;
+using Action = System.Action;
 using System.Reactive.Disposables;
 using GarraRio.GTK.Helpers.Themes;
 using Velbebex.Interfaces.IoC;

@@ -63,8 +63,6 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.AdvancedOptions
             };
             this.calculatorEntryBox.Add(this.calculatorEntry);
 
-            //  Add a MouseDown event handler to the box containing the control that reveals the calculator.
-            this.calculatorEntryBox.ButtonReleaseEvent += OnCalculatorButtonReleasedEvent;
 
             //  The the "Plus/Minus Group" to manage selecting values to the right of the current one.
             this.leftPlusMinusGroup = new PlusMinusGroup(this.calculatorEntryBox,

@@ -107,13 +107,13 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource {
             disposables.Add(Disposable.Create(() => selectedButton.ButtonReleaseEvent -= SelectedButton_ButtonReleaseEvent));
             disposables.Add(selectedButton);
 
-            msbShiftButton = new ThemedImageButton("IconsImages.MSO_UpArrow_Alpha_76x64", shrinkToFill: false, 20, 20, Align.Center, Align.Center) {
+            msbShiftButton = new ThemedImageButton("IconsImages.MSO_UpArrow_Alpha_76x64", isInverted: false, 20, 20, Align.Center, Align.Center) {
                 MarginRight = 4
             };
             disposables.Add(msbShiftButton);
             themeCssProvider.ThemeWidget(msbShiftButton, "bordered-image-button", false);
 
-            lsbShiftButton = new ThemedImageButton("IconsImages.MSO_DownArrow_Alpha_76x64", shrinkToFill: false, 20, 20, Align.Center, Align.Center) {
+            lsbShiftButton = new ThemedImageButton("IconsImages.MSO_DownArrow_Alpha_76x64", isInverted: false, 20, 20, Align.Center, Align.Center) {
                 MarginRight = 9
             };
             disposables.Add(lsbShiftButton);
@@ -183,7 +183,7 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource {
             thresholdEventBox.ButtonReleaseEvent += Threshold_OnButtonRelease;
             disposables.AddDisposeAction(() => thresholdEventBox.ButtonReleaseEvent -= Threshold_OnButtonRelease);
             thresholdGroup = new PlusMinusGroup(thresholdEventBox, viewModel.DecreaseThreshold, viewModel.IncreaseThreshold,
-                                                ButtonWidth, PlusMinusButtonPanelImageSize, shrinkToFill: false, rotate:true) {
+                                                ButtonWidth, PlusMinusButtonPanelImageSize, largeRadius: false, showBorder: true) {
                 HeightRequest = 22,
                 WidthRequest = 93,
                 Halign = Align.Fill,
@@ -211,7 +211,7 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource {
             hysteresisEventBox.ButtonReleaseEvent += Hysteresis_OnButtonRelease;
             disposables.AddDisposeAction(()=>hysteresisEventBox.ButtonReleaseEvent -= Hysteresis_OnButtonRelease);
             hysteresisGroup = new PlusMinusGroup(hysteresisEventBox, viewModel.DecreaseHysteresis, viewModel.IncreaseHysteresis,
-                                                 ButtonWidth, PlusMinusButtonPanelImageSize, shrinkToFill: false, rotate: true) {
+                                                 ButtonWidth, PlusMinusButtonPanelImageSize, largeRadius: false, showBorder: true) {
                 HeightRequest = 22,
                 WidthRequest = 93,
                 Halign = Align.Fill,

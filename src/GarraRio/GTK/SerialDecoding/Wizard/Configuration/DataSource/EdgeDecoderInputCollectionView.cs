@@ -212,8 +212,8 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource
             // $disabled variable in Style resolves to the name for the running version.
             engine.Define("disabled",
             [
-                new VariableMapping(gtkVersionTested: new GtkVersion(3, 18), variableName: "insensitive"),
-                new VariableMapping(gtkVersionTested: null, variableName: "disabled")
+                new VariableMapping(lastValidVersion: new GtkVersion(3, 18), value: "insensitive"),
+                new VariableMapping(lastValidVersion: null, value: "disabled")
             ]);
             var themeApplicator = new ThemeCssProvider(Style, engine);
             disposables.Add(themeApplicator);
@@ -257,8 +257,8 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource
                 viewModel.Decrease, viewModel.Increase,
                 UpDownGroupDimensions.ButtonWidth,
                 UpDownGroupDimensions.PlusMinusButtonPanelImageSize,
-                useBlackBorders: false,
-                autoHide: true)
+                largeRadius: false,
+                showBorder: true)
             {
                 HeightRequest = 22,
                 Halign = Align.Fill,

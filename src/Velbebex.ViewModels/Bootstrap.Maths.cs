@@ -1,0 +1,81 @@
+using System.Linq;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.GarraRio.Model.Maths;
+using Velbebex.GarraRio.Services;
+using Velbebex.MVVM.IoC;
+using Velbebex.Services.OptionsPanel;
+using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.Persistence;
+
+namespace Velbebex.ViewModels
+{
+    public static partial class Bootstrap
+    {
+        /// <summary>
+        /// Registers the maths channels (with the library in the settings folder), the reference
+        /// waveforms, persistence and waveform overlay models; each captured buffer computes the
+        /// active maths channels and becomes the latest data of the reference sources; the maths,
+        /// references and persistence panels open from their tools.
+        /// </summary>
+        static partial void RegisterMathsModels()
+        {
+            var ioc = VelbebexIoC.Default;
+            if (ioc.IsRegistered<MathsModel>())
+            {
+                return;
+            }
+
+            var maths = new MathsModel();
+            var references = new ReferenceWaveformsModel();
+            var persistence = new PersistenceModel();
+            var overlay = new WaveformOverlayModel();
+            ioc.RegisterInstance(maths);
+            ioc.RegisterInstance(references);
+            ioc.RegisterInstance(persistence);
+            ioc.RegisterInstance(overlay);
+
+            if (ioc.IsRegistered<ChannelSettingsModel>())
+            {
+                var channels = ioc.Resolve<ChannelSettingsModel>().Channels;
+                maths.ChannelUnit = i => i >= 0 && i < channels.Count ? channels[i].Unit : "V";
+                maths.ChannelRange = i =>
+                {
+                    var range = i >= 0 && i < channels.Count ? channels[i].CurrentRange : null;
+                    return range == null ? (-5.0, 5.0) : (range.Min, range.Max);
+                };
+                references.SourceNames.Clear();
+                foreach (var c in channels) references.SourceNames.Add(c.Letter);
+            }
+
+            if (ioc.IsRegistered<CaptureEngine>())
+            {
+                ioc.Resolve<CaptureEngine>().BufferCaptured += (s, buffer) =>
+                {
+                    var samples = buffer.Samples.Select(ch => ch?.Select(v => (double)v).ToArray()).ToList();
+                    double dt = buffer.SampleInterval;
+                    UiDispatcher.Run(() =>
+                    {
+                        for (int i = 0; i < samples.Count; i++)
+                        {
+                            if (samples[i] == null) continue;
+                            string name = ((char)('A' + i)).ToString();
+                            references.SetSource(name, samples[i], dt, maths.ChannelUnit(i));
+                        }
+
+                        maths.ProcessCapture(samples, dt);
+                        foreach (var c in maths.All.Where(c => c.Active && c.Samples.Length > 0))
+                            references.SetSource(c.Name, c.Samples, dt, c.EffectiveUnit(maths.ChannelUnit));
+                    });
+                };
+            }
+
+            var tools = MoreToolsModel.Instance;
+            var panels = OptionsPanelService.Instance;
+            tools.RegisterOpenAction("MathChannels", () => panels.Toggle(new MathLibraryOptionsPanelViewModel(maths)));
+            tools.RegisterOpenAction("ReferenceWaveforms", () => panels.Toggle(new ReferenceWaveformOptionsPanelViewModel(references)));
+            tools.RegisterOpenAction("Persistence", () => panels.Toggle(new PersistenceOptionsPanelViewModel(persistence)));
+        }
+    }
+}

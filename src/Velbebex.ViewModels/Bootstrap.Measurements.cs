@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.GarraRio.Services;
+using Velbebex.MVVM.IoC;
+using Velbebex.Services.OptionsPanel;
+using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.ViewModels.OptionsPanel;
+
+namespace Velbebex.ViewModels
+{
+    public static partial class Bootstrap
+    {
+        /// <summary>
+        /// Registers the measurements, rulers, spectrum settings and DeepMeasure models, names the
+        /// measurement sources after the channels, computes every measurement (and DeepMeasure) from
+        /// each captured buffer, and opens the measurements, rulers and DeepMeasure panels from
+        /// their tools.
+        /// </summary>
+        static partial void RegisterMeasurementsModels()
+        {
+            var ioc = VelbebexIoC.Default;
+            if (ioc.IsRegistered<MeasurementsModel>())
+            {
+                return;
+            }
+
+            var measurements = new MeasurementsModel();
+            var rulers = new RulersModel();
+            var spectrum = new SpectrumSettingsModel();
+            var deepMeasure = new DeepMeasureModel();
+            ioc.RegisterInstance(measurements);
+            ioc.RegisterInstance(rulers);
+            ioc.RegisterInstance(spectrum);
+            ioc.RegisterInstance(deepMeasure);
+
+            if (ioc.IsRegistered<ChannelSettingsModel>())
+            {
+                var channels = ioc.Resolve<ChannelSettingsModel>().Channels;
+                measurements.SourceNames.Clear();
+                foreach (var c in channels) measurements.SourceNames.Add(c.Letter);
+                rulers.SignalRulers.Clear();
+                for (int i = 0; i < channels.Count; i++) rulers.SignalRulers.Add(new RulerPair(i, channels[i].Letter, channels[i].Unit));
+            }
+
+            if (ioc.IsRegistered<CaptureEngine>())
+            {
+                ioc.Resolve<CaptureEngine>().BufferCaptured += (s, buffer) =>
+                {
+                    var samples = buffer.Samples.Select(ch => ch?.Select(v => (double)v).ToArray()).ToList();
+                    double dt = buffer.SampleInterval;
+                    UiDispatcher.Run(() =>
+                    {
+                        spectrum.SampleInterval = dt;
+                        int? start = null, end = null;
+                        if (rulers.TimeRulers.IsSecondActive && dt > 0)
+                        {
+                            double t0 = buffer.TriggerTime;
+                            start = (int)Math.Round((rulers.TimeRulers.First - t0) / dt) + buffer.TriggerIndex;
+                            end = (int)Math.Round((rulers.TimeRulers.Second - t0) / dt) + buffer.TriggerIndex;
+                        }
+
+                        measurements.ProcessCapture(samples, dt, start, end);
+                        if (deepMeasure.Enabled && deepMeasure.SourceIndex < samples.Count && samples[deepMeasure.SourceIndex] != null)
+                        {
+                            var source = samples[deepMeasure.SourceIndex];
+                            if (deepMeasure.BetweenTimeRulers && start.HasValue)
+                                deepMeasure.Process(source, dt, Math.Max(0, Math.Min(start.Value, end.Value)), Math.Min(source.Length, Math.Max(start.Value, end.Value)));
+                            else
+                                deepMeasure.Process(source, dt);
+                        }
+                    });
+                };
+            }
+
+            var tools = MoreToolsModel.Instance;
+            var panels = OptionsPanelService.Instance;
+            tools.RegisterOpenAction("Measurements", () => panels.Toggle(new MeasurementsOptionsPanelViewModel(measurements)));
+            tools.RegisterOpenAction("Rulers", () => panels.Toggle(new RulersOptionsPanelViewModel(rulers)));
+            tools.RegisterOpenAction("DeepMeasure", () =>
+            {
+                deepMeasure.Enabled = true;
+                deepMeasure.RaiseChanged();
+                panels.Toggle(new DeepMeasureOptionsPanelViewModel(deepMeasure, measurements));
+            });
+        }
+    }
+}
