@@ -12,6 +12,7 @@ using Velbebex.MVVM.GTK;
 
 using Velbebex.Helpers.Messaging;
 using Velbebex.Common.Types.Messaging;
+using MessageType = Velbebex.Common.Types.Messaging.MessageType;
 using Velbebex.ViewModels.Dialogs;
 
 using GarraRio.GTK.Controls;

@@ -236,15 +236,20 @@ namespace GarraRioViews
         FileFilter filter = new FileFilter { Name = filters[i] };
         // Reads the pattern half of the pair and skips it in the loop. An odd number of parts
         // throws IndexOutOfRangeException. For "Text|*.txt;*.log" the filter is named "Text" and
-        // the extensions become ".txt" and ".log".
+        // its extension is ".txt", the first pattern's: one extension per filter, so FilterIndex
+        // indexes the list.
         string[] splitFilter = filters[++i].Split(';');
+        string extension = null;
         foreach (string shortFilter in splitFilter)
         {
           string filterString = shortFilter.Replace(" ", string.Empty);
           filter.AddPattern(filterString);
-          // Removing '*' turns "*.txt" into ".txt" and "*.*" into ".".
-          extensions.Add(filterString.Replace("*", string.Empty));
+          // Removing '*' turns "*.txt" into ".txt"; a pattern with a wildcard extension, such as
+          // "*.*", gives no extension.
+          string patternExtension = filterString.Replace("*", string.Empty);
+          extension ??= patternExtension == "." ? string.Empty : patternExtension;
         }
+        extensions.Add(extension ?? string.Empty);
         m_linuxSaveDialog.AddFilter(filter);
       }
     }

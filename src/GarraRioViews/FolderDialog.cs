@@ -66,19 +66,21 @@ namespace GarraRioViews
       }
       m_linuxSaveDialog.Show();
       ResponseType responseType = (ResponseType)m_linuxSaveDialog.Run();
-      // Reads the chooser's current folder, not a selected file name, and runs whether or not the
-      // user accepted.
-      FolderName = m_linuxSaveDialog.CurrentFolder;
-      m_viewModel.FolderName = FolderName;
-
-      var completionSource = new System.Threading.Tasks.TaskCompletionSource<bool>();
-      // The view model is executed even on cancel. The wait is capped at one second, after which
-      // the task is completed with false.
-      m_viewModel.Execute.Execute(completionSource);
-      completionSource.Task.Wait(TimeSpan.FromSeconds(1));
-      if (!completionSource.Task.IsCompleted)
+      // Only an accepted choice reaches the view model: the chosen folder (the chooser's file
+      // name), falling back to its current folder when nothing is selected.
+      if (responseType == ResponseType.Accept || responseType == ResponseType.Ok)
       {
-        completionSource.TrySetResult(false);
+        FolderName = string.IsNullOrEmpty(m_linuxSaveDialog.Filename) ? m_linuxSaveDialog.CurrentFolder : m_linuxSaveDialog.Filename;
+        m_viewModel.FolderName = FolderName;
+
+        var completionSource = new System.Threading.Tasks.TaskCompletionSource<bool>();
+        // The wait is capped at one second, after which the task is completed with false.
+        m_viewModel.Execute.Execute(completionSource);
+        completionSource.Task.Wait(TimeSpan.FromSeconds(1));
+        if (!completionSource.Task.IsCompleted)
+        {
+          completionSource.TrySetResult(false);
+        }
       }
       m_linuxSaveDialog.Dispose();
 

@@ -20,11 +20,11 @@ namespace GarraRioViews
       // directory and file name.
       FileDialogs.SetCommonOptions(this);
       FileDialogs.SetSaveOptions(this, SaveFilters.Generic);
-      string directoryName = Path.GetDirectoryName(viewModel.FilePath);
-      string fileName = Path.GetFileName(viewModel.FilePath);
+      string directoryName = string.IsNullOrEmpty(viewModel.FilePath) ? null : Path.GetDirectoryName(viewModel.FilePath);
+      string fileName = string.IsNullOrEmpty(viewModel.FilePath) ? null : Path.GetFileName(viewModel.FilePath);
 
-      // GetDirectoryName gives null for a root or null path, so the default initial directory is
-      // kept.
+      // An empty path, or a root for which GetDirectoryName gives null, keeps the default initial
+      // directory.
       if (directoryName != null)
       {
         InitialDirectory = directoryName;

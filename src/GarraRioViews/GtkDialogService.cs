@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Velbebex.Common.Types.File;
+using Velbebex.Common.Types.Platform;
 using Velbebex.Interfaces.UI;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.Dialogs;

@@ -57,6 +57,7 @@ internal sealed class GtkSaveFileDialogService : NativeFileDialogServiceBase
                 IsFloating = false,
                 Name = CreateFilterString(type, "{0} (*.{1})")
             };
+            filter.AddPattern("*." + type.GetExtension());
 
             fileDialog.AddFilter(filter);
 

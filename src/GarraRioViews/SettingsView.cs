@@ -9,7 +9,6 @@ using Gtk;
 using Pango;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Controls.MultiState;
-using GarraRio.GTK.Controls.PropertySheet;
 using GarraRio.GTK.Helpers;
 using GarraRio.GTK.Helpers.Extensions;
 using GarraRio.GTK.Helpers.Theme;

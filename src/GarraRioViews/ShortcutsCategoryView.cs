@@ -1,4 +1,3 @@
-using Velbebex.NonShared.Common.Services.NumberFormatter;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using Velbebex.ViewModels.Settings;

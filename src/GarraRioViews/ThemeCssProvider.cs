@@ -59,7 +59,7 @@ namespace GarraRioViews
 
             if (w is Gtk.Container container)
             {
-                foreach (var child in container.AllChildren)
+                foreach (Gtk.Widget child in container.AllChildren)
                     this.ApplyThemeToWidgetTree(child, scrollbarStyleIds);
             }
         }

@@ -451,7 +451,7 @@ namespace GarraRioViews
                 vm => vm.CurrentTargetSampleRateMode,
                 vm => vm.TargetSampleRateModeList,
                 "Timebase.SampleRate.{0}",
-                onCurrentValuePropertyChanged: null,
+                getButtonTextFunction: null,
                 MultiStateListOrientation.Horizontal,
                 localize: null)
             {
@@ -488,7 +488,7 @@ namespace GarraRioViews
                 vm => vm.CurrentTargetNoSampleMode,
                 vm => vm.TargetNoSampleModeList,
                 "Timebase.NoSample.{0}",
-                onCurrentValuePropertyChanged: null,
+                getButtonTextFunction: null,
                 MultiStateListOrientation.Horizontal,
                 localize: null)
             {
@@ -544,7 +544,7 @@ namespace GarraRioViews
                 viewModel => viewModel.CurrentSampleMode,
                 viewModel => viewModel.SampleModeList,
                 "CommonTerms.{0}",
-                onCurrentValuePropertyChanged: null,
+                getButtonTextFunction: null,
                 MultiStateListOrientation.Horizontal,
                 localize: null,
                 wrap: true,

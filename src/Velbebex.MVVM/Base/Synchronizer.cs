@@ -13,6 +13,7 @@ namespace Velbebex.MVVM.Base
     /// </summary>
     public class Synchronizer : ISynchronizer
     {
+        private static readonly Task Done = Task.FromResult<object>(null);
         private static ISynchronizer _fallback;
 
         private readonly int _mainThreadId;
@@ -53,15 +54,27 @@ namespace Velbebex.MVVM.Base
 
         public bool IsMainThread => Thread.CurrentThread.ManagedThreadId == _mainThreadId;
 
-        public void InvokeOnMainThread(Action action)
+        public Task InvokeOnMainThread(Action action)
         {
-            if (action == null) return;
+            if (action == null) return Done;
             if (IsMainThread)
             {
                 action();
-                return;
+                return Done;
             }
-            MainScheduler.Schedule(() => Guard(action));
+            var completion = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
+            MainScheduler.Schedule(() =>
+            {
+                try
+                {
+                    Guard(action);
+                }
+                finally
+                {
+                    completion.TrySetResult(null);
+                }
+            });
+            return completion.Task;
         }
 
         public Task InvokeOnMainThreadAsync(Action action)
@@ -117,6 +130,8 @@ namespace Velbebex.MVVM.Base
             if (action == null) return;
             BackgroundScheduler.Schedule(() => Guard(action));
         }
+
+        public void InvokeInBackground(Action action, string name) => InvokeInBackground(action);
 
         private void Guard(Action action)
         {

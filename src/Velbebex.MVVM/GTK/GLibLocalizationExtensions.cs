@@ -65,6 +65,31 @@ namespace Velbebex.MVVM.GTK
             return Bind(widget, () => Localizer.GetString(key), TargetSetter(target));
         }
 
+        /// <summary>
+        /// Writes into the target property the text of <paramref name="key"/> with its {0}, {1}...
+        /// placeholders filled by the values of <paramref name="arguments"/>, which are followed on
+        /// <paramref name="viewModel"/>.
+        /// </summary>
+        public static IDisposable Localize(this Widget widget, Expression<Func<object>> target, string key,
+            ViewModelBase viewModel, params Expression<Func<object>>[] arguments)
+        {
+            var getters = (arguments ?? Array.Empty<Expression<Func<object>>>()).Select(PropertyWatch.Getter).ToArray();
+            return Bind(widget, () => Localizer.GetString(key, getters.Select(g => g()).ToArray()),
+                TargetSetter(target), viewModel, arguments);
+        }
+
+        /// <summary>
+        /// Writes into the target property the resource object of <paramref name="key"/> (see
+        /// <see cref="Localizer.GetObject"/>: the bytes of an image, or a text) passed through
+        /// <paramref name="converter"/>, e.g. image bytes made into a <c>Gdk.PixbufAnimation</c>.
+        /// </summary>
+        public static IDisposable Localize<T>(this Widget widget, Expression<Func<T>> target, Func<object, T> converter,
+            string key)
+        {
+            if (converter == null) throw new ArgumentNullException(nameof(converter));
+            return Bind(widget, () => converter(Localizer.GetObject(key)), value => target.SetValue(value));
+        }
+
         /// <summary>Writes the text of <paramref name="key"/>, passed through <paramref name="converter"/>, into the target property.</summary>
         public static IDisposable Localize(this Widget widget, Expression<Func<object>> target, string key,
             Func<string, string> converter)
@@ -98,7 +123,7 @@ namespace Velbebex.MVVM.GTK
         /// The core of every form: computes the text now and after each language change or change of
         /// the watched properties, and hands it to <paramref name="apply"/> on the main thread.
         /// </summary>
-        public static IDisposable Bind(Widget widget, Func<string> text, Action<string> apply,
+        public static IDisposable Bind<T>(Widget widget, Func<T> text, Action<T> apply,
             ViewModelBase viewModel = null, LambdaExpression[] watched = null)
         {
             var disposables = new CompositeDisposable();

@@ -26,5 +26,26 @@ namespace Velbebex.MVVM.GTK
         {
             return WidgetBindingSpecExtensions.AttachMethodUp(widget, viewModel, property, method);
         }
+
+        /// <summary>
+        /// As the other form, with the property typed, so that a method group can be passed:
+        /// <c>AttachMethodUp(vm, () => vm.IsOn, OnIsOnChanged)</c>.
+        /// </summary>
+        public static IDisposable AttachMethodUp<TWidget, T>(this TWidget widget, ViewModelBase viewModel,
+            Expression<Func<T>> property, Action<T> method) where TWidget : Widget
+        {
+            return WidgetBindingSpecExtensions.AttachMethodUp(widget, viewModel, property, method);
+        }
+
+        /// <summary>
+        /// Calls <paramref name="fn"/> with the value of <c>() => vm.Property</c> each time it changes later:
+        /// see <see cref="ViewModelBaseExtensions"/>. (Here with a generic receiver for views that import
+        /// only this namespace; where both are in scope, this form is chosen.)
+        /// </summary>
+        public static IDisposable AttachMethodUp<TViewModel, T>(this TViewModel viewModel, Expression<Func<T>> expr,
+            Action<T> fn) where TViewModel : ViewModelBase
+        {
+            return ViewModelBaseExtensions.Attach(viewModel, expr, fn);
+        }
     }
 }

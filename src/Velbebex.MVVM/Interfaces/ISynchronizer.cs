@@ -19,8 +19,11 @@ namespace Velbebex.MVVM.Interfaces
         /// <summary>Whether the calling thread is the main thread.</summary>
         bool IsMainThread { get; }
 
-        /// <summary>Runs the action on the main thread: inline when called there, else queued without waiting.</summary>
-        void InvokeOnMainThread(Action action);
+        /// <summary>
+        /// Runs the action on the main thread: inline when called there, else queued without waiting.
+        /// The task completes when the action has run (callers may ignore it).
+        /// </summary>
+        Task InvokeOnMainThread(Action action);
 
         /// <summary>Runs the action on the main thread; the task completes when it has run.</summary>
         Task InvokeOnMainThreadAsync(Action action);
@@ -42,5 +45,8 @@ namespace Velbebex.MVVM.Interfaces
 
         /// <summary>Runs the action on a background thread.</summary>
         void InvokeInBackground(Action action);
+
+        /// <summary>Runs the action on a background thread; <paramref name="name"/> names the work for tracing (may be null).</summary>
+        void InvokeInBackground(Action action, string name);
     }
 }

@@ -29,6 +29,9 @@ namespace Velbebex.MVVM.ViewLocation
         /// </summary>
         object CreateView(Type viewModelType, params object[] args);
 
+        /// <summary>Builds the view of <paramref name="viewModel"/>, looked up by <paramref name="viewModelType"/>.</summary>
+        object CreateView(Type viewModelType, object viewModel);
+
         /// <summary>Builds the view of the view model (found by its run-time type).</summary>
         object CreateView(object viewModel);
 

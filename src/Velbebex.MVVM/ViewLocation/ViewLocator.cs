@@ -62,6 +62,11 @@ namespace Velbebex.MVVM.ViewLocation
             return Construct(viewType, args);
         }
 
+        public object CreateView(Type viewModelType, object viewModel)
+        {
+            return CreateView(viewModelType, new[] { viewModel });
+        }
+
         public object CreateView(object viewModel)
         {
             if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));

@@ -37,7 +37,7 @@ namespace Velbebex.ViewModels.Dialogs
         }
 
         /// <summary>Marks the dialog finished.</summary>
-        public void Finish()
+        public virtual void Finish()
         {
             HasFinished = true;
         }

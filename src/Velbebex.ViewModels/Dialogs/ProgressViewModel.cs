@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
 
 namespace Velbebex.ViewModels.Dialogs
@@ -9,28 +8,20 @@ namespace Velbebex.ViewModels.Dialogs
     /// Progress of a piece of work: title and message keys, the fraction done (0 to 1), Finish
     /// when the work is done, and a cancel command that asks the work to stop.
     /// </summary>
-    public class ProgressViewModel : ViewModelBase
+    public class ProgressViewModel : MessageViewModelBase
     {
         private double _current;
-        private bool _hasFinished;
         private bool _isCancelled;
 
         public ProgressViewModel(string title, string message)
+            : base(title, message)
         {
-            Title = title;
-            Message = message;
             CancelCommand = new RelayCommand(() =>
             {
                 IsCancelled = true;
                 HasFinished = true;
             });
         }
-
-        /// <summary>Resource key of the title.</summary>
-        public string Title { get; }
-
-        /// <summary>Resource key of the message.</summary>
-        public string Message { get; }
 
         /// <summary>Fraction done, kept between 0 and 1.</summary>
         public double Current
@@ -45,19 +36,13 @@ namespace Velbebex.ViewModels.Dialogs
             private set => SetProperty(ref _isCancelled, value);
         }
 
-        public bool HasFinished
-        {
-            get => _hasFinished;
-            private set => SetProperty(ref _hasFinished, value);
-        }
-
         public ICommand CancelCommand { get; }
 
         /// <summary>The work is done; the dialog closes.</summary>
-        public void Finish()
+        public override void Finish()
         {
             Current = 1.0;
-            HasFinished = true;
+            base.Finish();
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
     public class ThumbnailFilterViewModel : AutoCompleteListBoxViewModelBase
     {
         public const string All = "All";
-        public const string MaskFailures = "MaskFailures";
+        public const string MaskFailures = CaptureBuffer.MaskFailureTag;
 
         private readonly CaptureSession _session;
 

@@ -77,6 +77,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
             if (IsDisposed) return;
             RaisePropertyChanged(nameof(ThumbnailSizeName));
             foreach (var t in Buffers) t.RefreshVisibility();
+            Sync();
         });
 
         /// <summary>Brings the thumbnails in line with the store: drops the gone, adds the new, marks the selected.</summary>
@@ -99,6 +100,13 @@ namespace Velbebex.ViewModels.WaveformNavigator
             foreach (var b in buffers.Where(b => !present.Contains(b)))
             {
                 Buffers.Add(new WaveformNavigatorThumbnailViewModel(_session, b));
+            }
+
+            // The "MaskFailures" filter shows only the buffers a mask test failed on.
+            string filter = _session.Navigator.Filter;
+            foreach (var t in Buffers)
+            {
+                t.IsVisible = filter != CaptureBuffer.MaskFailureTag || t.Buffer.Tags.Contains(CaptureBuffer.MaskFailureTag);
             }
 
             int selected = _session.Buffers.SelectedIndex;

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Gtk;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.IoC;

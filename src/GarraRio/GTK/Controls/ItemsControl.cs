@@ -71,7 +71,7 @@ namespace GarraRio.GTK.Controls
 
     private void RemoveView(TViewModel vm)
     {
-      if(!_currentViews.Remove(vm, out var vw)) return;
+      if(!_currentViews.TryGetValue(vm, out var vw) || !_currentViews.Remove(vm)) return;
       
       Remove(vw);
       // The view is taken out of the composite before it is disposed, so it is not disposed a

@@ -82,7 +82,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 			UpdateIcon();
 		}));
 
-		var iconBox=new FixedBox { WidthRequest=60, MarginRight=5 };
+		var iconBox=new FixedBox(true, true) { WidthRequest=60, MarginRight=5 };
 		iconBox.Add(_currentVbox);
 
 		_buttonsVbox=new VBox { Halign=Align.Start,Hexpand=true };
@@ -124,7 +124,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 	void BuildPopup()
 	{
 
-		_button=new FixedButton(string.Empty)
+		_button=new FixedButton(string.Empty, true, true)
 		{
 			Hexpand=true,
 			Halign=Align.Start,
@@ -142,7 +142,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 
 		_disposable.Add(_button.Localize(ChangeTypeRef));
 
-		var customButton=new FixedButton(string.Empty)
+		var customButton=new FixedButton(string.Empty, true, true)
 		{
 			Hexpand=true,
 			Halign=Align.Start,

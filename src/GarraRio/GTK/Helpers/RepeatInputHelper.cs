@@ -34,9 +34,9 @@ namespace GarraRio.GTK.Helpers
             // starting state, because no event has fired yet.
             var commandCanExecuteChangedSubscription = Observable.FromEventPattern
                 (v => command.CanExecuteChanged += v, v => command.CanExecuteChanged -= v)
-                .Subscribe( v => SensitivityExtensions.SetSensitivity(button, command.CanExecute(null)));
+                .Subscribe( v => SensitivityExtensions.SetEnabled(button, command.CanExecute(null)));
 
-            SensitivityExtensions.SetSensitivity(button, command.CanExecute(null));
+            SensitivityExtensions.SetEnabled(button, command.CanExecute(null));
 
             // One handle stops the repeat service and detaches all three event subscriptions.
             return Disposable.Create(() =>

@@ -91,12 +91,13 @@ namespace GarraRio.GTK.SaveFileProcess
             // Widgets must exist before this wires bindings and handlers to them, so construction
             // has to come first.
             InitializeFilePathSection();
-            // Invalidate runs after the bindings are attached, so the first round of property
-            // notifications reaches the new widgets and sets their initial text, borders and
-            // sensitivity.
-            _viewModel.Invalidate();
-
+            // ShowAll runs first, so that the rows the first round of notifications hides stay
+            // hidden.
             ShowAll();
+            // Invalidate runs after the bindings are attached, so the first round of property
+            // notifications reaches the new widgets and sets their initial text, borders,
+            // sensitivity and visibility.
+            _viewModel.Invalidate();
         }
 
         /// <summary>
@@ -367,8 +368,8 @@ namespace GarraRio.GTK.SaveFileProcess
             Disposables.Add(_cancelButton);
 
             // With save-and-upload the grid has three columns: validation messages, the
-            // required-for-upload note, then the three buttons side by side. Without it only save
-            // and cancel are placed, and the validation box and note are never attached.
+            // required-for-upload note, then the three buttons side by side. Without it the
+            // validation messages sit above save and cancel, and the note is not attached.
             if (_saveAndUploadEnabled)
             {
                 _buttonGrid.Attach(_validation, 0, 0, 3, 1);
@@ -379,6 +380,7 @@ namespace GarraRio.GTK.SaveFileProcess
             }
             else
             {
+                _buttonGrid.Attach(_validation, 0, 10, 2, 1);
                 _buttonGrid.Attach(_saveButton, 0, 11, 1, 1);
                 _buttonGrid.Attach(_cancelButton, 1, 11, 1, 1);
             }

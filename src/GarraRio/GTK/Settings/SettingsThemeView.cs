@@ -10,7 +10,6 @@ using GarraRio.GTK.Helpers.Theme;
 using GarraRioViews;
 using Label = Gtk.Label;
 using Pango;
-using ListConversions = GarraRio.GTK.Controls.MultiState.ListConversions;
 
 namespace GarraRio.GTK.Settings
 {

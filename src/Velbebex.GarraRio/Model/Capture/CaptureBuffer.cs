@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Velbebex.GarraRio.Model.Capture
 {
@@ -33,6 +34,14 @@ namespace Velbebex.GarraRio.Model.Capture
         public double TriggerTime { get; }
 
         public DateTime CaptureTime { get; }
+
+        /// <summary>
+        /// Marks other areas put on the buffer, e.g. <see cref="MaskFailureTag"/> when a mask test
+        /// failed on it; the waveform navigator can show only the buffers with a mark.
+        /// </summary>
+        public ISet<string> Tags { get; } = new HashSet<string>();
+
+        public const string MaskFailureTag = "MaskFailures";
 
         /// <summary>1-based number assigned by the store.</summary>
         public int Number { get; internal set; }

@@ -25,6 +25,9 @@ namespace Velbebex.GarraRio.Model.Capture
 
         public double SpectrumBottomDb { get; set; } = -140;
 
+        /// <summary>The width of the traces in pixels; the settings' trace line thickness sets it.</summary>
+        public double TraceLineWidth { get; set; } = 1.5;
+
         public RgbaImage Render(CaptureBuffer buffer, int width, int height, ZoomState zoom, InstrumentKind instrument, double timePerDivision, bool[] channelVisible = null)
         {
             width = Math.Max(1, width);
@@ -77,11 +80,11 @@ namespace Velbebex.GarraRio.Model.Capture
             cr.Stroke();
         }
 
-        private static void DrawTraces(Cairo.Context cr, CaptureBuffer buffer, int width, int height, ZoomState zoom, bool[] channelVisible)
+        private void DrawTraces(Cairo.Context cr, CaptureBuffer buffer, int width, int height, ZoomState zoom, bool[] channelVisible)
         {
             double x0 = zoom?.OffsetX ?? 0, vw = zoom?.VisibleWidth ?? 1;
             double y0 = zoom?.OffsetY ?? 0, vh = zoom?.VisibleHeight ?? 1;
-            cr.LineWidth = 1.5;
+            cr.LineWidth = TraceLineWidth;
             for (int ch = 0; ch < buffer.Samples.Length; ch++)
             {
                 var data = buffer.Samples[ch];

@@ -46,6 +46,22 @@ namespace Velbebex.MVVM.GTK.Binding
         public static IDisposable AttachMethodUp<T>(this Widget widget, ViewModelBase viewModel,
             Expression<Func<object>> property, Action<T> method)
         {
+            return MethodUp(widget, viewModel, property, method);
+        }
+
+        /// <summary>
+        /// As the other form, with the property typed, so that a method group can be passed:
+        /// <c>AttachMethodUp(vm, () => vm.IsOn, OnIsOnChanged)</c>.
+        /// </summary>
+        public static IDisposable AttachMethodUp<T>(this Widget widget, ViewModelBase viewModel,
+            Expression<Func<T>> property, Action<T> method)
+        {
+            return MethodUp(widget, viewModel, property, method);
+        }
+
+        private static IDisposable MethodUp<T>(Widget widget, ViewModelBase viewModel, LambdaExpression property,
+            Action<T> method)
+        {
             if (method == null) throw new ArgumentNullException(nameof(method));
             var getter = PropertyWatch.Getter(property);
             var disposables = new CompositeDisposable();

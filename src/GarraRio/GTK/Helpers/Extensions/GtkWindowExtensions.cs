@@ -4,6 +4,7 @@ using Gtk;
 using Gdk;
 using Point = Velbebex.Common.Types.Drawing.Point;
 using Window = Gtk.Window;
+using Device = Gdk.Device;
 
 namespace GarraRio.GTK.Helpers.Extensions;
 

@@ -62,7 +62,7 @@ namespace GarraRio.GTK.Helpers.Theme
 
         public static GtkVersion GetCurrentGtkVersion()
         {
-            return new GtkVersion(Global.MajorVersion, Global.MinorVersion, Global.MicroVersion);
+            return new GtkVersion(Gtk.Global.MajorVersion, Gtk.Global.MinorVersion, Gtk.Global.MicroVersion);
         }
 
         public int CompareTo(GtkVersion other)

@@ -201,7 +201,7 @@ scrollbar .slider:hover {
 
             if (w is Gtk.Container container)
             {
-                foreach (var child in container.AllChildren)
+                foreach (Gtk.Widget child in container.AllChildren)
                     ThemeWidgetTree(child);
             }
         }

@@ -8,6 +8,7 @@ using System.Reactive.Disposables;
 using System.Reactive;
 using System.Text.RegularExpressions;
 using Velbebex.Common.Types;
+using Tracer = Velbebex.Common.Types.Tracer;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Themes;

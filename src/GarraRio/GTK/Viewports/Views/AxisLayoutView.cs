@@ -55,7 +55,7 @@ namespace GarraRio.GTK.Viewports.Views
 
             disposable.Add(lblHeader);
 
-            cmdAutoArrange = new FixedButton(icon: true, font: true)
+            cmdAutoArrange = new FixedButton(true, true)
             {
                 HeightRequest = 22,
                 Valign = Align.Center,
@@ -66,7 +66,7 @@ namespace GarraRio.GTK.Viewports.Views
 
             disposable.Add(cmdAutoArrange);
 
-            cmdReset = new FixedButton(icon: true, font: true)
+            cmdReset = new FixedButton(true, true)
             {
                 HeightRequest = 22,
                 Valign = Align.Center,

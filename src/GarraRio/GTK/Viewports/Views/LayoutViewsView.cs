@@ -54,7 +54,7 @@ namespace GarraRio.GTK.Viewports.Views
 
             disposable.Add(lblHeader);
 
-            cmdSelectLayout = new FixedButton(icon: true, font: true)
+            cmdSelectLayout = new FixedButton(true, true)
             {
                 HeightRequest = 22,
                 Valign = Align.Center,
