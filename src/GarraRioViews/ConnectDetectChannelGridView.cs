@@ -8,7 +8,6 @@ using Gtk;
 using GarraRio.GTK.ConnectDetect;
 using Velbebex.Common.Types.ConnectDetectViewports;
 using Velbebex.Common.Types.Drawing;
-using Velbebex.Common.Types.EventArgs;
 
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.IoC;

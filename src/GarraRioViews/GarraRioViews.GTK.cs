@@ -812,6 +812,8 @@ namespace GarraRioViews
                 GTK.Dialogs.DeviceSelectionView>();
             viewLocator.Register<ViewModels.Dialogs.File.FolderBrowserDialogViewModel,
                 FolderDialog>();
+            viewLocator.Register<ViewModels.Dialogs.File.FolderDialogViewModelBase,
+                GTK.Dialogs.FileDialogs.DirectoryDialogView>();
             viewLocator.Register<ViewModels.Dialogs.UsageStatisticsNotificationViewModel,
                 GTK.Dialogs.UsageStatisticsNotificationView>();
             viewLocator.Register<ViewModels.Dialogs.DeviceItemViewModel,

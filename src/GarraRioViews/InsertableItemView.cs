@@ -63,7 +63,7 @@ internal sealed class InsertableItemView: VBox
   /// </summary>
   private void StructureDocument() {
     // The height of 22 matches the empty cells, keeping every row of the grid a uniform height.
-    this.button = new(expand: true, fitToContent: true) { HeightRequest = 22, WidthRequest = this.width };
+    this.button = new(keepWidth: true, keepHeight: true) { HeightRequest = 22, WidthRequest = this.width };
     this.disposables.Add(this.button);
 
     this.PackStart(this.button, expand: false, fill: false, padding: 0u);

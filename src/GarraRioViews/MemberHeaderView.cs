@@ -5,6 +5,7 @@ using Cairo;
 using Gdk;
 using Gtk;
 using Velbebex.Common.Types;
+using Velbebex.Common.Types.Mouse;
 using Velbebex.Common.Types.Events;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
@@ -72,7 +73,7 @@ namespace GarraRioViews
 		private const decimal DragIconHeightRatio = 0.33m;
 		private static readonly TimeSpan DragMonitorInterval = TimeSpan.FromMilliseconds(50);
 		private static readonly String[] StateClasses = new String[] { "selected", "hinted", "normal" };
-		private static readonly TargetEntry[] TearTargets = new TargetEntry[] { new TargetEntry("VELBEBEX-TEAR", TargetFlags.SameApp, 0) };
+		private static readonly TargetEntry[] TearTargets = new TargetEntry[] { new TargetEntry("VELBEBEX-TEAR", TargetFlags.App, 0) };
 
 		private readonly MemberHeaderViewModel _viewModel;
 		private readonly CompositeDisposable _disposables = new CompositeDisposable();

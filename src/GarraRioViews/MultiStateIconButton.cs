@@ -4,7 +4,6 @@ using Gtk;
 using Velbebex.Common.Types.Collections.Extensions;
 using Velbebex.Services.Themes;
 using GarraRio.GTK.Controls.Themed;
-using GarraRio.GTK.Helpers.Constants;
 using GarraRio.GTK.Helpers.Theme;
 using Velbebex.ViewModels.Base;
 using GarraRio.GTK.Controls;

@@ -50,7 +50,7 @@ namespace GarraRioViews
         /// <param name="font">The font to use for the title. (overrides the default)</param>
         public OptionsPanelTabButton(string text, string resourceAssemblyId, Widget payload, PositionType titleIconRelation, bool baseColorize, int iconWidth = -1, int iconHeight = -1, int width = -1,
             string font = null)
-          : base(shadow: false, horizontalAlignment: ContentAlignment.Center, verticalAlignment: ContentAlignment.Center)
+          : base(isInverted: false, gridHorizontalAlign: ContentAlignment.Center, gridVerticalAlign: ContentAlignment.Center)
         {
             _baseColorize = baseColorize;
             _iconWidth = iconWidth;
@@ -203,9 +203,9 @@ namespace GarraRioViews
             if (resourceAssemblyId != null)
             {
                 // Create our fixed box overlay
-                _titleBox = new FixedBox(true);
+                _titleBox = new FixedBox(true, false);
                 _titleBox.Add(_title);
-                _icon = new OptionsPanelTabImage(resourceAssemblyId: resourceAssemblyId, baseColorize: _baseColorize, imageWidth: _iconWidth, imageHeight: _iconHeight);
+                _icon = new OptionsPanelTabImage(maskResourceId: resourceAssemblyId, width: _iconWidth, height: _iconHeight);
                 Disposable.Add(_icon);
                 // This fixed 18 matches the icon height that the tray passes in.
                 _icon.HeightRequest = 18;

@@ -57,7 +57,7 @@ namespace GarraRioViews
             var hBox = new HBox();
             disposable_.Add(hBox);
 
-            _closeButton = new ThemedImageButton("IconsImages.pop_up_alpha_16x16", enableRightClick: true, 16, 16, Align.Center, Align.Center)
+            _closeButton = new ThemedImageButton("IconsImages.pop_up_alpha_16x16", isInverted: true, 16, 16, Align.Center, Align.Center)
             {
                 Relief = ReliefStyle.None,
                 WidthRequest = 16,

@@ -115,11 +115,11 @@ internal sealed class PropertiesSheetView : Layout
       themedCssProvider.ThemeWidgetTree(mainContent);
 
       _dataSourceContainer = new ThemedSlider(
-        thinSlider:     true,
-        horizontal:     false,
-        sensitive:      false,
-        backgroundData: null,
-        ownerRect:      null)
+        hasVerticalScrollBar:   true,
+        hasHorizontalScrollBar: false,
+        alwaysShowScrollBars:   false,
+        verticalAdjustment:     null,
+        horizontalAdjustment:   null)
       {
         Name           = "PropertiesSheetViewScrollContainer",
         Halign         = Align.Fill,
@@ -270,11 +270,11 @@ internal sealed class PropertiesSheetView : Layout
       _compositeDisposable.Add(_progressBarsView);
 
       _vScrollBar = new ThemedSlider(
-        thinSlider:     true,
-        horizontal:     false,
-        sensitive:      false,
-        backgroundData: null,
-        ownerRect:      null)
+        hasVerticalScrollBar:   true,
+        hasHorizontalScrollBar: false,
+        alwaysShowScrollBars:   false,
+        verticalAdjustment:     null,
+        horizontalAdjustment:   null)
       {
         Halign       = Align.Fill,
         Hexpand      = false,
@@ -502,7 +502,7 @@ internal sealed class PropertiesSheetView : Layout
         case NotifyCollectionChangedAction.Reset:
           // This removes children while enumerating the container. The container is handed over as
           // is, and no copy is taken first.
-          foreach (var widget in _channelPanel)
+          foreach (Widget widget in _channelPanel)
           {
             _channelPanel.Remove(widget);
             _compositeDisposable.Remove(widget);
@@ -747,7 +747,7 @@ internal sealed class PropertiesSheetView : Layout
             return;
           }
 
-          foreach (var widget in targetPanel)
+          foreach (Widget widget in targetPanel)
           {
             targetPanel.Remove(widget);
             _compositeDisposable.Remove(widget);

@@ -170,6 +170,8 @@ namespace GarraRioViews
                     // can be disposed from either collection.
                     this.disposables.Add(itemView);
                     this.channelList.PackStart((Widget)itemView, false, false, 0U);
+                    // Rows added after the dialog was first shown are hidden until shown.
+                    itemView.ShowAll();
                     this.channelViewDisposables.Add(itemView);
                 }
             }

@@ -165,10 +165,10 @@ namespace GarraRioViews
        
         private void SetIsRowEnabled()
         {
-            // Both labels are detached first so at most one set is in column 2; removing a child
-            // not in the grid is expected to have no effect.
-            Remove(lblSettingOffValue);
-            Remove(lblSettingOnValue);
+            // Both labels are detached first so at most one set is in column 2; only a label that
+            // is in the grid is removed.
+            if (lblSettingOffValue.Parent == this) Remove(lblSettingOffValue);
+            if (lblSettingOnValue.Parent == this) Remove(lblSettingOnValue);
             //add the 'settings on' label if the 'on' state is to be shown
             if (vm.IsOnVisible)
             {

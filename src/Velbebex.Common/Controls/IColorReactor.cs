@@ -8,5 +8,8 @@ namespace Velbebex.Common.Controls
     public interface IColorReactor : IDisposable
     {
         ISubject<Color> Input { get; }
+
+        /// <summary>Drops any colour input not yet written to the view model.</summary>
+        void Reset();
     }
 }

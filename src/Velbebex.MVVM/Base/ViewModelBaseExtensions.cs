@@ -11,41 +11,61 @@ namespace Velbebex.MVVM.Base
     /// </summary>
     public static class ViewModelBaseExtensions
     {
-        /// <summary>
-        /// Calls <paramref name="fn"/> with the value of <c>() => vm.Property</c> when it changes. (The
-        /// same form with a generic receiver is in Velbebex.MVVM.GTK.WidgetBindingExtensions, for views
-        /// that import only that namespace; where both are in scope that one is chosen.)
-        /// </summary>
+        // The same forms, each with a trailing optional invokeNow, are in Velbebex.MVVM.GTK.WidgetBindingExtensions
+        // for views that import only that namespace; where both namespaces are in scope, C# prefers these
+        // (no default argument to fill in), so the calls are not ambiguous.
+
+        /// <summary>Calls <paramref name="fn"/> with the value of <c>() => vm.Property</c> when it changes.</summary>
+        public static IDisposable AttachMethodUp<TViewModel, T>(this TViewModel viewModel, Expression<Func<T>> expr,
+            Action<T> fn) where TViewModel : ViewModelBase
+        {
+            return Attach(viewModel, expr, fn, false);
+        }
+
+        /// <summary>Calls <paramref name="fn"/> with the value of <c>() => vm.Property</c> when it changes.</summary>
         public static IDisposable AttachMethodUp<T>(this ViewModelBase viewModel, Expression<Func<T>> expr, Action<T> fn)
         {
-            return Attach(viewModel, expr, fn);
+            return Attach(viewModel, expr, fn, false);
         }
 
         /// <summary>Calls <paramref name="fn"/> with the value of <c>vm => vm.Property</c> when it changes.</summary>
         public static IDisposable AttachMethodUp<TViewModel, T>(this TViewModel viewModel,
             Expression<Func<TViewModel, T>> expr, Action<T> fn) where TViewModel : ViewModelBase
         {
-            if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
-            if (fn == null) throw new ArgumentNullException(nameof(fn));
-            var getter = expr.Compile();
-            var owner = Extensions.ExpressionExtensions.GetOwner(expr, viewModel) as System.ComponentModel.INotifyPropertyChanged ?? viewModel;
-            return PropertyWatch.Watch(owner, Extensions.ExpressionExtensions.GetPropertyName(expr), () =>
-            {
-                if (!viewModel.IsDisposed) fn(getter(viewModel));
-            });
+            return Attach(viewModel, expr, fn, false);
         }
 
-        /// <summary>The core of the <c>() => vm.Property</c> forms.</summary>
-        internal static IDisposable Attach<T>(ViewModelBase viewModel, Expression<Func<T>> property, Action<T> method)
+        /// <summary>The core of the <c>() => vm.Property</c> forms; <paramref name="invokeNow"/> also calls with the current value.</summary>
+        internal static IDisposable Attach<T>(ViewModelBase viewModel, Expression<Func<T>> property, Action<T> method,
+            bool invokeNow)
         {
             if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
             if (property == null) throw new ArgumentNullException(nameof(property));
             if (method == null) throw new ArgumentNullException(nameof(method));
             var getter = property.Compile();
-            return PropertyWatch.Watch(viewModel, property, () =>
+            var watch = PropertyWatch.Watch(viewModel, property, () =>
             {
                 if (!viewModel.IsDisposed) method(getter());
             });
+            if (invokeNow) method(getter());
+            return watch;
+        }
+
+        /// <summary>The core of the <c>vm => vm.Property</c> forms; <paramref name="invokeNow"/> also calls with the current value.</summary>
+        internal static IDisposable Attach<TViewModel, T>(TViewModel viewModel, Expression<Func<TViewModel, T>> property,
+            Action<T> method, bool invokeNow) where TViewModel : ViewModelBase
+        {
+            if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
+            if (property == null) throw new ArgumentNullException(nameof(property));
+            if (method == null) throw new ArgumentNullException(nameof(method));
+            var getter = property.Compile();
+            var owner = Extensions.ExpressionExtensions.GetOwner(property, viewModel) as System.ComponentModel.INotifyPropertyChanged ?? viewModel;
+            var watch = PropertyWatch.Watch(owner, Extensions.ExpressionExtensions.GetPropertyName(property), () =>
+            {
+                if (!viewModel.IsDisposed) method(getter(viewModel));
+            });
+            if (invokeNow) method(getter(viewModel));
+            return watch;
         }
     }
 }

@@ -34,6 +34,12 @@ namespace Velbebex.Services.PopupService
 
         public bool IsOpen => Window != null;
 
+        /// <summary>
+        /// Whether the open popup has been popped out into a window of its own, which a dismiss
+        /// (focus moving away) no longer closes.
+        /// </summary>
+        public bool IsPoppedOut { get; private set; }
+
         public PopupSettingsBase Settings => settings;
 
         protected IPopupService PopupService => popupService ??= VelbebexIoC.Default.Resolve<IPopupService>();
@@ -80,11 +86,26 @@ namespace Velbebex.Services.PopupService
         }
 
         /// <summary>
-        /// A dismiss (e.g. focus moved away) closes the popup.
+        /// A dismiss (e.g. focus moved away) closes the popup, unless it has been popped out.
         /// </summary>
         protected void HandleDismissClick()
         {
-            Close();
+            if (!IsPoppedOut)
+            {
+                Close();
+            }
+        }
+
+        /// <summary>
+        /// Pop-out makes the open popup a window of its own: it stays open until it is closed or
+        /// popped back in.
+        /// </summary>
+        protected void HandlePopOutClick()
+        {
+            if (IsOpen)
+            {
+                IsPoppedOut = true;
+            }
         }
 
         protected void HandleCloseClick()
@@ -114,6 +135,7 @@ namespace Velbebex.Services.PopupService
             }
 
             Window = null;
+            IsPoppedOut = false;
             DisposeEvents(window, true);
             PopupService.PopDown(window);
             if (popInButton != null)

@@ -9,7 +9,7 @@ using Velbebex.MVVM.Commands;
 namespace Velbebex.ViewModels.MathsChannels
 {
     /// <summary>The button of an active maths channel in the channel bar: name and colour; a click opens the maths panel.</summary>
-    public class MathsChannelGroupViewModel : ViewModelBase
+    public class MathsChannelGroupViewModel : ViewModelBase, IMathsChannelGroupViewModel
     {
         private readonly MathsModel _model;
 

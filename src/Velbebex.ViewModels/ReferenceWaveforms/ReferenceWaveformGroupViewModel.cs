@@ -9,7 +9,7 @@ using Velbebex.MVVM.Commands;
 namespace Velbebex.ViewModels.ReferenceWaveforms
 {
     /// <summary>The button of a reference waveform in the channel bar: name and colour; a click opens the references panel on it.</summary>
-    public class ReferenceWaveformGroupViewModel : ViewModelBase
+    public class ReferenceWaveformGroupViewModel : ViewModelBase, IReferenceWaveformGroupViewModel
     {
         private readonly ReferenceWaveformsModel _model;
 

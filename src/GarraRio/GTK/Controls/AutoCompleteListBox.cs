@@ -12,6 +12,7 @@ using GarraRioViews;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
+using Velbebex.MVVM.GTK;
 using Velbebex.Services.AutoCompleteListBox;
 using Velbebex.ViewModels.Controls;
 
@@ -110,7 +111,7 @@ public class AutoCompleteListBox : FixedTextButton
     {
         // The minimum and maximum font sizes are equal, so the text never scales. Long names are
         // cropped with an ellipsis in the middle instead.
-        _valueTextLabel = new()
+        _valueTextLabel = new FixedSizedTextBox()
         {
             Hexpand = false,
             Vexpand = false,
@@ -168,7 +169,7 @@ public class AutoCompleteListBox : FixedTextButton
         // Without a popup width the entry is 168.
         var entryWidth = _popupWidth != null ? _popupWidth.Value - 44 - 10 - 18 : 168;
 
-        _filterEntry = new()
+        _filterEntry = new PlaceholderEntry()
         {
             WidthRequest = entryWidth,
             HeightRequest = 22,
@@ -220,7 +221,7 @@ public class AutoCompleteListBox : FixedTextButton
         // a popup width the list is 222.
         var listViewWidth = _popupWidth != null ? _popupWidth.Value - 18 : 222;
 
-        _autoCompleteList = new(
+        _autoCompleteList = new FilterableListControl<AutoCompleteListBoxListItem>(
             _viewModel.ItemSource,
             item => item?.Name,
             comparer,

@@ -35,6 +35,13 @@ namespace GarraRio.GTK.Controls
             _property.SetValue(_viewModel, color);
         }
 
+        /// <summary>
+        /// Each colour is written as soon as it arrives, so there is no pending input to drop.
+        /// </summary>
+        public void Reset()
+        {
+        }
+
         public void Dispose()
         {
             _subscription.Dispose();

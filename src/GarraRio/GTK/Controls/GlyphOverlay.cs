@@ -1,3 +1,4 @@
+using System;
 using System.Reactive.Disposables;
 using Gtk;
 using Velbebex.Common.Types.Drawing;

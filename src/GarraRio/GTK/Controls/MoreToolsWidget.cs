@@ -98,14 +98,14 @@ namespace GarraRio.GTK.Controls
 
             // WidthRequest matches the text box MaxWidth of 62, so the label column keeps a fixed
             // width.
-            FixedBox suppressTextOffsetBox = new FixedBox(suppressBaselineOffset: true, expandCentreVertial: false)
+            FixedBox suppressTextOffsetBox = new FixedBox(keepWidth: true, keepHeight: false)
             {
                 WidthRequest = 62
             };
 
             suppressTextOffsetBox.Add(TextView);
 
-            ThemedGridButton button = new ThemedImageButton(ImageResourceId, enableRightClick: false, imageWidth: imageWidth_, imageHeight: imageHeight_, Align.Center, Align.Center)
+            ThemedGridButton button = new ThemedImageButton(ImageResourceId, isInverted: false, width: imageWidth_, height: imageHeight_, Align.Center, Align.Center)
             {
                 ContentGrid =
                 {

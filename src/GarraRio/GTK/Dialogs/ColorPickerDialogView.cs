@@ -34,7 +34,7 @@ namespace GarraRio.GTK.Dialogs
         public void InitialiseComponents()
         {
             _subscribers.Add(Observable.FromEventPattern(h => Shown += h, h => Shown -= h)
-                .Subscribe(args => OnDialogShow(args.Sender, args.EventArgs)));
+                .Subscribe(args => OnDialogShow(args.Sender, (System.EventArgs)args.EventArgs)));
         }
 
         /// <summary>

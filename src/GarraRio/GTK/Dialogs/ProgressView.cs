@@ -4,7 +4,6 @@ using Velbebex.MVVM.GTK.Binding;
 using Velbebex.MVVM.GTK.Extensions;
 using Velbebex.ViewModels.Dialogs;
 using GarraRio.GTK.Controls;
-using GarraRio.GTK.Extensions;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.Base;
 

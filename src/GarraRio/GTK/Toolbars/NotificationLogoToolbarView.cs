@@ -52,7 +52,7 @@ namespace GarraRio.GTK.Toolbars {
         private void BindToViewModel() {
             // Event subscription goes into the composite disposable, so disposing the view unhooks
             // the click handler.
-            this.disposable.Add(Observable.FromEventPattern(h=> this.numberOfNotificationButton.Clicked += h,h => this.numberOfNotificationButton.Clicked -= h).Subscribe(x => this.NumberOfNotificationButton_Click(x.Sender, x.EventArgs)));
+            this.disposable.Add(Observable.FromEventPattern<EventHandler, EventArgs>(h=> this.numberOfNotificationButton.Clicked += h,h => this.numberOfNotificationButton.Clicked -= h).Subscribe(x => this.NumberOfNotificationButton_Click(x.Sender, x.EventArgs)));
             this.disposable.Add(this.viewModel.AttachMethodUp(() => this.viewModel.NumberOfUpdates, this.UpdateNumberOfUpdatesInView));
             this.disposable.Add(this.viewModel.AttachMethodUp(() => this.viewModel.IsNotificationButtonVisible, this.SetViewVisibility));
             // Logo is sized to 120 by 52, matching the 52 px toolbar height used by the other

@@ -33,5 +33,24 @@ namespace Velbebex.Helpers.Extensions.Enumerable
 
             return -1;
         }
+
+        /// <summary>
+        /// Whether the sequence holds other items, or the same items in another order, than
+        /// <paramref name="previous"/>. A null sequence differs from any non-null one.
+        /// </summary>
+        public static bool HasChangedFrom<T>(this IEnumerable<T> source, IEnumerable<T> previous)
+        {
+            if (ReferenceEquals(source, previous))
+            {
+                return false;
+            }
+
+            if (source == null || previous == null)
+            {
+                return true;
+            }
+
+            return !System.Linq.Enumerable.SequenceEqual(source, previous);
+        }
     }
 }

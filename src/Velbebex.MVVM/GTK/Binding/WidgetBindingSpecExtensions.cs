@@ -128,7 +128,8 @@ namespace Velbebex.MVVM.GTK.Binding
             return disposables;
         }
 
-        private static IDisposable Up(Widget widget, ViewModelBase viewModel, LambdaExpression widgetProperty,
+        /// <summary>The core of the AttachPropertyUp forms: <paramref name="getter"/> gives the value for the widget.</summary>
+        internal static IDisposable Up(Widget widget, ViewModelBase viewModel, LambdaExpression widgetProperty,
             LambdaExpression returnProperty, Func<object> getter)
         {
             if (widgetProperty == null) throw new ArgumentNullException(nameof(widgetProperty));

@@ -5,6 +5,7 @@ using Velbebex.ViewModels.Awg.Toolbar;
 using GarraRio.GTK.Controls.Themed;
 using GarraRio.GTK.Helpers.Theme;
 using GarraRioViews;
+using Velbebex.MVVM.GTK;
 using View = Velbebex.MVVM.Views.View;
 
 namespace GarraRio.GTK.Awg.ToolBar

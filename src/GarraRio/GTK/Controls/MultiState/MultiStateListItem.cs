@@ -39,7 +39,7 @@ namespace GarraRio.GTK.Controls.MultiState
 			, int iconHeight = -1
 			, bool fixedSize = true
 			, int titleMargin = 0
-		) : base(null, null, null, GetResourceString(itemValue, resourceIdFormat, useResourceIdFormat), isFirst, isLast, false, false, false, false, iconWidth, iconHeight, fixedSize, orientation, useLegacyTitleScaling:  true, titleMargin)
+		) : base(null, null, null, GetResourceString(itemValue, resourceIdFormat, useResourceIdFormat), isFirst, isLast, false, false, false, false, iconWidth, iconHeight, fixedSize, orientation, isLocalized:  true, titleMargin)
 		{
 			// Value always keeps the raw item value, even when the label shown comes from a
 			// resource.
@@ -81,7 +81,7 @@ namespace GarraRio.GTK.Controls.MultiState
 			, int iconHeight = -1
 			, bool fixedSize = true
 			, int titleMargin = 0
-		) : base(null, null, null, GetResourceString(itemValue, resourceIdFormat, useResourceIdFormat), isFirst, isLast, isLeft, isRight, isTop, isBottom, iconWidth, iconHeight, fixedSize, orientation, useLegacyTitleScaling: true, titleMargin)
+		) : base(null, null, null, GetResourceString(itemValue, resourceIdFormat, useResourceIdFormat), isFirst, isLast, isLeft, isRight, isTop, isBottom, iconWidth, iconHeight, fixedSize, orientation, isLocalized: true, titleMargin)
 		{
 			// Value is the string written to the view model on selection, not the label.
 			Value = itemValue;

@@ -3,7 +3,7 @@ using Gtk;
 
 namespace GarraRio.GTK.Helpers.Extensions
 {
-    /// <summary>Adds several CSS classes to a widget's style context at once.</summary>
+    /// <summary>Adds or removes several CSS classes of a widget's style context at once.</summary>
     public static class StyleContextExtensions
     {
         public static void AddClasses(this StyleContext context, params string[] classNames) =>
@@ -15,6 +15,16 @@ namespace GarraRio.GTK.Helpers.Extensions
             foreach (var name in classNames)
             {
                 if (!string.IsNullOrEmpty(name)) context.AddClass(name);
+            }
+        }
+
+        /// <summary>Removes those of the classes that the context has; the others are skipped.</summary>
+        public static void SafeRemoveClasses(this StyleContext context, IEnumerable<string> classNames)
+        {
+            if (context == null || classNames == null) return;
+            foreach (var name in classNames)
+            {
+                if (!string.IsNullOrEmpty(name) && context.HasClass(name)) context.RemoveClass(name);
             }
         }
     }

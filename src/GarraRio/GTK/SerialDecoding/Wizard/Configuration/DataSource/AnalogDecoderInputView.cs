@@ -98,7 +98,7 @@ public class AnalogDecoderInputView : Grid
 
     private string GetName(string name, bool isRequired)
     {
-        string optionalKey = _localizer.GetObject("SerialDecoding.Optional");
+        string optionalKey = _localizer.GetObject("SerialDecoding.Optional") as string;
         string optional = $" ({optionalKey})";
         // Optional inputs get the localized " (…)" suffix, so "SDA" becomes "SDA (<localized
         // Optional>)". Required inputs show the name unchanged.

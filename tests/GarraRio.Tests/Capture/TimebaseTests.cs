@@ -1,0 +1,85 @@
+using System.Linq;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.Stubs.DemoDevice;
+using Xunit;
+
+namespace GarraRio.Tests.Capture
+{
+    public class TimebaseTests
+    {
+        private static TimebaseModel OpenTimebase()
+        {
+            var devices = new DeviceController(new DemoDeviceDriver());
+            Assert.True(devices.OpenFirst());
+            return new TimebaseModel(devices);
+        }
+
+        [Fact]
+        public void ChoicesAreOneTwoFive()
+        {
+            var choices = TimebaseCalculator.OneTwoFive(1e-9, 1);
+            Assert.Equal(new[] { 1e-9, 2e-9, 5e-9, 10e-9 }, choices.Take(4).ToArray());
+            Assert.Contains(1e-3, choices);
+            Assert.Contains(2e-3, choices);
+            Assert.Contains(5e-3, choices);
+            Assert.DoesNotContain(3e-3, choices);
+        }
+
+        [Fact]
+        public void ChoicesGroupBySiPrefix()
+        {
+            Assert.Equal(-3, TimebaseCalculator.PrefixGroup(5e-9));
+            Assert.Equal(-2, TimebaseCalculator.PrefixGroup(1e-6));
+            Assert.Equal(-2, TimebaseCalculator.PrefixGroup(500e-6));
+            Assert.Equal(-1, TimebaseCalculator.PrefixGroup(1e-3));
+            Assert.Equal(0, TimebaseCalculator.PrefixGroup(2));
+        }
+
+        [Fact]
+        public void ChangingTimePerDivisionChangesIntervalBySameFactor()
+        {
+            var timebase = OpenTimebase();
+            timebase.TargetSamples = 10000;
+            timebase.TimePerDivision = 1e-3;
+            double interval1 = timebase.SampleInterval;
+            timebase.TimePerDivision = 2e-3;
+            double interval2 = timebase.SampleInterval;
+            timebase.TimePerDivision = 10e-3;
+            double interval10 = timebase.SampleInterval;
+
+            Assert.Equal(2, interval2 / interval1, 6);
+            Assert.Equal(10, interval10 / interval1, 6);
+            Assert.Equal(10000, timebase.SampleCount);
+        }
+
+        [Fact]
+        public void SampleRateIsBoundedByTheDevice()
+        {
+            var timebase = OpenTimebase();
+            timebase.TimePerDivision = 1e-9;
+            Assert.True(timebase.SampleRate <= timebase.MaxSampleRate * (1 + 1e-9));
+            timebase.SampleMode = CaptureSampleMode.Sample;
+            timebase.TargetSampleRate = 1e12;
+            Assert.Equal(timebase.MaxSampleRate, timebase.TargetSampleRate);
+        }
+
+        [Fact]
+        public void StepMovesThroughTheChoices()
+        {
+            var timebase = OpenTimebase();
+            timebase.TimePerDivision = 1e-3;
+            timebase.Step(1);
+            Assert.Equal(2e-3, timebase.TimePerDivision, 12);
+            timebase.Step(-2);
+            Assert.Equal(500e-6, timebase.TimePerDivision, 12);
+        }
+
+        [Fact]
+        public void Step125StepsAnyMagnitude()
+        {
+            Assert.Equal(2000, TimebaseCalculator.Step125(1000, 1), 9);
+            Assert.Equal(500, TimebaseCalculator.Step125(1000, -1), 9);
+            Assert.Equal(1e9, TimebaseCalculator.Step125(500e6, 1), 3);
+        }
+    }
+}

@@ -1,0 +1,173 @@
+using System.IO;
+using System.Linq;
+using Velbebex.GarraRio.Model.Channels;
+using Xunit;
+
+namespace GarraRio.Tests.Channels
+{
+    public class ChannelSettingsTests
+    {
+        private static ChannelSettingsModel NewModel() =>
+            new ChannelSettingsModel(new ProbeLibrary(Path.Combine(Path.GetTempPath(), "garrario-tests-" + System.Guid.NewGuid().ToString("N"), "probes.txt")));
+
+        [Fact]
+        public void A_x10_probe_multiplies_the_range_list_by_ten()
+        {
+            var model = NewModel();
+            var channel = model.Channels[0];
+            channel.Probe = model.ProbeLibrary.Find("x10");
+
+            Assert.Equal(model.DeviceRanges.Count, channel.Ranges.Count);
+            for (var i = 0; i < channel.Ranges.Count; i++)
+            {
+                Assert.Equal(model.DeviceRanges[i] * 10, channel.Ranges[i].Max, 9);
+                Assert.Equal(-model.DeviceRanges[i] * 10, channel.Ranges[i].Min, 9);
+            }
+        }
+
+        [Fact]
+        public void Changing_the_probe_replaces_the_range_list_and_keeps_the_device_range()
+        {
+            var model = NewModel();
+            var channel = model.Channels[0];
+            channel.RangeIndex = 4;
+            var before = channel.Ranges;
+            var fullScale = channel.CurrentRange.FullScaleVolts;
+
+            channel.Probe = model.ProbeLibrary.Find("x10");
+
+            Assert.NotSame(before, channel.Ranges);
+            Assert.Equal(fullScale, channel.CurrentRange.FullScaleVolts);
+            Assert.Equal("V", channel.Unit);
+        }
+
+        [Fact]
+        public void The_analog_offset_is_clamped_to_the_limits_of_the_range()
+        {
+            var model = NewModel();
+            var channel = model.Channels[0];
+            channel.RangeIndex = Enumerable.Range(0, channel.Ranges.Count).First(i => channel.Ranges[i].FullScaleVolts == 0.1);
+
+            channel.AnalogOffsetVolts = 1;
+            Assert.Equal(0.25, channel.AnalogOffsetVolts, 9);
+
+            channel.RangeIndex = Enumerable.Range(0, channel.Ranges.Count).First(i => channel.Ranges[i].FullScaleVolts == 5);
+            channel.AnalogOffsetVolts = -30;
+            Assert.Equal(-20, channel.AnalogOffsetVolts, 9);
+        }
+
+        [Fact]
+        public void A_smaller_range_clamps_the_offset_again_and_steps_follow_the_range()
+        {
+            var model = NewModel();
+            var channel = model.Channels[0];
+            channel.RangeIndex = Enumerable.Range(0, channel.Ranges.Count).First(i => channel.Ranges[i].FullScaleVolts == 1);
+            channel.AnalogOffsetVolts = 2;
+            Assert.Equal(2, channel.AnalogOffsetVolts, 9);
+
+            channel.RangeIndex = 0;
+            Assert.Equal(0.25, channel.AnalogOffsetVolts, 9);
+
+            channel.AnalogOffsetVolts = 0;
+            channel.StepAnalogOffset(+1);
+            Assert.Equal(channel.CurrentRange.FullScaleVolts / 50, channel.AnalogOffsetVolts, 9);
+        }
+
+        [Fact]
+        public void Off_manual_and_auto_are_exclusive_and_a_range_step_leaves_auto()
+        {
+            var model = NewModel();
+            var channel = model.Channels[0];
+            channel.Mode = ChannelMode.Auto;
+            Assert.True(channel.IsEnabled);
+
+            var index = channel.RangeIndex;
+            channel.StepRange(+1);
+
+            Assert.Equal(ChannelMode.Manual, channel.Mode);
+            Assert.Equal(index + 1, channel.RangeIndex);
+
+            channel.Mode = ChannelMode.Off;
+            Assert.False(channel.IsEnabled);
+        }
+
+        [Fact]
+        public void Zero_offset_stores_the_measured_level_and_removes_it_from_the_values()
+        {
+            var model = NewModel();
+            model.MeasureDcLevel = i => 0.02;
+            var channel = model.Channels[0];
+
+            var result = model.MeasureZeroOffset(0);
+
+            Assert.True(result.Succeeded);
+            Assert.True(channel.IsZeroOffsetActive);
+            Assert.Equal(0, channel.ToDisplayValue(0.02), 9);
+
+            channel.ClearZeroOffset();
+            Assert.False(channel.IsZeroOffsetActive);
+            Assert.Equal(0.02, channel.ToDisplayValue(0.02), 9);
+        }
+
+        [Fact]
+        public void A_level_beyond_the_zero_limit_is_reported_as_over_range_and_not_stored()
+        {
+            var model = NewModel();
+            model.MeasureDcLevel = i => 0.2;
+
+            var result = model.MeasureZeroOffset(1);
+
+            Assert.True(result.IsOverrange);
+            Assert.False(result.Succeeded);
+            Assert.False(model.Channels[1].IsZeroOffsetActive);
+        }
+
+        [Fact]
+        public void Invert_and_probe_scaling_act_on_the_displayed_value()
+        {
+            var model = NewModel();
+            var channel = model.Channels[0];
+            channel.Probe = model.ProbeLibrary.Find("x10");
+            channel.IsInverted = true;
+
+            Assert.Equal(-5, channel.ToDisplayValue(0.5), 9);
+        }
+
+        [Fact]
+        public void The_capture_engine_reads_range_probe_scale_offset_and_inversion()
+        {
+            var model = NewModel();
+            var channel = model.Channels[1];
+            channel.Probe = model.ProbeLibrary.Find("x10");
+            channel.IsInverted = true;
+            channel.AnalogOffsetVolts = 0.1;
+
+            var settings = model.GetChannelSettings(1);
+
+            Assert.True(settings.Enabled);
+            Assert.Equal(channel.CurrentRange.FullScaleVolts, settings.RangeVolts);
+            Assert.Equal(10, settings.ProbeScale, 9);
+            Assert.Equal(0.1, settings.OffsetVolts, 9);
+            Assert.True(settings.Invert);
+        }
+
+        [Fact]
+        public void Auto_setup_picks_the_smallest_range_that_holds_the_peak()
+        {
+            var model = NewModel();
+            model.MeasurePeakLevel = i => 0.7;
+
+            model.AutoSetup();
+
+            Assert.Equal(1, model.Channels[0].CurrentRange.FullScaleVolts);
+        }
+
+        [Fact]
+        public void An_invalid_channel_name_is_refused_by_the_validity_check()
+        {
+            Assert.True(ChannelSettings.IsValidName("Crank"));
+            Assert.False(ChannelSettings.IsValidName("   "));
+            Assert.False(ChannelSettings.IsValidName(new string('x', 31)));
+        }
+    }
+}

@@ -1,0 +1,107 @@
+using System.IO;
+using System.Linq;
+using Velbebex.GarraRio.Model.Channels;
+using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs;
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
+using Xunit;
+
+namespace GarraRio.Tests.Channels
+{
+    public class ChannelViewModelTests
+    {
+        private static ChannelSettingsModel NewModel()
+        {
+            var model = new ChannelSettingsModel(new ProbeLibrary(Path.Combine(Path.GetTempPath(), "garrario-tests-" + System.Guid.NewGuid().ToString("N"), "probes.txt")));
+            VelbebexIoC.Default.RegisterInstance(model);
+            return model;
+        }
+
+        [Fact]
+        public void Stepping_the_range_on_the_tile_changes_the_channels_range()
+        {
+            var model = NewModel();
+            var tile = new ChannelGroupViewModel(model, model.Channels[0]);
+            var before = model.Channels[0].RangeIndex;
+
+            tile.Next.Execute(null);
+
+            Assert.Equal(before + 1, model.Channels[0].RangeIndex);
+            Assert.Equal(model.Channels[0].CurrentRange.Max, tile.CurrentRange.Max.Value, 3);
+        }
+
+        [Fact]
+        public void Off_manual_and_auto_buttons_are_exclusive()
+        {
+            var model = NewModel();
+            var vm = new ChannelEnabledOptionViewModel(model.Channels[0]);
+
+            vm.SetAuto.Execute(null);
+
+            Assert.True(vm.IsAuto);
+            Assert.False(vm.IsManual);
+            Assert.False(vm.IsOff);
+        }
+
+        [Fact]
+        public void The_range_list_is_replaced_when_the_probe_changes()
+        {
+            var model = NewModel();
+            var vm = new ChannelRangeOptionViewModel(model.Channels[0]);
+            var before = vm.RangeList;
+
+            model.Channels[0].Probe = model.ProbeLibrary.Find("x10");
+
+            Assert.NotSame(before, vm.RangeList);
+            Assert.Equal(model.DeviceRanges.Last() * 10, vm.RangeList.Last().Range.Max.Value, 3);
+        }
+
+        [Fact]
+        public void An_out_of_order_table_is_invalid_and_keeps_one_trailing_empty_row()
+        {
+            var model = NewModel();
+            var draft = new CustomProbeDraft(model, null) { Unit = "A" };
+            var table = new ProbesScalingTableViewModel(draft);
+
+            table.TableItems[0].InputValue = "1";
+            table.TableItems[0].OutputValue = "10";
+            table.TableItems[1].InputValue = "0";
+            table.TableItems[1].OutputValue = "0";
+
+            Assert.Equal(3, table.TableItems.Count);
+            Assert.True(table.TableItems.Last().IsEmpty);
+            Assert.False(table.TableItems[1].IsInputValid);
+            Assert.False(table.IsTableValid);
+
+            table.TableItems[1].InputValue = "2";
+            Assert.True(table.IsTableValid);
+        }
+
+        [Fact]
+        public void Next_is_refused_while_the_scaling_tab_is_invalid()
+        {
+            var model = NewModel();
+            var editor = new CustomProbeEditorViewModel(model, model.ProbeLibrary, model.Channels[0], null);
+            editor.Details.Name = "Clamp";
+            editor.NextCommand.Execute(null);
+            Assert.Equal(1, editor.SelectedTabIndex);
+
+            editor.Scaling.ShowTableCommand.Execute(null);
+
+            Assert.False(editor.NextCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void An_invalid_channel_name_is_not_applied()
+        {
+            var model = NewModel();
+            var vm = new ChannelNameViewModel(model.Channels[0]);
+
+            vm.ChannelName = "   ";
+
+            Assert.False(vm.IsValid);
+            Assert.Equal("A", model.Channels[0].Name);
+        }
+    }
+}

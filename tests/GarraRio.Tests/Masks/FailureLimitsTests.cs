@@ -1,0 +1,50 @@
+using Velbebex.GarraRio.Model.Masks;
+using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits;
+using Velbebex.Common.Types.Engineering;
+using Xunit;
+
+namespace GarraRio.Tests.Masks
+{
+    public class FailureLimitsTests
+    {
+        [Fact]
+        public void An_upper_limit_below_a_measured_value_counts_a_fail_and_raises_the_limit_event()
+        {
+            var measurement = new ActiveMeasurement(MeasurementEngine.Find("Maximum"), 0);
+            var limits = new FailureLimitsModel();
+            limits.Watch(measurement);
+            int breaches = 0;
+            limits.LimitBreached += (s, m) => breaches++;
+            using (var vm = new FailureLimitsViewModel(measurement))
+            {
+                vm.UpperLimitsViewModel.OnCmd.Execute(null);
+                vm.UpperLimitsViewModel.CurrentValue = new EngineeringNumber(1.0, "V");
+
+                measurement.Update(new[] { 0.0, 0.5, 0.8 }, null, 1e-6);
+                measurement.Update(new[] { 0.0, 2.0, 0.8 }, null, 1e-6);
+
+                Assert.True(vm.UpperLimitsViewModel.IsOn);
+                Assert.Equal(1.0, measurement.UpperLimit);
+                Assert.Equal(1, measurement.Statistics.FailCount);
+                Assert.Equal(1, breaches);
+            }
+        }
+
+        [Fact]
+        public void A_limit_that_is_off_is_not_checked()
+        {
+            var measurement = new ActiveMeasurement(MeasurementEngine.Find("Maximum"), 0);
+            using (var vm = new FailureLimitsViewModel(measurement))
+            {
+                vm.LowerLimitsViewModel.CurrentValue = new EngineeringNumber(5.0, "V");
+
+                measurement.Update(new[] { 0.0, 1.0 }, null, 1e-6);
+
+                Assert.True(vm.LowerLimitsViewModel.IsOff);
+                Assert.Null(measurement.LowerLimit);
+                Assert.Equal(0, measurement.Statistics.FailCount);
+            }
+        }
+    }
+}
