@@ -243,7 +243,7 @@ namespace GarraRioViews
                 Localizer.GetString("CommonTerms.Application.Description"));
 
             var assembly = Assembly.GetExecutingAssembly();
-            yield return string.Format(Localizer.GetString("CommonTerms.AboutDialogVersion"), $"{assembly.GetName().Version} {Platform.HostOS.ProcessArchitecture}");
+            yield return string.Format(Localizer.GetString("CommonTerms.AboutDialogVersion"), $"{assembly.GetName().Version} {Velbebex.Common.Types.Platform.HostOS.ProcessArchitecture}");
 
             yield return (System.Attribute.GetCustomAttribute(assembly, typeof(AssemblyCopyrightAttribute)) as
                 AssemblyCopyrightAttribute)?.Copyright;

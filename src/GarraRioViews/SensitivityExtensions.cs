@@ -12,5 +12,14 @@ namespace GarraRioViews
 
         public static bool Enabled(this Widget w)
         => w.Sensitive;
+
+        public static void SetSensitive(Widget w, bool value)
+        => w.Sensitive = value;
+
+        public static void SetSensitivity(Widget w, bool value)
+        => w.Sensitive = value;
+
+        public static void SetVisibility(Widget w, bool value)
+        => w.Visible = value;
     }
 }

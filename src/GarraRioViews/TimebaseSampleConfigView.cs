@@ -453,7 +453,7 @@ namespace GarraRioViews
                 "Timebase.SampleRate.{0}",
                 getButtonTextFunction: null,
                 MultiStateListOrientation.Horizontal,
-                localize: null)
+                buttonCreateAction: null)
             {
                 Halign = Align.Start,
                 Hexpand = false,
@@ -490,7 +490,7 @@ namespace GarraRioViews
                 "Timebase.NoSample.{0}",
                 getButtonTextFunction: null,
                 MultiStateListOrientation.Horizontal,
-                localize: null)
+                buttonCreateAction: null)
             {
                 Halign = Align.Start,
                 Hexpand = false,
@@ -546,9 +546,9 @@ namespace GarraRioViews
                 "CommonTerms.{0}",
                 getButtonTextFunction: null,
                 MultiStateListOrientation.Horizontal,
-                localize: null,
-                wrap: true,
-                elementCount: 999,
+                buttonCreateAction: null,
+                automaticallyFill: true,
+                widthInChildren: 999,
                 false)
             {
                 Halign = Align.Start,

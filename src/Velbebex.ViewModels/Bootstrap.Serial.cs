@@ -1,6 +1,11 @@
+using System.Linq;
+using Velbebex.GarraRio.Model.Actions;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.GarraRio.Model.SerialDecoding;
+using Velbebex.GarraRio.SerialDecoding.Helpers;
+using Velbebex.Interfaces.Helpers;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Decoders;
@@ -13,7 +18,9 @@ namespace Velbebex.ViewModels
         /// <summary>
         /// Registers the serial decoding model (decoders decode the capture buffers when they
         /// change), the wizard pages' view models, and the "SerialDecoding" tool's open action,
-        /// which starts a new decoder in the wizard.
+        /// which starts a new decoder in the wizard. Decoding between rulers reads the time rulers
+        /// (and decodes again when they move); the actions' export-decoded-data callback uses the
+        /// table's CSV export.
         /// </summary>
         static partial void RegisterSerialModels()
         {
@@ -26,6 +33,26 @@ namespace Velbebex.ViewModels
             var buffers = ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>().Buffers : null;
             var model = new SerialDecodingModel(buffers);
             ioc.RegisterInstance(model);
+
+            if (ioc.IsRegistered<RulersModel>())
+            {
+                RulerPair timeRulers = ioc.Resolve<RulersModel>().TimeRulers;
+                model.TimeRulers = () => timeRulers.IsSecondActive ? (timeRulers.First, timeRulers.Second) : ((double, double)?)null;
+                timeRulers.Changed += (s, e) =>
+                {
+                    foreach (var decoder in model.Decoders.Where(d => d.BetweenRulers).ToList()) model.Decode(decoder);
+                };
+            }
+
+            var exporter = new DecodedDataExporter(model);
+            ioc.RegisterInstance<IDecodedDataExporter>(exporter);
+            if (ioc.IsRegistered<ActionsModel>())
+            {
+                ActionsModel actions = ioc.Resolve<ActionsModel>();
+                actions.DecodedDataExporter = exporter.Export;
+                actions.AvailableDecoders = () => exporter.DecoderNames;
+            }
+
             ioc.Register<SerialDecodingDecodersViewModel>();
             ioc.Register<SerialDecodingConfigurationViewModel>();
             ioc.Register<SerialDecodingDisplayViewModel>();

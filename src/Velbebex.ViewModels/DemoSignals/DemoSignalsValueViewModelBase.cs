@@ -29,7 +29,7 @@ namespace Velbebex.ViewModels.DemoSignals
 
         public ICommand Next { get; }
 
-        public Range<EngineeringNumber> Range => new Range<EngineeringNumber>(new EngineeringNumber(Min, Unit), new EngineeringNumber(Max, Unit));
+        public Range<EngineeringNumber> Range => new Range<EngineeringNumber>(Engineering.Create(Min, Unit), Engineering.Create(Max, Unit));
 
         /// <summary>Shown when there is a demo device.</summary>
         public virtual bool Available => _target.Current != null;
@@ -52,7 +52,7 @@ namespace Velbebex.ViewModels.DemoSignals
         /// <summary>The value as shown; writing clamps it to the range.</summary>
         protected EngineeringNumber ValueNumber
         {
-            get => new EngineeringNumber(Settings == null ? 0 : Read(Settings), Unit);
+            get => Engineering.Create(Settings == null ? 0 : Read(Settings), Unit);
             set
             {
                 if (value == null || Settings == null) return;

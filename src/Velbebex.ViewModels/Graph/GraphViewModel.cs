@@ -30,6 +30,7 @@ namespace Velbebex.ViewModels.Graph
         private Size _size;
         private Cursors _cursor = Cursors.Hand;
         private string _tooltipMsg = "";
+        private Point _tooltipLocation;
         private bool _clickInfoVisibility;
         private bool _isToolInProgress;
         private Point _dragStart;
@@ -114,6 +115,13 @@ namespace Velbebex.ViewModels.Graph
             private set => SetProperty(ref _tooltipMsg, value);
         }
 
+        /// <summary>Where the pointer was when the values were taken.</summary>
+        public Point TooltipLocation
+        {
+            get => _tooltipLocation;
+            private set => SetProperty(ref _tooltipLocation, value);
+        }
+
         public bool ClickInfoVisibility
         {
             get => _clickInfoVisibility;
@@ -194,6 +202,7 @@ namespace Velbebex.ViewModels.Graph
             {
                 _dragStart = _dragLast = input.Location;
                 IsToolInProgress = true;
+                TooltipLocation = input.Location;
                 TooltipMsg = ValuesAt(input.Location.X);
                 ClickInfoVisibility = true;
                 UpdateCursor();
@@ -224,6 +233,7 @@ namespace Velbebex.ViewModels.Graph
             }
 
             _dragLast = input.Location;
+            TooltipLocation = input.Location;
             TooltipMsg = ValuesAt(input.Location.X);
         }
 

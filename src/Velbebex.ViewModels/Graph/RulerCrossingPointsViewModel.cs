@@ -1,3 +1,4 @@
+using Velbebex.ViewModels.CaptureSupport;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.MVVM.Base;
@@ -36,7 +37,7 @@ namespace Velbebex.ViewModels.Graph
 
         /// <summary>Second minus first; null until both are known.</summary>
         public EngineeringNumber Difference =>
-            _first == null || _second == null ? null : new EngineeringNumber(_second.Value - (double)_first.Value, _second.Unit);
+            _first == null || _second == null ? null : Engineering.Create(_second.Value - (double)_first.Value, _second.Unit);
 
         public Color Colour
         {

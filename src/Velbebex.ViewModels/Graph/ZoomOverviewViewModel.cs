@@ -24,6 +24,7 @@ namespace Velbebex.ViewModels.Graph
         private Size _size;
         private Cursors _cursor = Cursors.Default;
         private bool _dragging;
+        private bool _closed;
 
         public ZoomOverviewViewModel(CaptureSession session)
         {
@@ -38,6 +39,11 @@ namespace Velbebex.ViewModels.Graph
             Pointer = new RelayCommand(() => Zoom.Tool = ZoomTool.Pointer);
             ZoomSliderButtonRelease = new RelayCommand(Render);
             MouseEvent = new RelayCommand(o => OnMouse(o as MouseInput));
+            CloseOverview = new RelayCommand(() =>
+            {
+                _closed = true;
+                RaisePropertyChanged(nameof(IsEnabled));
+            });
             Zoom.Changed += OnZoomChanged;
             _session.Buffers.Changed += OnBuffersChanged;
         }
@@ -62,6 +68,9 @@ namespace Velbebex.ViewModels.Graph
 
         public ICommand ZoomSliderButtonRelease { get; }
 
+        /// <summary>Hides the overview until the zoom changes again.</summary>
+        public ICommand CloseOverview { get; }
+
         /// <summary>Takes a <see cref="MouseInput"/> in overview pixels.</summary>
         public ICommand MouseEvent { get; }
 
@@ -69,18 +78,18 @@ namespace Velbebex.ViewModels.Graph
 
         public bool IsPointer => Zoom.Tool == ZoomTool.Pointer;
 
-        /// <summary>The overview shows while the graph is zoomed.</summary>
-        public bool IsEnabled => Zoom.IsZoomed;
+        /// <summary>The overview shows while the graph is zoomed, unless closed since the last zoom change.</summary>
+        public bool IsEnabled => Zoom.IsZoomed && !_closed;
 
         public EngineeringNumber ZoomX
         {
-            get => new EngineeringNumber(Zoom.ZoomX, "");
+            get => Engineering.Create(Zoom.ZoomX, "");
             set { if (value != null) Zoom.SetZoom(value.Value, Zoom.ZoomY); }
         }
 
         public EngineeringNumber ZoomY
         {
-            get => new EngineeringNumber(Zoom.ZoomY, "");
+            get => Engineering.Create(Zoom.ZoomY, "");
             set { if (value != null) Zoom.SetZoom(Zoom.ZoomX, value.Value); }
         }
 
@@ -147,6 +156,7 @@ namespace Velbebex.ViewModels.Graph
             UiThread.Run(() =>
             {
                 if (IsDisposed) return;
+                _closed = false;
                 RaisePropertyChanged(nameof(ZoomX));
                 RaisePropertyChanged(nameof(ZoomY));
                 RaisePropertyChanged(nameof(IsEnabled));

@@ -2,11 +2,12 @@ using System;
 using System.Windows.Input;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.ViewModels.Controls.Items;
 
 namespace Velbebex.ViewModels.SignalGenerator
 {
     /// <summary>One picture button of a choice list (wave type, sweep type, trigger type).</summary>
-    public abstract class SignalGeneratorChoiceViewModelBase : ViewModelBase
+    public abstract class SignalGeneratorChoiceViewModelBase : ViewModelBase, IChoiceItem
     {
         private readonly Func<bool> _isSelected;
 

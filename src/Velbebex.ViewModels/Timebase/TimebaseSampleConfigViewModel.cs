@@ -75,7 +75,7 @@ namespace Velbebex.ViewModels.Timebase
         /// <summary>The target sample count (Time mode).</summary>
         public EngineeringNumber TargetNoSamples
         {
-            get => new EngineeringNumber(_session.Timebase.TargetSamples, "S");
+            get => Engineering.Create(_session.Timebase.TargetSamples, "S");
             set
             {
                 if (value != null) _session.Timebase.TargetSamples = (int)Math.Round(value.Value);
@@ -83,13 +83,13 @@ namespace Velbebex.ViewModels.Timebase
         }
 
         public Range<EngineeringNumber> MaxNumberOfSamplesRange => new Range<EngineeringNumber>(
-            new EngineeringNumber(TimebaseModel.MinTargetSamples, "S"),
-            new EngineeringNumber(Math.Min(TimebaseModel.MaxTargetSamples, _session.Timebase.MaxSamplesPerChannel), "S"));
+            Engineering.Create(TimebaseModel.MinTargetSamples, "S"),
+            Engineering.Create(Math.Min(TimebaseModel.MaxTargetSamples, _session.Timebase.MaxSamplesPerChannel), "S"));
 
         /// <summary>The target sample rate (Sample mode).</summary>
         public EngineeringNumber SampleRate
         {
-            get => new EngineeringNumber(_session.Timebase.TargetSampleRate, "S/s");
+            get => Engineering.Create(_session.Timebase.TargetSampleRate, "S/s");
             set
             {
                 if (value != null) _session.Timebase.TargetSampleRate = value.Value;
@@ -97,8 +97,8 @@ namespace Velbebex.ViewModels.Timebase
         }
 
         public Range<EngineeringNumber> SampleRateRange => new Range<EngineeringNumber>(
-            new EngineeringNumber(_session.Timebase.MinSampleRate, "S/s"),
-            new EngineeringNumber(_session.Timebase.MaxSampleRate, "S/s"));
+            Engineering.Create(_session.Timebase.MinSampleRate, "S/s"),
+            Engineering.Create(_session.Timebase.MaxSampleRate, "S/s"));
 
         public ICommand IncreaseMaxNumberOfSampleCommand { get; }
 

@@ -21,7 +21,7 @@ namespace Velbebex.ViewModels.Timebase
             _session.Timebase.Changed += OnChanged;
         }
 
-        public EngineeringNumber SelectedValue => new EngineeringNumber(_session.Timebase.StreamingTransition, "s/div");
+        public EngineeringNumber SelectedValue => Engineering.Create(_session.Timebase.StreamingTransition, "s/div");
 
         public ICommand Increase { get; }
 

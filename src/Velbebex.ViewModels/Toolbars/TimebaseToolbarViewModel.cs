@@ -41,13 +41,13 @@ namespace Velbebex.ViewModels.Toolbars
         public string TitleResourceId => ScopeIsSelected ? "Toolbars.TimebaseLabel" : "Toolbars.FrequencyLabel";
 
         /// <summary>The timebase text shown, e.g. 1 ms/div.</summary>
-        public EngineeringNumber DisplayValue => new EngineeringNumber(Session.Timebase.TimePerDivision, "s/div");
+        public EngineeringNumber DisplayValue => Engineering.Create(Session.Timebase.TimePerDivision, "s/div");
 
         public int SampleQuantity => Session.Timebase.SampleCount;
 
         public int FilteredNumSamples => Session.Timebase.SampleCount;
 
-        public EngineeringNumber SampleRate => new EngineeringNumber(Session.Timebase.SampleRate, "S/s");
+        public EngineeringNumber SampleRate => Engineering.Create(Session.Timebase.SampleRate, "S/s");
 
         public int BinsNumber => Session.Renderer.SpectrumBins;
 

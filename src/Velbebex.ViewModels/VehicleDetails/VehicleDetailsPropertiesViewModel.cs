@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Velbebex.Common.Types.Collections;
+using Velbebex.GarraRio.Model.Files;
 using Velbebex.GarraRio.Model.VehicleDetails;
 using Velbebex.MVVM.Commands;
 using Velbebex.ViewModels.ChannelOptions;
@@ -17,8 +18,6 @@ namespace Velbebex.ViewModels.VehicleDetails
     /// </summary>
     public class VehicleDetailsPropertiesViewModel : VehicleDetailsViewModelBase
     {
-        private string _notes = string.Empty;
-
         public VehicleDetailsPropertiesViewModel(VehicleDetailsDraft draft, VehicleDetailsModel model,
             bool requireValidation = false, bool channelLabelsAndNotesVisible = false,
             ISynchronizedCollection<ChannelLabelInformationViewModel> channels = null)
@@ -54,11 +53,16 @@ namespace Velbebex.ViewModels.VehicleDetails
 
         public int ChannelCount => ChannelsCollection.Count;
 
-        /// <summary>The capture's notes, shown with the channel labels.</summary>
+        /// <summary>The capture's notes (kept by <see cref="FilesModel"/>), shown with the channel labels.</summary>
         public string Notes
         {
-            get => _notes;
-            set => SetProperty(ref _notes, value ?? string.Empty);
+            get => FilesModel.Instance.Notes;
+            set
+            {
+                if (FilesModel.Instance.Notes == (value ?? string.Empty)) return;
+                FilesModel.Instance.Notes = value;
+                RaisePropertyChanged();
+            }
         }
 
         public string VehicleId

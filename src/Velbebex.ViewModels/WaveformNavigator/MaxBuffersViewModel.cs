@@ -24,7 +24,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
 
         public EngineeringNumber MaxBuffers
         {
-            get => new EngineeringNumber(_session.Buffers.MaxBuffers, "");
+            get => Engineering.Create(_session.Buffers.MaxBuffers, "");
             set
             {
                 if (value != null) _session.Buffers.MaxBuffers = (int)Math.Round(value.Value);
@@ -32,7 +32,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
         }
 
         public Range<EngineeringNumber> Range { get; } = new Range<EngineeringNumber>(
-            new EngineeringNumber(BufferStore.MinMaxBuffers, ""), new EngineeringNumber(BufferStore.MaxMaxBuffers, ""));
+            Engineering.Create(BufferStore.MinMaxBuffers, ""), Engineering.Create(BufferStore.MaxMaxBuffers, ""));
 
         public ICommand NextMaxBuffers { get; }
 

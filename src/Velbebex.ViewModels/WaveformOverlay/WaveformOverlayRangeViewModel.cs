@@ -33,17 +33,17 @@ namespace Velbebex.ViewModels.WaveformOverlay
 
         public EngineeringNumber LowerLimit
         {
-            get => new EngineeringNumber(_session.Navigator.OverlayLower, "");
+            get => Engineering.Create(_session.Navigator.OverlayLower, "");
             set { if (value != null) SetLower((int)Math.Round(value.Value)); }
         }
 
         public EngineeringNumber UpperLimit
         {
-            get => new EngineeringNumber(_session.Navigator.OverlayUpper, "");
+            get => Engineering.Create(_session.Navigator.OverlayUpper, "");
             set { if (value != null) SetUpper((int)Math.Round(value.Value)); }
         }
 
-        public Range<EngineeringNumber> Range => new Range<EngineeringNumber>(new EngineeringNumber(1, ""), new EngineeringNumber(Count, ""));
+        public Range<EngineeringNumber> Range => new Range<EngineeringNumber>(Engineering.Create(1, ""), Engineering.Create(Count, ""));
 
         public ICommand NextLowerLimit { get; }
 

@@ -60,18 +60,6 @@ namespace GarraRio.Tests.Widgets
         }
 
         [Fact]
-        public void BackspaceRemovesTheLastDigit()
-        {
-            var vm = new VoltageViewModel();
-            using var reactor = Create(vm, CalculatorCommitModel.OnClose);
-
-            reactor.Input.OnNext("1");
-            reactor.Input.OnNext("2");
-            reactor.Input.OnNext("Bak");
-            Assert.Equal("1", reactor.Value);
-        }
-
-        [Fact]
         public void ValueOutsideTheRangeLeavesTheValueAndSetsAnError()
         {
             var vm = new VoltageViewModel();

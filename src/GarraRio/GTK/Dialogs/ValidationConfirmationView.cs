@@ -248,7 +248,7 @@ namespace GarraRio.GTK.Dialogs
             disposable.Add(noButton.Localize("CommonTerms.No"));
 
             disposable.Add(
-                icon.Localize(ModalMessageLocalisations.ToImageResourceString(MessageType.Alert), 40, 40));
+                icon.Localize(ModalMessageLocalisations.ToImageResourceString(Velbebex.Common.Types.Messaging.MessageType.Alert), 40, 40));
 
             yesButton.Clicked += YesButtonClicked;
             noButton.Clicked += NoButtonClicked;

@@ -445,7 +445,7 @@ namespace GarraRio.GTK.SaveFileProcess
         [GLib.ConnectBefore]
         private void OnKeyPressedInEntry(object o, KeyPressEventArgs args)
         {
-            if ((Key)args.Event.Key == Key.Return)
+            if ((Gdk.Key)args.Event.Key == Gdk.Key.Return)
             {
                 // Clicking goes through the button, so an insensitive save button blocks saving
                 // from the keyboard too.

@@ -323,6 +323,16 @@ namespace Velbebex.Common.Types.Engineering
             return FormatSignificantFigures(Value, Unit, significantFigures, keepTrailingZeros);
         }
 
+        /// <summary>
+        /// Formats with the given significant figures; <paramref name="compact"/> drops the space
+        /// before the prefix and unit, e.g. "4.7kV" (used for zoom factors such as "x10").
+        /// </summary>
+        public string ToString(int significantFigures, bool keepTrailingZeros, bool compact)
+        {
+            var text = ToString(significantFigures, keepTrailingZeros);
+            return compact ? text.Replace(" ", string.Empty) : text;
+        }
+
         /// <summary>Formats with three significant figures, e.g. "4.7 kV".</summary>
         public override string ToString()
         {

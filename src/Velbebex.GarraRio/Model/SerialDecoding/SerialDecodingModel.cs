@@ -29,7 +29,10 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
 
         public event EventHandler EditingChanged;
 
-        /// <summary>Time rulers (seconds from the trigger) used when a decoder decodes between rulers.</summary>
+        /// <summary>
+        /// Time rulers (device time, as the rulers model holds them; each buffer's trigger time is
+        /// taken off) used when a decoder decodes between rulers; null when they are not both on.
+        /// </summary>
         public Func<(double, double)?> TimeRulers { get; set; }
 
         public void StartNew(string protocol = "UART")
@@ -84,11 +87,13 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
             {
                 var decoded = config.Decoder.Decode(buffer.Samples, buffer.SampleInterval);
                 var rulers = config.BetweenRulers ? TimeRulers?.Invoke() : null;
+                double from = rulers.HasValue ? Math.Min(rulers.Value.Item1, rulers.Value.Item2) - buffer.TriggerTime : 0;
+                double to = rulers.HasValue ? Math.Max(rulers.Value.Item1, rulers.Value.Item2) - buffer.TriggerTime : 0;
                 foreach (var p in decoded)
                 {
                     p.BufferNumber = buffer.Number;
                     double t = p.Start - buffer.TriggerIndex * buffer.SampleInterval;
-                    if (rulers.HasValue && (t < Math.Min(rulers.Value.Item1, rulers.Value.Item2) || t > Math.Max(rulers.Value.Item1, rulers.Value.Item2))) continue;
+                    if (rulers.HasValue && (t < from || t > to)) continue;
                     packets.Add(p);
                 }
             }

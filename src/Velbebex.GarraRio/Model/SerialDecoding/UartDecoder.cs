@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Velbebex.GarraRio.Reactive.SerialDecoding.Protocol.Options;
 
 namespace Velbebex.GarraRio.Model.SerialDecoding
 {
@@ -16,7 +17,7 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
             Inputs.Add(new DecoderInput("Data", true, 0));
             Options.Add(new DecoderOption("BaudRate", DecoderOptionKind.BaudRate, 9600, 50, 10e6, presets: StandardBaudRates));
             Options.Add(new DecoderOption("DataBits", DecoderOptionKind.IntPresets, 8, 5, 9, presets: new double[] { 5, 6, 7, 8, 9 }));
-            Options.Add(new DecoderOption("Parity", DecoderOptionKind.ShortEnum, "None", choices: new[] { "None", "Odd", "Even" }));
+            Options.Add(new DecoderOption("Parity", DecoderOptionKind.ShortEnum, nameof(ParityOption.None), choices: Enum.GetNames(typeof(ParityOption))));
             Options.Add(new DecoderOption("StopBits", DecoderOptionKind.Float, 1.0, 1, 2, presets: new[] { 1, 1.5, 2 }));
         }
 
@@ -40,7 +41,7 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
             double bit = 1.0 / BaudRate / sampleInterval; // samples per bit
             if (bit < 2) return packets;
             int dataBits = DataBits;
-            bool parity = Parity != "None";
+            bool parity = Parity != nameof(ParityOption.None);
             int i = 1;
             while (i < line.Length)
             {
@@ -67,7 +68,7 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
                     int at = Sample(start, bit, next, line.Length);
                     if (at < 0) break;
                     bool p = line[at];
-                    bool ok = Parity == "Even" ? ((ones + (p ? 1 : 0)) % 2 == 0) : ((ones + (p ? 1 : 0)) % 2 == 1);
+                    bool ok = Parity == nameof(ParityOption.Even) ? ((ones + (p ? 1 : 0)) % 2 == 0) : ((ones + (p ? 1 : 0)) % 2 == 1);
                     packet.Fields["Parity"] = ok;
                     if (!ok) { packet.IsError = true; packet.ErrorText = "Parity"; }
                     next += 1;

@@ -17,9 +17,9 @@ namespace Velbebex.ViewModels.Timebase.Options
             _session.Timebase.Changed += OnChanged;
         }
 
-        public EngineeringNumber SampleInterval => new EngineeringNumber(_session.Timebase.SampleInterval, "s");
+        public EngineeringNumber SampleInterval => Engineering.Create(_session.Timebase.SampleInterval, "s");
 
-        public EngineeringNumber SampleRate => new EngineeringNumber(_session.Timebase.SampleRate, "S/s");
+        public EngineeringNumber SampleRate => Engineering.Create(_session.Timebase.SampleRate, "S/s");
 
         private void OnChanged(object sender, EventArgs e)
         {

@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using System.Reactive.Disposables;
 using Gdk;
 using Gtk;
+using Key = Gdk.Key;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.IoC;

@@ -2,6 +2,7 @@ using System.Collections.Specialized;
 using System.Reactive.Disposables;
 using Gdk;
 using Gtk;
+using Key = Gdk.Key;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;

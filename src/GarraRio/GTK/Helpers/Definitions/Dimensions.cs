@@ -20,5 +20,13 @@ namespace GarraRio.GTK.Helpers.Definitions
 
             public const int Height = 34;
         }
+
+        /// <summary>Smallest size a viewport may be dragged to (the graph's minimum plus its header).</summary>
+        public static class MinViewportSize
+        {
+            public const int Width = 70;
+
+            public const int Height = 42;
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace GarraRio.GTK.SetupWizard.TestSelection
 
         void InitialiseComponents()
         {
-            this.SetSizeRequest(Theme.Measurements.SetupWizardSize.Width, Theme.Measurements.SetupWizardSize.Height);
+            this.SetSizeRequest(600, 400);
 
             var scrollerWrapper = new ThemedSlider(true, false);
             _subscribers.Add(scrollerWrapper);
@@ -107,7 +107,7 @@ namespace GarraRio.GTK.SetupWizard.TestSelection
             _reviewLabel = new Label(_viewModel.Summary)
             {
                 LineWrap = true,
-                LineWrapMode = WrapMode.Word,
+                LineWrapMode = Pango.WrapMode.Word,
                 MarginTop = _padding,
                 MaxWidthChars = 5,
                 Xalign = 0

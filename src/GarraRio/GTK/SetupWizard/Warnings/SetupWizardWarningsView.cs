@@ -35,14 +35,14 @@ namespace GarraRio.GTK.SetupWizard.Warnings
 
         void InitialiseComponents()
         {
-            this.SetSizeRequest(Theme.Measurements.SetupWizardSize.Width, Theme.Measurements.SetupWizardSize.Height);
+            this.SetSizeRequest(600, 400);
 
             this.Margin = 10;
 
             _warningMessage = new Label
             {
                 LineWrap = true,
-                LineWrapMode = WrapMode.Word,
+                LineWrapMode = Pango.WrapMode.Word,
                 MaxWidthChars = 5,
                 Xalign = 0
             };

@@ -21,6 +21,9 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls
 
         public ICommand Export { get; }
 
+        /// <summary>The export button's command: <see cref="Export"/> to the default path.</summary>
+        public ICommand ExportCommand => Export;
+
         public string DefaultPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), _config.Name + ".csv");
 
         public void ExportTo(string path)

@@ -25,5 +25,11 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls
         public ICommand IncreaseFontSize { get; }
 
         public ICommand DecreaseFontSize { get; }
+
+        /// <summary>The font-size selector's up button: <see cref="IncreaseFontSize"/>.</summary>
+        public ICommand FontUp => IncreaseFontSize;
+
+        /// <summary>The font-size selector's down button: <see cref="DecreaseFontSize"/>.</summary>
+        public ICommand FontDown => DecreaseFontSize;
     }
 }

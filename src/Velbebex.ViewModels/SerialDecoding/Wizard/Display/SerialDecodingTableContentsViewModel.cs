@@ -1,5 +1,6 @@
 using System.Windows.Input;
 using Velbebex.GarraRio.Model.SerialDecoding;
+using Velbebex.GarraRio.Reactive.SerialDecoding.Table;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
 
@@ -15,8 +16,8 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard.Display
         {
             _model = model;
             _config = config;
-            AllBuffersSelectionCommand = new RelayCommand(() => Set(true));
-            CurrentBufferSelectionCommand = new RelayCommand(() => Set(false));
+            AllBuffersSelectionCommand = new RelayCommand(() => Set(TableContents.AllBuffers));
+            CurrentBufferSelectionCommand = new RelayCommand(() => Set(TableContents.CurrentBuffer));
         }
 
         private SerialDecoderConfiguration Config => _config ?? _model.Editing;
@@ -29,10 +30,10 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard.Display
 
         public bool ShowCurrentBuffer => !ShowAllBuffers;
 
-        private void Set(bool all)
+        private void Set(TableContents contents)
         {
             if (Config == null) return;
-            Config.ShowAllBuffers = all;
+            Config.ShowAllBuffers = contents == TableContents.AllBuffers;
             if (_model.Decoders.Contains(Config)) _model.Decode(Config);
             Invalidate();
         }

@@ -47,7 +47,7 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.AdvancedOptions
                                                                                                           3, 
                                                                                                           true, 
                                                                                                           presets, 
-                                                                                                          Velbebex.Services.Engineering.CalculatorCommitModel.OnLostFocus);
+                                                                                                          GarraRio.GTK.Controls.CalculatorCommitModel.OnLostFocus);
             this._subscriptions.Add(this._calculatorEntry);
 
             this._eventBox = new EventBox()

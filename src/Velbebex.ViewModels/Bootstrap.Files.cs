@@ -1,0 +1,72 @@
+using System.Diagnostics;
+using Velbebex.Common.Types.Tracer;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.Files;
+using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.GarraRio.Model.VehicleDetails;
+using Velbebex.MVVM.IoC;
+using Velbebex.Common.Types.Oem;
+using Velbebex.Common.Types.Oem;
+using Velbebex.Services.FeatureFlagging;
+using Velbebex.ViewModels.Helpers;
+using Velbebex.ViewModels.SaveFileProcess;
+using Velbebex.ViewModels.SetupWizard;
+using Velbebex.ViewModels.VehicleDetails;
+
+namespace Velbebex.ViewModels
+{
+    public static partial class Bootstrap
+    {
+        /// <summary>
+        /// Registers the files, vehicle details and setup wizard models; makes the program's file
+        /// loader (Bootstrap.c().ck.oj.hd) open data and settings files and the batch command
+        /// convert them; and registers what opens the Save, Open, Print, Copy as image, Copy as
+        /// text, Vehicle details, Setup wizard and Guided tests tools.
+        /// </summary>
+        static partial void RegisterFilesModels()
+        {
+            var ioc = VelbebexIoC.Default;
+            if (ioc.IsRegistered<FilesModel>())
+            {
+                return;
+            }
+
+            var files = FilesModel.Instance;
+            ioc.RegisterInstance(files);
+            ioc.RegisterInstance(VehicleDetailsModel.Instance);
+
+            Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.Loader = (settings, type) => files.Open(settings.Path);
+            PPS.ln.Converter = (args, session) => BatchConverter.Run(args);
+
+            var tools = MoreToolsModel.Instance;
+            tools.RegisterOpenAction("SaveFile", FileActions.ShowSaveDialog);
+            tools.RegisterOpenAction("OpenFile", FileActions.ShowRecentFiles);
+            tools.RegisterOpenAction("Print", FileActions.Print);
+            tools.RegisterOpenAction("CopyAsImage", () => FileActions.CopyAsImage());
+            tools.RegisterOpenAction("CopyAsText", () => FileActions.CopyAsText());
+            tools.RegisterOpenAction("VehicleDetails", OpenVehicleDetails);
+            tools.RegisterOpenAction("SetupWizard", OpenSetupWizard);
+            tools.RegisterOpenAction("GuidedTests", OpenSetupWizard);
+            ReactiveTracer.WriteLine(TraceLevel.Info, "Files models registered", "Files");
+        }
+
+        /// <summary>Opens the vehicle details lightbox in the layout the ExpandedVehicleDetailsEnabled flag chooses.</summary>
+        private static void OpenVehicleDetails()
+        {
+            var extended = FeatureFlag.GetValue("ExpandedVehicleDetailsEnabled") != string.Empty
+                ? FeatureFlag.IsEnabled("ExpandedVehicleDetailsEnabled", false)
+                : AppFeatures.FeatureSupported("ExpandedVehicleDetailsEnabled", false);
+            if (extended) Lightboxes.Open(new ExtendedVehicleDetailsViewModel(VehicleDetailsModel.Instance));
+            else Lightboxes.Open(new VehicleDetailsViewModel(VehicleDetailsModel.Instance));
+        }
+
+        private static void OpenSetupWizard()
+        {
+            var ioc = VelbebexIoC.Default;
+            var channels = ioc.IsRegistered<ChannelSettingsModel>() ? ioc.Resolve<ChannelSettingsModel>() : null;
+            var timebase = ioc.IsRegistered<TimebaseModel>() ? ioc.Resolve<TimebaseModel>() : null;
+            Lightboxes.Open(new SetupWizardViewModel(channels, timebase));
+        }
+    }
+}

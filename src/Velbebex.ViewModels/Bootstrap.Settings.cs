@@ -1,0 +1,151 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reactive.Disposables;
+using Velbebex.Common.Types.Tracer;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Files;
+using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.GarraRio.Model.Settings;
+using Velbebex.Helpers.Files;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
+using Velbebex.Services.EventPublishers;
+using Velbebex.Services.OptionsPanel;
+using Velbebex.ViewModels.Annotations;
+using Velbebex.ViewModels.Dialogs;
+using Velbebex.ViewModels.Feedback;
+using Velbebex.ViewModels.Helpers;
+using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.SaveFileProcess;
+using Velbebex.MVVM.Interfaces;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
+
+namespace Velbebex.ViewModels
+{
+    public static partial class Bootstrap
+    {
+        /// <summary>The settings file the "LastSettings" start-up loads, written at shut-down.</summary>
+        public static string LastSettingsFile => SettingsFolder.File("LastSettings." + GarraRioFileType.Settings.GetExtension());
+
+        /// <summary>
+        /// Registers the preferences, keyboard shortcuts and feedback models; applies the
+        /// preferences (theme, usage statistics, language, trace line thickness, start-up
+        /// behaviour); attaches the chosen shortcut configuration to the keyboard service; and
+        /// registers what opens the Settings, Notes, Annotations, Help, Send feedback and About tools.
+        /// </summary>
+        static partial void RegisterSettingsModels()
+        {
+            var ioc = VelbebexIoC.Default;
+            if (ioc.IsRegistered<PreferencesModel>())
+            {
+                return;
+            }
+
+            var preferences = PreferencesModel.Instance;
+            ioc.RegisterInstance(preferences);
+            ioc.RegisterInstance(FeedbackModel.Instance);
+            var shortcuts = KeyboardShortcutsModel.Instance;
+            ioc.RegisterInstance(shortcuts);
+            ioc.Register<SettingsOptionPanelViewModel>().Factory(t => new SettingsOptionPanelViewModel());
+
+            if (ioc.IsRegistered<Localizer>() && preferences.Language != Localizer.FallbackCultureName)
+            {
+                try
+                {
+                    ioc.Resolve<Localizer>().SetCulture(preferences.Language);
+                }
+                catch (System.Globalization.CultureNotFoundException)
+                {
+                    preferences.Language = Localizer.FallbackCultureName;
+                }
+            }
+
+            var session = ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null;
+            if (session != null)
+            {
+                session.Renderer.TraceLineWidth = preferences.TraceLineThickness;
+                preferences.Changed += name =>
+                {
+                    if (name == nameof(PreferencesModel.TraceLineThickness)) session.Renderer.TraceLineWidth = preferences.TraceLineThickness;
+                };
+                shortcuts.RegisterCommand("StartStopCapture", session.Engine.Toggle);
+            }
+
+            if (ioc.IsRegistered<IKeyboardService>())
+            {
+                shortcuts.Attach(ioc.Resolve<IKeyboardService>());
+            }
+
+            ApplyStartUp(preferences);
+
+            var tools = MoreToolsModel.Instance;
+            tools.RegisterOpenAction("Settings", () => TogglePanel<SettingsOptionPanelViewModel>());
+            tools.RegisterOpenAction("Notes", OpenNotes);
+            tools.RegisterOpenAction("Annotations", AddAnnotation);
+            tools.RegisterOpenAction("Help", () => Browser.Open(Browser.HelpUrl));
+            tools.RegisterOpenAction("SendFeedback", () =>
+                FileActions.ShowModal(new FeedbackDialogViewModel(FeedbackModel.Instance, preferences)));
+            tools.RegisterOpenAction("About", () =>
+                Lightboxes.Open(new AboutBoxViewModel(ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null)));
+            ReactiveTracer.WriteLine(TraceLevel.Info, "Settings models registered", "Settings");
+        }
+
+        /// <summary>
+        /// "LastSettings" loads the settings kept at the last shut-down; "LastFile" opens the last
+        /// file saved or opened. At shut-down the settings are kept for the next start.
+        /// </summary>
+        private static void ApplyStartUp(PreferencesModel preferences)
+        {
+            var files = FilesModel.Instance;
+            try
+            {
+                if (preferences.StartUp == "LastSettings" && File.Exists(LastSettingsFile))
+                {
+                    files.Apply(WaveformFileFormat.Load(LastSettingsFile), false);
+                }
+                else if (preferences.StartUp == "LastFile" && File.Exists(preferences.LastFile))
+                {
+                    files.Open(preferences.LastFile);
+                }
+            }
+            catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is FormatException)
+            {
+                ReactiveTracer.WriteLine(TraceLevel.Warning, "Start-up settings not loaded: " + e.Message, "Settings");
+            }
+
+            var ioc = VelbebexIoC.Default;
+            if (ioc.IsRegistered<IApplicationDisposables>())
+            {
+                ioc.Resolve<IApplicationDisposables>().Add(Disposable.Create(() =>
+                {
+                    try
+                    {
+                        WaveformFileFormat.Save(LastSettingsFile, files.CreateFile(null));
+                    }
+                    catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+                    {
+                        ReactiveTracer.WriteLine(TraceLevel.Warning, "Settings not kept: " + e.Message, "Settings");
+                    }
+                }));
+            }
+        }
+
+        /// <summary>Notes are shown with the vehicle details (and saved with the capture).</summary>
+        private static void OpenNotes()
+        {
+            Lightboxes.Open(new VehicleDetails.VehicleDetailsViewModel(
+                Velbebex.GarraRio.Model.VehicleDetails.VehicleDetailsModel.Instance, true));
+        }
+
+        /// <summary>Adds a text note in the middle of the first graph.</summary>
+        private static void AddAnnotation()
+        {
+            var ioc = VelbebexIoC.Default;
+            if (!ioc.IsRegistered<UtilityViewportGridViewModel>()) return;
+            var graph = ioc.Resolve<UtilityViewportGridViewModel>().Main?.Graphs.FirstOrDefault();
+            graph?.TextAnnotations.Add(new TextAnnotationViewModel(graph.TextAnnotations, "Note"));
+        }
+    }
+}
