@@ -208,6 +208,8 @@ namespace GarraRioViews
             // The close button is bound to CloseCommand through AttachObserver, which runs it once
             // per click.
             Disposables.Add(_closeButton.AttachObserver(_vm.CloseCommand));
+            // The licence link opens the licences in the browser (xdg-open) in place of the label URI.
+            _licenceButton.ActivateLink += (o, args) => { args.RetVal = true; _vm.OpenLicence.Execute(null); };
             if (_updateFeatureAvailable)
             {
                 _updateCheckButton.Clicked += HandleUpdateButtonClicked;

@@ -83,13 +83,13 @@ internal sealed class DigitalGroupPinRow : Grid
             Attach(toggleView, 0, 0, 4, 1);
         }
         
-        moveUpButton = new ThemedImageButton("IconsImages.MSO_UpArrow_Alpha_76x64")
+        moveUpButton = new ThemedImageButton("IconsImages.MSO_UpArrow_Alpha_76x64", false, 20, 20)
         {
             MarginLeft = 5
         };
         disposables.Add(moveUpButton);
         Attach(moveUpButton, 4, 0, 1, 1);
-        moveDownButton = new ThemedImageButton("IconsImages.MSO_DownArrow_Alpha_76x64")
+        moveDownButton = new ThemedImageButton("IconsImages.MSO_DownArrow_Alpha_76x64", false, 20, 20)
         {
             MarginLeft = 5
         };

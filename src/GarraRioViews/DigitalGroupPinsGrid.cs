@@ -154,7 +154,7 @@ internal sealed class DigitalGroupPinsGrid : Grid
             Halign = Align.Center
         };
         Attach(lsbLabel, 4, 2, 1, 1);
-        reverseButton = new ThemedImageButton("IconsImages.MSO_Reverse_Alpha_76x64")
+        reverseButton = new ThemedImageButton("IconsImages.MSO_Reverse_Alpha_76x64", false, 20, 20)
         {
             MarginLeft = 5
         };

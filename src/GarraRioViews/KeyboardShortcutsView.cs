@@ -123,7 +123,7 @@ namespace GarraRioViews
 
             _cd.Add(manageLabel.Localize("Toolbars.Settings.Preferences.ManageShortcuts"));
 
-            _openManageLightBoxButton = new FixedButton(manageLabel, useImage: true, disableHoverBackground: true)
+            _openManageLightBoxButton = new FixedButton(manageLabel, keepWidth: true, keepHeight: true)
             {
                 WidthRequest = 126,
                 HeightRequest = 22,

@@ -868,9 +868,10 @@ internal sealed class PropertiesSheetView : Layout
     protected override void OnShown()
     {
       // Shown triggers a refresh of the view model, which may raise collection changes that the
-      // handlers pick up.
-      _viewModel?.Invalidate();
+      // handlers pick up. The base call comes first: it marks the view visible, so the Visible
+      // binding that the refresh re-applies does not show the view a second time.
       base.OnShown();
+      _viewModel?.Invalidate();
     }
 
     //************************************************************************

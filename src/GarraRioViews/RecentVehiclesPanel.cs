@@ -63,7 +63,7 @@ namespace GarraRioViews
             Attach(autoComplete, 1, 0, 1, 1);
             
             //Clear
-            m_ClearAllButton = new FixedButton()
+            m_ClearAllButton = new FixedButton(true, true)
             {
                 WidthRequest = 128,
                 HeightRequest = 22,
@@ -118,7 +118,7 @@ namespace GarraRioViews
             // box.
             m_CompositeDisposable.Add(someLabel.Localize(caption));
             
-            FixedBox fixedBox = new FixedBox()
+            FixedBox fixedBox = new FixedBox(true, true)
             {
                 Halign = Align.Start,
                 Valign = Align.Center,

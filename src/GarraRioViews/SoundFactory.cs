@@ -1,5 +1,6 @@
 using Velbebex.Common.Interfaces;
 using Velbebex.Common.Types;
+using Platform = Velbebex.Common.Types.Platform;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using System;

@@ -158,7 +158,7 @@ internal sealed partial class TextAnnotationBox : FloatingControlBase
 		// underneath stay exposed. Pressing on that border moves the note instead of resizing it.
 		var resizingBox = new Box(Orientation.Horizontal, 0) { Margin = 8, CanFocus = false };
 		var body = new Grid();
-		m_innerBox = new FixedBox(autoWidth: true, autoHeight: false) { Margin = 2, Halign = Align.Fill, Valign = Align.Fill, CanFocus = false };
+		m_innerBox = new FixedBox(keepWidth: true, keepHeight: false) { Margin = 2, Halign = Align.Fill, Valign = Align.Fill, CanFocus = false };
 
 		// Contexts
 		m_compositeDisposable.Add(m_boxContainer);
@@ -250,7 +250,7 @@ internal sealed partial class TextAnnotationBox : FloatingControlBase
 		body.Attach(m_boxBottomRight, 0, 0, 1, 1);
 		body.Attach(m_innerBox, 0, 0, 1, 1);
 
-		m_deleteButtonLeft = new ThemedImageButton("IconsImages.Delete_64x64", uniformCornerRadius: false, imageWidth: 16, imageHeight: 16, hImageAlign: Align.Center, vImageAlign: Align.Center) {
+		m_deleteButtonLeft = new ThemedImageButton("IconsImages.Delete_64x64", isInverted: false, width: 16, height: 16, gridHorizontalAlign: Align.Center, gridVerticalAlign: Align.Center) {
 			BorderWidth = 1,
 			Bordered = true,
 			Rounded = true,
@@ -265,7 +265,7 @@ internal sealed partial class TextAnnotationBox : FloatingControlBase
 		// Contexts
 		m_compositeDisposable.Add(m_deleteButtonLeft);
 
-		m_deleteButtonRight = new ThemedImageButton("IconsImages.Delete_64x64", uniformCornerRadius: false, imageWidth: 16, imageHeight: 16, hImageAlign: Align.Center, vImageAlign: Align.Center) {
+		m_deleteButtonRight = new ThemedImageButton("IconsImages.Delete_64x64", isInverted: false, width: 16, height: 16, gridHorizontalAlign: Align.Center, gridVerticalAlign: Align.Center) {
 			BorderWidth = 1,
 			Bordered = true,
 			Rounded = true,
@@ -280,7 +280,7 @@ internal sealed partial class TextAnnotationBox : FloatingControlBase
 		// Contexts
 		m_compositeDisposable.Add(m_deleteButtonRight);
 
-		m_addArrowButtonSouth = new ThemedImageButton("IconsImages.AddArrow_52x64png", uniformCornerRadius: false, imageWidth: 13, imageHeight: 16, hImageAlign: Align.Center, vImageAlign: Align.Center, ThemeArgs.BorderRadius) {
+		m_addArrowButtonSouth = new ThemedImageButton("IconsImages.AddArrow_52x64png", isInverted: false, width: 13, height: 16, gridVerticalAlign: Align.Center, gridHorizontalAlign: Align.Center, ThemeArgs.BorderRadius) {
 			BorderWidth = 0,
 			Rounded = true,
 			Halign = Align.Center,
@@ -292,7 +292,7 @@ internal sealed partial class TextAnnotationBox : FloatingControlBase
 		// Contexts
 		m_compositeDisposable.Add(m_addArrowButtonSouth);
 
-		m_addArrowButtonNorth = new ThemedImageButton("IconsImages.AddArrowUp_52x64png", uniformCornerRadius: false, imageWidth: 13, imageHeight: 16, hImageAlign: Align.Center, vImageAlign: Align.Center, ThemeArgs.BorderRadius) {
+		m_addArrowButtonNorth = new ThemedImageButton("IconsImages.AddArrowUp_52x64png", isInverted: false, width: 13, height: 16, gridVerticalAlign: Align.Center, gridHorizontalAlign: Align.Center, ThemeArgs.BorderRadius) {
 			BorderWidth = 0,
 			Rounded = true,
 			Halign = Align.Center,
@@ -1021,48 +1021,6 @@ internal sealed partial class TextAnnotationBox : FloatingControlBase
 		m_boxContainer!.ButtonPressEvent -= OnBoxContainerButtonPressEvent;
 		m_compositeDisposable.Dispose();
 		m_annotationViewModelProportionalCoordinatesMap?.Dispose();
-	}
-
-	#endregion
-
-	#region Button events
-
-	private const double ArrowStep = 0.1;
-
-	/// <summary>
-	/// Wires Delete (removes the note) and the arrow buttons (move it up or down by a tenth of the
-	/// drawing area), and shows the text the note was loaded with.
-	/// </summary>
-	private void InitializeButtonEvents()
-	{
-		m_deleteButtonLeft.Clicked += OnDeleteButtonClicked;
-		m_deleteButtonRight!.Clicked += OnDeleteButtonClicked;
-		m_addArrowButtonNorth!.Clicked += OnNorthArrowClicked;
-		m_addArrowButtonSouth!.Clicked += OnSouthArrowClicked;
-		m_compositeDisposable.Add(Disposable.Create(() =>
-		{
-			m_deleteButtonLeft.Clicked -= OnDeleteButtonClicked;
-			m_deleteButtonRight.Clicked -= OnDeleteButtonClicked;
-			m_addArrowButtonNorth.Clicked -= OnNorthArrowClicked;
-			m_addArrowButtonSouth.Clicked -= OnSouthArrowClicked;
-		}));
-
-		if (!string.IsNullOrEmpty(m_textAnnotationViewModel.Value) && m_textView!.Buffer.Text != m_textAnnotationViewModel.Value)
-		{
-			m_textView.Buffer.Text = m_textAnnotationViewModel.Value;
-		}
-	}
-
-	private void OnNorthArrowClicked(object sender, EventArgs e)
-	{
-		m_textAnnotationViewModel.ProportionalY -= ArrowStep;
-		UpdatePosition();
-	}
-
-	private void OnSouthArrowClicked(object sender, EventArgs e)
-	{
-		m_textAnnotationViewModel.ProportionalY += ArrowStep;
-		UpdatePosition();
 	}
 
 	#endregion

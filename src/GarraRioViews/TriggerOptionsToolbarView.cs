@@ -120,7 +120,7 @@ namespace GarraRioViews
             advancedOptionsButton.Add(widget);
             // The summary grid sits inside an EventBox and becomes the body of the plus/minus
             // group. Down steps to the previous threshold and up steps to the next one.
-            PlusMinusGroup plusMinusGroup = new PlusMinusGroup(advancedOptionsButton, viewModel.PreviousThreshold, viewModel.NextThreshold, 20, 11, up: true, paintSelectedState: false)
+            PlusMinusGroup plusMinusGroup = new PlusMinusGroup(advancedOptionsButton, viewModel.PreviousThreshold, viewModel.NextThreshold, 20, 11, largeRadius: true, showBorder: false)
             {
                 Accessible = 
                 {
@@ -276,15 +276,15 @@ namespace GarraRioViews
             modeLabel.SetAlignment(1f, 0f);
             // The direction, digital and logic images all share the same cell, column 1 of row 0.
             // UpdateTriggerImages keeps exactly one of them visible.
-            directionImage = new ThemedImage(TriggerLocalisations.ToTriggerToolbarDirectionImage(viewModel.Direction), throttleUpdates: false, 18, 10)
+            directionImage = new ThemedImage(TriggerLocalisations.ToTriggerToolbarDirectionImage(viewModel.Direction), isInverted: false, 18, 10)
             {
                 Halign = Align.End
             };
-            digitalImage = new ThemedImage("Triggers.Digital_40x72", throttleUpdates: false, 18, 10)
+            digitalImage = new ThemedImage("Triggers.Digital_40x72", isInverted: false, 18, 10)
             {
                 Halign = Align.End
             };
-            logicImage = new ThemedImage("Triggers.Logic_40x72", throttleUpdates: false, 18, 10)
+            logicImage = new ThemedImage("Triggers.Logic_40x72", isInverted: false, 18, 10)
             {
                 Halign = Align.End
             };
@@ -623,7 +623,7 @@ namespace GarraRioViews
                 // cell. It is replaced rather than updated in place.
                 imageGrid.Remove(directionImage);
                 directionImage.Dispose();
-                directionImage = new ThemedImage(TriggerLocalisations.ToTriggerToolbarDirectionImage(direction), throttleUpdates: false, 18, 10)
+                directionImage = new ThemedImage(TriggerLocalisations.ToTriggerToolbarDirectionImage(direction), isInverted: false, 18, 10)
                 {
                     Halign = Align.End
                 };

@@ -7,7 +7,6 @@ using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.VehicleDetails;
 using Velbebex.MVVM.IoC;
 using Velbebex.Common.Types.Oem;
-using Velbebex.Common.Types.Oem;
 using Velbebex.Services.FeatureFlagging;
 using Velbebex.ViewModels.Helpers;
 using Velbebex.ViewModels.SaveFileProcess;

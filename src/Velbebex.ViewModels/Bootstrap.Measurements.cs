@@ -8,6 +8,8 @@ using Velbebex.MVVM.IoC;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.DeepMeasure;
+using Velbebex.ViewModels.MainWindow;
 
 namespace Velbebex.ViewModels
 {
@@ -74,6 +76,9 @@ namespace Velbebex.ViewModels
                     });
                 };
             }
+
+            // The DeepMeasure tile of the properties sheet, there while DeepMeasure is on.
+            ioc.RegisterInstance(new DeepMeasureSheetPopulator(deepMeasure, ioc.Resolve<PropertiesSheetViewModel>()));
 
             var tools = MoreToolsModel.Instance;
             var panels = OptionsPanelService.Instance;

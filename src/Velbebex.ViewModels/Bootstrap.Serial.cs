@@ -7,6 +7,11 @@ using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.GarraRio.SerialDecoding.Helpers;
 using Velbebex.Interfaces.Helpers;
 using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.Helpers;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.SerialDecoding;
+using Velbebex.ViewModels.SerialDecoding.Wizard;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Decoders;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Display;
@@ -17,10 +22,11 @@ namespace Velbebex.ViewModels
     {
         /// <summary>
         /// Registers the serial decoding model (decoders decode the capture buffers when they
-        /// change), the wizard pages' view models, and the "SerialDecoding" tool's open action,
-        /// which starts a new decoder in the wizard. Decoding between rulers reads the time rulers
-        /// (and decodes again when they move); the actions' export-decoded-data callback uses the
-        /// table's CSV export.
+        /// change), the wizard (a lightbox of the three pages) and the "SerialDecoding" tool's open
+        /// action, which starts a new decoder in it; a tile and a decoded-table viewport per
+        /// decoder; the packets drawn over the traces. Decoding between rulers reads the time
+        /// rulers (and decodes again when they move); the actions' export-decoded-data callback
+        /// uses the table's CSV export.
         /// </summary>
         static partial void RegisterSerialModels()
         {
@@ -30,9 +36,12 @@ namespace Velbebex.ViewModels
                 return;
             }
 
-            var buffers = ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>().Buffers : null;
-            var model = new SerialDecodingModel(buffers);
+            var session = ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null;
+            var model = new SerialDecodingModel(session?.Buffers);
             ioc.RegisterInstance(model);
+
+            // The decoded packets are drawn over the traces.
+            session?.Renderer.Overlays.Add(new SerialDecodingGraphOverlay(model).Draw);
 
             if (ioc.IsRegistered<RulersModel>())
             {
@@ -56,6 +65,13 @@ namespace Velbebex.ViewModels
             ioc.Register<SerialDecodingDecodersViewModel>();
             ioc.Register<SerialDecodingConfigurationViewModel>();
             ioc.Register<SerialDecodingDisplayViewModel>();
+            // The wizard opens as a lightbox for a new decoder or to edit one; each decoder has a
+            // tile in the properties sheet and a decoded-table viewport.
+            model.WizardRequested += (s, e) => Lightboxes.Open(new SerialDecodingWizardViewModel(model));
+            ioc.RegisterInstance(new SerialDecodingSheetPopulator(model,
+                ioc.IsRegistered<PropertiesSheetViewModel>() ? ioc.Resolve<PropertiesSheetViewModel>() : null,
+                () => ioc.IsRegistered<UtilityViewportGridViewModel>() ? ioc.Resolve<UtilityViewportGridViewModel>() : null));
+
             MoreToolsModel.Instance.RegisterOpenAction("SerialDecoding", () => model.StartNew());
         }
     }

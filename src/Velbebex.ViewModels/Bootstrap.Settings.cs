@@ -73,10 +73,14 @@ namespace Velbebex.ViewModels
                 shortcuts.RegisterCommand("StartStopCapture", session.Engine.Toggle);
             }
 
-            if (ioc.IsRegistered<IKeyboardService>())
+            // This runs before Velbebex.Services.Bootstrap.RegisterTypes, which leaves a keyboard
+            // service registered here as it is: the main window resolves this same instance.
+            if (!ioc.IsRegistered<IKeyboardService>())
             {
-                shortcuts.Attach(ioc.Resolve<IKeyboardService>());
+                ioc.Register<IKeyboardService, KeyboardService>();
             }
+
+            shortcuts.Attach(ioc.Resolve<IKeyboardService>());
 
             ApplyStartUp(preferences);
 

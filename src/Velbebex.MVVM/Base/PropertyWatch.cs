@@ -19,16 +19,23 @@ namespace Velbebex.MVVM.Base
         public static IDisposable Watch(object source, LambdaExpression expression, Action onChange)
         {
             var name = expression.GetPropertyName();
-            var owner = expression.GetOwner(source) as INotifyPropertyChanged ?? source as INotifyPropertyChanged;
-            var watch = Watch(owner, name, onChange);
-            if (source is INotifyPropertyChanged sourceNotifier && owner != null && !ReferenceEquals(owner, source) &&
-                expression.Parameters.Count == 0)
+            var ownerObject = expression.GetOwner(source);
+            var path = expression.Parameters.Count == 0 ? ChildName(expression) : null;
+            if (source is INotifyPropertyChanged sourceNotifier && path != null && !ReferenceEquals(ownerObject, source))
             {
-                // "() => vm.Child.Name": also follow a change of vm.Child itself.
-                var path = ChildName(expression);
-                if (path != null) return new CompositeDisposable(watch, Watch(sourceNotifier, path, onChange));
+                // "() => vm.Child.Name": follow Name on the current vm.Child, and when vm.Child itself
+                // changes, move to the new child and report the change.
+                var inner = new SerialDisposable { Disposable = Watch(ownerObject as INotifyPropertyChanged, name, onChange) };
+                var outer = Watch(sourceNotifier, path, () =>
+                {
+                    if (onChange == null) return;
+                    inner.Disposable = Watch(expression.GetOwner(source) as INotifyPropertyChanged, name, onChange);
+                    onChange();
+                });
+                return new CompositeDisposable(inner, outer);
             }
-            return watch;
+            var owner = ownerObject as INotifyPropertyChanged ?? source as INotifyPropertyChanged;
+            return Watch(owner, name, onChange);
         }
 
         /// <summary>Watches a property by name (null or empty: any property) of a notifying object.</summary>

@@ -8,7 +8,7 @@ namespace Velbebex.ViewModels.DeepMeasure
     /// How DeepMeasure splits its source into cycles: the threshold and hysteresis (from the
     /// threshold input base), and the 10/90 or 20/80 transitions for rise and fall times.
     /// </summary>
-    public class CycleDecoderInputViewModel : ThresholdDecoderInputViewModel
+    public class CycleDecoderInputViewModel : AnalogDecoderInputViewModel
     {
         private readonly DeepMeasureModel _model;
 

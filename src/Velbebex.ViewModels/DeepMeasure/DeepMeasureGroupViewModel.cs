@@ -1,29 +1,27 @@
 using System;
-using System.Windows.Input;
 using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.Measurements;
-using Velbebex.MVVM.Base;
-using Velbebex.MVVM.Commands;
+using Velbebex.ViewModels.VirtualChannels;
 
 namespace Velbebex.ViewModels.DeepMeasure
 {
-    /// <summary>The DeepMeasure button in the channel bar: its name; a click opens the DeepMeasure panel.</summary>
-    public class DeepMeasureGroupViewModel : ViewModelBase
+    /// <summary>
+    /// The DeepMeasure button in the channel bar: a virtual-channel group (the only one of its kind,
+    /// index 0) with its name; a click opens the DeepMeasure panel.
+    /// </summary>
+    public class DeepMeasureGroupViewModel : VirtualChannelGroupViewModelBase
     {
         private readonly DeepMeasureModel _model;
 
-        public DeepMeasureGroupViewModel(DeepMeasureModel model)
+        public DeepMeasureGroupViewModel(DeepMeasureModel model) : base(0, model.Name)
         {
             _model = model;
-            ShowPanel = new RelayCommand(() => MoreToolsModel.Instance.TryOpen("DeepMeasure"));
             _model.Changed += OnChanged;
         }
 
-        public string VirtualChannelName => _model.Name;
+        protected override void OnShowPanel() => MoreToolsModel.Instance.TryOpen("DeepMeasure");
 
-        public ICommand ShowPanel { get; }
-
-        private void OnChanged(object sender, EventArgs e) => RaisePropertyChanged(nameof(VirtualChannelName));
+        private void OnChanged(object sender, EventArgs e) => VirtualChannelName = _model.Name;
 
         protected override void Dispose(bool disposing)
         {

@@ -1,12 +1,14 @@
 using System;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Model.Measurements;
-using Velbebex.MVVM.Base;
 
 namespace Velbebex.ViewModels.Graph
 {
-    /// <summary>The 1/Δ frequency of the time rulers, shown under the rulers table while both are active.</summary>
-    public class FrequencyRulerMeasurementViewModel : ViewModelBase
+    /// <summary>
+    /// The 1/Δ frequency of the time rulers: the ruler table's frequency row, shown by the crossing
+    /// points view with the frequency in the difference column, while both rulers are active.
+    /// </summary>
+    public class FrequencyRulerMeasurementViewModel : RulerCrossingPointsViewModel
     {
         private readonly RulerPair _timeRulers;
 
@@ -14,14 +16,20 @@ namespace Velbebex.ViewModels.Graph
         {
             _timeRulers = timeRulers;
             _timeRulers.Changed += OnChanged;
+            OnChanged(this, EventArgs.Empty);
         }
-
-        public bool IsVisible => _timeRulers.IsFirstActive && _timeRulers.IsSecondActive;
 
         public EngineeringNumber Frequency =>
             IsVisible && !double.IsNaN(_timeRulers.InverseDelta) ? new EngineeringNumber(_timeRulers.InverseDelta, "Hz") : null;
 
-        private void OnChanged(object sender, EventArgs e) => Invalidate();
+        /// <summary>The frequency row shows its value in the difference column.</summary>
+        public override EngineeringNumber Difference => Frequency;
+
+        private void OnChanged(object sender, EventArgs e)
+        {
+            IsVisible = _timeRulers.IsFirstActive && _timeRulers.IsSecondActive;
+            Invalidate();
+        }
 
         protected override void Dispose(bool disposing)
         {

@@ -36,7 +36,7 @@ namespace Velbebex.ViewModels.Graph
         }
 
         /// <summary>Second minus first; null until both are known.</summary>
-        public EngineeringNumber Difference =>
+        public virtual EngineeringNumber Difference =>
             _first == null || _second == null ? null : Engineering.Create(_second.Value - (double)_first.Value, _second.Unit);
 
         public Color Colour

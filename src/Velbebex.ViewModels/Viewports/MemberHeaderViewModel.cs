@@ -17,7 +17,7 @@ namespace Velbebex.ViewModels.Viewports
         private readonly RelayCommand _dock;
         private readonly RelayCommand _close;
         private string _name;
-        private string _headerIconResourceId;
+        private string _headerIconResourceId = string.Empty;
         private Color? _headerIconOverrideColor;
         private bool _isHeaderIconVisible;
         private bool _isVisible = true;
@@ -57,10 +57,11 @@ namespace Velbebex.ViewModels.Viewports
             set => SetProperty(ref _name, value);
         }
 
+        /// <summary>The header icon's resource id; empty (never null) when the member has no icon.</summary>
         public string HeaderIconResourceId
         {
             get => _headerIconResourceId;
-            set => SetProperty(ref _headerIconResourceId, value);
+            set => SetProperty(ref _headerIconResourceId, value ?? string.Empty);
         }
 
         /// <summary>The colour the header icon is drawn in, or null for the theme's.</summary>

@@ -24,6 +24,12 @@ namespace GarraRio.Tests.Framework
             public string FileName { get => _fileName; set => SetProperty(ref _fileName, value); }
         }
 
+        public class Parent : ViewModelBase
+        {
+            private Sample _child;
+            public Sample Child { get => _child; set => SetProperty(ref _child, value); }
+        }
+
         public class SampleView : Label
         {
             public SampleView(Sample viewModel) => ViewModel = viewModel;
@@ -61,6 +67,25 @@ namespace GarraRio.Tests.Framework
             }
             vm.On = false;
             Assert.True(_seen);
+        }
+
+        [Fact]
+        public void A_binding_through_a_child_follows_the_new_child()
+        {
+            var first = new Sample { FileName = "a" };
+            var second = new Sample { FileName = "b" };
+            var parent = new Parent { Child = first };
+            var label = new Label();
+            using (label.AttachPropertyUp(parent, () => label.Text, () => parent.Child.FileName))
+            {
+                Assert.Equal("a", label.Text);
+                parent.Child = second;
+                Assert.Equal("b", label.Text);
+                second.FileName = "c";
+                Assert.Equal("c", label.Text);
+                first.FileName = "x";
+                Assert.Equal("c", label.Text);
+            }
         }
 
         [Fact]

@@ -13,6 +13,7 @@ using Velbebex.Services.Engineering.NumberFormat;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using GarraRioViews;
+using CalculatorCommitModel = GarraRio.GTK.Controls.CalculatorCommitModel;
 
 namespace GarraRio.GTK.DeepMeasure
 {

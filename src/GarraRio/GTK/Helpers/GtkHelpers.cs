@@ -81,9 +81,10 @@ namespace GarraRio.GTK.Helpers
         
         /// <summary>
         /// The label packs at its natural width inside the hbox, and the fixed-width FixedBox clips
-        /// anything past maxWidth on the right.
+        /// anything past maxWidth on the right. Without maxWidth the caller sets the returned
+        /// widget's WidthRequest later (e.g. on allocation).
         /// </summary>
-        public static Widget CreateClipRightLabel(Widget label, int maxWidth)
+        public static Widget CreateClipRightLabel(this Widget label, int maxWidth = -1)
         {
             label.Halign = Align.Start;
             label.Hexpand = true;

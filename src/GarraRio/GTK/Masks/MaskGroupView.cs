@@ -101,8 +101,8 @@ public class MaskGroupView : EventBox
 	        }));
 
 
-	        upDownGroup = new GarraRio.GTK.Controls.UpDownGroup(eventBox, displayDropDownButton: false, displayLockButton: false,
-		        mainWidgetMarginRight: 25, false, true)
+	        upDownGroup = new GarraRio.GTK.Controls.UpDownGroup(eventBox, upButtonVisible: false, downButtonVisible: false,
+		        buttonWidth: 25, false, true)
 	        {
 		        Halign = Align.Fill, 
 		        HeightRequest = UpDownGroupDimensions.SmallHeight

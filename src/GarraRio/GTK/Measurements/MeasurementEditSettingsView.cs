@@ -3,6 +3,7 @@ using System;
 using System.Linq.Expressions;
 using System.Reactive.Disposables;
 using Gtk;
+using Action = System.Action;
 using GarraRio.GTK.Helpers.Extensions;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;

@@ -99,8 +99,8 @@ namespace GarraRio.GTK.Settings
                 _viewModel.IncreaseThickness,
                 UpDownGroupDimensions.ButtonWidth,
                 UpDownGroupDimensions.PlusMinusButtonPanelImageSize,
-                expand: false,
-                shrinkLabelToFit: true)
+                largeRadius: false,
+                showBorder: true)
             {
                 Hexpand = true,
                 Halign = Align.Fill,

@@ -191,7 +191,7 @@ namespace GarraRio.GTK.VehicleDetails
             _mDisposable.Add(myLabel.Localize(labelKey));
 
             // Create fixedbox
-            var myFixedBox = new FixedBox()
+            var myFixedBox = new FixedBox(true, false)
             {
                 Halign = Align.Start,
                 Valign = Align.Fill,
@@ -277,7 +277,7 @@ namespace GarraRio.GTK.VehicleDetails
             _themeDecorator.ThemeWidget(myLabel, "velbebex_medium_font_size");
             _mDisposable.Add(myLabel.Localize(key));
 
-            var myFixedBox = new FixedBox()
+            var myFixedBox = new FixedBox(true, false)
             {
                 Halign = Align.Start,
                 Valign = Align.Fill,

@@ -16,5 +16,8 @@ namespace Velbebex.Common.Types.Engineering
 
         /// <summary>The SI prefix symbol for <see cref="EngineeringMagnitude"/> ("k", "m", "µ", or "").</summary>
         string Prefix { get; }
+
+        /// <summary>Formats with the given significant figures; <paramref name="compact"/> drops the space before the prefix and unit.</summary>
+        string ToString(int significantFigures, bool keepTrailingZeros, bool compact);
     }
 }

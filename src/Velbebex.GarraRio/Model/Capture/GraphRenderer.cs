@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 namespace Velbebex.GarraRio.Model.Capture
@@ -28,6 +29,12 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>The width of the traces in pixels; the settings' trace line thickness sets it.</summary>
         public double TraceLineWidth { get; set; } = 1.5;
 
+        /// <summary>
+        /// Drawn over the traces of a scope graph, in order, with the buffer, the image size and the
+        /// zoom (e.g. the decoded serial packets). Add at start-up.
+        /// </summary>
+        public List<Action<Cairo.Context, CaptureBuffer, int, int, ZoomState>> Overlays { get; } = new List<Action<Cairo.Context, CaptureBuffer, int, int, ZoomState>>();
+
         public RgbaImage Render(CaptureBuffer buffer, int width, int height, ZoomState zoom, InstrumentKind instrument, double timePerDivision, bool[] channelVisible = null)
         {
             width = Math.Max(1, width);
@@ -48,6 +55,7 @@ namespace Velbebex.GarraRio.Model.Capture
                         else
                         {
                             DrawTraces(cr, buffer, width, height, zoom, channelVisible);
+                            foreach (var overlay in Overlays.ToArray()) overlay(cr, buffer, width, height, zoom);
                         }
                     }
 

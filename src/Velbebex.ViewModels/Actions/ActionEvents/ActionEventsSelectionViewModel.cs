@@ -23,7 +23,8 @@ namespace Velbebex.ViewModels.Actions.ActionEvents
 
         public ObservableCollection<ActionEventSelectionItemViewModel> Events { get; } = new ObservableCollection<ActionEventSelectionItemViewModel>();
 
-        public ActionEventType CurrentEvent => Action.EventType;
+        /// <summary>The chosen event's name (it builds the keys Actions.Event_{Name}_Label and its icon).</summary>
+        public string CurrentEvent => Action.EventType.ToString();
 
         protected override void Dispose(bool disposing)
         {

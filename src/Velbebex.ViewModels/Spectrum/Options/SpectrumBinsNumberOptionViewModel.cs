@@ -14,7 +14,7 @@ namespace Velbebex.ViewModels.Spectrum.Options
             DecreaseCommand = new RelayCommand(() => Step(-1));
         }
 
-        public int BinsNumber => Model.NumberOfBins;
+        public uint BinsNumber => (uint)Model.NumberOfBins;
 
         public ICommand IncreaseCommand { get; }
         public ICommand DecreaseCommand { get; }

@@ -12,7 +12,7 @@ namespace Velbebex.ViewModels.Spectrum.Options
 
         public EngineeringNumber BinWidth => new EngineeringNumber(Model.BinWidth, "Hz");
 
-        public int NumberOfBins => Model.NumberOfBins;
+        public uint NumberOfBins => (uint)Model.NumberOfBins;
 
         public EngineeringNumber CollectionTime => new EngineeringNumber(Model.CollectionTime, "s");
 

@@ -33,5 +33,8 @@ namespace Velbebex.ViewModels.Triggers.Properties
         }
 
         public override bool IsAvailable => base.IsAvailable && Settings.HasTimeQualifier;
+
+        /// <summary>Shown for the trigger types with a time qualifier.</summary>
+        public bool IsVisible => Settings.HasTimeQualifier;
     }
 }

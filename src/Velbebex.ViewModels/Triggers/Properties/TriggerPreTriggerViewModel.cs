@@ -16,6 +16,9 @@ namespace Velbebex.ViewModels.Triggers.Properties
 
         public EngineeringNumber PreTrigger { get => Value; set => Value = value; }
 
+        /// <summary>Shown whenever a trigger is set (the mode is not None).</summary>
+        public bool IsVisible => Settings.EffectiveType != TriggerType.None;
+
         public ICommand PreviousPreTrigger => DecreaseCommand;
 
         public ICommand NextPreTrigger => IncreaseCommand;

@@ -21,6 +21,9 @@ namespace Velbebex.ViewModels.Triggers.Properties
         /// <summary>True when the condition uses a second time (in range / out of range).</summary>
         public bool IsTwoAvailable => Settings.Condition == TriggerCondition.InRange || Settings.Condition == TriggerCondition.OutOfRange;
 
+        /// <summary>Shown for the trigger types with a time qualifier.</summary>
+        public bool IsVisible => Settings.HasTimeQualifier;
+
         public ICommand PreviousPulseTime => DecreaseCommand;
 
         public ICommand NextPulseTime => IncreaseCommand;

@@ -19,6 +19,10 @@ namespace Velbebex.ViewModels.Triggers.Properties
         public bool IsEnabled => IsAvailable && Settings.HasTimeQualifier
             && (Settings.Condition == TriggerCondition.InRange || Settings.Condition == TriggerCondition.OutOfRange);
 
+        /// <summary>Shown for the time-qualified types whose condition uses a second time (in range, out of range).</summary>
+        public bool IsVisible => Settings.HasTimeQualifier
+            && (Settings.Condition == TriggerCondition.InRange || Settings.Condition == TriggerCondition.OutOfRange);
+
         public ICommand PreviousPulseTime => DecreaseCommand;
 
         public ICommand NextPulseTime => IncreaseCommand;

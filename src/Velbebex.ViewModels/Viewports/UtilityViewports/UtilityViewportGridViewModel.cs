@@ -75,6 +75,24 @@ namespace Velbebex.ViewModels.Viewports.UtilityViewports
             RaisePropertyChanged(nameof(IsConnectDetectShown));
         }
 
+        /// <summary>
+        /// Adds a utility row for another area's viewport member (the AWG editor, a decoded
+        /// table); its close button removes it. Returns the row, for <see cref="CloseUtility"/>.
+        /// </summary>
+        public ViewportViewModel ShowUtility(MemberHeaderViewModel header)
+        {
+            var viewport = Add(header);
+            header.Closed += (s, e) => CloseUtility(viewport);
+            return viewport;
+        }
+
+        /// <summary>Removes a row that <see cref="ShowUtility"/> added (nothing when it is gone already).</summary>
+        public void CloseUtility(ViewportViewModel viewport)
+        {
+            if (viewport == null || !ViewportGrid.Viewports.Contains(viewport)) return;
+            Remove(ref viewport);
+        }
+
         private ViewportViewModel Add(MemberHeaderViewModel header)
         {
             var viewport = new ViewportViewModel(header);

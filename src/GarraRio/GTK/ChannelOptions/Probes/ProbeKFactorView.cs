@@ -55,7 +55,7 @@ public class ProbeKFactorView : Grid
         // RoundOnClose is false, so the value entered is kept as typed when the popup closes.
         mEntry       = new CalculatorEntry<ProbeKFactorViewModel> (mViewModel, vm => vm.KFactor, vm => vm.KFactorRange, PositionType.Bottom, 3) {RoundOnClose = false};
         mDisposables.Add (mEntry);
-        var fixedBox = new FixedBox (true) {Hexpand = true, Vexpand = true, Valign = Align.Fill, Halign = Align.Fill};
+        var fixedBox = new FixedBox (true, false) {Hexpand = true, Vexpand = true, Valign = Align.Fill, Halign = Align.Fill};
         fixedBox.Add (mEntry);
         mEventbox = new EventBox {Hexpand = true, Vexpand = true, Valign = Align.Fill, Halign = Align.Fill};
         mEventbox.Add (fixedBox);

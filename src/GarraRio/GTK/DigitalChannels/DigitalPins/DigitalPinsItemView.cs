@@ -130,7 +130,7 @@ namespace GarraRio.GTK.DigitalChannels.DigitalPins
             }
 
             //// next part of layout is the settings stuff.
-            _settingsButton = new ThemedImageButton("IconsImages.MSO_Settings_Alpha_64x104")
+            _settingsButton = new ThemedImageButton("IconsImages.MSO_Settings_Alpha_64x104", false, -1, 16)
             {
                 Halign = Align.Start,
                 Hexpand = false,

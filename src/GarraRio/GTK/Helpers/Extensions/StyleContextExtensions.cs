@@ -18,6 +18,9 @@ namespace GarraRio.GTK.Helpers.Extensions
             }
         }
 
+        public static void SafeRemoveClasses(this StyleContext context, params string[] classNames) =>
+            SafeRemoveClasses(context, (IEnumerable<string>)classNames);
+
         /// <summary>Removes those of the classes that the context has; the others are skipped.</summary>
         public static void SafeRemoveClasses(this StyleContext context, IEnumerable<string> classNames)
         {

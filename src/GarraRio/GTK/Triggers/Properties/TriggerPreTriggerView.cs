@@ -4,6 +4,7 @@ using Velbebex.MVVM.GTK.Binding;
 using Velbebex.ViewModels.Triggers.Properties;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers;
+using Definitions = GarraRio.GTK.Helpers.Definitions;
 using GarraRio.GTK.Helpers.Theme;
 using System;
 using System.Reactive.Disposables;

@@ -8,6 +8,7 @@ using Velbebex.MVVM.GTK.Binding;
 using Velbebex.Services.Engineering;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers;
+using Definitions = GarraRio.GTK.Helpers.Definitions;
 using GarraRio.GTK.Helpers.Theme;
 using Velbebex.Helpers.Triggers;
 using Velbebex.MVVM.IoC;

@@ -11,6 +11,7 @@ using Velbebex.Services.Engineering;
 using Velbebex.ViewModels.Triggers.Properties;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers;
+using Definitions = GarraRio.GTK.Helpers.Definitions;
 using GarraRio.GTK.Helpers.Theme;
 using System.Reactive.Disposables;
 

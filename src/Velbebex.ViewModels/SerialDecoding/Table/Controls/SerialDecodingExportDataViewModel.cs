@@ -8,7 +8,7 @@ using Velbebex.MVVM.Commands;
 
 namespace Velbebex.ViewModels.SerialDecoding.Table.Controls
 {
-    /// <summary>Exports the visible columns of the filtered table as CSV (the path as parameter, else a file named after the decoder).</summary>
+    /// <summary>Exports the visible columns of the filtered table as CSV (the path as parameter, else the file the user chooses).</summary>
     public class SerialDecodingExportDataViewModel : ViewModelBase
     {
         private readonly SerialDecoderConfiguration _config;
@@ -16,15 +16,20 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls
         public SerialDecodingExportDataViewModel(SerialDecoderConfiguration config)
         {
             _config = config;
-            Export = new RelayCommand<string>(path => ExportTo(string.IsNullOrEmpty(path) ? DefaultPath : path));
+            Export = new RelayCommand<string>(path =>
+            {
+                path = string.IsNullOrEmpty(path) ? ChooseFile?.Invoke() : path;
+                if (!string.IsNullOrWhiteSpace(path)) ExportTo(path);
+            });
         }
 
         public ICommand Export { get; }
 
-        /// <summary>The export button's command: <see cref="Export"/> to the default path.</summary>
+        /// <summary>The export button's command: <see cref="Export"/> to the chosen file.</summary>
         public ICommand ExportCommand => Export;
 
-        public string DefaultPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), _config.Name + ".csv");
+        /// <summary>Asks the user for the CSV file; null or empty cancels.</summary>
+        public Func<string> ChooseFile { get; set; } = SerialDecodingFileChooser.ChooseCsvToExport;
 
         public void ExportTo(string path)
         {

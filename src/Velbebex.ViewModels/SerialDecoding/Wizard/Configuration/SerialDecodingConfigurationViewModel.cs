@@ -2,17 +2,19 @@ using System;
 using System.Collections.ObjectModel;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions;
 using Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.DataSource;
 
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration
 {
     /// <summary>Wizard page 2: the inputs and the options of the decoder being edited.</summary>
-    public class SerialDecodingConfigurationViewModel : ViewModelBase
+    public class SerialDecodingConfigurationViewModel : ValidatingTabViewModelBase
     {
         private readonly SerialDecodingModel _model;
 
         public SerialDecodingConfigurationViewModel(SerialDecodingModel model)
+            : base("SerialDecoding.Wizard.Configuration")
         {
             _model = model;
             _model.EditingChanged += OnEditingChanged;

@@ -1,12 +1,14 @@
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Display
 {
     /// <summary>Wizard page 3: name, packet formats, table contents and between rulers.</summary>
-    public class SerialDecodingDisplayViewModel : ViewModelBase
+    public class SerialDecodingDisplayViewModel : ValidatingTabViewModelBase
     {
         public SerialDecodingDisplayViewModel(SerialDecodingModel model)
+            : base("SerialDecoding.Wizard.Display")
         {
             SerialDecodingNameOptionViewModel = new SerialDecodingNameOptionViewModel(model);
             GraphDisplayFormatViewModel = new GraphPacketDisplayFormatViewModel(model);

@@ -79,7 +79,7 @@ namespace GarraRio.GTK.Masks.OptionsPanel.Channel
             // The format string takes each unit choice to build its localization key for the row's
             // labels.
             unitsRow = new MultiStateListRow<MaskCreatorYAxisViewModel>(viewModel, i => i.Units, i => i.UnitChoices,
-                "Masks.AxisUnits{0}Text", orientation: MultiStateListOrientation.Horizontal, enablePopup: true)
+                "Masks.AxisUnits{0}Text", orientation: MultiStateListOrientation.Horizontal, automaticallyFill: true)
             {
                 Halign = Align.Fill,
                 Hexpand = true,

@@ -32,7 +32,7 @@ public class LogicTriggerSourceItemView : ToggleFixedTextButton
 	/// </summary>
 	/// <param name="vm">View model.</param>
 	public LogicTriggerSourceItemView(LogicTriggerSourceItemViewModel vm)
-		: base(isToggle: true, useXlInitialPlate: true)
+		: base(keepWidth: true, keepHeight: true)
 	{
 		// A toggle button for one channel. Its pressed state follows Included and its text follows
 		// ChannelName.

@@ -96,7 +96,7 @@ public class LogicTriggerSourcesView : Grid
 			Halign = Align.Fill,
 			Hexpand = true
 		};
-		_addChannelButton = new FixedButton(useXlInitialPlate: true, useShortenedShadows: true)
+		_addChannelButton = new FixedButton(keepWidth: true, keepHeight: true)
 		{
 			HeightRequest = 22,
 			Valign = Align.Center,
@@ -109,7 +109,7 @@ public class LogicTriggerSourcesView : Grid
 		// The handler is detached when the lifecycle is disposed, so the button does not keep this
 		// view alive after disposal.
 		_viewLifecycle.Add(Disposable.Create(() => _addChannelButton.ButtonReleaseEvent -= OnAddButtonReleaseEvent));
-		_removeChannelButton = new FixedButton(useXlInitialPlate: true, useShortenedShadows: true)
+		_removeChannelButton = new FixedButton(keepWidth: true, keepHeight: true)
 		{
 			HeightRequest = 22,
 			Valign = Align.Center,

@@ -47,14 +47,14 @@ public class LogicTriggerThreshold2View : Grid {
     };
 
     // CalculatorEntry
-    _calculatorEntry = new CalculatorEntry<LogicTriggerThreshold2ViewModel>(_viewModel, vm => vm.Threshold2, vm => vm.Range, offsetX: 3);
+    _calculatorEntry = new CalculatorEntry<LogicTriggerThreshold2ViewModel>(_viewModel, vm => vm.Threshold2, vm => vm.Range, decimalPlaces: 3);
 
     _eventBox = new EventBox{Child = _calculatorEntry};
     _eventBox.ButtonReleaseEvent += OnEventBoxButtonReleased;
     _disposables.Add(Disposable.Create(UnsubscribeEvents));
 
     // PlusMinus
-    _plusMinusGroup = new PlusMinusGroup(_eventBox, _viewModel.Previous, _viewModel.Next, UpDownGroupDimensions.ButtonWidth, UpDownGroupDimensions.PlusMinusButtonPanelImageSize, isRateControl: false, isVertical: true){
+    _plusMinusGroup = new PlusMinusGroup(_eventBox, _viewModel.Previous, _viewModel.Next, UpDownGroupDimensions.ButtonWidth, UpDownGroupDimensions.PlusMinusButtonPanelImageSize, largeRadius: false, showBorder: true){
                                                                                                                                              HeightRequest = 22,
                                                                                                                                              Halign        = Align.Fill,
                                                                                                                                              Hexpand       = true

@@ -8,7 +8,10 @@ using Velbebex.MVVM.Commands;
 
 namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Lookup
 {
-    /// <summary>Lookup file: load a template that maps values to text, enable it, or create one from the current values.</summary>
+    /// <summary>
+    /// Lookup file: load a template that maps values to text, enable it, or create one from the
+    /// current values. A command's path parameter names the file; without one the user chooses it.
+    /// </summary>
     public class SerialDecodingLookupViewModel : ViewModelBase
     {
         private readonly DecodedTable _table;
@@ -17,11 +20,23 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Lookup
         {
             _table = table;
             LookupItemToggle = new SerialDecodingLookupItemViewModel(table);
-            LoadTemplate = new RelayCommand<string>(path => Load(string.IsNullOrEmpty(path) ? DefaultPath : path));
-            CreateTemplate = new RelayCommand<string>(path => Create(string.IsNullOrEmpty(path) ? DefaultPath : path));
+            LoadTemplate = new RelayCommand<string>(path =>
+            {
+                path = string.IsNullOrEmpty(path) ? ChooseTemplateToLoad?.Invoke() : path;
+                if (!string.IsNullOrWhiteSpace(path)) Load(path);
+            });
+            CreateTemplate = new RelayCommand<string>(path =>
+            {
+                path = string.IsNullOrEmpty(path) ? ChooseTemplateToCreate?.Invoke() : path;
+                if (!string.IsNullOrWhiteSpace(path)) Create(path);
+            });
         }
 
-        public static string DefaultPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "GarraRio-lookup.csv");
+        /// <summary>Asks for the template to load; null or empty cancels.</summary>
+        public Func<string> ChooseTemplateToLoad { get; set; } = SerialDecodingFileChooser.ChooseTemplateToLoad;
+
+        /// <summary>Asks where to write a new template; null or empty cancels.</summary>
+        public Func<string> ChooseTemplateToCreate { get; set; } = SerialDecodingFileChooser.ChooseTemplateToCreate;
 
         public SerialDecodingLookupItemViewModel LookupItemToggle { get; }
 

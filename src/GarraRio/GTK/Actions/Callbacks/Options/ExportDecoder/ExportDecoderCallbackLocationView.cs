@@ -49,7 +49,7 @@ public class ExportDecoderCallbackLocationView : Grid {
         Hexpand = true;
 
         // Container
-        _button = new ThemedGridButton(isSelected: false) {
+        _button = new ThemedGridButton(isInverted: false) {
             HeightRequest = 22,
             Valign        = Align.Center,
             Halign        = Align.Fill,
@@ -88,7 +88,7 @@ public class ExportDecoderCallbackLocationView : Grid {
 
         // cropHeight is set so the box clips its content vertically instead of growing with the
         // caption.
-        var box = new FixedBox(cropHeight: true) {
+        var box = new FixedBox(true, keepHeight: true) {
             Hexpand = true,
             Vexpand = true
         };

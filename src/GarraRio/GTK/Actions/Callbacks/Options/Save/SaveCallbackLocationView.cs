@@ -86,7 +86,7 @@ public class SaveCallbackLocationView : Grid {
             MarginLeft  = 8
         };
 
-        var box = new FixedBox(true) {
+        var box = new FixedBox(true, true) {
             Hexpand = true,
             Vexpand = true
         };

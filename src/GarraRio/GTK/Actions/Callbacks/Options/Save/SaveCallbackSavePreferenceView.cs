@@ -51,8 +51,8 @@ public class SaveCallbackSavePreferenceView : Grid {
         // Multi State
         const MultiStateListOrientation orientation = MultiStateListOrientation.Horizontal;
 
-        // Passed as null to the row, so it receives no custom selection test.
-        Expression<Func<SaveCallbackSavePreferenceViewModel, object, bool>> isSelectedFunc = null;
+        // Passed as null to the row (its button factory), so it builds its default buttons.
+        Func<int, string, bool, bool, MultiStateListItem> isSelectedFunc = null;
         
         // Each choice's text comes from the key pattern with the choice put in place of {0}.
         _input = new MultiStateListRow<SaveCallbackSavePreferenceViewModel>(

@@ -1,0 +1,42 @@
+using System.Windows.Input;
+using Velbebex.Common.Types.Engineering;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.SignalGenerator;
+
+namespace Velbebex.ViewModels.Awg.OptionsPanel.Standard
+{
+    /// <summary>Highest level of the standard shape.</summary>
+    public class AwgMaximumWaveValueViewModel : AwgValueViewModelBase
+    {
+        public AwgMaximumWaveValueViewModel(AwgEditorModel model) : base(model)
+        {
+        }
+
+        public EngineeringNumber MaximumWaveValue
+        {
+            get => CurrentValue;
+            set
+            {
+                CurrentValue = value;
+                RaisePropertyChanged(nameof(MaximumWaveValue));
+            }
+        }
+
+        public override bool Available => Model.Mode == AwgInteractionMode.Standard;
+
+        protected override string Unit => "V";
+
+        protected override double Min => -Model.MaxVolts;
+
+        protected override double Max => Model.MaxVolts;
+
+        protected override double StepSize => 0.1;
+
+        protected override double Read() => Model.Maximum;
+
+        protected override void Write(double value)
+        {
+            Model.Maximum = value; Model.GenerateStandard();
+        }
+    }
+}

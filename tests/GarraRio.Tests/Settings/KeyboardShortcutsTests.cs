@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Settings;
+using Velbebex.Services.EventPublishers;
+using Velbebex.Stubs.DemoDevice;
+using Velbebex.ViewModels.Settings.Shortcuts;
+using Xunit;
+
+namespace GarraRio.Tests.Settings
+{
+    public class KeyboardShortcutsTests : IDisposable
+    {
+        private readonly string _file = Path.Combine(Path.GetTempPath(), "GarraRioShortcuts_" + Guid.NewGuid().ToString("N") + ".txt");
+
+        public void Dispose()
+        {
+            if (File.Exists(_file)) File.Delete(_file);
+        }
+
+        [Fact]
+        public void TheChosenConfigurationsStartStopKeyTogglesCapture()
+        {
+            var session = new CaptureSession(new DemoDeviceDriver());
+            Assert.True(session.Devices.OpenFirst());
+            var shortcuts = new KeyboardShortcutsModel(new PreferencesModel(_file));
+            var keyboard = new KeyboardService();
+            shortcuts.RegisterCommand("StartStopCapture", session.Engine.Toggle);
+            shortcuts.Attach(keyboard);
+
+            new ManageShortcutsViewModel(shortcuts).ShortcutConfiguration = "Alternative";
+
+            Assert.True(keyboard.HandleKeySequence("Return"));
+            Assert.True(session.Engine.IsRunning);
+            Assert.False(keyboard.HandleKeySequence("space"));
+            session.Engine.Toggle();
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.SignalGenerator;
+using Xunit;
+
+namespace GarraRio.Tests.SignalGenerator
+{
+    public class GeneratorOutputTests
+    {
+        /// <summary>Records the routes the output sets.</summary>
+        private sealed class RecordingDevice : IScopeDevice
+        {
+            public Dictionary<int, Func<double, double>> Routes { get; } = new Dictionary<int, Func<double, double>>();
+
+            public ScopeDeviceInfo Info => null;
+
+            public bool IsOpen => true;
+
+            public IReadOnlyList<DemoSignalSettings> DemoSignals => new DemoSignalSettings[0];
+
+            public void Open()
+            {
+            }
+
+            public void Close()
+            {
+            }
+
+            public void RouteSignal(int channel, Func<double, double> signal) => Routes[channel] = signal;
+
+            public CaptureBlock GetBlock(int sampleCount, double sampleIntervalSeconds, int resolutionBits) => null;
+        }
+
+        [Fact]
+        public void Setting_2_khz_puts_a_2_khz_wave_on_the_routed_channel()
+        {
+            var device = new RecordingDevice();
+            var settings = new SignalGeneratorSettings { Output = new RoutedSignalGeneratorOutput(() => device) };
+
+            settings.WaveType = DemoWaveType.Square;
+            settings.Amplitude = 2;
+            settings.Frequency = 2000;
+            settings.Enabled = true;
+
+            var wave = device.Routes[0];
+            // Rising edges of the square over 10 ms (sampled every 1 µs, off the edges): 2 kHz gives 20.
+            int edges = 0;
+            double last = wave(0.25e-3);
+            for (int i = 0; i < 10000; i++)
+            {
+                double v = wave(0.25e-3 + (i + 0.5) * 1e-6);
+                if (last < 0 && v > 0) edges++;
+                last = v;
+            }
+
+            Assert.Equal(20, edges);
+            settings.Enabled = false;
+            Assert.Null(device.Routes[0]);
+        }
+
+        [Fact]
+        public void A_frequency_above_the_device_maximum_is_refused()
+        {
+            var settings = new SignalGeneratorSettings();
+
+            settings.Frequency = settings.Capabilities.MaxFrequencyHz * 10;
+
+            Assert.Equal(settings.Capabilities.MaxFrequencyHz, settings.Frequency);
+        }
+    }
+}
