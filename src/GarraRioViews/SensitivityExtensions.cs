@@ -21,5 +21,11 @@ namespace GarraRioViews
 
         public static void SetVisibility(Widget w, bool value)
         => w.Visible = value;
+
+        /// <summary>
+        /// Shows a widget at full strength when enabled and faded when not.
+        /// </summary>
+        public static void SetOpacity(this Widget w, bool enabled)
+        => w.Opacity = enabled ? 1.0 : 0.5;
     }
 }

@@ -140,7 +140,7 @@ internal sealed class SerialDecodingFilterAddView : ThemedImageLabelButton
         });
         themeProvider = new ThemeCssProvider(ViewCss, variableSubstitutionEngine);
         disposables.Add(themeProvider);
-        themeProvider.ThemeWidget(this, "view", themeButtonWrapperBox: false);
+        themeProvider.ThemeWidget(this, "view", suppressDefaultClasses: false);
     }
 
     private void BindViewModel()

@@ -6,11 +6,14 @@ using Velbebex.GarraRio.Model.Files;
 using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.VehicleDetails;
 using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.ViewLocation;
 using Velbebex.Common.Types.Oem;
 using Velbebex.Services.FeatureFlagging;
 using Velbebex.ViewModels.Helpers;
 using Velbebex.ViewModels.SaveFileProcess;
 using Velbebex.ViewModels.SetupWizard;
+using Velbebex.ViewModels.SetupWizard.TestSelection;
+using Velbebex.ViewModels.SetupWizard.Warnings;
 using Velbebex.ViewModels.VehicleDetails;
 
 namespace Velbebex.ViewModels
@@ -46,7 +49,7 @@ namespace Velbebex.ViewModels
             tools.RegisterOpenAction("CopyAsText", () => FileActions.CopyAsText());
             tools.RegisterOpenAction("VehicleDetails", OpenVehicleDetails);
             tools.RegisterOpenAction("SetupWizard", OpenSetupWizard);
-            tools.RegisterOpenAction("GuidedTests", OpenSetupWizard);
+            tools.RegisterOpenAction("GuidedTests", OpenGuidedTests);
             ReactiveTracer.WriteLine(TraceLevel.Info, "Files models registered", "Files");
         }
 
@@ -66,6 +69,22 @@ namespace Velbebex.ViewModels
             var channels = ioc.IsRegistered<ChannelSettingsModel>() ? ioc.Resolve<ChannelSettingsModel>() : null;
             var timebase = ioc.IsRegistered<TimebaseModel>() ? ioc.Resolve<TimebaseModel>() : null;
             Lightboxes.Open(new SetupWizardViewModel(channels, timebase));
+        }
+
+        /// <summary>Opens the guided tests; the setup wizard while the views of their tabs are not registered.</summary>
+        private static void OpenGuidedTests()
+        {
+            var ioc = VelbebexIoC.Default;
+            var locator = ioc.IsRegistered<IViewLocator>() ? ioc.Resolve<IViewLocator>() : null;
+            if (locator == null || !locator.IsRegistered<SetupWizardSelectTestViewModel>() || !locator.IsRegistered<SetupWizardWarningsViewModel>())
+            {
+                OpenSetupWizard();
+                return;
+            }
+
+            var channels = ioc.IsRegistered<ChannelSettingsModel>() ? ioc.Resolve<ChannelSettingsModel>() : null;
+            var timebase = ioc.IsRegistered<TimebaseModel>() ? ioc.Resolve<TimebaseModel>() : null;
+            Lightboxes.Open(new GuidedTestsViewModel(channels, timebase));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Model.SetupWizard;
@@ -10,10 +11,13 @@ namespace GarraRio.Tests.Files
 {
     public class SetupWizardTests
     {
+        private static ChannelSettingsModel NewChannels() =>
+            new ChannelSettingsModel(new ProbeLibrary(Path.Combine(Path.GetTempPath(), "garrario-wizard-" + Guid.NewGuid().ToString("N"), "probes.txt")));
+
         [Fact]
         public void ApplySetsChannelAsRangeAndTheTimebase()
         {
-            var channels = new ChannelSettingsModel(new ProbeLibrary(Path.Combine(Path.GetTempPath(), "garrario-wizard-" + Guid.NewGuid().ToString("N"), "probes.txt")));
+            var channels = NewChannels();
             var timebase = new TimebaseModel(null);
             var wizard = new SetupWizardViewModel(channels, timebase);
 
@@ -22,6 +26,22 @@ namespace GarraRio.Tests.Files
 
             Assert.Equal(SetupWizardPreset.All[0].Range, channels.Channels[0].CurrentRange.Max, 3);
             Assert.Equal(SetupWizardPreset.All[0].TimePerDivision, timebase.TimePerDivision);
+        }
+
+        [Fact]
+        public void AGuidedTestWithAWarningFinishesOnlyOnceTheWarningIsConfirmed()
+        {
+            var channels = NewChannels();
+            var guided = new GuidedTestsViewModel(channels, new TimebaseModel(null));
+            var tests = guided.SelectTest.SelectTestAutoCompleteVm;
+            tests.SelectedItem = tests.ItemSource.First(i => i.Name == "Ignition primary");
+
+            guided.NextCommand.Execute(null);
+            Assert.False(guided.FinishCommand.CanExecute(null));
+            guided.Warnings.IsChecked = true;
+            guided.FinishCommand.Execute(null);
+
+            Assert.Equal(200, channels.Channels[0].CurrentRange.Max, 3);
         }
     }
 }

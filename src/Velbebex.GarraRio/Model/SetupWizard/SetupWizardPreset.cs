@@ -9,9 +9,10 @@ namespace Velbebex.GarraRio.Model.SetupWizard
     /// </summary>
     public sealed class SetupWizardPreset
     {
-        public SetupWizardPreset(string name, string probeId, double range, Coupling coupling, double timePerDivision)
+        public SetupWizardPreset(string name, string probeId, double range, Coupling coupling, double timePerDivision, string warning = null)
         {
             Name = name;
+            Warning = warning ?? string.Empty;
             ProbeId = probeId;
             Range = range;
             Coupling = coupling;
@@ -30,6 +31,9 @@ namespace Velbebex.GarraRio.Model.SetupWizard
 
         public double TimePerDivision { get; }
 
+        /// <summary>What the user must confirm before a guided test sets this up; empty for none.</summary>
+        public string Warning { get; }
+
         /// <summary>The presets offered, one per common automotive test.</summary>
         public static readonly IReadOnlyList<SetupWizardPreset> All = new[]
         {
@@ -38,8 +42,10 @@ namespace Velbebex.GarraRio.Model.SetupWizard
             new SetupWizardPreset("Crank sensor", "x1", 20, Coupling.Ac1M, 0.01),
             new SetupWizardPreset("Cam sensor", "x1", 20, Coupling.Dc1M, 0.01),
             new SetupWizardPreset("Injector voltage", "x10", 100, Coupling.Dc1M, 0.002),
-            new SetupWizardPreset("Ignition primary", "x10", 200, Coupling.Dc1M, 0.002),
-            new SetupWizardPreset("Ignition secondary", "htPickup", 20000, Coupling.Dc1M, 0.001),
+            new SetupWizardPreset("Ignition primary", "x10", 200, Coupling.Dc1M, 0.002,
+                "Ignition primary voltages reach several hundred volts: connect the probe with the ignition off."),
+            new SetupWizardPreset("Ignition secondary", "htPickup", 20000, Coupling.Dc1M, 0.001,
+                "High voltage: clip the HT pickup onto the lead with the engine off, and keep clear of the lead while it runs."),
             new SetupWizardPreset("Starter current", "clamp600A", 500, Coupling.Dc1M, 0.2),
             new SetupWizardPreset("Relative compression", "clamp600A", 500, Coupling.Dc1M, 0.2),
             new SetupWizardPreset("Lambda sensor", "x1", 1, Coupling.Dc1M, 0.5),

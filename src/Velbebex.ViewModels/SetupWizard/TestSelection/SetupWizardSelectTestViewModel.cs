@@ -3,21 +3,24 @@ using System.Linq;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.SetupWizard;
-using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 
 namespace Velbebex.ViewModels.SetupWizard.TestSelection
 {
     /// <summary>
     /// The guided test choice: the test, and once one is chosen the summary of how it sets up the
-    /// channels, the timebase and the sample rate.
+    /// channels, the timebase and the sample rate. As the guided tests' first tab it is valid once a
+    /// test is chosen.
     /// </summary>
-    public class SetupWizardSelectTestViewModel : ViewModelBase
+    public class SetupWizardSelectTestViewModel : ValidatingTabViewModelBase
     {
         private readonly TimebaseModel _timebase;
 
         public SetupWizardSelectTestViewModel(TimebaseModel timebase)
+            : base("SetupWizard.Tests")
         {
             _timebase = timebase;
+            IsValid = false;
             SelectTestAutoCompleteVm = new SelectTestAutoCompleteListBoxViewModel();
             SelectTestAutoCompleteVm.TestChanged += OnTestChanged;
         }
@@ -45,6 +48,7 @@ namespace Velbebex.ViewModels.SetupWizard.TestSelection
             foreach (var settings in ChannelSettings) settings.Dispose();
             ChannelSettings.Clear();
             if (test != null) ChannelSettings.Add(new SetupWizardChannelSettingsViewModel("A", test));
+            IsValid = test != null;
             Invalidate();
         }
 

@@ -1,16 +1,21 @@
-using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 
 namespace Velbebex.ViewModels.SetupWizard.Warnings
 {
-    /// <summary>A warning a guided test shows (e.g. about high voltages), which the user confirms by ticking it.</summary>
-    public class SetupWizardWarningsViewModel : ViewModelBase
+    /// <summary>
+    /// A warning a guided test shows (e.g. about high voltages), which the user confirms by ticking
+    /// it. As a guided tests' tab it is valid when there is no warning or it is confirmed.
+    /// </summary>
+    public class SetupWizardWarningsViewModel : ValidatingTabViewModelBase
     {
         private string _warning;
         private bool _isChecked;
 
         public SetupWizardWarningsViewModel(string warning = null)
+            : base("SetupWizard.Confirmation")
         {
             _warning = warning ?? string.Empty;
+            UpdateValid();
         }
 
         public string Warning
@@ -18,7 +23,9 @@ namespace Velbebex.ViewModels.SetupWizard.Warnings
             get => _warning;
             set
             {
-                if (SetProperty(ref _warning, value ?? string.Empty)) RaisePropertyChanged(nameof(IsShowingWarning));
+                if (!SetProperty(ref _warning, value ?? string.Empty)) return;
+                RaisePropertyChanged(nameof(IsShowingWarning));
+                UpdateValid();
             }
         }
 
@@ -28,7 +35,12 @@ namespace Velbebex.ViewModels.SetupWizard.Warnings
         public bool IsChecked
         {
             get => _isChecked;
-            set => SetProperty(ref _isChecked, value);
+            set
+            {
+                if (SetProperty(ref _isChecked, value)) UpdateValid();
+            }
         }
+
+        private void UpdateValid() => IsValid = !IsShowingWarning || IsChecked;
     }
 }

@@ -118,7 +118,7 @@ public class AwgImportView : Grid
         });
         ThemeCssProvider styling = new(_css, substitution);
         _disposables.Add(styling);
-        styling.ThemeWidget(_import,"icon_button", propertyNeedsContext:false);
+        styling.ThemeWidget(_import,"icon_button", suppressDefaultClasses: false);
     }
 
     private void WireUpViewModel()

@@ -167,11 +167,11 @@ public class AwgInteractionModeView : Grid
         });
         ThemeCssProvider styling = new(_css, substitution);
         _disposables.Add(styling);
-        styling.ThemeWidget(_standard,"icon_button", propertyNeedsContext:false);
-        styling.ThemeWidget(_draw,"icon_button", propertyNeedsContext:false);
-        styling.ThemeWidget(_fromChannel,"icon_button", propertyNeedsContext:false);
-        styling.ThemeWidget(_bitStream,"icon_button", propertyNeedsContext:false);
-        styling.ThemeWidget(_edit,"icon_button", propertyNeedsContext:false);
+        styling.ThemeWidget(_standard,"icon_button", suppressDefaultClasses: false);
+        styling.ThemeWidget(_draw,"icon_button", suppressDefaultClasses: false);
+        styling.ThemeWidget(_fromChannel,"icon_button", suppressDefaultClasses: false);
+        styling.ThemeWidget(_bitStream,"icon_button", suppressDefaultClasses: false);
+        styling.ThemeWidget(_edit,"icon_button", suppressDefaultClasses: false);
     }
     
     private void WireUpViewModel()

@@ -108,7 +108,7 @@ public class AwgRedoView : Grid
         });
         ThemeCssProvider styling = new(_css, substitution);
         _disposables.Add(styling);
-        styling.ThemeWidget(_redo,"icon_button", propertyNeedsContext:false);
+        styling.ThemeWidget(_redo,"icon_button", suppressDefaultClasses: false);
     }
 
     private void WireUpViewModel()

@@ -109,7 +109,7 @@ public class AwgUndoView : Grid
         });
         ThemeCssProvider styling = new(_css, substitution);
         _disposables.Add(styling);
-        styling.ThemeWidget(_undo,"icon_button", propertyNeedsContext:false);
+        styling.ThemeWidget(_undo,"icon_button", suppressDefaultClasses: false);
     }
 
     private void WireUpViewModel()

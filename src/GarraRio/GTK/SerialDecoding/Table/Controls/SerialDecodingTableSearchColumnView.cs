@@ -1,13 +1,10 @@
 using Velbebex.ViewModels.SerialDecoding.Table.Controls;
 using GarraRio.GTK.Controls;
-using GarraRio.GTK.Helpers.Widgets;
-using GarraRio.GTK.Helpers.Utilities;
 using System.Reactive.Disposables;
 using GLib;
 using Gtk;
 using Velbebex.Services;
 using Velbebex.Services.AutoCompleteListBox;
-using GarraRio.GTK.Helpers.Is.Abstract.Generic;
 using System;
 
 

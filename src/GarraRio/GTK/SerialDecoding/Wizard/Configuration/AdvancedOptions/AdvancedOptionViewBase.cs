@@ -9,7 +9,6 @@ using Velbebex.Interfaces.IoC;
 using Velbebex.Helpers.IoC;
 using System.Reactive.Disposables;
 using GarraRio.GTK.Helpers.Theme;
-using GarraRio.GTK.Helpers.Themes;
 using GarraRio.GTK.Controls;
 using System;
 using GarraRio.GTK.Controls.Themed;

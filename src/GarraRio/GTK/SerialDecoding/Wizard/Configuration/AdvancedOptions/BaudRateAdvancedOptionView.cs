@@ -11,7 +11,6 @@ using Velbebex.Interfaces.IoC;
 using Velbebex.Helpers.IoC;
 using System.Reactive.Disposables;
 using GarraRio.GTK.Controls;
-using GarraRio.GTK.Helpers.Themes;
 
 namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.AdvancedOptions
 {

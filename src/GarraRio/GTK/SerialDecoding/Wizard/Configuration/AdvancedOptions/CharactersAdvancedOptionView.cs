@@ -8,13 +8,9 @@ using Velbebex.MVVM.GTK;
 using System;
 using Action = System.Action;
 using System.Reactive.Disposables;
-using GarraRio.GTK.Helpers.Themes;
 using Velbebex.Interfaces.IoC;
 using GarraRio.GTK.Controls;
-using GarraRio.GTK.Helpers.Themes.Attributes;
 using Velbebex.Services.Localization;
-using GarraRio.GTK.Helpers.Themes.Theme;
-using GarraRio.GTK.Helpers.Themes.Colours;
 using GarraRio.GTK.Controls.Themed;
 using GarraRioViews;
 

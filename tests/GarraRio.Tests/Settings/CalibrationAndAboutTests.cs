@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Linq;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Channels;
+using Velbebex.Stubs.DemoDevice;
+using Velbebex.ViewModels.Dialogs;
+using Velbebex.ViewModels.Settings;
+using Xunit;
+
+namespace GarraRio.Tests.Settings
+{
+    public class CalibrationAndAboutTests
+    {
+        [Fact]
+        public void ZeroTakesTheMeasuredLevelAndResetClearsIt()
+        {
+            var session = new CaptureSession(new DemoDeviceDriver());
+            var channels = new ChannelSettingsModel(new ProbeLibrary(Path.Combine(Path.GetTempPath(), "garrario-cal-" + Guid.NewGuid().ToString("N"), "probes.txt")));
+            var monitor = new ChannelSignalMonitor(channels, session.Engine);
+            monitor.Observe(new CaptureBuffer(new[] { Enumerable.Repeat(0.02f, 100).ToArray() },
+                new[] { new ChannelCaptureSettings { Enabled = true, RangeVolts = 1, ProbeScale = 1, Unit = "V" } }, 1e-6, 0, 0, DateTime.UtcNow));
+            var calibration = new ShadowCalibrationViewModel(channels);
+
+            calibration.Zero.Execute(null);
+            Assert.Equal(0.02, channels.Channels[0].ZeroOffsetVolts, 4);
+
+            calibration.Reset.Execute(null);
+            Assert.False(channels.Channels[0].IsZeroOffsetActive);
+        }
+
+        [Fact]
+        public void AboutShowsTheDeviceAndTheUpdateCheckFindsTheProgramUpToDate()
+        {
+            var session = new CaptureSession(new DemoDeviceDriver());
+            Assert.True(session.Devices.OpenFirst());
+            var about = new AboutBoxViewModel(session);
+
+            about.UpdateCheckCommand.Execute(null);
+
+            Assert.True(about.Connected);
+            Assert.NotEqual(string.Empty, about.DeviceModel);
+            Assert.Contains("up to date", about.UpdateStatus);
+        }
+    }
+}
