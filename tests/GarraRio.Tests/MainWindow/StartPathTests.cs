@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GarraRio.Tests.Framework;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.ViewLocation;
+using Velbebex.ViewModels.MainWindow;
+using Xunit;
+using Bootstrap = Velbebex.ViewModels.Bootstrap;
+using MainWindowView = GarraRio.GTK.MainWindow.MainWindow;
+
+namespace GarraRio.Tests.MainWindow
+{
+    /// <summary>The start as Program runs it, without the GTK main loop.</summary>
+    [Collection("Gtk")]
+    public class StartPathTests
+    {
+        [Fact]
+        public void StartPathBuildsTheMainWindowWithAllItsParts()
+        {
+            GtkFixture.Init();
+            Bootstrap.Initialise();
+            var bootstrapper = typeof(MainWindowViewModel).Assembly.GetType("GarraRioViews.Bootstrapper", true);
+            bootstrapper.GetMethod("Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            bootstrapper.GetMethod("RegisterViewModels", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+            var model = new MainWindowViewModel();
+            var window = new MainWindowView(model);
+            try
+            {
+                window.Show();
+                while (Gtk.Application.EventsPending())
+                {
+                    Gtk.Application.RunIteration();
+                }
+
+                Assert.Same(window, VelbebexIoC.Default.Resolve<IViewLocator>().MainView);
+                Assert.Equal(1024, window.WidthRequest);
+                Assert.Equal(400, window.HeightRequest);
+                window.GetDefaultSize(out var width, out var height);
+                Assert.Equal(1280, width);
+                Assert.Equal(768, height);
+
+                var parts = Descendants(window).Select(w => w.GetType().Name).ToList();
+                Assert.Contains("ToolbarTrayView", parts);
+                Assert.Contains("PropertiesSheetView", parts);
+                Assert.Contains("UtilityViewportGridView", parts);
+                Assert.Contains("LightBoxOverlayView", parts);
+                var optionsPanelView = VelbebexIoC.Default.Resolve<IViewLocator>().GetViewType(model.OptionsPanel.GetType());
+                Assert.Contains(Descendants(window), w => w.GetType() == optionsPanelView);
+
+                // No lightbox opens at start, so the overlay is hidden.
+                var overlay = Descendants(window).OfType<GarraRio.GTK.MainWindow.LightBoxOverlayView>().Single();
+                Assert.False(overlay.IsLightBoxOpen);
+                Assert.False(overlay.Visible);
+            }
+            finally
+            {
+                window.Dispose();
+                model.Dispose();
+                Bootstrap.ShutDown();
+            }
+        }
+
+        private static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget root)
+        {
+            yield return root;
+            if (root is Gtk.Container container)
+            {
+                foreach (var child in container.AllChildren.OfType<Gtk.Widget>())
+                {
+                    foreach (var w in Descendants(child))
+                    {
+                        yield return w;
+                    }
+                }
+            }
+        }
+    }
+}
