@@ -882,6 +882,12 @@ namespace GarraRioViews
 
             viewLocator.Register<ViewModels.SetupWizard.SetupWizardViewModel,
                 SetupWizardDialog>();
+            viewLocator.Register<ViewModels.SetupWizard.TestSelection.SetupWizardSelectTestViewModel,
+                GTK.SetupWizard.TestSelection.SetupWizardSelectTestView>();
+            viewLocator.Register<ViewModels.SetupWizard.TestSelection.SetupWizardChannelSettingsViewModel,
+                GTK.Views.SetupWizard.SetupWizardChannelSettingsView>();
+            viewLocator.Register<ViewModels.SetupWizard.Warnings.SetupWizardWarningsViewModel,
+                GTK.SetupWizard.Warnings.SetupWizardWarningsView>();
             viewLocator.Register<ViewModels.MathsChannels.FormulaEditor.MathsFormulaEntryViewModel,
                 FormulaEntryBox>();
 
