@@ -1,3 +1,4 @@
+// Stand-in for the usage-statistics (analytics) web service: records events locally, sends nothing.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -7,7 +8,8 @@ using Velbebex.Interfaces.Analytics;
 namespace Velbebex.Services.Analytics
 {
     /// <summary>
-    /// A local stand-in for usage statistics: nothing leaves the machine. While
+    /// Stand-in for the usage-statistics (analytics) web service, which cannot be had here: nothing
+    /// leaves the machine. While
     /// <see cref="IsEnabled"/> (the usage-statistics setting) is on, events are kept in memory
     /// (the last <see cref="Capacity"/>) and written to the trace log; while it is off nothing is
     /// recorded.
