@@ -76,8 +76,8 @@ internal sealed class ViewportGridView : Grid
     {
         Hexpand = true;
         Vexpand = true;
-        Halign = Align.Start;
-        Valign = Align.Start;
+        Halign = Align.Fill;
+        Valign = Align.Fill;
         _viewportLayout = new(null, null) { Vexpand = true, Hexpand = true, };
         // NoShowAll keeps the later ShowAll calls from revealing the splitter overlay; its
         // visibility is only toggled by splitter selection.

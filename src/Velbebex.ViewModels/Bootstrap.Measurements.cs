@@ -10,6 +10,8 @@ using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.DeepMeasure;
 using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.Measurements;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
 
 namespace Velbebex.ViewModels
 {
@@ -79,6 +81,9 @@ namespace Velbebex.ViewModels
 
             // The DeepMeasure tile of the properties sheet, there while DeepMeasure is on.
             ioc.RegisterInstance(new DeepMeasureSheetPopulator(deepMeasure, ioc.Resolve<PropertiesSheetViewModel>()));
+            // The measurements table under the graphs, there while any measurement is.
+            ioc.RegisterInstance(new MeasurementsViewportPopulator(measurements, rulers,
+                () => ioc.IsRegistered<UtilityViewportGridViewModel>() ? ioc.Resolve<UtilityViewportGridViewModel>() : null));
 
             var tools = MoreToolsModel.Instance;
             var panels = OptionsPanelService.Instance;

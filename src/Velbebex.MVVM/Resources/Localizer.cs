@@ -245,7 +245,8 @@ namespace Velbebex.MVVM.Resources
             {
                 var candidate = Path.Combine(directory, "resources");
                 if (Directory.Exists(Path.Combine(candidate, "strings"))) return candidate;
-                directory = Path.GetDirectoryName(directory.TrimEnd(Path.DirectorySeparatorChar));
+                var trimmed = directory.TrimEnd(Path.DirectorySeparatorChar);
+                directory = trimmed.Length == 0 ? null : Path.GetDirectoryName(trimmed);
             }
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources");
         }

@@ -249,10 +249,7 @@ public class ColouredImageLabelButton : ThemedGridButton
                 HeightRequest = 2
             };
             Disposable.Add(extraLayout);
-            // Both calls use the same spacer so it sits below the shared cell; the caption then
-            // goes one row further down.
             ContentGrid.AttachNextTo(extraLayout, ColourImage, labelPosition, 1, 1);
-            ContentGrid.AttachNextTo(extraLayout, alternateTitleTextBox, labelPosition, 1, 1);
             ContentGrid.Attach(titleLayout, 1, 3, 3, 1);
         }
         else
@@ -262,8 +259,6 @@ public class ColouredImageLabelButton : ThemedGridButton
             ContentGrid.Attach(alternateTitleTextBox, 2, 3, 1, 1);
         }
 
-        // topLayout is attached a second time here, at the bottom right corner.
-        ContentGrid.Attach(topLayout, 3, 4, 1, 1);
         ContentGrid.Attach(rightLayout, 4, 4, 1, 1);
 
         ContentGrid.Hexpand = true;

@@ -68,7 +68,8 @@ public class SignalGeneratorEnabledView : Grid
             LineWrapMode = Pango.WrapMode.Word,
             HeightRequest = 15,
             MarginTop = 5,
-            Visible = ViewModel.ShowWarningText
+            Visible = ViewModel.ShowWarningText,
+            NoShowAll = true
         };
         // One provider themes both labels, and it lives in Disposables so it ends with the view.
         var WarningTextThemedCssProvider = new ThemedCssProvider();
@@ -92,7 +93,7 @@ public class SignalGeneratorEnabledView : Grid
         Disposables.Add(WarningText.AttachPropertyUp
         (
             ViewModel,
-            () => Visible,
+            () => WarningText.Visible,
             () => ViewModel.ShowWarningText
         ));
     }
