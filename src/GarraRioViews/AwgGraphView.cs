@@ -3,7 +3,6 @@ using System.Reactive.Disposables;
 using Gdk;
 using Gtk;
 using Velbebex.Common.Helpers;
-using Velbebex.Common.Helpers.Keyboard;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.Drawing.Interfaces;
 using Velbebex.Common.Types.Mouse;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Input;
 using Gtk;
-using Velbebex.Common.Extensions;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using GarraRio.GTK.Controls.MultiState;

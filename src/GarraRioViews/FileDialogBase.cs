@@ -158,7 +158,8 @@ namespace GarraRioViews
       // the last call.
       m_linuxSaveDialog = CreateLinuxDialog(ParentWindow);
       m_linuxSaveDialog.SetCurrentFolder(InitialDirectory);
-      m_linuxSaveDialog.CurrentName = FileName;
+      // Open dialogs and saves with no suggested name have none; GTK refuses a null name.
+      if (FileName != null) m_linuxSaveDialog.CurrentName = FileName;
 
       // Filters must be added before Run so the user can pick one; this also rebuilds the
       // extension list.

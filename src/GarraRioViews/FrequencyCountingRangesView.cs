@@ -1,6 +1,5 @@
 namespace GarraRioViews;
 
-using Velbebex.ExtensionMethods;
 using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;

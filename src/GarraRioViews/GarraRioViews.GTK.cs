@@ -1135,6 +1135,8 @@ namespace GarraRioViews
                 MasksMemberBodyView>();
             viewLocator.Register<ViewModels.Viewports.UtilityViewports.Masks.MasksMemberHeaderViewModel,
                 MasksMemberHeaderView>();
+            viewLocator.Register<ViewModels.Masks.MasksLozengesViewModel,
+                GTK.Masks.MasksLozengesView>();
             viewLocator.Register<ViewModels.Viewports.UtilityViewports.ViewChannel.XAxisToggleViewModel,
                 GTK.Viewports.ViewChannel.XAxisToggleView>();
 

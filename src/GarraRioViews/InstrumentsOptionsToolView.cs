@@ -1,4 +1,3 @@
-using Velbebex.Themes;
 using Velbebex.ViewModels.MoreTools.OptionsPanel;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.MoreTools.OptionsPanel;

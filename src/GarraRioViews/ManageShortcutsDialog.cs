@@ -93,6 +93,8 @@ internal sealed class ManageShortcutsDialog : LightBoxView
       Valign = Align.Fill
     };
     this.disposables.Add(this.slider);
+    // The list asks for its full height, so the dialog shows every shortcut (the computed height is only a minimum).
+    this.slider.GetScrolledWindow.PropagateNaturalHeight = true;
     this.categoriesBox = new VBox()
     {
       Halign = Align.Fill,

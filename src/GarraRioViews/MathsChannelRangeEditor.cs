@@ -7,7 +7,6 @@ using Gtk;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
 using Velbebex.MVVM.Base;
-using Velbebex.MVVM.Base.EventArgs;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;

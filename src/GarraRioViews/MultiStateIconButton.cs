@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Gtk;
-using Velbebex.Common.Types.Collections.Extensions;
 using Velbebex.Services.Themes;
 using GarraRio.GTK.Controls.Themed;
 using GarraRio.GTK.Helpers.Theme;

@@ -110,11 +110,11 @@ namespace GarraRioViews
         protected override void OnShowAll()
         {
             base.OnShowAll();
-            // ShowAll would reveal every stacked view, so all of them are hidden again and only
-            // the active one is shown.
+            // ShowAll would reveal every stacked view, so all of them but the active one are hidden
+            // again (hiding the active one too would take the focus from its entries).
             foreach (Widget child in SelectableTabs.Values)
             {
-                child.Hide();
+                if (child != activeView) child.Hide();
             }
             activeView?.Show();
         }

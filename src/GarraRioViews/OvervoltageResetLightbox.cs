@@ -8,7 +8,6 @@ using GarraRio.GTK.Controls;
 using Gtk;
 using Velbebex.MVVM.GTK;
 using Velbebex.ViewModels.Dialogs;
-using Velbebex.MVVM.GTK.Behaviours;
 using System.Reactive.Disposables;
 using Velbebex.MVVM.Resources;
 using GarraRio.GTK.Controls.Themed;

@@ -6,7 +6,6 @@ using Velbebex.ViewModels.Dialogs.Overvoltage;
 using Velbebex.Services.Extensions;
 using Velbebex.Services.Themes;
 using GarraRio.GTK.Controls.Themed;
-using Velbebex.MVVM.GTK.Behaviours;
 using System.Reactive.Disposables;
 
 namespace GarraRioViews

@@ -123,6 +123,9 @@ sealed class RecentFilesDialogView : LightBoxView
         contentGrid.Attach(_browseButton, 0, 1, 1, 1);
         contentGrid.Attach(_cancelButton, 2, 1, 1, 1);
         Content.Add(contentGrid);
+        // The content fills the dialog's 569x399, so the slider shows the tiles and not only its
+        // natural height.
+        Content.Valign = Content.Halign = Align.Fill;
 
         ThemeCssProvider evaluator = new(AbvLightboxContent, null);
         evaluator.ThemeWidget(contentGrid, "abv_lightbox_content");

@@ -3,10 +3,8 @@ using System.Reactive.Disposables;
 using Gdk;
 using Gtk;
 using Pango;
-using Velbebex.Common.MouseUp;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
-using Velbebex.MVVM.GTK.ViewEvents;
 using GarraRio.GTK.Controls;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter.Setup.Options;
 using Cl = Velbebex.Common.Localisation;
@@ -30,6 +28,7 @@ internal sealed class SensitiveListBox : AutoCompleteListBox
         Sensitive = false;
         HeightRequest = 22;
         _disposable.Add(Velbebex.MVVM.Base.ViewModelBaseExtensions.AttachMethodUp<bool>(vm, () => vm.IsVisible, VisibilityChanged));
+        VisibilityChanged(vm.IsVisible);
     }
     /// <summary>
     /// Mirrors a visibility flag onto sensitivity, so a hidden state also blocks input.

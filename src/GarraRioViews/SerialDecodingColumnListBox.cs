@@ -3,7 +3,6 @@ using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter.Setup.Options;
 using System.Linq.Expressions;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
-using Velbebex.MVVM.GTK.ViewEvents;
 using Gtk;
 
 namespace GarraRioViews;

@@ -2,7 +2,6 @@ using Gtk;
 using System;
 using System.Reactive.Disposables;
 using Velbebex.MVVM.Base;
-using Velbebex.MVVM.Comand;
 using Velbebex.ViewModels.SetupWizard;
 using Velbebex.MVVM.GTK;
 using GarraRio.GTK.Controls;

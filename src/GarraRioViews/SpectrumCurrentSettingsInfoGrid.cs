@@ -4,7 +4,6 @@ using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers.Extensions;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
-using Velbebex.MVVM.Helpers;
 using Velbebex.MVVM.Resources;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Helpers.Extensions.Engineering;

@@ -10,7 +10,6 @@ using System.Linq.Expressions;
 using Velbebex.Services.Extensions;
 using System.Reactive.Disposables;
 using Velbebex.MVVM;
-using Velbebex.MVVM.GTK.Behaviours;
 using Velbebex.Common.Types.Drawing;
 
 namespace GarraRioViews

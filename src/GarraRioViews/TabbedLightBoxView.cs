@@ -110,6 +110,10 @@ namespace GarraRioViews
     private void InitializeComponent() 
     {
       Content.BorderWidth = 0;
+      // The tabs and the button row fill the lightbox's size request, so a tab whose content
+      // scrolls (natural height near zero) still gets the room.
+      Content.Valign = Align.Fill;
+      Content.Halign = Align.Fill;
 
       m_tabbedControl = new OptionsTabTray
       {

@@ -239,7 +239,6 @@ internal sealed partial class TextAnnotationBox : FloatingControlBase
 		m_compositeDisposable.Add(m_boxBottomCenter);
 		m_compositeDisposable.Add(m_boxBottomRight);
 
-		body.Attach(m_boxBottomRight, 0, 0, 1, 1);
 		body.Attach(m_boxTopLeft, 0, 0, 1, 1);
 		body.Attach(m_boxTopCenter, 0, 0, 1, 1);
 		body.Attach(m_boxTopRight, 0, 0, 1, 1);

@@ -172,7 +172,7 @@ internal sealed class TriggerChannelPanel
 				this.hysteresisBox!.PackStart(this.triggerHysteresisWidget!, false, false, 0);
 			}
 
-			this.hysteresisBox!.Visible = this.triggerHysteresisWidget!.Visible;
+			SetVisible(this.hysteresisBox!, this.triggerHysteresisWidget!.Visible);
 		}
 		else
 		{
@@ -192,7 +192,7 @@ internal sealed class TriggerChannelPanel
 				this.thresholdsBox!.PackEnd(this.triggerHysteresisWidget!, false, false, 0);
 			}
 
-			this.hysteresisBox!.Hide();
+			SetVisible(this.hysteresisBox!, false);
 
 			if (this.triggerHysteresisWidget!.Visible)
 			{
@@ -233,7 +233,7 @@ internal sealed class TriggerChannelPanel
 	{
 		// The analog and pulse sources share one slot; each follows its own view model, so both
 		// can be hidden.
-		this.triggerAnalogSourceWidget!.Visible = isVisible;
+		SetVisible(this.triggerAnalogSourceWidget!, isVisible);
 	}
 
 	/// <summary>
@@ -241,7 +241,7 @@ internal sealed class TriggerChannelPanel
 	/// </summary>
 	private void OnTriggerPulseSourceVisibilityChanged(bool isVisible)
 	{
-		this.triggerPulseSourceWidget!.Visible = isVisible;
+		SetVisible(this.triggerPulseSourceWidget!, isVisible);
 	}
 
 	/// <summary>
@@ -249,7 +249,7 @@ internal sealed class TriggerChannelPanel
 	/// </summary>
 	private void OnTriggerDirectionVisibilityChanged(bool isVisible)
 	{
-		this.triggerDirectionWidget!.Visible = isVisible;
+		SetVisible(this.triggerDirectionWidget!, isVisible);
 	}
 
 	/// <summary>
@@ -257,9 +257,9 @@ internal sealed class TriggerChannelPanel
 	/// </summary>
 	private void OnTriggerThreshold1VisibilityChanged(bool isVisible)
 	{
-		this.triggerThreshold1Widget!.Visible = isVisible;
+		SetVisible(this.triggerThreshold1Widget!, isVisible);
 		// The threshold row is hidden when neither threshold is visible so it leaves no gap.
-		this.thresholdsBox!.Visible = this.triggerThreshold1Widget!.Visible || this.triggerThreshold2Widget!.Visible;
+		SetVisible(this.thresholdsBox!, this.triggerThreshold1Widget!.Visible || this.triggerThreshold2Widget!.Visible);
 	}
 
 	/// <summary>
@@ -267,11 +267,11 @@ internal sealed class TriggerChannelPanel
 	/// </summary>
 	private void OnTriggerThreshold2VisibilityChanged(bool isVisible)
 	{
-		this.triggerThreshold2Widget!.Visible = isVisible;
+		SetVisible(this.triggerThreshold2Widget!, isVisible);
 		// Layout is updated after setting the widget's visibility and before recomputing the row's
 		// visibility, which reads it.
 		this.UpdateThresholdLayout(isVisible);
-		this.thresholdsBox!.Visible = this.triggerThreshold1Widget!.Visible || this.triggerThreshold2Widget!.Visible;
+		SetVisible(this.thresholdsBox!, this.triggerThreshold1Widget!.Visible || this.triggerThreshold2Widget!.Visible);
 	}
 
 	/// <summary>
@@ -279,11 +279,28 @@ internal sealed class TriggerChannelPanel
 	/// </summary>
 	private void OnTriggerHysteresisVisibilityChanged(bool isVisible)
 	{
-		this.triggerHysteresisWidget!.Visible = isVisible;
+		SetVisible(this.triggerHysteresisWidget!, isVisible);
 		// Its own row is shown again with it while hysteresis sits there.
 		if (this.triggerHysteresisWidget!.Parent == this.hysteresisBox)
 		{
-			this.hysteresisBox!.Visible = isVisible;
+			SetVisible(this.hysteresisBox!, isVisible);
+		}
+	}
+
+	/// <summary>
+	/// Shows (with its children) or hides a widget, and keeps the options panel's ShowAll from
+	/// showing a hidden one.
+	/// </summary>
+	private static void SetVisible(Widget widget, bool isVisible)
+	{
+		widget.NoShowAll = !isVisible;
+		if (isVisible)
+		{
+			widget.ShowAll();
+		}
+		else
+		{
+			widget.Hide();
 		}
 	}
 

@@ -186,16 +186,28 @@ internal sealed class TriggerOptionsPanelView : OptionsPanelViewBase<TriggerOpti
 	}
 
 	/// <summary>
-	/// The digital and logic sections toggle Visible directly, without disabling show-all, so a
-	/// show-all on a parent can reveal them again.
+	/// The digital and logic sections are hidden from the panel's ShowAll while their type is not
+	/// chosen, and are shown with their children when it is.
 	/// </summary>
 	private void TriggerDigitalVisibleChanged(bool visible)
 	{
-		digitalTriggerBox.Visible = visible;
+		SetSectionVisible(visible, digitalTriggerBox);
 	}
 
 	private void TriggerLogicVisibleChanged(bool visible)
 	{
-		logicTriggerView.Visible = visible;
+		SetSectionVisible(visible, logicTriggerView);
+	}
+
+	private static void SetSectionVisible(bool visible, Widget view)
+	{
+		if (visible)
+		{
+			view.ShowAndEnableShowAll();
+		}
+		else
+		{
+			view.HideAndDisableShowAll();
+		}
 	}
 }

@@ -138,7 +138,17 @@ internal sealed class TriggerTimeCategoryView : VBox
 
 	private void InvalidatePulseTimes2(bool visible)
 	{
-		pulseTime2View.Visible = visible;
+		// NoShowAll keeps a ShowAll on a parent from showing the second time when it is not used;
+		// shown again, its children are shown with it.
+		pulseTime2View.NoShowAll = !visible;
+		if (visible)
+		{
+			pulseTime2View.ShowAll();
+		}
+		else
+		{
+			pulseTime2View.Hide();
+		}
 		pulseTimesBox.Visible = pulseTime1View.Visible || pulseTime2View.Visible;
 		container.Visible = pulseTimesBox.Visible || conditionView.Visible;
 		SetVisible(container.Visible);

@@ -7,7 +7,6 @@ using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
-using Velbebex.MVVM.Views;
 using Velbebex.ViewModels.Triggers.Properties;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers;

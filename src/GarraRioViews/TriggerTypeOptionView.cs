@@ -101,6 +101,8 @@ namespace GarraRioViews
                 Xalign = 0,
                 MarginTop = 5,
                 MarginBottom = 10,
+                // Its visibility follows the view model, not the options panel's ShowAll.
+                NoShowAll = true,
             };
             disposables.Add(demoModeLabel.Localize("Triggers.NotAvailableInDemoModeMessage", false));
             controlSection.PackStart(demoModeLabel, false, false, 0);
@@ -237,7 +239,7 @@ namespace GarraRioViews
             // Detaches from the Choices collection on disposal, so later changes no longer rebuild
             // a disposed grid.
             disposables.Add(System.Reactive.Disposables.Disposable.Create(UnsubscribeChoices));
-            disposables.Add(demoModeLabel.AttachPropertyUp(viewModel, () => Visible, () => viewModel.IsDemoLabelVisible));
+            disposables.Add(demoModeLabel.AttachPropertyUp(viewModel, () => demoModeLabel.Visible, () => viewModel.IsDemoLabelVisible));
         }
 
         /// <summary>

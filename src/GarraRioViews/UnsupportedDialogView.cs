@@ -1,7 +1,6 @@
 using Gtk;
 using System;
 using System.Reactive.Disposables;
-using Velbebex.Automotive.Waveforms;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.Resources;
 using GarraRio.GTK.DialogService;

@@ -659,11 +659,11 @@ internal sealed class ViewportGridView : Grid
         if (disposing)
         {
             _viewportGridViewModel.Viewports.CollectionChanged -= OnViewportsUpdate;
-            _disposables.Dispose();
-            // Runs after the subscriptions are disposed, so removing and disposing every remaining
-            // viewport view does not re-trigger handlers; the Remove case then falls through to a
-            // resize, which returns early when nothing is allocated or no viewports remain.
+            // Runs before the layouts in _disposables are destroyed, so the remaining viewport views
+            // are removed from a live layout; the Remove case then falls through to a resize, which
+            // returns early when nothing is allocated or no viewports remain.
             this.OnViewportsUpdate(null, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, _viewModelToViewDictionary.Keys.ToList(), 0));
+            _disposables.Dispose();
         }
 
         base.Dispose(disposing);

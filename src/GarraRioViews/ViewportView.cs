@@ -67,10 +67,10 @@ internal sealed class ViewportView : Grid
     {
         _bodyGrid = new Grid
         {
-            Halign = Align.Start,
+            Halign = Align.Fill,
             Hexpand = true,
             Vexpand = true,
-            Valign = Align.Start
+            Valign = Align.Fill
         };
         _toDispose.Add(_bodyGrid);
 

@@ -1,4 +1,6 @@
+using System.Reactive.Disposables;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.Stubs.DemoDevice;
 
@@ -10,7 +12,7 @@ namespace Velbebex.GarraRio
         /// Creates the device controller (the capture session registered by the view models'
         /// RegisterCaptureModels, or a new one on the demo driver), joins it to the trigger and
         /// channel models when they are registered, opens the first device found and starts
-        /// capturing.
+        /// capturing. The shut-down (the application disposables) stops the capture and closes the device.
         /// </summary>
         public static CaptureSession CreateDeviceController()
         {
@@ -40,6 +42,15 @@ namespace Velbebex.GarraRio
             if (session.Devices.Device == null && session.Devices.OpenFirst())
             {
                 session.Engine.Start();
+            }
+
+            if (ioc.IsRegistered<IApplicationDisposables>())
+            {
+                ioc.Resolve<IApplicationDisposables>().Add(Disposable.Create(() =>
+                {
+                    session.Engine.Stop();
+                    session.Devices.Close();
+                }));
             }
 
             return session;

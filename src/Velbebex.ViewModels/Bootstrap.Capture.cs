@@ -73,7 +73,12 @@ namespace Velbebex.ViewModels
                 selection.DialogOpen = true;
             }
 
-            if (ioc.IsRegistered<IDialogService>())
+            // The device dialogs are lightboxes over the main window.
+            if (viewModel is Velbebex.Interfaces.UI.ILightboxViewModel lightbox)
+            {
+                Helpers.Lightboxes.Open(lightbox);
+            }
+            else if (ioc.IsRegistered<IDialogService>())
             {
                 ioc.Resolve<IDialogService>().Show(viewModel);
             }

@@ -33,6 +33,7 @@ namespace Velbebex.ViewModels
             {
                 var session = ioc.Resolve<CaptureSession>();
                 session.Engine.Channels = model;
+                session.Renderer.Overlays.Add(new DigitalGraphOverlay(model).Draw);
                 model.ApplyDeviceInfo(session.Devices.Info);
                 // The channel tiles show the resolution the timebase captures at.
                 session.Devices.DeviceChanged += (s, e) =>

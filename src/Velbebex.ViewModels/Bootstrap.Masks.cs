@@ -11,7 +11,9 @@ using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.Masks;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits;
 
@@ -63,6 +65,10 @@ namespace Velbebex.ViewModels
                 };
             }
 
+            // The enabled masks are drawn over the scope graph.
+            CaptureSession session = ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null;
+            session?.Renderer.Overlays.Add((cr, buffer, width, height, zoom) => MaskGraphRenderer.DrawOverlay(cr, buffer, width, height, zoom, masks.Masks));
+
             masks.MaskFailed += (s, e) => actions.Raise(ActionEventType.MaskFail, e.Mask.Name, e.Buffer as CaptureBuffer);
             limits.LimitBreached += (s, measurement) => actions.Raise(ActionEventType.MeasurementLimit, FailureLimitsModel.SourceName(measurement), null);
 
@@ -99,6 +105,12 @@ namespace Velbebex.ViewModels
                     editor = null;
                 }
             };
+            // Each mask and action has a tile in the properties sheet; the masks viewport shows the results.
+            if (ioc.IsRegistered<PropertiesSheetViewModel>())
+            {
+                ioc.RegisterInstance(new MasksSheetPopulator(masks, actions, ioc.Resolve<PropertiesSheetViewModel>(),
+                    () => ioc.IsRegistered<UtilityViewportGridViewModel>() ? ioc.Resolve<UtilityViewportGridViewModel>() : null));
+            }
             MoreToolsModel.Instance.RegisterOpenAction("Masks", () => masks.OpenEditor());
 
             // The actions tool creates a new action and opens its options panel.

@@ -6,6 +6,8 @@ using Velbebex.GarraRio.Model.Maths;
 using Velbebex.GarraRio.Services;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.OptionsPanel;
+using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.MathsChannels;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Persistence;
 
@@ -49,6 +51,10 @@ namespace Velbebex.ViewModels
                 foreach (var c in channels) references.SourceNames.Add(c.Letter);
             }
 
+            // Maths channels, references, overlaid buffers and persistence are drawn over the traces.
+            var session = ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null;
+            session?.Renderer.Overlays.Add(new MathsGraphOverlay(maths, references, persistence, overlay, session).Draw);
+
             if (ioc.IsRegistered<CaptureEngine>())
             {
                 ioc.Resolve<CaptureEngine>().BufferCaptured += (s, buffer) =>
@@ -71,11 +77,26 @@ namespace Velbebex.ViewModels
                 };
             }
 
+            MathChannelCollectionsViewModel.OpenEditor = c =>
+                LightboxModel.Instance.Open(new MathsChannelEditorViewModel(maths));
+
+            if (ioc.IsRegistered<PropertiesSheetViewModel>())
+            {
+                ioc.RegisterInstance(new MathsSheetPopulator(maths, references, ioc.Resolve<PropertiesSheetViewModel>()));
+            }
+
             var tools = MoreToolsModel.Instance;
             var panels = OptionsPanelService.Instance;
             tools.RegisterOpenAction("MathChannels", () => panels.Toggle(new MathLibraryOptionsPanelViewModel(maths)));
             tools.RegisterOpenAction("ReferenceWaveforms", () => panels.Toggle(new ReferenceWaveformOptionsPanelViewModel(references)));
-            tools.RegisterOpenAction("Persistence", () => panels.Toggle(new PersistenceOptionsPanelViewModel(persistence)));
+            tools.RegisterOpenAction("Persistence", () =>
+            {
+                // Persistence mode is on while its panel is open from the tool; the tool closes both.
+                panels.Toggle(new PersistenceOptionsPanelViewModel(persistence));
+                persistence.Enabled = panels.CurrentViewModel is PersistenceOptionsPanelViewModel;
+                persistence.Clear(1, 1);
+                persistence.RaiseChanged();
+            });
         }
     }
 }

@@ -49,6 +49,30 @@ namespace Velbebex.ViewModels
                 for (int i = 0; i < channels.Count; i++) rulers.SignalRulers.Add(new RulerPair(i, channels[i].Letter, channels[i].Unit));
             }
 
+            // Spectrum mode draws the FFT that the spectrum settings drive, in their unit.
+            var renderer = ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>().Renderer : null;
+            if (renderer != null)
+            {
+                void ApplyAxis()
+                {
+                    bool log = spectrum.YScale == "Logarithmic";
+                    renderer.SpectrumUnit = !log ? "V" : spectrum.LogarithmicUnit == "ArbitraryDb" ? "dB" : spectrum.LogarithmicUnit;
+                    renderer.SpectrumTopDb = log ? 20 : 0;
+                    renderer.SpectrumBottomDb = log ? -140 : 0;
+                }
+
+                ApplyAxis();
+                spectrum.Changed += (s, e) => ApplyAxis();
+                renderer.SpectrumDisplay = (channel, data, dt) =>
+                {
+                    var values = spectrum.Display(channel, data, dt);
+                    // A linear axis grows to the highest value shown since the settings changed.
+                    if (spectrum.YScale != "Logarithmic" && values.Length > 0)
+                        renderer.SpectrumTopDb = Math.Max(renderer.SpectrumTopDb, 1.1 * values.Max());
+                    return values;
+                };
+            }
+
             if (ioc.IsRegistered<CaptureEngine>())
             {
                 ioc.Resolve<CaptureEngine>().BufferCaptured += (s, buffer) =>

@@ -1,6 +1,7 @@
 // Stand-in for the oscilloscope hardware and its driver: the real device cannot be had here, so
 // this demo device computes its samples from the demo-signal settings of each channel plus a
-// little noise.
+// little noise, and digital samples for its two ports: a binary counter on port 0 (D0 toggles at
+// 1 kHz, D1 at 500 Hz, ...) and a walking one on port 1 (one pin high at a time, 1 ms each).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -62,6 +63,13 @@ namespace Velbebex.Stubs.DemoDevice
             sampleCount = Math.Max(0, sampleCount);
             double start = _clock.Elapsed.TotalSeconds;
             var samples = new float[_signals.Length][];
+            var digital = new ushort[sampleCount];
+            for (int i = 0; i < sampleCount; i++)
+            {
+                long count = (long)Math.Floor((start + i * sampleIntervalSeconds) * 2000);
+                digital[i] = (ushort)((count & 0xFF) | (1 << (8 + (int)(count / 2 % 8))));
+            }
+
             // One code step of the chosen resolution across the signal's swing, as quantisation noise.
             double codes = Math.Pow(2, Math.Max(8, resolutionBits));
             lock (_lock)
@@ -87,7 +95,7 @@ namespace Velbebex.Stubs.DemoDevice
                 }
             }
 
-            return new CaptureBlock(samples, sampleIntervalSeconds, start, DateTime.Now);
+            return new CaptureBlock(samples, sampleIntervalSeconds, start, DateTime.Now) { Digital = digital };
         }
 
         private static DemoSignalSettings CreateDefaultSignal(int channel)

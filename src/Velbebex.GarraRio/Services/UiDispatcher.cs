@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Concurrency;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 
@@ -21,6 +22,22 @@ namespace Velbebex.GarraRio.Services
                     sync.InvokeOnMainThread(action);
                     return;
                 }
+            }
+
+            action();
+        }
+
+        /// <summary>
+        /// Queues the action on the UI thread even when called there, so that it runs after the
+        /// current event (e.g. a toggle button's own toggle); at once when there is no synchronizer.
+        /// </summary>
+        public static void Post(Action action)
+        {
+            var ioc = VelbebexIoC.Default;
+            if (ioc.IsRegistered<ISynchronizer>())
+            {
+                ioc.Resolve<ISynchronizer>().MainScheduler.Schedule(action);
+                return;
             }
 
             action();

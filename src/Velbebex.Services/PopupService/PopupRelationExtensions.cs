@@ -1,24 +1,26 @@
 namespace Velbebex.Services.PopupService
 {
     /// <summary>
-    /// Which edges a relation names.
+    /// Which axes a relation moves along.
     /// </summary>
     public static class PopupRelationExtensions
     {
         /// <summary>
-        /// True for relations on the top or bottom edge (a horizontal edge).
+        /// True for relations on the left or right edge, which move along the horizontal axis,
+        /// and for Direct, which moves along both.
         /// </summary>
         public static bool IsHorizontal(this PopupRelation relation)
         {
-            return (relation & (PopupRelation.Top | PopupRelation.Bottom)) != 0;
+            return (relation & (PopupRelation.Left | PopupRelation.Right | PopupRelation.Direct)) != 0;
         }
 
         /// <summary>
-        /// True for relations on the left or right edge (a vertical edge).
+        /// True for relations on the top or bottom edge, which move along the vertical axis, and
+        /// for Direct, which moves along both.
         /// </summary>
         public static bool IsVertical(this PopupRelation relation)
         {
-            return (relation & (PopupRelation.Left | PopupRelation.Right)) != 0;
+            return (relation & (PopupRelation.Top | PopupRelation.Bottom | PopupRelation.Direct)) != 0;
         }
     }
 }

@@ -37,6 +37,11 @@ namespace Velbebex.ViewModels.Actions
         {
             if (disposing)
             {
+                // The entry goes with its mask or action: its open panel closes before it is disposed.
+                if (_panel != null && ReferenceEquals(Velbebex.Services.OptionsPanel.OptionsPanelService.Instance.CurrentViewModel, _panel))
+                {
+                    Velbebex.Services.OptionsPanel.OptionsPanelService.Instance.Close();
+                }
                 _panel?.Dispose();
             }
             base.Dispose(disposing);

@@ -7,14 +7,10 @@ namespace Velbebex.ViewModels.CaptureSupport
     /// <summary>Conversions between model doubles and the views' engineering numbers.</summary>
     internal static class Engineering
     {
-        /// <summary>
-        /// An engineering number for a model value. The number holds a float, in which powers of
-        /// ten such as 1e-6 fall just below the decade (9.99999997e-7) and would show as
-        /// "1000 n"; a nudge of one part per million keeps them in their own decade.
-        /// </summary>
+        /// <summary>An engineering number for a model value.</summary>
         public static EngineeringNumber Create(double value, string unit)
         {
-            return new EngineeringNumber(value * (1 + 1e-6), unit);
+            return new EngineeringNumber(value, unit);
         }
 
         public static List<EngineeringNumber> ToNumbers(IEnumerable<double> values, string unit)

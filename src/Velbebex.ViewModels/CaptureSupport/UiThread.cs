@@ -10,5 +10,7 @@ namespace Velbebex.ViewModels.CaptureSupport
     internal static class UiThread
     {
         public static void Run(Action action) => UiDispatcher.Run(action);
+
+        public static void Post(Action action) => UiDispatcher.Post(action);
     }
 }

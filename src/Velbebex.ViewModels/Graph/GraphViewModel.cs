@@ -9,6 +9,7 @@ using Velbebex.GarraRio.Model.Capture;
 using Velbebex.Interfaces.Drawing;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.Annotations;
 using Velbebex.ViewModels.CaptureSupport;
@@ -38,6 +39,7 @@ namespace Velbebex.ViewModels.Graph
         private int _renderPending;
         private InstrumentKind? _instrument;
         private bool[] _channelVisible;
+        private readonly Velbebex.GarraRio.Model.Measurements.RulerPair _timeRulers;
 
         public GraphViewModel(CaptureSession session)
         {
@@ -53,6 +55,22 @@ namespace Velbebex.ViewModels.Graph
             _session.Buffers.Changed += OnDataChanged;
             _session.Zoom.Changed += OnZoomChanged;
             _session.Timebase.Changed += OnDataChanged;
+            TextAnnotations.CollectionChanged += (s, e) => UpdateAnnotationBounds();
+            if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.Model.Measurements.RulersModel>())
+            {
+                _timeRulers = VelbebexIoC.Default.Resolve<Velbebex.GarraRio.Model.Measurements.RulersModel>().TimeRulers;
+                _timeRulers.Changed += OnRulersChanged;
+            }
+        }
+
+        /// <summary>The text annotations sit on the whole surface; their views follow on the main thread.</summary>
+        private void UpdateAnnotationBounds()
+        {
+            var bounds = new RectangleF(0, 0, _size.Width, _size.Height);
+            Action apply = () => { foreach (var annotation in TextAnnotations) annotation.Bounds = bounds; };
+            var ioc = VelbebexIoC.Default;
+            if (ioc.IsRegistered<ISynchronizer>()) ioc.Resolve<ISynchronizer>().InvokeOnMainThread(apply);
+            else apply();
         }
 
         public ZoomOverviewViewModel ZoomOverviewViewModel { get; }
@@ -98,7 +116,9 @@ namespace Velbebex.ViewModels.Graph
             get => _size;
             set
             {
-                if (SetProperty(ref _size, value)) RequestRender();
+                if (!SetProperty(ref _size, value)) return;
+                UpdateAnnotationBounds();
+                RequestRender();
             }
         }
 
@@ -248,7 +268,34 @@ namespace Velbebex.ViewModels.Graph
             Cursor = _session.Zoom.Tool == ZoomTool.Marquee ? Cursors.Cross : IsToolInProgress ? Cursors.Grab : Cursors.Hand;
         }
 
-        private void OnDataChanged(object sender, EventArgs e) => RequestRender();
+        private void OnDataChanged(object sender, EventArgs e)
+        {
+            RequestRender();
+            OnRulersChanged(sender, e);
+        }
+
+        /// <summary>Each trace's values at the time rulers (seconds from the buffer start), in its colour.</summary>
+        private void OnRulersChanged(object sender, EventArgs e)
+        {
+            var buffer = _session.Buffers.Selected;
+            var rulers = RulersMeasurementViewModel;
+            if (buffer == null || rulers == null || _timeRulers == null) return;
+            UiThread.Run(() =>
+            {
+                if (IsDisposed) return;
+                rulers.UpdateCrossings((ch, t) =>
+                {
+                    var data = buffer.Samples[ch];
+                    int i = (int)Math.Round(t / buffer.SampleInterval);
+                    return data == null || i < 0 || i >= data.Length ? (double?)null : data[i];
+                }, buffer.Samples.Length);
+                for (int ch = 0; ch < buffer.Samples.Length; ch++)
+                {
+                    uint c = buffer.Channels[ch].Colour;
+                    rulers.CrossingPoints[ch].Colour = Color.FromArgb((int)(c >> 16 & 0xFF), (int)(c >> 8 & 0xFF), (int)(c & 0xFF));
+                }
+            });
+        }
 
         private void OnZoomChanged(object sender, EventArgs e)
         {
@@ -266,6 +313,7 @@ namespace Velbebex.ViewModels.Graph
                 _session.Buffers.Changed -= OnDataChanged;
                 _session.Zoom.Changed -= OnZoomChanged;
                 _session.Timebase.Changed -= OnDataChanged;
+                if (_timeRulers != null) _timeRulers.Changed -= OnRulersChanged;
                 ZoomOverviewViewModel.Dispose();
             }
 

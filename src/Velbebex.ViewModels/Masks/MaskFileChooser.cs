@@ -18,10 +18,13 @@ namespace Velbebex.ViewModels.Masks
             return chosen;
         }
 
-        public static string ChooseSave()
+        /// <param name="name">The name the dialog starts with (in the home folder), e.g. the mask's name.</param>
+        public static string ChooseSave(string name)
         {
             string chosen = null;
-            Show(new SaveFileActionDialogViewModel(path => chosen = path, null, SaveFilters.Masks));
+            string start = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal),
+                (string.IsNullOrWhiteSpace(name) ? "Mask" : name) + Velbebex.GarraRio.Model.Masks.MaskFile.Extension);
+            Show(new SaveFileActionDialogViewModel(path => chosen = path, start, SaveFilters.Masks));
             return chosen;
         }
 

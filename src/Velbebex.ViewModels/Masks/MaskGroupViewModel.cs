@@ -50,6 +50,11 @@ namespace Velbebex.ViewModels.Masks
             if (disposing)
             {
                 Mask.PropertyChanged -= OnMaskPropertyChanged;
+                // The entry goes with its mask or action: its open panel closes before it is disposed.
+                if (_panel != null && ReferenceEquals(OptionsPanelService.Instance.CurrentViewModel, _panel))
+                {
+                    OptionsPanelService.Instance.Close();
+                }
                 _panel?.Dispose();
             }
             base.Dispose(disposing);

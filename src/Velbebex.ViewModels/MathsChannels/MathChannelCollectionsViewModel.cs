@@ -77,8 +77,7 @@ namespace Velbebex.ViewModels.MathsChannels
         private void Edit(MathsChannel channel)
         {
             if (channel == null) return;
-            _model.Editing = channel;
-            OpenEditor?.Invoke(channel);
+            OpenEditor?.Invoke(_model.BeginEdit(channel));
         }
 
         private void SetScale(double value)

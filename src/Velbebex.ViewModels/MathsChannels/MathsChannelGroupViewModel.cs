@@ -9,7 +9,7 @@ using Velbebex.MVVM.Commands;
 namespace Velbebex.ViewModels.MathsChannels
 {
     /// <summary>The button of an active maths channel in the channel bar: name and colour; a click opens the maths panel.</summary>
-    public class MathsChannelGroupViewModel : ViewModelBase, IMathsChannelGroupViewModel
+    public class MathsChannelGroupViewModel : ViewModelBase, IMathsChannelGroupViewModel, VirtualChannels.IVirtualChannelOptionsViewModel, VirtualChannels.IVirtualChannelGroupViewModelBase
     {
         private readonly MathsModel _model;
 
@@ -38,6 +38,9 @@ namespace Velbebex.ViewModels.MathsChannels
         public string IconResourceId => "IconsImages.MoreTools_MathsChannels_alpha_216x136";
 
         public ICommand ShowPanel { get; }
+
+        /// <summary>The tile is its own group in the properties sheet.</summary>
+        public VirtualChannels.IVirtualChannelGroupViewModelBase VirtualChannelGroupViewModel => this;
 
         private void OnChanged(object sender, EventArgs e) => Invalidate();
 

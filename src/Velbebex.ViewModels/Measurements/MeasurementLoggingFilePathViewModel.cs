@@ -4,6 +4,9 @@ using System.Windows.Input;
 using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.MVVM.IoC;
+using Velbebex.Services.Dialogs;
+using Velbebex.ViewModels.Dialogs.File;
 
 namespace Velbebex.ViewModels.Measurements
 {
@@ -53,8 +56,19 @@ namespace Velbebex.ViewModels.Measurements
 
         public ICommand SelectFolder { get; }
 
-        /// <summary>Shows the save dialog for the log file; set by the start-up code that owns the dialogs.</summary>
-        public static Func<string, string> ShowSaveDialog { get; set; }
+        /// <summary>Shows the save dialog for the log file (the measurements logging file dialog).</summary>
+        public static Func<string, string> ShowSaveDialog { get; set; } = ChooseLogFile;
+
+        private static string ChooseLogFile(string current)
+        {
+            var ioc = VelbebexIoC.Default;
+            if (!ioc.IsRegistered<IDialogService>()) return null;
+            using (var dialog = new MeasurementsLoggingFilePathDialogViewModel(current))
+            {
+                ioc.Resolve<IDialogService>().ShowModal(dialog);
+                return dialog.FilePath; // unchanged when cancelled
+            }
+        }
 
         private void PickFile()
         {

@@ -15,6 +15,7 @@ namespace Velbebex.ViewModels.ReferenceWaveforms
         {
             _model = model;
             foreach (var s in _model.SourceNames) AddButtons.Add(new ReferenceWaveformAddDataSourceButtonViewModel(_model, s));
+            AddButtons.Add(new ReferenceWaveformAddFromFileButtonViewModel(_model));
             _model.SourceNames.CollectionChanged += OnSourcesChanged;
         }
 
@@ -23,7 +24,7 @@ namespace Velbebex.ViewModels.ReferenceWaveforms
         private void OnSourcesChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             foreach (var s in _model.SourceNames.Where(s => AddButtons.All(b => b.Name != s)).ToList())
-                AddButtons.Add(new ReferenceWaveformAddDataSourceButtonViewModel(_model, s));
+                AddButtons.Insert(AddButtons.Count - 1, new ReferenceWaveformAddDataSourceButtonViewModel(_model, s));
         }
 
         protected override void Dispose(bool disposing)

@@ -9,7 +9,7 @@ using Velbebex.MVVM.Commands;
 namespace Velbebex.ViewModels.ReferenceWaveforms
 {
     /// <summary>The button of a reference waveform in the channel bar: name and colour; a click opens the references panel on it.</summary>
-    public class ReferenceWaveformGroupViewModel : ViewModelBase, IReferenceWaveformGroupViewModel
+    public class ReferenceWaveformGroupViewModel : ViewModelBase, IReferenceWaveformGroupViewModel, VirtualChannels.IVirtualChannelOptionsViewModel, VirtualChannels.IVirtualChannelGroupViewModelBase
     {
         private readonly ReferenceWaveformsModel _model;
 
@@ -32,6 +32,9 @@ namespace Velbebex.ViewModels.ReferenceWaveforms
         public string VirtualChannelName => Reference.Name;
         public Color Colour => Color.TryFromCss(Reference.Colour, out var c) ? c : Color.Gray;
         public ICommand ShowPanel { get; }
+
+        /// <summary>The tile is its own group in the properties sheet.</summary>
+        public VirtualChannels.IVirtualChannelGroupViewModelBase VirtualChannelGroupViewModel => this;
 
         private void OnChanged(object sender, EventArgs e) => Invalidate();
 

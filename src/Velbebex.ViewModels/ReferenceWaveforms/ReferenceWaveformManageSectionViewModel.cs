@@ -34,7 +34,7 @@ namespace Velbebex.ViewModels.ReferenceWaveforms
         }
 
         /// <summary>Asks for the file to save a reference to; set by the start-up code that owns the dialogs.</summary>
-        public static Func<string, string> ShowSaveDialog { get; set; }
+        public static Func<string, string> ShowSaveDialog { get; set; } = ReferenceWaveformFileChooser.ChooseSave;
 
         public ISynchronizedCollection<SynchronizedChoiceItemViewModelBase> ReferenceWaveformChoices => _choices;
 

@@ -235,12 +235,9 @@ namespace Velbebex.ViewModels.SaveFileProcess
         /// </summary>
         public bool TrySave(bool upload)
         {
-            ValidationErrorList.Clear();
+            ShowFieldErrors();
             if (!IsSaveEnabled)
             {
-                if (!IsFolderValid) ValidationErrorList.Add("The folder does not exist");
-                if (!IsFileValid) ValidationErrorList.Add("The file name is not valid");
-                if (!IsRangeValid) ValidationErrorList.Add("The waveform range is not valid");
                 return false;
             }
 
@@ -305,6 +302,16 @@ namespace Velbebex.ViewModels.SaveFileProcess
 
             ((RelayCommand)Save).RaiseCanExecuteChanged();
             ((RelayCommand)SaveAndUpload).RaiseCanExecuteChanged();
+            ShowFieldErrors();
+        }
+
+        /// <summary>Lists the fields that fail their check (as they are typed, beside their red borders).</summary>
+        private void ShowFieldErrors()
+        {
+            ValidationErrorList.Clear();
+            if (!IsFolderValid) ValidationErrorList.Add("The folder does not exist");
+            if (!IsFileValid) ValidationErrorList.Add("The file name is not valid");
+            if (!IsRangeValid) ValidationErrorList.Add("The waveform range is not valid");
         }
 
         protected override void Dispose(bool disposing)

@@ -25,7 +25,8 @@ namespace Velbebex.ViewModels.Toolbars
 
         private void OnRunningChanged(object sender, EventArgs e)
         {
-            UiThread.Run(() =>
+            // Posted, so that it lands after the button's own toggle of the click.
+            UiThread.Post(() =>
             {
                 if (!IsDisposed) RaisePropertyChanged(nameof(IsRunning));
             });

@@ -40,8 +40,10 @@ namespace Velbebex.ViewModels.Toolbars
 
         public string TitleResourceId => ScopeIsSelected ? "Toolbars.TimebaseLabel" : "Toolbars.FrequencyLabel";
 
-        /// <summary>The timebase text shown, e.g. 1 ms/div.</summary>
-        public EngineeringNumber DisplayValue => Engineering.Create(Session.Timebase.TimePerDivision, "s/div");
+        /// <summary>The timebase text shown, e.g. 1 ms/div; in spectrum mode the frequency span (half the sample rate).</summary>
+        public EngineeringNumber DisplayValue => ScopeIsSelected
+            ? Engineering.Create(Session.Timebase.TimePerDivision, "s/div")
+            : Engineering.Create(Session.Timebase.SampleRate / 2, "Hz");
 
         public int SampleQuantity => Session.Timebase.SampleCount;
 

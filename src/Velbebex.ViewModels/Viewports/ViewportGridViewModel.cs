@@ -108,7 +108,8 @@ namespace Velbebex.ViewModels.Viewports
         private void Rebuild(ObservableCollection<ViewportGridSplitterViewModel> splitters, int cells, bool horizontal)
         {
             var old = splitters.ToList();
-            splitters.Clear();
+            // One by one, not Clear(): the grid view reads the removed splitters from each event.
+            while (splitters.Count > 0) splitters.RemoveAt(splitters.Count - 1);
             foreach (var s in old) s.Dispose();
             for (int i = 0; i < cells - 1; i++)
             {

@@ -14,14 +14,17 @@ using Velbebex.ViewModels.CaptureSupport;
 namespace Velbebex.ViewModels.WaveformNavigator
 {
     /// <summary>
-    /// The navigator's thumbnails, one per stored buffer, kept in step with the buffer store;
-    /// the selected buffer's thumbnail is marked selected.
+    /// The navigator's thumbnails, kept in step with the buffer store: one per stored buffer that
+    /// is in the window the view shows (from <see cref="XOffset"/>, as many as the
+    /// <see cref="ThumbnailMatrixDimensions"/> columns by rows hold), each placed at its column and
+    /// row; the selected buffer's thumbnail is marked selected.
     /// </summary>
     public class ThumbnailViewerViewModel : ViewModelBase
     {
         private readonly CaptureSession _session;
         private Size _thumbnailMatrixDimensions;
         private int _xOffset;
+        private int _total;
 
         public ThumbnailViewerViewModel(CaptureSession session)
         {
@@ -41,7 +44,8 @@ namespace Velbebex.ViewModels.WaveformNavigator
 
         public ObservableCollection<WaveformNavigatorThumbnailViewModel> Buffers { get; } = new ObservableCollection<WaveformNavigatorThumbnailViewModel>();
 
-        public int TotalBufferNumber => Buffers.Count;
+        /// <summary>How many buffers the navigator lists (all, or the mask failures only).</summary>
+        public int TotalBufferNumber => _total;
 
         public int SelectedBufferIndex => _session.Buffers.SelectedIndex;
 
@@ -53,13 +57,19 @@ namespace Velbebex.ViewModels.WaveformNavigator
         public Size ThumbnailMatrixDimensions
         {
             get => _thumbnailMatrixDimensions;
-            set => SetProperty(ref _thumbnailMatrixDimensions, value);
+            set
+            {
+                if (SetProperty(ref _thumbnailMatrixDimensions, value)) Sync();
+            }
         }
 
         public int XOffset
         {
             get => _xOffset;
-            set => SetProperty(ref _xOffset, value);
+            set
+            {
+                if (SetProperty(ref _xOffset, value)) Sync();
+            }
         }
 
         /// <summary>Takes the wanted height ratio (double).</summary>
@@ -80,12 +90,26 @@ namespace Velbebex.ViewModels.WaveformNavigator
             Sync();
         });
 
-        /// <summary>Brings the thumbnails in line with the store: drops the gone, adds the new, marks the selected.</summary>
+        /// <summary>
+        /// Brings the thumbnails in line with the store: the listed buffers in the window get a
+        /// thumbnail at their column and row (the view fills each column top down), the others
+        /// lose theirs; the selected one is marked.
+        /// </summary>
         private void Sync()
         {
             if (IsDisposed) return;
-            var buffers = _session.Buffers.ToList();
-            var keep = new HashSet<CaptureBuffer>(buffers);
+            var buffers = _session.Buffers.ToList().ToList();
+            // The "MaskFailures" filter lists only the buffers a mask test failed on.
+            string filter = _session.Navigator.Filter;
+            var listed = buffers.Where(b => filter != CaptureBuffer.MaskFailureTag || b.Tags.Contains(CaptureBuffer.MaskFailureTag)).ToList();
+            _total = listed.Count;
+
+            int rows = Math.Max(1, _thumbnailMatrixDimensions.Height);
+            int capacity = _thumbnailMatrixDimensions.Width > 0 ? _thumbnailMatrixDimensions.Width * rows : 64;
+            int offset = Math.Max(0, Math.Min(_xOffset, listed.Count - 1));
+            var window = listed.Skip(offset).Take(capacity).ToList();
+
+            var keep = new HashSet<CaptureBuffer>(window);
             for (int i = Buffers.Count - 1; i >= 0; i--)
             {
                 if (!keep.Contains(Buffers[i].Buffer))
@@ -97,26 +121,22 @@ namespace Velbebex.ViewModels.WaveformNavigator
             }
 
             var present = new HashSet<CaptureBuffer>(Buffers.Select(t => t.Buffer));
-            foreach (var b in buffers.Where(b => !present.Contains(b)))
+            foreach (var b in window.Where(b => !present.Contains(b)))
             {
                 Buffers.Add(new WaveformNavigatorThumbnailViewModel(_session, b));
             }
 
-            // The "MaskFailures" filter shows only the buffers a mask test failed on.
-            string filter = _session.Navigator.Filter;
-            foreach (var t in Buffers)
-            {
-                t.IsVisible = filter != CaptureBuffer.MaskFailureTag || t.Buffer.Tags.Contains(CaptureBuffer.MaskFailureTag);
-            }
-
             int selected = _session.Buffers.SelectedIndex;
             double? first = buffers.Count > 0 ? buffers[0].TriggerTime : (double?)null;
-            for (int i = 0; i < Buffers.Count; i++)
+            foreach (var t in Buffers)
             {
-                var t = Buffers[i];
-                t.Selected = i == selected;
+                int k = window.IndexOf(t.Buffer);
+                int shown = offset + k;
+                t.Position = new Point(k / rows, k % rows);
+                t.IsVisible = true;
+                t.Selected = buffers.IndexOf(t.Buffer) == selected;
                 t.DeltaFirstTrigger = new Timestamp(t.Buffer.TriggerTime - first.GetValueOrDefault());
-                t.DeltaPreviousTrigger = i == 0 ? Timestamp.Invalid : new Timestamp(t.Buffer.TriggerTime - Buffers[i - 1].Buffer.TriggerTime);
+                t.DeltaPreviousTrigger = shown == 0 ? Timestamp.Invalid : new Timestamp(t.Buffer.TriggerTime - listed[shown - 1].TriggerTime);
             }
 
             RaisePropertyChanged(nameof(TotalBufferNumber));

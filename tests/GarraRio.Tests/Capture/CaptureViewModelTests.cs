@@ -1,5 +1,6 @@
 using System.Linq;
 using Velbebex.Common.Types.Engineering;
+using Velbebex.Common.Types.Mouse;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.Stubs.DemoDevice;
 using Velbebex.ViewModels.Graph;
@@ -102,5 +103,87 @@ namespace GarraRio.Tests.Capture
             Assert.Equal(2, toolbar.NumberElements);
             Assert.Equal("2", toolbar.CurrentIndex);
         }
+
+        [Fact]
+        public void NavigatorPlacesTheThumbnailsOfItsWindowByColumnAndRow()
+        {
+            var session = OpenSession();
+            for (int i = 0; i < 6; i++) session.Engine.CaptureOnce();
+            var viewer = new ThumbnailViewerViewModel(session)
+            {
+                ThumbnailMatrixDimensions = new Velbebex.Common.Types.Drawing.Size(2, 2),
+                XOffset = 1,
+            };
+
+            Assert.Equal(6, viewer.TotalBufferNumber);
+            Assert.Equal(4, viewer.Buffers.Count);
+            var buffers = session.Buffers.ToList();
+            var fourth = viewer.Buffers.Single(t => t.Buffer == buffers[3]);
+            Assert.Equal(new Velbebex.Common.Types.Drawing.Point(1, 0), fourth.Position);
+            Assert.DoesNotContain(viewer.Buffers, t => t.Buffer == buffers[0]);
+        }
+
+        [Fact]
+        public void RegriddingRemovesSplittersOneByOne()
+        {
+            var grid = new ViewportGridViewModel();
+            grid.SetGrid(1, 3);
+            var actions = new System.Collections.Generic.List<System.Collections.Specialized.NotifyCollectionChangedAction>();
+            grid.VerticalSplitters.CollectionChanged += (s, e) => actions.Add(e.Action);
+            grid.SetGrid(1, 2);
+            Assert.DoesNotContain(System.Collections.Specialized.NotifyCollectionChangedAction.Reset, actions);
+            Assert.Single(grid.VerticalSplitters);
+        }
+
+        [Fact]
+        public void SpectrumToolbarShowsTheFrequencySpan()
+        {
+            var session = OpenSession();
+            session.Timebase.Instrument = InstrumentKind.Spectrum;
+            var toolbar = new TimebaseToolbarViewModel(session);
+            Assert.Equal("Hz", toolbar.DisplayValue.Unit);
+            Assert.Equal(session.Timebase.SampleRate / 2, toolbar.DisplayValue.Value, 0);
+        }
+
+        [Fact]
+        public void PlaybackGoesToTheFirstAndTheLastBuffer()
+        {
+            var session = OpenSession();
+            for (int i = 0; i < 3; i++) session.Engine.CaptureOnce();
+            var playback = new CapturePlaybackViewModel(session);
+            Assert.True(playback.IsAvailable);
+            playback.Beginning.Execute(null);
+            Assert.Equal(0, session.Buffers.SelectedIndex);
+            playback.End.Execute(null);
+            Assert.Equal(2, session.Buffers.SelectedIndex);
+        }
+
+        [Fact]
+        public void StreamingTransitionStepsOneTwoFive()
+        {
+            var session = OpenSession();
+            var transition = new Velbebex.ViewModels.Timebase.TimebaseStreamingTransitionViewModel(session);
+            session.Timebase.StreamingTransition = 200e-3;
+            transition.Increase.Execute(null);
+            Assert.Equal(500e-3, session.Timebase.StreamingTransition, 9);
+        }
+
+        [Fact]
+        public void MarqueeDragOnTheGraphZoomsToTheDraggedRectangle()
+        {
+            var session = OpenSession();
+            var graph = new GraphViewModel(session) { Size = new Velbebex.Common.Types.Drawing.Size(1000, 800) };
+            session.Zoom.Tool = ZoomTool.Marquee;
+            graph.MouseEvent.Execute(Mouse(250, 200, MouseButtons.Down | MouseButtons.Left));
+            graph.MouseEvent.Execute(Mouse(750, 400, MouseButtons.Up | MouseButtons.Left));
+            Assert.Equal(2, session.Zoom.ZoomX, 6);
+            Assert.Equal(4, session.Zoom.ZoomY, 6);
+            Assert.Equal(0.25, session.Zoom.OffsetX, 6);
+            graph.MouseDoubleClick.Execute(null);
+            Assert.False(session.Zoom.IsZoomed);
+        }
+
+        private static MouseInput Mouse(int x, int y, MouseButtons buttons) =>
+            new MouseInput(new Velbebex.Common.Types.Drawing.Point(x, y), buttons, 0);
     }
 }

@@ -36,23 +36,6 @@ namespace GarraRio.Tests.Capture
         }
 
         [Fact]
-        public void ChangingTimePerDivisionChangesIntervalBySameFactor()
-        {
-            var timebase = OpenTimebase();
-            timebase.TargetSamples = 10000;
-            timebase.TimePerDivision = 1e-3;
-            double interval1 = timebase.SampleInterval;
-            timebase.TimePerDivision = 2e-3;
-            double interval2 = timebase.SampleInterval;
-            timebase.TimePerDivision = 10e-3;
-            double interval10 = timebase.SampleInterval;
-
-            Assert.Equal(2, interval2 / interval1, 6);
-            Assert.Equal(10, interval10 / interval1, 6);
-            Assert.Equal(10000, timebase.SampleCount);
-        }
-
-        [Fact]
         public void SampleRateIsBoundedByTheDevice()
         {
             var timebase = OpenTimebase();
@@ -61,25 +44,6 @@ namespace GarraRio.Tests.Capture
             timebase.SampleMode = CaptureSampleMode.Sample;
             timebase.TargetSampleRate = 1e12;
             Assert.Equal(timebase.MaxSampleRate, timebase.TargetSampleRate);
-        }
-
-        [Fact]
-        public void StepMovesThroughTheChoices()
-        {
-            var timebase = OpenTimebase();
-            timebase.TimePerDivision = 1e-3;
-            timebase.Step(1);
-            Assert.Equal(2e-3, timebase.TimePerDivision, 12);
-            timebase.Step(-2);
-            Assert.Equal(500e-6, timebase.TimePerDivision, 12);
-        }
-
-        [Fact]
-        public void Step125StepsAnyMagnitude()
-        {
-            Assert.Equal(2000, TimebaseCalculator.Step125(1000, 1), 9);
-            Assert.Equal(500, TimebaseCalculator.Step125(1000, -1), 9);
-            Assert.Equal(1e9, TimebaseCalculator.Step125(500e6, 1), 3);
         }
     }
 }

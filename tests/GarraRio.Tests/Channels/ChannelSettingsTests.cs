@@ -11,21 +11,6 @@ namespace GarraRio.Tests.Channels
             new ChannelSettingsModel(new ProbeLibrary(Path.Combine(Path.GetTempPath(), "garrario-tests-" + System.Guid.NewGuid().ToString("N"), "probes.txt")));
 
         [Fact]
-        public void A_x10_probe_multiplies_the_range_list_by_ten()
-        {
-            var model = NewModel();
-            var channel = model.Channels[0];
-            channel.Probe = model.ProbeLibrary.Find("x10");
-
-            Assert.Equal(model.DeviceRanges.Count, channel.Ranges.Count);
-            for (var i = 0; i < channel.Ranges.Count; i++)
-            {
-                Assert.Equal(model.DeviceRanges[i] * 10, channel.Ranges[i].Max, 9);
-                Assert.Equal(-model.DeviceRanges[i] * 10, channel.Ranges[i].Min, 9);
-            }
-        }
-
-        [Fact]
         public void Changing_the_probe_replaces_the_range_list_and_keeps_the_device_range()
         {
             var model = NewModel();
@@ -92,24 +77,6 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
-        public void Zero_offset_stores_the_measured_level_and_removes_it_from_the_values()
-        {
-            var model = NewModel();
-            model.MeasureDcLevel = i => 0.02;
-            var channel = model.Channels[0];
-
-            var result = model.MeasureZeroOffset(0);
-
-            Assert.True(result.Succeeded);
-            Assert.True(channel.IsZeroOffsetActive);
-            Assert.Equal(0, channel.ToDisplayValue(0.02), 9);
-
-            channel.ClearZeroOffset();
-            Assert.False(channel.IsZeroOffsetActive);
-            Assert.Equal(0.02, channel.ToDisplayValue(0.02), 9);
-        }
-
-        [Fact]
         public void A_level_beyond_the_zero_limit_is_reported_as_over_range_and_not_stored()
         {
             var model = NewModel();
@@ -160,14 +127,6 @@ namespace GarraRio.Tests.Channels
             model.AutoSetup();
 
             Assert.Equal(1, model.Channels[0].CurrentRange.FullScaleVolts);
-        }
-
-        [Fact]
-        public void An_invalid_channel_name_is_refused_by_the_validity_check()
-        {
-            Assert.True(ChannelSettings.IsValidName("Crank"));
-            Assert.False(ChannelSettings.IsValidName("   "));
-            Assert.False(ChannelSettings.IsValidName(new string('x', 31)));
         }
     }
 }

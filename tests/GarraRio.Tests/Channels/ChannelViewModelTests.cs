@@ -1,10 +1,13 @@
 using System.IO;
 using System.Linq;
+using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
+using Velbebex.ViewModels.Dialogs.ZeroOffset;
+using Velbebex.Stubs.DemoDevice;
 using Xunit;
 
 namespace GarraRio.Tests.Channels
@@ -55,6 +58,42 @@ namespace GarraRio.Tests.Channels
 
             Assert.NotSame(before, vm.RangeList);
             Assert.Equal(model.DeviceRanges.Last() * 10, vm.RangeList.Last().Range.Max.Value, 3);
+        }
+
+        [Fact]
+        public void Zero_offset_removes_a_dc_level_from_the_demo_signal_and_reset_brings_it_back()
+        {
+            var model = NewModel();
+            var session = new CaptureSession(new DemoDeviceDriver());
+            Assert.True(session.Devices.OpenFirst());
+            model.ApplyDeviceInfo(session.Devices.Info);
+            session.Engine.Channels = model;
+            var monitor = new ChannelSignalMonitor(model, session.Engine);
+            session.DemoSignals[0].WaveType = DemoWaveType.DcVoltage;
+            session.DemoSignals[0].Amplitude = 0.03;
+            var vm = new ChannelZeroOffsetViewModel(model.Channels[0]);
+            ZeroOffsetConfirmationViewModel confirmation = null;
+            ChannelDialogs.Presenter = d => confirmation = d as ZeroOffsetConfirmationViewModel;
+            try
+            {
+                // Zeroing twice: the second measurement sees the input through the first correction.
+                for (var i = 0; i < 2; i++)
+                {
+                    session.Engine.CaptureOnce();
+                    vm.Zero.Execute(null);
+                    confirmation.Continue.Execute(null);
+                    Assert.Equal(0, session.Engine.CaptureOnce().Samples[0].Average(), 2);
+                }
+
+                vm.Reset.Execute(null);
+                Assert.Equal(0.03, session.Engine.CaptureOnce().Samples[0].Average(), 2);
+            }
+            finally
+            {
+                ChannelDialogs.Presenter = null;
+                monitor.Dispose();
+                session.Dispose();
+            }
         }
 
         [Fact]

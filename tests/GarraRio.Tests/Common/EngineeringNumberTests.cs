@@ -50,6 +50,7 @@ namespace GarraRio.Tests.Common
             Assert.Equal("4.7 kV", new EngineeringNumber(4700f, "V").ToString(3));
             Assert.Equal("4.70 kV", new EngineeringNumber(4700f, "V").ToString(3, true));
             Assert.Equal("1 ms", new EngineeringNumber(0.001, "s").ToString());
+            Assert.Equal("1 µs", new EngineeringNumber(1e-6, "s").ToString());
             Assert.Equal("1 kV", new EngineeringNumber(999.96f, "V").ToString(3));
             Assert.Equal("{}4.7 kV", new EngineeringNumber(4700f, "V").ToResourceString());
         }

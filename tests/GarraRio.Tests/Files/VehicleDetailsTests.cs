@@ -39,6 +39,22 @@ namespace GarraRio.Tests.Files
         }
 
         [Fact]
+        public void ABadFileNameIsListedAsItIsTypedAndCannotBeSaved()
+        {
+            var save = new SaveFileProcessViewModel(FilesModel.Instance, new VehicleDetailsModel(), isAutomotive: false, extendedVehicleDetails: false)
+            {
+                FolderName = _folder,
+            };
+
+            save.FileName = "bad/name";
+
+            Assert.Equal(new[] { "The file name is not valid" }, save.ValidationErrorList);
+            Assert.False(save.Save.CanExecute(null));
+            save.FileName = "good";
+            Assert.Empty(save.ValidationErrorList);
+        }
+
+        [Fact]
         public void AMissingRequiredVehicleFieldBlocksTheSave()
         {
             var vehicles = new VehicleDetailsModel();

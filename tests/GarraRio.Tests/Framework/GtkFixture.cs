@@ -1,14 +1,11 @@
 using System.IO;
-using System.Reactive.Concurrency;
-using Velbebex.MVVM.Base;
-using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Xunit;
 
 namespace GarraRio.Tests.Framework
 {
-    /// <summary>Starts GTK once and gives each test a synchronizer whose main thread is the test's thread.</summary>
+    /// <summary>Starts GTK once (TestIsolation gives each test a synchronizer whose main thread is the test's thread).</summary>
     public static class GtkFixture
     {
         private static readonly object Sync = new object();
@@ -24,8 +21,6 @@ namespace GarraRio.Tests.Framework
                     _initialised = true;
                 }
             }
-            VelbebexIoC.Default.Register<ISynchronizer, Synchronizer>()
-                .Factory(_ => new Synchronizer(new GLibScheduler(), ThreadPoolScheduler.Instance));
         }
 
         /// <summary>A localizer reading English and German strings from a temporary folder.</summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using GarraRio.Tests.Framework;
+using Velbebex.GarraRio.Model.Capture;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.ViewModels.MainWindow;
@@ -12,7 +13,7 @@ using MainWindowView = GarraRio.GTK.MainWindow.MainWindow;
 
 namespace GarraRio.Tests.MainWindow
 {
-    /// <summary>The start as Program runs it, without the GTK main loop.</summary>
+    /// <summary>The start as Program runs it, without the GTK main loop, and the shut-down that closing the window runs.</summary>
     [Collection("Gtk")]
     public class StartPathTests
     {
@@ -27,6 +28,7 @@ namespace GarraRio.Tests.MainWindow
 
             var model = new MainWindowViewModel();
             var window = new MainWindowView(model);
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
             try
             {
                 window.Show();
@@ -54,6 +56,9 @@ namespace GarraRio.Tests.MainWindow
                 var overlay = Descendants(window).OfType<GarraRio.GTK.MainWindow.LightBoxOverlayView>().Single();
                 Assert.False(overlay.IsLightBoxOpen);
                 Assert.False(overlay.Visible);
+
+                // The demo device captures from the start.
+                Assert.True(session.Engine.IsRunning);
             }
             finally
             {
@@ -61,6 +66,10 @@ namespace GarraRio.Tests.MainWindow
                 model.Dispose();
                 Bootstrap.ShutDown();
             }
+
+            // The shut-down stops the capture and closes the device.
+            Assert.False(session.Engine.IsRunning);
+            Assert.Null(session.Devices.Device);
         }
 
         private static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget root)

@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Maths;
-using Velbebex.ViewModels.MathsChannels.FormulaEditor;
+using Velbebex.ViewModels.MathsChannels;
+using Velbebex.ViewModels.MathsChannels.ValidatingTabs;
+using Velbebex.ViewModels.ReferenceWaveforms;
 using Xunit;
 
 namespace GarraRio.Tests.Maths
@@ -23,25 +26,55 @@ namespace GarraRio.Tests.Maths
             for (int i = 0; i < a.Length; i++) Assert.Equal(a[i] + b[i], result[i], 12);
         }
 
+        private static MathsModel NewModel() =>
+            new MathsModel(new MathsLibrary(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt")));
+
         [Fact]
-        public void A_plus_is_invalid_and_creates_nothing()
+        public void A_plus_is_invalid_and_the_wizard_creates_nothing()
         {
-            var model = new MathsModel(new MathsLibrary(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt")));
+            var model = NewModel();
             int before = model.Loaded.Count;
             model.BeginNew();
-            var entry = new MathsFormulaEntryViewModel(model) { Formula = "A+" };
-            Assert.False(entry.IsFormulaValid);
-            Assert.False(model.CommitEditing());
+            var wizard = new MathsChannelEditorViewModel(model);
+            var formula = (MathsChannelFormulaViewModel)wizard.ViewModels[0];
+            formula.MathsFormulaEntryViewModel.Insert("A+");
+            Assert.False(formula.MathsFormulaEntryViewModel.IsFormulaValid);
+            Assert.False(wizard.NextCommand.CanExecute(null));
+            wizard.CancelCommand.Execute(null);
             Assert.Equal(before, model.Loaded.Count);
         }
 
         [Fact]
-        public void A_times_2_doubles_the_range_guess()
+        public void The_wizard_adds_A_times_2_with_twice_the_range_and_shows_it()
         {
-            var channel = new MathsChannel { Formula = "A*2" };
-            var range = channel.EffectiveRange(i => (-5, 5));
-            Assert.Equal(-10, range.Min, 9);
-            Assert.Equal(10, range.Max, 9);
+            var model = NewModel();
+            model.BeginNew();
+            var wizard = new MathsChannelEditorViewModel(model);
+            ((MathsChannelFormulaViewModel)wizard.ViewModels[0]).MathsFormulaEntryViewModel.Insert("A*2");
+            wizard.NextCommand.Execute(null);
+            var details = (MathsChannelDetailsViewModel)wizard.ViewModels[1];
+            Assert.Equal(10, details.MathsChannelRangeViewModel.RangeMax.Value, 9);
+            Assert.Equal(-10, details.MathsChannelRangeViewModel.RangeMin.Value, 9);
+            wizard.FinishCommand.Execute(null);
+            var added = model.Loaded.Single(c => c.Formula == "A*2");
+            Assert.True(added.Active);
+        }
+
+        [Fact]
+        public void Editing_a_channel_keeps_its_name_valid_and_replaces_it()
+        {
+            var model = NewModel();
+            var original = model.Loaded.First(c => c.Formula == "-A");
+            model.BeginEdit(original);
+            var wizard = new MathsChannelEditorViewModel(model);
+            var formula = (MathsChannelFormulaViewModel)wizard.ViewModels[0];
+            formula.MathsFormulaEntryViewModel.ClearFormulaCommand.Execute(null);
+            formula.MathsFormulaEntryViewModel.Insert("-B");
+            wizard.NextCommand.Execute(null);
+            Assert.True(((MathsChannelDetailsViewModel)wizard.ViewModels[1]).IsChannelNameValid);
+            wizard.FinishCommand.Execute(null);
+            Assert.DoesNotContain(original, model.Loaded);
+            Assert.Equal("-B", model.Loaded.Single(c => c.Name == "-A").Formula);
         }
 
         [Fact]
@@ -70,9 +103,13 @@ namespace GarraRio.Tests.Maths
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".refwave");
             try
             {
+                var model = new ReferenceWaveformsModel();
                 var reference = new ReferenceWaveform("Ref A", Sine(1, 0.3), 2e-6, "V") { Scale = 2, Offset = 0.5, Delay = 1e-4, Colour = "#112233" };
-                reference.Save(path);
-                var loaded = ReferenceWaveform.Load(path);
+                model.Add(reference);
+                new ReferenceWaveformManageSectionViewModel(model).SaveTo(path);
+                model.Remove(reference);
+                Assert.True(new ReferenceWaveformAddFromFileButtonViewModel(model).LoadFrom(path));
+                var loaded = model.References.Single();
                 Assert.Equal(reference.Name, loaded.Name);
                 Assert.Equal(reference.Samples, loaded.Samples);
                 Assert.Equal(reference.SampleInterval, loaded.SampleInterval);
@@ -87,20 +124,32 @@ namespace GarraRio.Tests.Maths
             }
         }
 
-        [Fact]
-        public void Persistence_accumulates_two_captures_and_decays_after_its_ticks()
-        {
-            var persistence = new PersistenceModel { DecayTicks = 2, Saturation = 100, DecayedIntensity = 0, LineDrawing = "Points" };
-            var flat = Enumerable.Repeat(0.5, 10).ToArray();
-            persistence.Accumulate(flat, 10, 11);
-            double once = persistence.Intensity[3, 5];
-            persistence.Accumulate(flat, 10, 11);
-            Assert.True(persistence.Intensity[3, 5] > once);
+        private static CaptureBuffer Capture(double level) =>
+            new CaptureBuffer(new[] { Enumerable.Repeat((float)level, 1000).ToArray() },
+                new[] { new ChannelCaptureSettings { Enabled = true, RangeVolts = 5 } }, 1e-6, 0, 0, DateTime.Now);
 
-            var other = Enumerable.Repeat(0.0, 10).ToArray();
-            persistence.Accumulate(other, 10, 11);
-            persistence.Accumulate(other, 10, 11);
-            Assert.Equal(0, persistence.Intensity[3, 5]);
+        [Fact]
+        public void The_graph_draws_an_active_maths_channel_and_persistence_accumulates_then_decays()
+        {
+            var maths = NewModel();
+            var persistence = new PersistenceModel { Enabled = true, DecayTicks = 2, Saturation = 100, DecayedIntensity = 0, LineDrawing = "Points" };
+            var renderer = new GraphRenderer();
+            renderer.Overlays.Add(new MathsGraphOverlay(maths, new ReferenceWaveformsModel(), persistence, new WaveformOverlayModel(), null).Draw);
+            var minusA = maths.Loaded.Single(c => c.Formula == "-A");
+            minusA.Active = true;
+
+            // A at +2.5 V: -A is drawn in its blue a quarter of the height below the middle.
+            var image = renderer.Render(Capture(2.5), 100, 81, null, InstrumentKind.Scope, 1e-4);
+            uint rgb = image.RgbAt(50, 60);
+            Assert.True((rgb & 0xFF) > 0xC0 && (rgb >> 16) < 0x80, rgb.ToString("X6"));
+
+            int y = 20; // +2.5 V of ±5 V on 81 rows
+            double once = persistence.Intensity[50, y];
+            renderer.Render(Capture(2.5), 100, 81, null, InstrumentKind.Scope, 1e-4);
+            Assert.True(persistence.Intensity[50, y] > once && once > 0);
+            renderer.Render(Capture(-2.5), 100, 81, null, InstrumentKind.Scope, 1e-4);
+            renderer.Render(Capture(-2.5), 100, 81, null, InstrumentKind.Scope, 1e-4);
+            Assert.Equal(0, persistence.Intensity[50, y]);
         }
 
         [Fact]

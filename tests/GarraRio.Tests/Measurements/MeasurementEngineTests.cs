@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.ViewModels.Graph;
 using Velbebex.ViewModels.Measurements;
@@ -20,15 +21,21 @@ namespace GarraRio.Tests.Measurements
             MeasurementEngine.Compute(name, new MeasurementInput(samples, SampleInterval));
 
         [Fact]
-        public void A_1kHz_2Vpp_sine_measures_1kHz_2Vpp_and_0_707V_rms()
+        public void A_1kHz_2Vpp_sine_added_from_the_panel_measures_1kHz_2Vpp_and_0_707V_rms()
         {
-            var sine = Sine();
-            Assert.InRange(Measure("Frequency", sine), 995, 1005);
-            Assert.InRange(Measure("Period", sine), 0.995e-3, 1.005e-3);
-            Assert.InRange(Measure("PeakToPeak", sine), 1.99, 2.01);
-            Assert.InRange(Measure("Rms", sine), 0.70, 0.714);
-            Assert.InRange(Measure("DutyCycle", sine), 49, 51);
-            Assert.InRange(Measure("Mean", sine), -0.01, 0.01);
+            // The Add panel's tiles on channel A, as a user picks them; then one capture.
+            var model = new MeasurementsModel();
+            var panel = new MeasurementsSelectionViewModel(model);
+            foreach (var name in new[] { "Frequency", "PeakToPeak", "Rms" })
+                panel.BasicMeasurements.Single(t => t.Name == name).AddMeasurementCommand.Execute(null);
+            model.ProcessCapture(new[] { Sine() }, SampleInterval);
+
+            var values = model.Measurements.ToDictionary(m => m.Definition.Name, m => m.Statistics.Value);
+            Assert.InRange(values["Frequency"], 995, 1005);
+            Assert.InRange(values["PeakToPeak"], 1.99, 2.01);
+            Assert.InRange(values["Rms"], 0.70, 0.714);
+            Assert.All(model.Measurements, m => Assert.Equal(0, m.ChannelIndex));
+            Assert.StartsWith("1", new MeasurementLozengeViewModel(model, model.Measurements[0]).Value);
         }
 
         [Fact]
@@ -67,11 +74,14 @@ namespace GarraRio.Tests.Measurements
         [InlineData(WindowFunction.Blackman)]
         [InlineData(WindowFunction.BlackmanHarris)]
         [InlineData(WindowFunction.FlatTop)]
-        public void The_FFT_of_a_1kHz_sine_peaks_in_the_1kHz_bin(WindowFunction window)
+        public void The_spectrum_display_of_a_1kHz_sine_peaks_in_the_1kHz_bin(WindowFunction window)
         {
-            var bins = Spectrum.Compute(Sine(count: 8192), 0, 8192, window, out double binWidth, SampleInterval);
-            int peak = Spectrum.PeakBin(bins);
-            Assert.InRange(peak * binWidth, 1000 - binWidth, 1000 + binWidth);
+            // What spectrum mode draws, with the window chosen in the spectrum options.
+            var settings = new SpectrumSettingsModel { Window = window, NumberOfBins = 4096 };
+            var display = settings.Display(0, Sine(count: 8192).Select(v => (float)v).ToArray(), SampleInterval);
+            int peak = Array.IndexOf(display, display.Max());
+            Assert.InRange(peak * settings.BinWidth, 1000 - settings.BinWidth, 1000 + settings.BinWidth);
+            Assert.InRange(display.Max(), -4, -2); // 0.707 V RMS is -3 dBV
         }
 
         [Fact]
@@ -99,6 +109,16 @@ namespace GarraRio.Tests.Measurements
         }
 
         [Fact]
+        public void DeepMeasure_splits_a_1kHz_sine_into_1kHz_cycles_and_between_rulers_into_fewer()
+        {
+            var model = new DeepMeasureModel();
+            var all = model.Process(Sine(), SampleInterval).ToList();
+            Assert.Equal(8, all.Count); // rising crossings at 1..9 ms (the start at 0 V is no crossing): eight cycles
+            Assert.All(all, c => Assert.InRange(c.Frequency, 990, 1010));
+            Assert.Equal(3, model.Process(Sine(), SampleInterval, 0, 5000).Count); // crossings at 1..4 ms
+        }
+
+        [Fact]
         public void A_logging_limit_of_2_captures_writes_two_rows()
         {
             var path = Path.Combine(Path.GetTempPath(), "measmath-log-" + Guid.NewGuid() + ".csv");
@@ -106,7 +126,8 @@ namespace GarraRio.Tests.Measurements
             {
                 var model = new MeasurementsModel { LoggingEnabled = true };
                 model.Logger.FilePath = path;
-                model.Logger.CaptureLimit = 2;
+                var limit = new MeasurementLoggingCaptureLimitViewModel(model) { Limit = new EngineeringNumber(2.0, "") };
+                limit.ToggleCommand.Execute(null); // the Captures button turns the limit on
                 model.Add("Frequency", 0);
                 for (int i = 0; i < 4; i++) model.ProcessCapture(new[] { Sine() }, SampleInterval);
                 Assert.Equal(3, File.ReadAllLines(path).Length); // header and two rows

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.GarraRio.SerialDecoding.Helpers;
+using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls.Lookup;
 using Xunit;
 
@@ -28,12 +29,20 @@ namespace GarraRio.Tests.SerialDecoding
         public void A_filter_data_equals_0x55_keeps_only_those_rows()
         {
             var table = Decoded(0x55, 0x12, 0x55, 0x7F).Table;
+            var chips = new SerialDecodingFilterCollectionViewModel(table);
+            var popover = new SerialDecodingFilterAddViewModel(table, chips);
 
-            table.Filters.Add(new TableFilter("Data", FilterOperator.Equals, "0x55"));
+            popover.SetupViewModel.QueryViewModel.Query = "0x55";
+            popover.Add.Execute(null);
 
-            Assert.Equal("Data : Equals : 0x55", table.Filters[0].ToString());
+            // The chip splits its name at the colons and shows "Data : Equals : 0x55".
+            Assert.Equal("Data:Equals:0x55", chips.Items.Single().Name);
+            Assert.True(popover.SetupViewModel.OperatorViewModel.IsVisible);
             Assert.Equal(2, table.Rows.Count);
             Assert.All(table.Rows, r => Assert.Equal(0x55L, r.Fields["Data"]));
+
+            chips.Items.Single().Delete.Execute(null);
+            Assert.Equal(4, table.Rows.Count);
         }
 
         [Fact]

@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using GarraRio.GTK.Controls.Themed;
+using GarraRio.Tests.MainWindow;
+using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Settings;
 using Velbebex.Services.EventPublishers;
@@ -9,6 +13,7 @@ using Xunit;
 
 namespace GarraRio.Tests.Settings
 {
+    [Collection("Gtk")]
     public class KeyboardShortcutsTests : IDisposable
     {
         private readonly string _file = Path.Combine(Path.GetTempPath(), "GarraRioShortcuts_" + Guid.NewGuid().ToString("N") + ".txt");
@@ -34,6 +39,22 @@ namespace GarraRio.Tests.Settings
             Assert.True(session.Engine.IsRunning);
             Assert.False(keyboard.HandleKeySequence("space"));
             session.Engine.Toggle();
+        }
+
+        [Fact]
+        public void TheManageShortcutsDialogShowsItsWholeListWithoutScrolling()
+        {
+            MainWindowRun.Run(window =>
+            {
+                Assert.True(MoreToolsModel.Instance.TryOpen("Settings"));
+                MainWindowRun.Pump();
+                MainWindowRun.Click(MainWindowRun.Find(window, "KeyboardShortcutsView"));
+
+                var dialog = MainWindowRun.Find(window, "ManageShortcutsDialog");
+                var list = MainWindowRun.Descendants(dialog).OfType<ThemedSlider>().Single().GetScrolledWindow.Vadjustment;
+                Assert.True(MainWindowRun.Has(dialog, "ShortcutRowView"));
+                Assert.True(list.Upper > 0 && list.Upper <= list.PageSize, $"list {list.Upper} px in {list.PageSize} px");
+            });
         }
     }
 }

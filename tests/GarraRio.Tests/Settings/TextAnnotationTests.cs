@@ -1,11 +1,11 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
-using GarraRio.GTK.Controls;
+using System.Threading;
 using GarraRio.GTK.Controls.Themed;
-using GarraRio.Tests.Framework;
-using Velbebex.ViewModels.Annotations;
+using GarraRio.Tests.MainWindow;
+using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Xunit;
 
 namespace GarraRio.Tests.Settings
@@ -13,31 +13,48 @@ namespace GarraRio.Tests.Settings
     [Collection("Gtk")]
     public class TextAnnotationTests
     {
-        private static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget widget) =>
-            new[] { widget }.Concat((widget as Gtk.Container)?.Children.SelectMany(Descendants) ?? Enumerable.Empty<Gtk.Widget>());
-
-        [Fact]
-        public void TheBoxShowsTheLoadedTextAndDeleteRemovesTheAnnotation()
+        private static void PumpUntil(Func<bool> done)
         {
-            GtkFixture.Init();
-            var annotations = new ObservableCollection<TextAnnotationViewModel>();
-            var note = new TextAnnotationViewModel(annotations, "Misfire here");
-            annotations.Add(note);
-            var boxType = typeof(ZOrderControlManager).Assembly.GetType("GarraRioViews.TextAnnotationBox", true);
-            var box = (Gtk.Widget)Activator.CreateInstance(boxType, note, new ZOrderControlManager());
-            var graph = new Gtk.Layout(null, null) { WidthRequest = 600, HeightRequest = 400 };
-            var window = new Gtk.Window("annotation");
-            window.Add(graph);
-            graph.Put(box, 10, 10);
-            window.ShowAll();
+            for (var i = 0; i < 150 && !done(); i++)
+            {
+                MainWindowRun.Pump();
+                Thread.Sleep(20);
+            }
+        }
 
-            Assert.Equal("Misfire here", Descendants(box).OfType<Gtk.TextView>().Single().Buffer.Text);
-            Descendants(box).OfType<ThemedImageButton>()
-                .First(b => Descendants(b).OfType<ThemedImageBase>().Any(i => i.MaskResourceId == "IconsImages.Delete_64x64"))
+        private static void ClickButtonWithIcon(Gtk.Widget box, string icon) =>
+            MainWindowRun.Descendants(box).OfType<ThemedImageButton>()
+                .First(b => MainWindowRun.Descendants(b).OfType<ThemedImageBase>().Any(i => i.MaskResourceId == icon))
                 .Click();
 
-            Assert.Empty(annotations);
-            window.Destroy();
+        [Fact]
+        public void TheAnnotationsToolPutsANoteOnTheGraph_ItIsEditedMovedByItsArrowAndDeleted()
+        {
+            MainWindowRun.Run(window =>
+            {
+                Assert.True(MoreToolsModel.Instance.TryOpen("Annotations"));
+                var box = MainWindowRun.Find(window, "TextAnnotationBox");
+                var graph = box.Parent;
+                // The note is placed in the middle of the graph once the graph has its size.
+                PumpUntil(() => box.Allocation.X > graph.Allocation.Width / 4 && box.Allocation.Y > graph.Allocation.Height / 4);
+                Assert.InRange(box.Allocation.X, graph.Allocation.Width / 4, graph.Allocation.Width / 2);
+                Assert.InRange(box.Allocation.Y, graph.Allocation.Height / 4, graph.Allocation.Height / 2);
+
+                var note = VelbebexIoC.Default.Resolve<UtilityViewportGridViewModel>().Main.Graphs.First().TextAnnotations.Single();
+                var text = MainWindowRun.Descendants(box).OfType<Gtk.TextView>().Single();
+                Assert.Equal("Note", text.Buffer.Text);
+                text.Buffer.Text = "Misfire";
+                Assert.Equal("Misfire", note.Value);
+
+                var y = box.Allocation.Y;
+                ClickButtonWithIcon(box, "IconsImages.AddArrow_52x64png");
+                PumpUntil(() => box.Allocation.Y > y);
+                Assert.True(box.Allocation.Y > y);
+
+                ClickButtonWithIcon(box, "IconsImages.Delete_64x64");
+                MainWindowRun.Pump();
+                Assert.False(MainWindowRun.Has(window, "TextAnnotationBox"));
+            });
         }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.SignalGenerator;
+using Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab;
+using GarraRio.GTK.Controls;
 using Xunit;
 
 namespace GarraRio.Tests.SignalGenerator
@@ -33,15 +35,21 @@ namespace GarraRio.Tests.SignalGenerator
         }
 
         [Fact]
-        public void Setting_2_khz_puts_a_2_khz_wave_on_the_routed_channel()
+        public void Typing_2_khz_on_the_basic_tab_puts_a_2_khz_wave_on_the_routed_channel()
         {
             var device = new RecordingDevice();
             var settings = new SignalGeneratorSettings { Output = new RoutedSignalGeneratorOutput(() => device) };
-
             settings.WaveType = DemoWaveType.Square;
             settings.Amplitude = 2;
-            settings.Frequency = 2000;
             settings.Enabled = true;
+
+            // The frequency view's calculator (commit model OnClose) over the tab's view model.
+            using (var frequency = new SignalGeneratorFrequencyViewModel(settings))
+            using (var calculator = new CalculatorInputReactor<SignalGeneratorFrequencyViewModel>(frequency, vm => vm.Frequency, vm => vm.Range, () => 3, CalculatorCommitModel.OnClose))
+            {
+                calculator.Input.OnNext("2");
+                calculator.Input.OnNext("k");
+            }
 
             var wave = device.Routes[0];
             // Rising edges of the square over 10 ms (sampled every 1 µs, off the edges): 2 kHz gives 20.

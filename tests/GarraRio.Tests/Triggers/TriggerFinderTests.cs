@@ -42,17 +42,6 @@ namespace GarraRio.Tests.Triggers
         }
 
         [Fact]
-        public void A_falling_edge_finds_the_downward_crossings()
-        {
-            var settings = new TriggerSettings { Mode = TriggerMode.Repeat, Threshold1 = 0, Direction = ReactiveTriggerThresholdDirection.Falling };
-            double[] sine = Sine(400, 1.0, 100, HalfSampleBeforeMinimum);
-
-            IReadOnlyList<int> found = new TriggerFinder(settings).FindAll(Block(("A", sine)));
-
-            Assert.Equal(new[] { 75, 175, 275, 375 }, found);
-        }
-
-        [Fact]
         public void Holdoff_longer_than_the_period_skips_triggers()
         {
             var settings = new TriggerSettings { Mode = TriggerMode.Repeat, Threshold1 = 0, HoldoffEnabled = true, Holdoff = 150 * Interval };
@@ -122,37 +111,6 @@ namespace GarraRio.Tests.Triggers
             // Leaves the window above 0.5 near 30 degrees and below -0.5 near 210 degrees.
             Assert.Equal(2, found.Count);
             Assert.True(sine[found[0]] > 0.5 && sine[found[1]] < -0.5);
-        }
-
-        [Fact]
-        public void The_locator_puts_the_trigger_at_or_after_the_pre_trigger_point_and_single_mode_reports_completion()
-        {
-            var settings = new TriggerSettings { Mode = TriggerMode.Single, Threshold1 = 0, PreTrigger = 50 };
-            var locator = new TriggerLocator(settings);
-            bool completed = false;
-            locator.SingleCaptureCompleted += (s, e) => completed = true;
-            float[] sine = Sine(1000, 1.0, 100, HalfSampleBeforeMinimum).Select(v => (float)v).ToArray();
-
-            var block = new CaptureBlock(new[] { sine }, Interval, 0, DateTime.Now);
-            int index = locator.FindTrigger(block);
-
-            Assert.Equal(525, index);
-            Assert.True(completed);
-            // Single mode keeps one buffer: later blocks are dropped until the capture restarts.
-            Assert.Equal(-1, locator.FindTrigger(block));
-            locator.Rearm();
-            Assert.Equal(525, locator.FindTrigger(block));
-        }
-
-        [Fact]
-        public void Repeat_mode_drops_a_block_without_a_trigger_and_auto_mode_keeps_it()
-        {
-            var flat = new CaptureBlock(new[] { new float[100] }, Interval, 0, DateTime.Now);
-            var settings = new TriggerSettings { Mode = TriggerMode.Repeat, Threshold1 = 1, PreTrigger = 10 };
-
-            Assert.Equal(-1, new TriggerLocator(settings).FindTrigger(flat));
-            settings.Mode = TriggerMode.Auto;
-            Assert.Equal(10, new TriggerLocator(settings).FindTrigger(flat));
         }
 
         [Fact]

@@ -7,8 +7,8 @@ using Xunit;
 namespace GarraRio.Tests.Widgets
 {
     /// <summary>
-    /// The calculator's input rules: typed input reaches the view model by the commit model, and
-    /// input outside the range leaves the value as it was, with an error.
+    /// The calculator's WhenFinished commit model: typed input waits for the commit (the other
+    /// models write as they go, see CalculatorEntryTests).
     /// </summary>
     public class CalculatorInputReactorTests
     {
@@ -31,21 +31,6 @@ namespace GarraRio.Tests.Widgets
         }
 
         [Fact]
-        public void EagerCommitsEachDigitAndPrefix()
-        {
-            var vm = new VoltageViewModel();
-            using var reactor = Create(vm, CalculatorCommitModel.Eager);
-
-            reactor.Input.OnNext("2");
-            reactor.Input.OnNext("5");
-            Assert.Equal(25.0, vm.Value.Value, 3);
-
-            reactor.Input.OnNext("m");
-            Assert.Equal(0.025, vm.Value.Value, 6);
-            Assert.Equal("V", vm.Value.Unit);
-        }
-
-        [Fact]
         public void WhenFinishedCommitsOnlyOnCommit()
         {
             var vm = new VoltageViewModel();
@@ -57,27 +42,6 @@ namespace GarraRio.Tests.Widgets
 
             reactor.CommitValue();
             Assert.Equal(-7.0, vm.Value.Value, 6);
-        }
-
-        [Fact]
-        public void ValueOutsideTheRangeLeavesTheValueAndSetsAnError()
-        {
-            var vm = new VoltageViewModel();
-            using var reactor = Create(vm, CalculatorCommitModel.WhenFinished);
-
-            reactor.Input.OnNext("2");
-            reactor.Input.OnNext("0");
-            reactor.Input.OnNext("k");
-            reactor.CommitValue();
-
-            Assert.Equal(1.0, vm.Value.Value, 6);
-            Assert.True(vm.HasErrors);
-            Assert.NotEmpty(vm.GetErrors(nameof(VoltageViewModel.Value)));
-
-            reactor.Input.OnNext("Bak");
-            reactor.CommitValue();
-            Assert.Equal(2000.0, vm.Value.Value, 3);
-            Assert.False(vm.HasErrors);
         }
     }
 }

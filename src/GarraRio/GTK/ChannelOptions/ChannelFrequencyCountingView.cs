@@ -1,7 +1,6 @@
 namespace GarraRio.GTK.ChannelOptions;
 
 using Velbebex.Common.Types.Ranges;
-using Velbebex.ExtensionMethods;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.GTK.Binding;

@@ -17,7 +17,6 @@ using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
 using Velbebex.Helpers.Extensions.Engineering;
 using Velbebex.MVVM.Base;
-using Velbebex.MVVM.Enums;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;

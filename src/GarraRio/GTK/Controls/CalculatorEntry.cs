@@ -228,6 +228,8 @@ namespace GarraRio.GTK.Controls
             }
 
             _propExpr?.SetValue(_vm, val);
+            // An unchanged value raises no change, so the label leaves the calculator format here.
+            SetTextValue(_propExpr, _vm);
         }
 
         public void DontCropLeft()

@@ -14,8 +14,8 @@ namespace GarraRio.GTK.Controls
     /// <summary>
     /// The calculator's input logic: digits, the decimal separator, sign, backspace and SI
     /// prefixes build a number; it is written to the view model's EngineeringNumber property at
-    /// each keystroke (Continuous, Eager, Immediate) or on <see cref="CommitValue"/> (the other
-    /// commit models). A value that does not parse or lies outside the range is not written: the
+    /// each keystroke (every model but WhenFinished) or on <see cref="CommitValue"/>
+    /// (WhenFinished). A value that does not parse or lies outside the range is not written: the
     /// property keeps its value and gets an error instead.
     /// </summary>
     public sealed class CalculatorInputReactor<TViewModel> : IReactor
@@ -79,9 +79,9 @@ namespace GarraRio.GTK.Controls
             }
         }
 
-        private bool IsEager => commitModel == CalculatorCommitModel.Continuous
-                                || commitModel == CalculatorCommitModel.Eager
-                                || commitModel == CalculatorCommitModel.Immediate;
+        // Only WhenFinished waits (the body commits it when hidden); the close, lost-focus and
+        // commit-once models write as they go, as CalculatorEntry's close only rounds the value.
+        private bool IsEager => commitModel != CalculatorCommitModel.WhenFinished;
 
         public void Reset(bool replaceOnNextDigit)
         {
@@ -94,6 +94,12 @@ namespace GarraRio.GTK.Controls
             int places = Math.Max(0, Math.Min(9, precision()));
             text = Math.Round(mantissa, places).ToString("0." + new string('#', Math.Max(1, places)), CultureInfo.CurrentCulture);
             this.replaceOnNextDigit = replaceOnNextDigit;
+            // The text now shows the property's own value, so an error left by a refused entry goes.
+            if (viewModel.GetErrors(valueProperty.Name).Cast<string>().Any())
+            {
+                viewModel.SetErrors(valueProperty.Name, null);
+            }
+
             RaiseChanged(true);
         }
 

@@ -20,6 +20,13 @@ namespace GarraRio.GTK.Controls
 
         _synchronizer.InvokeOnMainThread(() =>
         {
+          // The thumbnail may have been dropped (and disposed) while the pixels were copied.
+          if (Owner.Handle == System.IntPtr.Zero)
+          {
+            pixbuf.Dispose();
+            return;
+          }
+
           Pixbuf old;
           lock (Owner._lock)
           {

@@ -256,10 +256,11 @@ namespace GarraRio.GTK.Controls
       newAllocation.Width = newClientWidth;
       newAllocation.Height = newClientHeight;
 
-      // An unchanged clamped size does not reach the base allocation, so repeated equal
-      // allocations cost nothing.
+      // An unchanged clamped size renders nothing again, but the base allocation still runs so
+      // children added later (text annotations) get their place.
       if (newClientWidth == _clientWidth && newClientHeight == _clientHeight)
       {
+        base.OnSizeAllocated(newAllocation);
         return;
       }
 

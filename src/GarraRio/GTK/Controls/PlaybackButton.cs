@@ -130,13 +130,17 @@ namespace GarraRio.GTK.Controls
                 container.StyleContext.AddClass("button_border_active");
 
                 // Exactly one state widget sits in the container. The other is removed first,
-                // because an EventBox can hold only one child.
+                // because an EventBox can hold only one child; Shown repeats the state that
+                // Toggled already applied, so a widget already in place is not added again.
                 if (container.Children.Contains(inactiveWidget))
                 {
                     container.Remove(inactiveWidget);
                 }
 
-                container.Add(activeWidget);
+                if (activeWidget.Parent == null)
+                {
+                    container.Add(activeWidget);
+                }
                 container.ShowAll();
                 inactiveBlock.Visible = false;
                 activeBlock.Visible = true;
@@ -155,7 +159,10 @@ namespace GarraRio.GTK.Controls
                     container.Remove(activeWidget);
                 }
 
-                container.Add(inactiveWidget);
+                if (inactiveWidget.Parent == null)
+                {
+                    container.Add(inactiveWidget);
+                }
                 container.ShowAll();
                 inactiveBlock.Visible = true;
                 activeBlock.Visible = false;

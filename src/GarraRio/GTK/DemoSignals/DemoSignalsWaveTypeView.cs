@@ -11,7 +11,6 @@ using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.GTK.Binding;
 using Velbebex.ViewModels.DemoSignals;
 using Velbebex.MVVM.IoC;
-using Velbebex.MVVM.Utilities;
 using Velbebex.MVVM.ViewLocation;
 using static Velbebex.MVVM.GTK.GLibLocalizationExtensions;
 using static System.Linq.Expressions.Expression;

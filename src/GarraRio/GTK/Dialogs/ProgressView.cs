@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using Gtk;
 using Velbebex.MVVM.GTK.Binding;
-using Velbebex.MVVM.GTK.Extensions;
 using Velbebex.ViewModels.Dialogs;
 using GarraRio.GTK.Controls;
 using Velbebex.MVVM.GTK;

@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using Gdk;
 using Gtk;
 using Velbebex.MVVM.GTK.Binding;
-using Velbebex.MVVM.GTK.Extensions;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.Base;

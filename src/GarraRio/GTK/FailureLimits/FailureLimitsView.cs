@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using System.Reactive.Disposables;
 using Gtk;
 using Velbebex.Common.Types.Engineering;
-using Velbebex.MVVM.Behaviours;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.GTK.Binding;
 using Velbebex.MVVM.ViewLocation;

@@ -2,7 +2,6 @@ using System;
 using System.Reactive.Disposables;
 using Gdk;
 using Gtk;
-using Velbebex.MVVM.Behaviours;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.GTK.Binding;
 using Velbebex.MVVM.IoC;

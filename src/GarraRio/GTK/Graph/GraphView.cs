@@ -231,9 +231,11 @@ namespace GarraRio.GTK.Graph
       var width = allo.Width = allo.Width > minimumWidth ? allo.Width : minimumWidth;
       var height = allo.Height = allo.Height > minimumHeight ? allo.Height : minimumHeight;
 
-      // The early return only happens when the clamped size equals the previous size.
+      // An unchanged clamped size skips the panel work, but the base allocation still runs so
+      // moved children (a dragged text annotation) get their new place.
       if (width == lastWidth && height == lastHeight)
       {
+        base.OnSizeAllocated(allo);
         return;
       }
 

@@ -84,6 +84,8 @@ namespace GarraRio.GTK.MainWindow
             Widget view = (Widget)viewLocator.CreateView(viewModelType, viewModel);
             AdjustViewSize(view, parentWindow.AllocatedWidth, parentWindow.AllocatedHeight);
 
+            // A view that showed itself keeps the rows it hid: ShowLightBox's ShowAll skips it.
+            view.NoShowAll = view.Visible;
             lightBoxContainer.Add(view);
         }
         private void AdjustViewSize(Widget view, int parentWidth, int parentHeight)
@@ -94,6 +96,11 @@ namespace GarraRio.GTK.MainWindow
                 // view 740x540.
                 resizableLightBoxView.AdjustSize(parentWidth - 60, parentHeight - 60);
             }
+            else if (view is MasksView)
+            {
+                // The mask editor has no natural size (its graph sits in a Layout), so it takes the window.
+                view.SetSizeRequest(parentWidth - 60, parentHeight - 60);
+            }
         }
 
         public void ShowLightBox()
@@ -101,6 +108,7 @@ namespace GarraRio.GTK.MainWindow
             IsLightBoxOpen = true;
             ShowAll();
             scaffold.ShowAll();
+            foreach (Widget child in lightBoxContainer.Children) child.NoShowAll = false;
             scaffold.QueueDraw();
         }
 

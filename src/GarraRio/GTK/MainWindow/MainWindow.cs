@@ -8,7 +8,6 @@ using Velbebex.Interfaces.UI;
 using Velbebex.Interfaces.UI.UIMessages;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
-using Velbebex.MVVM.GTK.ViewLocation;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.Services.EventPublishers;

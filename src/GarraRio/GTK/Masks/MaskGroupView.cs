@@ -119,6 +119,8 @@ public class MaskGroupView : EventBox
 		        return;
 	        }
 	        viewModel.ShowPanel.Execute(null);
+	        // Handled, so the window's click-elsewhere handler does not close the panel just opened.
+	        args.RetVal = true;
         }
 
         #endregion

@@ -6,7 +6,6 @@ using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.GTK.Binding;
 using Velbebex.ViewModels.Persistence;
-using static Velbebex.MVVM.Binding.Spec.Spec;
 using GLib;
 using GarraRio.GTK.Controls.MultiState;
 using GarraRio.GTK.Helpers.Theme;

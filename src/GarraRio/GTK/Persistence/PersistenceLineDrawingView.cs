@@ -8,7 +8,6 @@ using Velbebex.MVVM.GTK.Binding;
 using Velbebex.ViewModels.Persistence;
 using GarraRio.GTK.Controls.MultiState;
 using GarraRio.GTK.Controls;
-using static Velbebex.MVVM.Binding.Spec.Spec;
 using Gdk;
 using GarraRio.GTK.Helpers.Definitions;
 using GarraRio.GTK.Helpers.Theme;

@@ -36,7 +36,7 @@ public class ReferenceWaveformAddSectionView : VBox
     }
 
     .add_ref_waveform_title_foreground {
-    background-color: {{OptionPanelTitleForegroundColor}};
+    color: {{OptionPanelTitleForegroundColor}};
     }
     ";
 
@@ -125,13 +125,12 @@ public class ReferenceWaveformAddSectionView : VBox
       AddButtonViewModelBase addButtonViewModel = addButtonEntry.Key;
       Button addButton = addButtonEntry.Value;
 
-      addButton.AttachObserver(addButtonViewModel.CreateReferenceWaveform);
+      _disposables.Add(addButton.AttachObserver(addButtonViewModel.CreateReferenceWaveform));
 
       // The initial Sensitive value is set directly because AttachMethodUp may only react to later
       // changes.
       addButton.Sensitive = addButtonViewModel.IsDataAvailable;
-      // This subscription is not added to _disposables, unlike the Name one below.
-      addButton.AttachMethodUp<bool>(addButtonViewModel, () => addButtonViewModel.IsDataAvailable, a => addButton.Sensitive = a);
+      _disposables.Add(addButton.AttachMethodUp<bool>(addButtonViewModel, () => addButtonViewModel.IsDataAvailable, a => addButton.Sensitive = a));
       _disposables.Add(addButton.AttachMethodUp<string>(addButtonViewModel, () => addButtonViewModel.Name, a => {(addButton as FixedTextButton).Label = a;}));
     }
   }

@@ -140,12 +140,13 @@ namespace GarraRio.GTK.Toolbars {
             var spaceUsed = 0;
 
             // Counts only the leading tools that fit whole, e.g. 200 px allocated with 64 px items
-            // gives 128, two tools; stops at the first misfit so no gaps appear.
+            // gives 128, two tools; stops at the first misfit so no gaps appear. A tool not yet
+            // allocated counts with its width request, so the first allocation already fits them.
             foreach(var item in favouritesControlsList) {
-                if (spaceUsed + item.AllocatedWidth > maxWidth) {
+                if (spaceUsed + Math.Max(item.AllocatedWidth, item.WidthRequest) > maxWidth) {
                     break;
                 }
-                spaceUsed += item.AllocatedWidth;
+                spaceUsed += Math.Max(item.AllocatedWidth, item.WidthRequest);
             }
 
             favourites.WidthRequest = spaceUsed;
@@ -166,9 +167,9 @@ namespace GarraRio.GTK.Toolbars {
             foreach(var item in favouritesControlsList) {
                 // Once one item fails to fit, every later item is hidden too, even a narrower one,
                 // keeping the visible set a prefix of the list.
-                if (validItem && spaceUsed + item.AllocatedWidth <= favourites.AllocatedWidth) {
+                if (validItem && spaceUsed + Math.Max(item.AllocatedWidth, item.WidthRequest) <= Math.Max(favourites.AllocatedWidth, favourites.WidthRequest)) {
                     favourites.Move(item, spaceUsed, 0);
-                    spaceUsed += item.AllocatedWidth;
+                    spaceUsed += Math.Max(item.AllocatedWidth, item.WidthRequest);
                 } else {
                     validItem = false;
                     // Hidden items are moved to a negative y equal to their height, which places

@@ -1,6 +1,5 @@
 using Gdk;
 using Gtk;
-using Velbebex.Common.Extensions;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.WaveformNavigator;
 using Velbebex.MVVM.Base;

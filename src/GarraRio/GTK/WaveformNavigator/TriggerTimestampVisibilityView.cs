@@ -1,6 +1,5 @@
 using Gtk;
 using Velbebex.MVVM.Base;
-using Velbebex.MVVM.GL;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.Common;

@@ -1,7 +1,6 @@
 using System;
 using System.Reactive.Disposables;
 using Gtk;
-using Velbebex.Common.ExtensionMethods;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.GTK.Binding;

@@ -81,7 +81,9 @@ namespace Velbebex.Common.Types.Engineering
                 return 0;
             }
 
-            var magnitude = (int)Math.Floor(Math.Floor(Math.Log10(Math.Abs(value))) / 3) * 3;
+            // The tolerance keeps a power of ten held as a float (1e-6f is 9.99999997e-7) in its
+            // own decade, so that it shows as "1 µ" and not "1000 n".
+            var magnitude = (int)Math.Floor(Math.Floor(Math.Log10(Math.Abs(value)) + 1e-6) / 3) * 3;
             return Math.Max(MinMagnitude, Math.Min(MaxMagnitude, magnitude));
         }
 

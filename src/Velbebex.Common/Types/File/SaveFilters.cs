@@ -22,6 +22,9 @@ namespace Velbebex.Common.Types.File
         /// <summary>Mask files.</summary>
         public const string Masks = "Mask files (*.mask)|*.mask";
 
+        /// <summary>Reference waveform files.</summary>
+        public const string ReferenceWaveforms = "Reference waveforms (*.refwave)|*.refwave";
+
         /// <summary>Serial decoding templates.</summary>
         public const string SerialDecodingTemplates = "Serial decoding templates (*.tpl)|*.tpl";
     }

@@ -23,6 +23,9 @@ namespace Velbebex.GarraRio.Model.Capture
 
         public DateTime CaptureTime { get; }
 
+        /// <summary>One digital word per sample (bit n = pin Dn: port 0 in bits 0-7, port 1 in 8-15), or null.</summary>
+        public ushort[] Digital { get; set; }
+
         public int SampleCount => Samples.Length == 0 ? 0 : Samples[0].Length;
     }
 }

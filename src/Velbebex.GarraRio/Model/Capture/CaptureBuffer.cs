@@ -22,6 +22,9 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>Samples[channel][index] in the channel's unit after probe scaling; null when disabled.</summary>
         public float[][] Samples { get; }
 
+        /// <summary>One digital word per sample (bit n = pin Dn), or null when the device has no digital inputs.</summary>
+        public ushort[] Digital { get; set; }
+
         /// <summary>The channel settings this buffer was captured with.</summary>
         public ChannelCaptureSettings[] Channels { get; }
 

@@ -86,7 +86,10 @@ namespace Velbebex.GarraRio.Model.Capture
             if (_running) Stop(); else Start();
         }
 
-        /// <summary>Captures one block now and stores it; null when there is no device or no trigger.</summary>
+        /// <summary>
+        /// Captures now and stores the buffer (one per segment); the last one, or null when there
+        /// is no device or no trigger.
+        /// </summary>
         public CaptureBuffer CaptureOnce()
         {
             var device = _device.Device;
@@ -102,14 +105,45 @@ namespace Velbebex.GarraRio.Model.Capture
             }
 
             _timebase.EnabledChannels = Math.Max(1, enabled);
-            var block = device.GetBlock(_timebase.SampleCount, _timebase.SampleInterval, _timebase.ResolutionBits);
-            int trigger = (TriggerLocator ?? new NoTriggerLocator()).FindTrigger(block);
-            if (trigger < 0) return null;
+            var locator = TriggerLocator ?? new NoTriggerLocator();
+            int count = _timebase.SampleCount;
+            CaptureBuffer buffer = null;
+            for (int segment = 0; segment < Math.Max(1, locator.Segments); segment++)
+            {
+                // Two buffers' worth is read, so the buffer can be cut out with its trigger at the
+                // pre-trigger point.
+                var block = device.GetBlock(count * 2, _timebase.SampleInterval, _timebase.ResolutionBits);
+                int trigger = locator.FindTrigger(block, count);
+                if (trigger < 0) continue;
 
-            var buffer = Scale(block, settings, trigger);
-            _store.Add(buffer);
-            BufferCaptured?.Invoke(this, buffer);
+                int start = Math.Max(0, Math.Min(block.SampleCount - count, locator.BufferStart(trigger, count, block.SampleInterval)));
+                buffer = Scale(Crop(block, start, count), settings, trigger - start);
+                _store.Add(buffer);
+                BufferCaptured?.Invoke(this, buffer);
+            }
+
             return buffer;
+        }
+
+        /// <summary>The count samples of each channel from start on.</summary>
+        public static CaptureBlock Crop(CaptureBlock block, int start, int count)
+        {
+            var samples = new float[block.Samples.Length][];
+            for (int ch = 0; ch < samples.Length; ch++)
+            {
+                var raw = block.Samples[ch];
+                samples[ch] = new float[Math.Max(0, Math.Min(count, raw.Length - start))];
+                Array.Copy(raw, start, samples[ch], 0, samples[ch].Length);
+            }
+
+            ushort[] digital = null;
+            if (block.Digital != null)
+            {
+                digital = new ushort[Math.Max(0, Math.Min(count, block.Digital.Length - start))];
+                Array.Copy(block.Digital, start, digital, 0, digital.Length);
+            }
+
+            return new CaptureBlock(samples, block.SampleInterval, block.StartTime + start * block.SampleInterval, block.CaptureTime) { Digital = digital };
         }
 
         /// <summary>
@@ -147,7 +181,7 @@ namespace Velbebex.GarraRio.Model.Capture
             }
 
             return new CaptureBuffer(samples, settings, block.SampleInterval, triggerIndex,
-                block.StartTime + triggerIndex * block.SampleInterval, block.CaptureTime);
+                block.StartTime + triggerIndex * block.SampleInterval, block.CaptureTime) { Digital = block.Digital };
         }
 
         private void Loop()

@@ -26,6 +26,15 @@ namespace Velbebex.GarraRio.Model.Capture
 
         public double SpectrumBottomDb { get; set; } = -140;
 
+        /// <summary>
+        /// When set, spectrum mode draws these values (channel, samples and sample interval in, one value a
+        /// point out, already in <see cref="SpectrumUnit"/>) instead of its own dBV magnitudes.
+        /// </summary>
+        public Func<int, float[], double, double[]> SpectrumDisplay { get; set; }
+
+        /// <summary>The unit of the spectrum's Y axis, between SpectrumBottomDb and SpectrumTopDb.</summary>
+        public string SpectrumUnit { get; set; } = "dBV";
+
         /// <summary>The width of the traces in pixels; the settings' trace line thickness sets it.</summary>
         public double TraceLineWidth { get; set; } = 1.5;
 
@@ -145,7 +154,7 @@ namespace Velbebex.GarraRio.Model.Capture
             {
                 var data = buffer.Samples[ch];
                 if (data == null || data.Length == 0 || !IsVisible(channelVisible, ch)) continue;
-                var mags = SpectrumCalculator.Magnitudes(data, SpectrumBins);
+                var mags = SpectrumDisplay?.Invoke(ch, data, buffer.SampleInterval) ?? SpectrumCalculator.Magnitudes(data, SpectrumBins);
                 SetColour(cr, buffer.Channels[ch].Colour);
                 bool started = false;
                 for (int px = 0; px < width; px++)
@@ -156,7 +165,7 @@ namespace Velbebex.GarraRio.Model.Capture
                     int end = Math.Min(mags.Length - 1, Math.Max(bin, (int)((x0 + (px + 1) * vw / width) * mags.Length) - 1));
                     double peak = mags[bin];
                     for (int k = bin + 1; k <= end; k++) peak = Math.Max(peak, mags[k]);
-                    double db = 20 * Math.Log10(Math.Max(1e-12, peak));
+                    double db = SpectrumDisplay != null ? peak : 20 * Math.Log10(Math.Max(1e-12, peak));
                     double frac = (SpectrumTopDb - db) / (SpectrumTopDb - SpectrumBottomDb);
                     double y = (frac - y0) / vh * (height - 1);
                     if (!started) { cr.MoveTo(px, y); started = true; } else cr.LineTo(px, y);
@@ -201,7 +210,7 @@ namespace Velbebex.GarraRio.Model.Capture
                 string text;
                 if (instrument == InstrumentKind.Spectrum)
                 {
-                    text = (SpectrumTopDb - frac * (SpectrumTopDb - SpectrumBottomDb)).ToString("0", CultureInfo.InvariantCulture) + " dBV";
+                    text = (SpectrumTopDb - frac * (SpectrumTopDb - SpectrumBottomDb)).ToString("0.##", CultureInfo.InvariantCulture) + " " + SpectrumUnit;
                 }
                 else
                 {

@@ -31,7 +31,7 @@ namespace Velbebex.GarraRio.Model.Channels
 
         private void OnBufferCaptured(object sender, CaptureBuffer buffer) => Observe(buffer);
 
-        /// <summary>Takes one buffer: input levels are recovered by undoing the probe scale, inversion, offset and zero correction.</summary>
+        /// <summary>Takes one buffer: input levels are recovered by undoing the probe scale, inversion and offset (which carries the zero correction).</summary>
         public void Observe(CaptureBuffer buffer)
         {
             for (var ch = 0; ch < _dc.Length && ch < buffer.Samples.Length; ch++)
@@ -50,13 +50,12 @@ namespace Velbebex.GarraRio.Model.Channels
 
                 double sum = 0;
                 double peak = 0;
-                var zero = _model.Channels[ch].IsZeroOffsetActive ? _model.Channels[ch].ZeroOffsetVolts : 0;
                 foreach (var sample in data)
                 {
                     var v = sample / s.ProbeScale;
                     if (s.Invert) v = -v;
+                    // OffsetVolts already holds the analog offset less the zero correction.
                     v -= s.OffsetVolts;
-                    v -= zero;
                     sum += v;
                     peak = Math.Max(peak, Math.Abs(v));
                 }

@@ -78,6 +78,48 @@ namespace Velbebex.GarraRio.Model.Masks
             return new RgbaImage(width, height, pixels);
         }
 
+        /// <summary>
+        /// Draws the enabled masks over the scope graph (a <see cref="GraphRenderer.Overlays"/> hook):
+        /// each band as a tint of its channel's colour, on that channel's scale, at the zoom.
+        /// </summary>
+        public static void DrawOverlay(Cairo.Context cr, CaptureBuffer buffer, int width, int height, ZoomState zoom, IEnumerable<Mask> masks)
+        {
+            int n = buffer?.SampleCount ?? 0;
+            if (n == 0 || buffer.SampleInterval <= 0)
+            {
+                return;
+            }
+            double x0 = zoom?.OffsetX ?? 0, vw = zoom?.VisibleWidth ?? 1;
+            double y0 = zoom?.OffsetY ?? 0, vh = zoom?.VisibleHeight ?? 1;
+            foreach (Mask mask in masks.Where(m => m.IsEnabled && m.Points.Count > 1).ToList())
+            {
+                int ch = string.IsNullOrEmpty(mask.ChannelName) ? -1 : mask.ChannelName[0] - 'A';
+                if (ch < 0 || ch >= buffer.Samples.Length || buffer.Samples[ch] == null)
+                {
+                    continue;
+                }
+                ChannelCaptureSettings settings = buffer.Channels[ch];
+                double full = settings.RangeVolts * settings.ProbeScale;
+                double X(double t) => ((buffer.TriggerIndex + t / buffer.SampleInterval) / n - x0) / vw * width;
+                double Y(double v) => ((1 - (v / full + 1) / 2) - y0) / vh * (height - 1);
+                IReadOnlyList<MaskPoint> points = mask.Points;
+                int step = Math.Max(1, points.Count / Math.Max(1, 2 * width));
+                cr.MoveTo(X(points[0].Time), Y(points[0].Upper));
+                for (int i = 0; i < points.Count; i += step)
+                {
+                    cr.LineTo(X(points[i].Time), Y(points[i].Upper));
+                }
+                for (int i = points.Count - 1; i >= 0; i -= step)
+                {
+                    cr.LineTo(X(points[i].Time), Y(points[i].Lower));
+                }
+                cr.ClosePath();
+                uint c = settings.Colour;
+                cr.SetSourceRGBA(((c >> 16) & 0xFF) / 255.0, ((c >> 8) & 0xFF) / 255.0, (c & 0xFF) / 255.0, 0.2);
+                cr.Fill();
+            }
+        }
+
         private static void Fill(byte[] pixels, uint rgb)
         {
             for (int i = 0; i < pixels.Length; i += 4)

@@ -12,6 +12,7 @@ namespace Velbebex.GarraRio.Model.Maths
     public class MathsModel
     {
         private readonly MathsLibrary _library;
+        private MathsChannel _original;
 
         public MathsModel() : this(new MathsLibrary())
         {
@@ -60,7 +61,19 @@ namespace Velbebex.GarraRio.Model.Maths
         /// <summary>Starts editing a new channel.</summary>
         public MathsChannel BeginNew()
         {
+            _original = null;
             Editing = new MathsChannel { Name = "Maths " + (All.Count() + 1) };
+            return Editing;
+        }
+
+        /// <summary>The channel whose copy is being edited; null while a new channel is edited.</summary>
+        public MathsChannel EditingOriginal => _original;
+
+        /// <summary>Starts editing a copy of a channel; <see cref="CommitEditing"/> puts the copy in its place.</summary>
+        public MathsChannel BeginEdit(MathsChannel channel)
+        {
+            _original = channel;
+            Editing = channel.Clone();
             return Editing;
         }
 
@@ -68,6 +81,10 @@ namespace Velbebex.GarraRio.Model.Maths
         public bool CommitEditing()
         {
             if (Editing == null || !Editing.IsFormulaValid || string.IsNullOrWhiteSpace(Editing.Name)) return false;
+            var list = _original == null ? null : Loaded.Contains(_original) ? Loaded : Library.Contains(_original) ? Library : null;
+            if (list != null) list[list.IndexOf(_original)] = Editing;
+            if (Selected == _original && _original != null) Selected = Editing;
+            _original = null;
             if (!Loaded.Contains(Editing) && !Library.Contains(Editing)) Loaded.Add(Editing);
             Editing.Active = true;
             if (Editing.InLibrary) SaveLibrary();

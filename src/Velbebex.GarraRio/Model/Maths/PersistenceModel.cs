@@ -11,6 +11,9 @@ namespace Velbebex.GarraRio.Model.Maths
         private double[,] _intensity;
         private int[,] _age;
 
+        /// <summary>Persistence mode: the graph accumulates successive traces (the Persistence tool turns it on).</summary>
+        public bool Enabled { get; set; }
+
         /// <summary>Custom, Fast, Slow, DigitalColour, AnalogIntensity.</summary>
         public string Preset { get; set; } = "DigitalColour";
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Velbebex.GarraRio.Model.Measurements
@@ -43,7 +44,14 @@ namespace Velbebex.GarraRio.Model.Measurements
 
         public event EventHandler Changed;
 
-        public void RaiseChanged() => Changed?.Invoke(this, EventArgs.Empty);
+        /// <summary>Starts the average and peak hold again and tells the listeners.</summary>
+        public void RaiseChanged()
+        {
+            _held.Clear();
+            Changed?.Invoke(this, EventArgs.Empty);
+        }
+
+        private readonly Dictionary<int, (double[] Values, int Count)> _held = new Dictionary<int, (double[], int)>();
 
         /// <summary>Frequency step between bins: half the sample rate spread over the bins.</summary>
         public double BinWidth => 1.0 / (2 * NumberOfBins * SampleInterval);
@@ -73,6 +81,44 @@ namespace Velbebex.GarraRio.Model.Measurements
             int count = Math.Min(samples.Length, 2 * NumberOfBins);
             var bins = Spectrum.Compute(samples, samples.Length - count, count, Window, out binWidth, SampleInterval);
             return bins.Select(ToDisplayUnit).ToArray();
+        }
+        /// <summary>
+        /// What spectrum mode draws for one channel: the display values (averaged or peak-held over
+        /// the captures since the settings changed), between the start and stop zoom, on a linear
+        /// or logarithmic (Decades wide) frequency axis.
+        /// </summary>
+        public double[] Display(int channel, float[] samples, double sampleInterval)
+        {
+            if (sampleInterval > 0 && sampleInterval != SampleInterval) { SampleInterval = sampleInterval; _held.Clear(); }
+            var values = ComputeDisplay(samples.Select(v => (double)v).ToArray(), out _);
+            if (YDisplayMode != "Magnitude")
+            {
+                if (_held.TryGetValue(channel, out var held) && held.Values.Length == values.Length)
+                {
+                    int n = held.Count + 1;
+                    for (int k = 0; k < values.Length; k++)
+                        values[k] = YDisplayMode == "PeakHold" ? Math.Max(values[k], held.Values[k]) : held.Values[k] + (values[k] - held.Values[k]) / n;
+                    _held[channel] = (values, n);
+                }
+                else
+                {
+                    _held[channel] = (values, 1);
+                }
+
+                values = (double[])values.Clone();
+            }
+
+            int first = (int)(Math.Max(0, Math.Min(1, StartZoom)) * (values.Length - 1));
+            int last = Math.Max(first + 1, (int)(Math.Max(0, Math.Min(1, StopZoom)) * (values.Length - 1)));
+            if (XScale != "Logarithmic") return values.Skip(first).Take(last - first + 1).ToArray();
+            // Logarithmic: Decades decades below the stop frequency, sampled at 1024 points.
+            const int points = 1024;
+            double low = Math.Max(first, 1), high = Math.Max(low + 1, last);
+            low = Math.Max(low, high / Math.Pow(10, Math.Max(1, Decades)));
+            var result = new double[points];
+            for (int p = 0; p < points; p++)
+                result[p] = values[(int)Math.Round(low * Math.Pow(high / low, p / (double)(points - 1)))];
+            return result;
         }
     }
 }

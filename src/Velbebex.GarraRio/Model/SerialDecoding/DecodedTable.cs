@@ -17,7 +17,9 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
         public const string TimeColumn = "Time";
         public const string ErrorColumn = "Error";
 
-        private readonly List<SerialPacket> _packets = new List<SerialPacket>();
+        // Replaced whole on each decode, never changed in place: the graph draws it on the render
+        // thread while the capture thread decodes.
+        private List<SerialPacket> _packets = new List<SerialPacket>();
         private List<string> _columns = new List<string> { TimeColumn, ErrorColumn };
 
         public event EventHandler Changed;
@@ -43,8 +45,7 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
         public void SetPackets(IEnumerable<string> fieldNames, IEnumerable<SerialPacket> packets)
         {
             _columns = new[] { TimeColumn, ErrorColumn }.Concat(fieldNames).ToList();
-            _packets.Clear();
-            _packets.AddRange(packets);
+            _packets = packets.ToList();
             RaiseChanged();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
@@ -45,16 +46,27 @@ namespace Velbebex.ViewModels.Actions.ActionCallbacks
             {
                 return;
             }
-            foreach (ActionCallbackItemViewModel item in _items.Where(i => !Action.Callbacks.Contains(i.Callback)).ToList())
+            // The list's view follows single adds and removes (a reset drops its views), so the
+            // items from the first out-of-order one on are removed and added again in order.
+            // Items are kept for callbacks that stay, so an open popover keeps its view model.
+            int same = 0;
+            while (same < _items.Count && same < Action.Callbacks.Count && _items[same].Callback == Action.Callbacks[same])
+            {
+                same++;
+            }
+            List<ActionCallbackItemViewModel> tail = _items.Skip(same).ToList();
+            foreach (ActionCallbackItemViewModel item in tail)
             {
                 _items.Remove(item);
-                item.Dispose();
+                if (!Action.Callbacks.Contains(item.Callback))
+                {
+                    item.Dispose();
+                }
             }
-            // Items are kept for callbacks that stay, so an open popover keeps its view model.
-            ActionCallbackItemViewModel[] ordered = Action.Callbacks
-                .Select(c => _items.FirstOrDefault(i => i.Callback == c) ?? new ActionCallbackItemViewModel(Action, c, Model))
-                .ToArray();
-            _items.Reset(ordered);
+            foreach (ActionCallback callback in Action.Callbacks.Skip(same).ToList())
+            {
+                _items.Add(tail.FirstOrDefault(i => i.Callback == callback) ?? new ActionCallbackItemViewModel(Action, callback, Model));
+            }
         }
 
         protected override void Dispose(bool disposing)

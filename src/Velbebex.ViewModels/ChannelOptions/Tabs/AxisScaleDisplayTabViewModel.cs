@@ -22,14 +22,14 @@ namespace Velbebex.ViewModels.ChannelOptions.Tabs
 
         public EngineeringNumber Scale
         {
-            get => ChannelValues.Number(Channel.AxisScale, "x");
+            get => ChannelValues.Number(Channel.AxisScale, "");
             set
             {
                 if (value != null) Channel.AxisScale = value.Value;
             }
         }
 
-        public Range<EngineeringNumber> ScaleRange => ChannelValues.Range(0.01, 1000, "x");
+        public Range<EngineeringNumber> ScaleRange => ChannelValues.Range(0.01, 1000, "");
 
         /// <summary>Axis offset in percent of the graph height.</summary>
         public EngineeringNumber Offset

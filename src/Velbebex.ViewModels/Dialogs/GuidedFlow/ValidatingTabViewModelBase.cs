@@ -20,10 +20,10 @@ namespace Velbebex.ViewModels.Dialogs.GuidedFlow
             _tabIconResourceId = tabIconResourceId;
         }
 
-        /// <summary>The resource name of the tab's icon.</summary>
+        /// <summary>The resource name of the tab's icon; empty (no icon) when the tab has none.</summary>
         public string TabIconResourceId
         {
-            get => _tabIconResourceId;
+            get => _tabIconResourceId ?? string.Empty;
             set => SetProperty(ref _tabIconResourceId, value);
         }
 

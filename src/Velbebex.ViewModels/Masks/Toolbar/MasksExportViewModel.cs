@@ -12,6 +12,7 @@ namespace Velbebex.ViewModels.Masks.Toolbar
     {
         public MasksExportViewModel(MasksModel model = null) : base(model)
         {
+            ChooseFile = () => MaskFileChooser.ChooseSave((Model.Draft ?? Model.Editing)?.Name);
             Export = new RelayCommand(() =>
             {
                 string path = ChooseFile?.Invoke();
@@ -25,7 +26,7 @@ namespace Velbebex.ViewModels.Masks.Toolbar
         public ICommand Export { get; }
 
         /// <summary>Asks the user for the file to write; null or empty cancels.</summary>
-        public Func<string> ChooseFile { get; set; } = MaskFileChooser.ChooseSave;
+        public Func<string> ChooseFile { get; set; }
 
         public bool CanExport => Model.Draft != null || Model.Editing != null;
 

@@ -4,6 +4,7 @@ using Velbebex.Common.Types.Drawing;
 using Velbebex.GarraRio.Model.Maths;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 
 namespace Velbebex.ViewModels.MathsChannels.ValidatingTabs
 {
@@ -11,15 +12,17 @@ namespace Velbebex.ViewModels.MathsChannels.ValidatingTabs
     /// The details tab of the maths channel editor: name (validated, unique), colour, unit (best
     /// guess or entered; with or without SI prefixes) and the range.
     /// </summary>
-    public class MathsChannelDetailsViewModel : ViewModelBase
+    public class MathsChannelDetailsViewModel : ValidatingTabViewModelBase
     {
         private readonly MathsModel _model;
         private bool _isSIUnit = true;
 
         public MathsChannelDetailsViewModel(MathsModel model)
+            : base("MathsChannels.TabDetails")
         {
             _model = model;
             MathsChannelRangeViewModel = new MathsChannelRangeViewModel(model);
+            MathsChannelRangeViewModel.PropertyChanged += (s, e) => Validate();
             ResetToBestGuessUnitCommand = new RelayCommand(() =>
             {
                 if (_model.Editing == null) return;
@@ -40,6 +43,7 @@ namespace Velbebex.ViewModels.MathsChannels.ValidatingTabs
                 _model.Editing.Name = value ?? string.Empty;
                 RaisePropertyChanged();
                 RaisePropertyChanged(nameof(IsChannelNameValid));
+                Validate();
             }
         }
 
@@ -49,7 +53,7 @@ namespace Velbebex.ViewModels.MathsChannels.ValidatingTabs
             {
                 var name = ChannelName;
                 return !string.IsNullOrWhiteSpace(name) && name.Length <= 32 && !name.Any(char.IsControl) &&
-                       !_model.All.Any(c => c != _model.Editing && c.Name == name);
+                       !_model.All.Any(c => c != _model.Editing && c != _model.EditingOriginal && c.Name == name);
             }
         }
 
@@ -87,7 +91,15 @@ namespace Velbebex.ViewModels.MathsChannels.ValidatingTabs
         public ICommand SetYesCommand { get; }
         public ICommand SetNoCommand { get; }
 
-        public bool IsValid => IsChannelNameValid && MathsChannelRangeViewModel.IsValid;
+        public override bool Validate() => IsValid = IsChannelNameValid && MathsChannelRangeViewModel.IsValid;
+
+        /// <summary>Shows the unit and range guessed from the formula entered on the first tab.</summary>
+        public override void OnSelected()
+        {
+            Invalidate();
+            MathsChannelRangeViewModel.Refresh();
+            Validate();
+        }
 
         private void SetSI(bool value)
         {

@@ -133,7 +133,10 @@ namespace Velbebex.ViewModels.Viewports.UtilityViewports
             }
         }
 
-        /// <summary>Gives a utility row the share of the height it asks for (the graphs keep the rest).</summary>
+        /// <summary>
+        /// Scales a utility row's share of the height by <paramref name="ratio"/>, the height the
+        /// row wants over the height it has now (the graphs keep the rest).
+        /// </summary>
         private void SetRowRatio(ViewportViewModel viewport, double ratio)
         {
             int row = ViewportGrid.Viewports.IndexOf(viewport);
@@ -141,7 +144,8 @@ namespace Velbebex.ViewModels.Viewports.UtilityViewports
             var splitter = ViewportGrid.VerticalSplitters[row - 1];
             if (!splitter.IsUserSet)
             {
-                splitter.AxisRatioValue = Math.Max(0.1, Math.Min(0.9, splitter.UpperValue - ratio));
+                double share = (splitter.UpperValue - splitter.AxisRatioValue) * ratio;
+                splitter.AxisRatioValue = Math.Max(0.1, Math.Min(0.9, splitter.UpperValue - share));
             }
         }
 

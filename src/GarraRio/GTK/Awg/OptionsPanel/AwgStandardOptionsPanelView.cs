@@ -1,7 +1,6 @@
 using System.Reactive.Disposables;
 using Gtk;
 using Velbebex.ViewModels.Awg.OptionsPanel;
-using View = Velbebex.MVVM.Views.View;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.MVVM.IoC;
 

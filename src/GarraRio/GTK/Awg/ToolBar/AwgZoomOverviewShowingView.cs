@@ -6,7 +6,6 @@ using GarraRio.GTK.Controls.Themed;
 using GarraRio.GTK.Helpers.Theme;
 using GarraRioViews;
 using Velbebex.MVVM.GTK;
-using View = Velbebex.MVVM.Views.View;
 
 namespace GarraRio.GTK.Awg.ToolBar
 {

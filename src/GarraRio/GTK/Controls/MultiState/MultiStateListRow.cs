@@ -11,7 +11,6 @@ using Velbebex.Helpers.Extensions.Enumerable;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
-using Velbebex.MVVM.Properties;
 using GarraRio.GTK.Helpers.Extensions;
 
 namespace GarraRio.GTK.Controls.MultiState

@@ -9,7 +9,6 @@ using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
-using Velbebex.MVVM.Properties;
 using GarraRio.GTK.Controls.Themed;
 using GarraRio.GTK.Helpers.Theme;
 using GarraRioViews;

@@ -135,8 +135,8 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
                     throw new NotImplementedException("Please Implement other Label Positions");
             }
 
-            // layoutSpacerRight was already attached at column 1, row 0.
-            ContentGrid.Attach(layoutSpacerRight , 3, 4, 1, 1);
+            // layoutSpacerRight is already attached at column 1, row 0, so this corner gets its own spacer.
+            ContentGrid.Attach(new Layout(null, null) {WidthRequest = spacer, HeightRequest = 2}, 3, 4, 1, 1);
             ContentGrid.Attach(layoutSpacerMiddle, 4, 4, 1, 1);
             
             ContentGrid.Hexpand = true;

@@ -119,7 +119,8 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
                     throw new NotImplementedException("Please Implement other Label Positions");
             }
 
-            ContentGrid.Attach(layoutSpacerRight , 3, 4, 1, 1);
+            // layoutSpacerRight is already attached at column 1, row 0, so this corner gets its own spacer.
+            ContentGrid.Attach(new Layout(null, null) {WidthRequest = spacer, HeightRequest = 2}, 3, 4, 1, 1);
             ContentGrid.Attach(layoutSpacerMiddle, 4, 4, 1, 1);
             
             ContentGrid.Hexpand = true;

@@ -1,5 +1,4 @@
 using Gtk;
-using Velbebex.Common.Extensions;
 using Velbebex.MVVM.GTK;
 using Velbebex.Services.Themes;
 using GarraRio.GTK.Helpers.Extensions;

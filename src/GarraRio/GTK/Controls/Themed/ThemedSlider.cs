@@ -303,6 +303,12 @@ namespace GarraRio.GTK.Controls.Themed
 
         private void ReleaseResources()
         {
+            // A scrolled window already destroyed has lost its scrollbars, and asking it for its
+            // adjustments then fails with GTK criticals; they went with it.
+            if (_scrolledWindow.VScrollbar == null || _scrolledWindow.HScrollbar == null)
+            {
+                return;
+            }
             // Handlers are removed from the current adjustments, which are the ones
             // EstablishEvents subscribed to unless an adjustment was replaced after construction.
             if (_scrolledWindow.Vadjustment != null)

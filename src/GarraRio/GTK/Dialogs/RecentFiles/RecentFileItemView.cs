@@ -112,7 +112,6 @@ namespace GarraRio.GTK.Dialogs.RecentFiles
             fileNameTextBox.Halign = Align.Center;
 
             ContentGrid.Attach(topLeftSpacer, 0, 0, 1, 1);
-            // horizontalSpacer is attached here and again at the bottom row.
             ContentGrid.Attach(horizontalSpacer, 1, 0, 1, 1);
             ContentGrid.Attach(iconImage, 2, 1, 1, 1);
 
@@ -125,7 +124,7 @@ namespace GarraRio.GTK.Dialogs.RecentFiles
             // The file name spans columns 1 to 3 under the icon, centred across the spacer
             // columns.
             ContentGrid.Attach(fileNameTextBox, 1, 3, 3, 1);
-            ContentGrid.Attach(horizontalSpacer, 3, 4, 1, 1);
+            ContentGrid.Attach(new Layout(null, null) { WidthRequest = spacerWidth, HeightRequest = 2 }, 3, 4, 1, 1);
             ContentGrid.Attach(bottomRightSpacer, 4, 4, 1, 1);
 
             StyleContext.AddClass(CorneredClass);

@@ -1,10 +1,8 @@
-using Velbebex.Themes;
 using GarraRio.GTK.Controls;
 using Velbebex.ViewModels.MoreTools;
 using Velbebex.MVVM.GTK;
 using MVVM=Velbebex.MVVM.GTK;
 using Gtk;
-using Velbebex.Resources;
 using Velbebex.ViewModels.MoreTools.ToolsPanel;
 using GarraRio.GTK.MoreTools.ToolsPanel;
 using Velbebex.ViewModels.MoreTools.OptionsPanel;

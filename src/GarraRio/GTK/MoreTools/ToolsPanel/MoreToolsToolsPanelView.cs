@@ -1,10 +1,8 @@
-using Velbebex.Themes;
 using System;
 using GarraRio.GTK.Controls;
 using Velbebex.ViewModels.MoreTools;
 using MVVM=Velbebex.MVVM.GTK;
 using Gtk;
-using Velbebex.Resources;
 using GarraRio.GTK.MoreTools.ToolsPanel;
 using Velbebex.ViewModels.MoreTools.ToolsPanel;
 
@@ -39,6 +37,15 @@ namespace GarraRio.GTK.MoreTools.ToolsPanel
             // button.
             base.InitializeComponents();
             this.ThemedButton.Clicked += this.ThemedButton_Clicked;
+        }
+
+        /// <summary>
+        /// The left-button release that opened the panel stops here, so the main window does not
+        /// take it as a click outside the panel and close it again.
+        /// </summary>
+        protected override bool OnButtonReleaseEvent(Gdk.EventButton evnt)
+        {
+            return evnt.Button == 1 || base.OnButtonReleaseEvent(evnt);
         }
 
         protected override void Dispose(bool disposing)

@@ -1,9 +1,7 @@
-using Velbebex.Themes;
 using Velbebex.ViewModels.MoreTools;
 using GarraRio.GTK.Controls;
 using Gtk;
 using MVVM = Velbebex.MVVM.GTK;
-using Velbebex.Resources;
 
 namespace GarraRio.GTK.MoreTools.ToolsPanel
 {

@@ -6,7 +6,6 @@ using Velbebex.MVVM.GTK.Binding;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.ViewLocation;
-using Velbebex.MVVM.Views;
 using Velbebex.Services.Engineering;
 using Velbebex.ViewModels.Triggers.Properties;
 using GarraRio.GTK.Controls;

@@ -5,7 +5,6 @@ using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.GTK.Binding;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
-using Velbebex.MVVM.Views;
 using Velbebex.Services.Engineering;
 using Velbebex.Services.Engineering.NumberFormat;
 using Velbebex.ViewModels.Triggers.Properties;

@@ -4,7 +4,6 @@ using Gtk;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers.Theme;
 using Velbebex.MVVM.GTK;
-using Velbebex.MVVM.GTK.Base;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.ViewLocation;

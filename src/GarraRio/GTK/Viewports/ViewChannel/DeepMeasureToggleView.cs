@@ -1,5 +1,4 @@
 using GarraRio.GTK.Controls;
-using Velbebex.MVVM.GTK.Base;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ViewChannel;
 
 namespace GarraRio.GTK.Viewports.ViewChannel

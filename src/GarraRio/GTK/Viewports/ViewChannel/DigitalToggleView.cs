@@ -1,4 +1,3 @@
-using Velbebex.MVVM.GTK.Base;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ViewChannel;
 using GarraRio.GTK.Controls;
 

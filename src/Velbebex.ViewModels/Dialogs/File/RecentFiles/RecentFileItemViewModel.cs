@@ -55,8 +55,12 @@ namespace Velbebex.ViewModels.Dialogs.File.RecentFiles
             {
                 try
                 {
-                    return new GraphRenderer().Render(buffer, IconSize, IconSize, new ZoomState(), InstrumentKind.Scope,
+                    var image = new GraphRenderer().Render(buffer, IconSize, IconSize, new ZoomState(), InstrumentKind.Scope,
                         Math.Max(buffer.Duration / GraphRenderer.HorizontalDivisions, 1e-9));
+                    // The tile turns the picture from the images' B, G, R, A order to GTK's R, G, B, A.
+                    var data = image.GetPixelData();
+                    for (int i = 0; i + 3 < data.Length; i += 4) (data[i], data[i + 2]) = (data[i + 2], data[i]);
+                    return image;
                 }
                 catch (Exception e) when (!(e is OutOfMemoryException))
                 {

@@ -8,7 +8,6 @@ using Velbebex.ViewModels.Awg.OptionsPanel.Standard;
 using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers.Definitions;
 using GarraRio.GTK.Helpers.Theme;
-using View = Velbebex.MVVM.Views.View;
 
 namespace GarraRio.GTK.Awg.OptionsPanel.Standard
 {

@@ -9,11 +9,8 @@ using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK.Binding;
 using Velbebex.MVVM.GTK;
-using Velbebex.MVVM.Comand;
-using Velbebex.Interfaces.Enums;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.ViewModels.Controls.Items;
-using Velbebex.ViewModels.Controls.Layout;
 using Velbebex.Common.DalDefinitions;
 
 namespace GarraRio.GTK.SignalGenerator.OptionsPanel.BasicTab

@@ -4,7 +4,6 @@ using System.Reactive.Disposables;
 using Velbebex.MVVM.GTK;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
-using Velbebex.MVVM.Views;
 using Velbebex.ViewModels.Triggers.Properties.LogicTrigger;
 using GarraRio.GTK.Controls.OptionPanelButton;
 using Grid = Gtk.Grid;

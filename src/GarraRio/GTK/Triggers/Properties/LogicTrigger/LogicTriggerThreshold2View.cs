@@ -128,7 +128,12 @@ public class LogicTriggerThreshold2View : Grid {
   }
 
   private void SetVisible(bool a) {
-    Visible = a;
+    // NoShowAll keeps a parent's ShowAll from showing the second threshold of a level source.
+    NoShowAll = !a;
+    if (a)
+      ShowAll();
+    else
+      Hide();
   }
 
   private void SetSensitive(bool a) {

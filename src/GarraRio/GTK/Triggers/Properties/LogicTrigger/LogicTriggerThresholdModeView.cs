@@ -101,6 +101,7 @@ public class LogicTriggerThresholdModeView : Grid {
 
   private void UpdateVisibility(ObservableCollection<string> a) {
     // With zero or one choice there is nothing to pick, so the panel is hidden.
+    NoShowAll = a.Count <= 1;
     Visible = a.Count > 1;
   }
 

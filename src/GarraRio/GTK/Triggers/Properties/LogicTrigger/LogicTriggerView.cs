@@ -104,7 +104,12 @@ public class LogicTriggerView : Grid {
   #region Globalization Setup
 
   private void SetContentVisible(bool a) {
-    _contentGrid.Visible = a;
+    // NoShowAll keeps the panel's ShowAll from showing the hidden grid; shown, its children show.
+    _contentGrid.NoShowAll = !a;
+    if (a)
+      _contentGrid.ShowAll();
+    else
+      _contentGrid.Hide();
   }
 
   #endregion

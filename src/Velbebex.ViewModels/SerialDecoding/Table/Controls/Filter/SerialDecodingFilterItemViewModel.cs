@@ -32,7 +32,8 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter
 
         public TableFilter Filter { get; }
 
-        public string Name => Filter.ToString();
+        /// <summary>"Column:Operator:Query"; the chip splits it at the colons and localises the operator.</summary>
+        public string Name => Filter.Column + ":" + Filter.Operator + ":" + Filter.Query;
 
         public SerialDecodingFilterSetupViewModel SetupViewModel { get; }
 

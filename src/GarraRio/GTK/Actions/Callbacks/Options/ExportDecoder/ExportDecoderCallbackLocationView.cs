@@ -49,7 +49,7 @@ public class ExportDecoderCallbackLocationView : Grid {
         Hexpand = true;
 
         // Container
-        _button = new ThemedGridButton(isInverted: false) {
+        _button = new ThemedGridButton(isInverted: false, gridHorizontalAlign: Align.Fill) {
             HeightRequest = 22,
             Valign        = Align.Center,
             Halign        = Align.Fill,

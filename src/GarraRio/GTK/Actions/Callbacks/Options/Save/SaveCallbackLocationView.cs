@@ -49,7 +49,7 @@ public class SaveCallbackLocationView : Grid {
         this.Hexpand = true;
 
         // Container
-        _button = new ThemedGridButton(false) {
+        _button = new ThemedGridButton(false, Align.Center, Align.Fill) {
             HeightRequest = 22,
             Valign        = Align.Center,
             Halign        = Align.Fill,

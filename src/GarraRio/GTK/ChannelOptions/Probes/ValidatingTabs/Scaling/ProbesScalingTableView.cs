@@ -284,9 +284,10 @@ public class ProbesScalingTableView : Grid
     {
         if (count > 1)
         {
-            // Attaching it a second time is possible when the count stays above one across
-            // rebuilds; the spacer is also removed again once the count drops to one or zero.
-            _headerGrid.Attach(_spaceHolderFixedBox, 2, 0, 1, 1);
+            // The spacer stays attached while the count stays above one across rebuilds; it is
+            // removed again once the count drops to one or zero.
+            if (_spaceHolderFixedBox.Parent == null)
+                _headerGrid.Attach(_spaceHolderFixedBox, 2, 0, 1, 1);
         }
         else
         {

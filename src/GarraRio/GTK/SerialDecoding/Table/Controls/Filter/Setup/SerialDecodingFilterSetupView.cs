@@ -4,7 +4,6 @@ using System.Reactive.Disposables;
 using Gdk;
 using Gtk;
 using Pango;
-using Velbebex.Common.MouseUp;
 using Velbebex.MVVM;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.GTK;
@@ -15,7 +14,6 @@ using GarraRio.GTK.Controls;
 using GarraRio.GTK.Helpers.Extensions;
 using GarraRio.GTK.Helpers.Theme;
 using GarraRioViews;
-using Aw = Velbebex.Automotive.Waveforms;
 using Cl = Velbebex.Common.Localisation;
 using Ct = Velbebex.Common.Types;
 

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GarraRio.Tests.Framework;
+using Velbebex.Services.OptionsPanel;
+using Velbebex.ViewModels.MainWindow;
+using Bootstrap = Velbebex.ViewModels.Bootstrap;
+using MainWindowView = GarraRio.GTK.MainWindow.MainWindow;
+
+namespace GarraRio.Tests.MainWindow
+{
+    /// <summary>Builds the main window as Program does (without the GTK main loop) and drives it.</summary>
+    internal static class MainWindowRun
+    {
+        public static void Run(Action<MainWindowView> job)
+        {
+            GtkFixture.Init();
+            Bootstrap.Initialise();
+            var bootstrapper = typeof(MainWindowViewModel).Assembly.GetType("GarraRioViews.Bootstrapper", true);
+            bootstrapper.GetMethod("Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            bootstrapper.GetMethod("RegisterViewModels", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            var model = new MainWindowViewModel();
+            var window = new MainWindowView(model);
+            try
+            {
+                window.Show();
+                Pump();
+                job(window);
+            }
+            finally
+            {
+                OptionsPanelService.Instance.Close();
+                Pump();
+                window.Dispose();
+                model.Dispose();
+                Bootstrap.ShutDown();
+            }
+        }
+
+        /// <summary>Clicks the first button inside the widget the way a left click does, then lets the main loop run.</summary>
+        public static void Click(Gtk.Widget widget)
+        {
+            Descendants(widget).OfType<Gtk.Button>().First().Click();
+            Pump();
+        }
+
+        public static Gtk.Widget Find(Gtk.Widget root, string typeName) =>
+            Descendants(root).First(w => w.GetType().Name == typeName);
+
+        public static bool Has(Gtk.Widget root, string typeName) =>
+            Descendants(root).Any(w => w.GetType().Name == typeName);
+
+        public static void Pump()
+        {
+            while (Gtk.Application.EventsPending())
+            {
+                Gtk.Application.RunIteration();
+            }
+        }
+
+        public static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget root)
+        {
+            yield return root;
+            if (root is Gtk.Container container)
+            {
+                foreach (var child in container.AllChildren.OfType<Gtk.Widget>())
+                {
+                    foreach (var w in Descendants(child))
+                    {
+                        yield return w;
+                    }
+                }
+            }
+        }
+    }
+}
