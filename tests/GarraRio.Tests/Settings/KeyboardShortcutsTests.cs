@@ -54,6 +54,10 @@ namespace GarraRio.Tests.Settings
                 var list = MainWindowRun.Descendants(dialog).OfType<ThemedSlider>().Single().GetScrolledWindow.Vadjustment;
                 Assert.True(MainWindowRun.Has(dialog, "ShortcutRowView"));
                 Assert.True(list.Upper > 0 && list.Upper <= list.PageSize, $"list {list.Upper} px in {list.PageSize} px");
+
+                MainWindowRun.Descendants(dialog).OfType<GarraRio.GTK.Controls.FixedButton>().Last().Click();
+                MainWindowRun.Pump();
+                Assert.False(LightboxModel.Instance.IsOpen);
             });
         }
     }
