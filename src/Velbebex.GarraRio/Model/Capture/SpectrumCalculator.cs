@@ -24,7 +24,7 @@ namespace Velbebex.GarraRio.Model.Capture
                 windowSum += w;
             }
 
-            Fft(re, im);
+            Measurements.Spectrum.Fft(re, im);
             var result = new double[n / 2];
             double scale = windowSum > 0 ? 2 / windowSum : 0;
             for (int i = 0; i < result.Length; i++)
@@ -33,43 +33,6 @@ namespace Velbebex.GarraRio.Model.Capture
             }
 
             return result;
-        }
-
-        private static void Fft(double[] re, double[] im)
-        {
-            int n = re.Length;
-            for (int i = 1, j = 0; i < n; i++)
-            {
-                int bit = n >> 1;
-                for (; (j & bit) != 0; bit >>= 1) j ^= bit;
-                j ^= bit;
-                if (i < j)
-                {
-                    (re[i], re[j]) = (re[j], re[i]);
-                    (im[i], im[j]) = (im[j], im[i]);
-                }
-            }
-
-            for (int len = 2; len <= n; len <<= 1)
-            {
-                double ang = -2 * Math.PI / len;
-                double wr = Math.Cos(ang), wi = Math.Sin(ang);
-                for (int i = 0; i < n; i += len)
-                {
-                    double cr = 1, ci = 0;
-                    for (int k = 0; k < len / 2; k++)
-                    {
-                        int a = i + k, b = i + k + len / 2;
-                        double tr = re[b] * cr - im[b] * ci;
-                        double ti = re[b] * ci + im[b] * cr;
-                        re[b] = re[a] - tr; im[b] = im[a] - ti;
-                        re[a] += tr; im[a] += ti;
-                        double nr = cr * wr - ci * wi;
-                        ci = cr * wi + ci * wr;
-                        cr = nr;
-                    }
-                }
-            }
         }
     }
 }
