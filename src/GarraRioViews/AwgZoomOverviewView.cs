@@ -45,8 +45,10 @@ namespace GarraRioViews
 
         void CreateControls()
         {
-            // Starts from the view model's state; later changes arrive through SetVisible.
+            // Starts from the view model's state; later changes arrive through SetVisible. The
+            // AwgView's ShowAll must not show it while hidden.
             Visible = _viewModel.IsShowing;
+            NoShowAll = !_viewModel.IsShowing;
 
             RestoredHeight = 100;
             RestoredWidth = 180;
@@ -165,6 +167,7 @@ namespace GarraRioViews
             }
             
             Visible = visible;
+            NoShowAll = !visible;
 
             if (!visible)
             {

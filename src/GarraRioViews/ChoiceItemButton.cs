@@ -128,8 +128,8 @@ namespace GarraRioViews
             if (_nameTransform == null)
             {
                 // Without a transform, the name is looked up under the Channel.Sources key; the
-                // raw name is used if the lookup returns null.
-                _captureText.ContentText = Localizer.GetString("Channel.Sources." + _vm.Name) ?? _vm.Name;
+                // raw name is used if there is no such key (e.g. a decoder's name).
+                _captureText.ContentText = Localizer.HasString("Channel.Sources." + _vm.Name) ? Localizer.GetString("Channel.Sources." + _vm.Name) : _vm.Name;
             }
             else
             {

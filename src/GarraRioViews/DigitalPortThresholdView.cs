@@ -36,7 +36,7 @@ internal sealed class DigitalPortThresholdView : VBox
 
     private void buildLayout()
     {
-        Halign = Align.Start;
+        Halign = Align.Fill;
         Hexpand = true;
 
         Label lb = createLabel("DigitalPorts.Threshold");
@@ -57,7 +57,7 @@ internal sealed class DigitalPortThresholdView : VBox
         plusMinusGroup = new PlusMinusGroup(eventBox, digitalPortThresholdViewModel.DecreaseThresholdValue, digitalPortThresholdViewModel.IncreaseThresholdValue,
                                             PlusMinusButtonDimensions.NormalSize, FontSizes.Description, false)
                          {
-                             Halign = Align.Start,
+                             Halign = Align.Fill,
                              Hexpand = true,
                              HeightRequest = 22
                          };

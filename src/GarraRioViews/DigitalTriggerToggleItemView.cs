@@ -88,7 +88,7 @@ namespace GarraRioViews
 
 			Attach(_pinNameLabelBox, 0, 0, 1, 1);
 
-			_multiStateListRow = new MultiStateListRow<DigitalTriggerToggleItemViewModel>(_viewModel, model => model.Direction, model => model.DirectionChoices, "IconsImages.DigitalTrigger_{0}Edge_72x64")
+			_multiStateListRow = new MultiStateListRow<DigitalTriggerToggleItemViewModel>(_viewModel, model => model.Direction, model => model.DirectionChoices, "IconsImages.DigitalTrigger_{0}Edge_72x64", iconHeight: 16)
 			                     {
 				                     RowHeight = 22
 			                     };

@@ -92,9 +92,10 @@ namespace GarraRioViews
 		protected override bool OnDrawn(Cairo.Context cr)
 		{
 			// The graph is sized to the layout minus 6 horizontally and 3 vertically; for a
-			// 400x300 layout it requests 394x297.
-			int width = this.layout!.AllocatedWidth - 6;
-			int height = this.layout.AllocatedHeight - 3;
+			// 400x300 layout it requests 394x297. Before the layout has its space (a first draw at
+			// 1x0) the request stays 0 instead of an invalid -5x-3.
+			int width = System.Math.Max(0, this.layout!.AllocatedWidth - 6);
+			int height = System.Math.Max(0, this.layout.AllocatedHeight - 3);
 			this.graphWidget!.HeightRequest = height;
 			this.graphWidget.WidthRequest = width;
 			return base.OnDrawn(cr);

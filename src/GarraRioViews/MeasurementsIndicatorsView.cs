@@ -73,6 +73,7 @@ namespace GarraRioViews
 				Hexpand = true,
 				Valign = Align.End,
 				HeightRequest = buttonHeight, 
+				WidthRequest = 124,
 				MarginTop = 5,
 				ColumnHomogeneous = true
 			};

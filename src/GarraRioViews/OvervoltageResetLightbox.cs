@@ -173,6 +173,7 @@ namespace GarraRioViews
                 {
                     childView.Halign = Align.Center;
                     possibleTrippedChannels.PackStart(childView, false, false, 0);
+                    childView.ShowAll();
                     disposables.Add(childView);
                 }
             }

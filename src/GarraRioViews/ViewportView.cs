@@ -311,7 +311,8 @@ internal sealed class ViewportView : Grid
         {
             var request = DockRequestRegister.Request ?? ViewRequestRegister.Request;
             var header = request as Widget;
-            
+            // The header moves on: this viewport stops redrawing on its body's visibility changes.
+            request!.BodyView.BodyShown -= BodyViewOnBodyShown;
             _headersGrid!.Remove(header);
             _bodyGrid!.Remove(request!.BodyView as Widget);
             header!.SafeRemove();

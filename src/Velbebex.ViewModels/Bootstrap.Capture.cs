@@ -1,6 +1,11 @@
 using System;
+using System.Linq;
+using Velbebex.Common.Types.Drawing;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.Interfaces.DalDefinitions;
+using Velbebex.Interfaces.DalDefinitions.Probes;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Dialogs;
@@ -8,6 +13,7 @@ using Velbebex.Services.OptionsPanel;
 using Velbebex.Stubs.DemoDevice;
 using Velbebex.ViewModels.CaptureSupport;
 using Velbebex.ViewModels.Dialogs;
+using Velbebex.ViewModels.Dialogs.Overvoltage;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
 
@@ -19,7 +25,8 @@ namespace Velbebex.ViewModels
         /// Registers the capture model: one <see cref="CaptureSession"/> on the demo driver (the
         /// stand-in for the oscilloscope driver) and its parts; registers what opens the
         /// Instruments, Viewports, Connect device and Connect detect tools; and shows the
-        /// device-lost dialog when the device goes away.
+        /// device-lost dialog when the device goes away, the power warning when the device reports
+        /// a supply problem and the overvoltage dialog when a 50 Ω input trips.
         /// </summary>
         static partial void RegisterCaptureModels()
         {
@@ -53,6 +60,33 @@ namespace Velbebex.ViewModels
                     lost.RecoverAsync();
                 });
             };
+            session.Engine.PowerStateChanged += (s, state) =>
+            {
+                if (state != ProbePowerState.Normal) UiThread.Post(() => ShowDialog(new PowerIssuesViewModel(state)));
+            };
+            session.Engine.OvervoltageTripped += (s, tripped) => UiThread.Post(() => ShowOvervoltage(session, tripped));
+        }
+
+        /// <summary>Lists the tripped channels; reset re-arms the inputs (they trip again while the signal is too high), switch to DC puts them on DC 1 MΩ.</summary>
+        private static void ShowOvervoltage(CaptureSession session, int[] tripped)
+        {
+            if (LightboxModel.Instance.Current is OvervoltageResetConfirmationViewModel) return;
+            var letters = session.Devices.Info?.AnalogChannels;
+            var items = tripped.Select(ch =>
+            {
+                uint rgb = session.Engine.Channels.GetChannelSettings(ch)?.Colour ?? 0;
+                var name = letters != null && ch < letters.Count ? letters[ch] : ch.ToString();
+                return new ChannelOvervoltageTripItemViewModel(name, Color.FromArgb((int)(rgb >> 16) & 0xFF, (int)(rgb >> 8) & 0xFF, (int)rgb & 0xFF), true);
+            });
+            var dialog = new OvervoltageResetConfirmationViewModel(items);
+            dialog.ResetRequested += (s, e) => session.Engine.ResetOvervoltage();
+            dialog.SwitchToDcRequested += (s, e) =>
+            {
+                if (!VelbebexIoC.Default.IsRegistered<ChannelSettingsModel>()) return;
+                var channels = VelbebexIoC.Default.Resolve<ChannelSettingsModel>().Channels;
+                foreach (var ch in tripped.Where(c => c < channels.Count)) channels[ch].Coupling = Coupling.Dc1M;
+            };
+            ShowDialog(dialog);
         }
 
         private static void TogglePanel<TPanel>() where TPanel : ViewModelBase
@@ -73,14 +107,10 @@ namespace Velbebex.ViewModels
                 selection.DialogOpen = true;
             }
 
-            // The device dialogs are lightboxes over the main window.
-            if (viewModel is Velbebex.Interfaces.UI.ILightboxViewModel lightbox)
+            // The dialog service opens a lightbox in the main window's overlay and runs a dialog modally.
+            if (ioc.IsRegistered<IDialogService>())
             {
-                Helpers.Lightboxes.Open(lightbox);
-            }
-            else if (ioc.IsRegistered<IDialogService>())
-            {
-                ioc.Resolve<IDialogService>().Show(viewModel);
+                ioc.Resolve<IDialogService>().ShowModal(viewModel);
             }
         }
     }

@@ -1,9 +1,11 @@
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.Files;
 using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.Dialogs.ProbeMismatch;
 using Velbebex.ViewModels.MainWindow;
 
 namespace Velbebex.ViewModels
@@ -13,7 +15,8 @@ namespace Velbebex.ViewModels
         /// <summary>
         /// Registers the channels model (analog channels, probe library, digital ports and groups),
         /// offers it to the capture engine as its channel settings, follows the device's ranges and
-        /// the timebase's resolution, fills the properties sheet with the channel tiles, and registers
+        /// the timebase's resolution, keeps the probes in files (asking on a mismatch when one is
+        /// opened), fills the properties sheet with the channel tiles, and registers
         /// the auto setup, default setup and reset configuration tools.
         /// </summary>
         static partial void RegisterChannelsModels()
@@ -42,6 +45,18 @@ namespace Velbebex.ViewModels
                     model.DeviceResolutionBits = session.Timebase.ResolutionBits;
                 };
                 model.DeviceResolutionBits = session.Timebase.ResolutionBits;
+                // Auto setup also sets the timebase from the signal; default setup restores the timebase's defaults.
+                model.AutoSetupDone += (s, e) =>
+                {
+                    if (model.AutoSetupPeriod.HasValue)
+                        session.Timebase.TimePerDivision = ChannelSettingsModel.ChooseTimePerDivision(session.Timebase.Choices, model.AutoSetupPeriod.Value, TimebaseModel.Divisions);
+                };
+                model.SettingsReset += (s, e) =>
+                {
+                    session.Timebase.TimePerDivision = 1e-3;
+                    session.Timebase.SampleMode = CaptureSampleMode.Time;
+                    session.Timebase.TargetSamples = 10000;
+                };
                 session.Timebase.Changed += (s, e) => model.DeviceResolutionBits = session.Timebase.ResolutionBits;
                 var monitor = new ChannelSignalMonitor(model, session.Engine)
                 {
@@ -54,6 +69,25 @@ namespace Velbebex.ViewModels
 
                 ioc.RegisterInstance(monitor);
             }
+
+            // Files keep the channels' probes; a file whose probes do not all match the library asks
+            // which probes to use, otherwise its probes go onto the channels.
+            // (FilesModel is one per process: a model that is no longer the registered one does nothing.)
+            var files = FilesModel.Instance;
+            bool IsCurrent() => ioc.IsRegistered<ChannelSettingsModel>() && ReferenceEquals(ioc.Resolve<ChannelSettingsModel>(), model);
+            files.ContentCreated += file =>
+            {
+                if (IsCurrent()) model.WriteProbeSettings(file.Settings);
+            };
+            files.ContentApplied += file =>
+            {
+                var expected = IsCurrent() ? model.ReadProbeSettings(file.Settings) : null;
+                if (expected == null || expected.Count == 0) return;
+                var dialog = new ProbeMismatchDialogViewModel(model, expected);
+                if (dialog.HasMismatch && ChannelDialogs.Show(dialog)) return;
+                dialog.Run.Execute(null);
+                dialog.Dispose();
+            };
 
             // The tiles of the properties sheet (channels, digital ports, digital groups).
             ioc.RegisterInstance(new ChannelsSheetPopulator(model, ioc.Resolve<PropertiesSheetViewModel>()));

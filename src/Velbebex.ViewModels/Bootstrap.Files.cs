@@ -1,20 +1,26 @@
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using Velbebex.Common.Types.Tracer;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Model.Files;
 using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.VehicleDetails;
+using Velbebex.MVVM.Base;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.Common.Types.Oem;
 using Velbebex.Services.FeatureFlagging;
+using Velbebex.ViewModels.Annotations;
+using Velbebex.ViewModels.Graph;
 using Velbebex.ViewModels.Helpers;
 using Velbebex.ViewModels.SaveFileProcess;
 using Velbebex.ViewModels.SetupWizard;
 using Velbebex.ViewModels.SetupWizard.TestSelection;
 using Velbebex.ViewModels.SetupWizard.Warnings;
 using Velbebex.ViewModels.VehicleDetails;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
 
 namespace Velbebex.ViewModels
 {
@@ -40,6 +46,10 @@ namespace Velbebex.ViewModels
 
             Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.Loader = (settings, type) => files.Open(settings.Path);
             PPS.ln.Converter = (args, session) => BatchConverter.Run(args);
+            files.AnnotationsSource = () => MainGraph()?.TextAnnotations
+                .Select(a => new TextAnnotationData(a.Value, a.ProportionalX, a.ProportionalY, a.AbsoluteWidth, a.AbsoluteHeight)).ToList();
+            files.AnnotationsLoaded -= ShowAnnotations;
+            files.AnnotationsLoaded += ShowAnnotations;
 
             var tools = MoreToolsModel.Instance;
             tools.RegisterOpenAction("SaveFile", FileActions.ShowSaveDialog);
@@ -51,6 +61,28 @@ namespace Velbebex.ViewModels
             tools.RegisterOpenAction("SetupWizard", OpenSetupWizard);
             tools.RegisterOpenAction("GuidedTests", OpenGuidedTests);
             ReactiveTracer.WriteLine(TraceLevel.Info, "Files models registered", "Files");
+        }
+
+        /// <summary>The graph of the main viewport, which the Annotations tool puts its notes on.</summary>
+        private static GraphViewModel MainGraph()
+        {
+            var ioc = VelbebexIoC.Default;
+            return ioc.IsRegistered<UtilityViewportGridViewModel>() ? ioc.Resolve<UtilityViewportGridViewModel>().Main?.Graphs.FirstOrDefault() : null;
+        }
+
+        /// <summary>The notes of a file opened replace the graph's (on the main thread).</summary>
+        private static void ShowAnnotations(IReadOnlyList<TextAnnotationData> annotations)
+        {
+            Synchronizer.Current.InvokeOnMainThread(() =>
+            {
+                var notes = MainGraph()?.TextAnnotations;
+                if (notes == null) return;
+                foreach (var old in notes.ToList()) notes.Remove(old);
+                foreach (var a in annotations)
+                {
+                    notes.Add(new TextAnnotationViewModel(notes, a.Text, a.X, a.Y) { AbsoluteWidth = a.Width, AbsoluteHeight = a.Height });
+                }
+            });
         }
 
         /// <summary>Opens the vehicle details lightbox in the layout the ExpandedVehicleDetailsEnabled flag chooses.</summary>

@@ -65,9 +65,10 @@ namespace Velbebex.ViewModels
                 };
             }
 
-            // The enabled masks are drawn over the scope graph.
+            // The enabled masks are drawn over the scope graph, except those hidden in that view.
             CaptureSession session = ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null;
-            session?.Renderer.Overlays.Add((cr, buffer, width, height, zoom) => MaskGraphRenderer.DrawOverlay(cr, buffer, width, height, zoom, masks.Masks));
+            session?.Renderer.Overlays.Add((cr, buffer, width, height, zoom) => MaskGraphRenderer.DrawOverlay(cr, buffer, width, height, zoom,
+                masks.Masks.ToList().Where(m => masks.IsShownIn(GraphRenderer.CurrentView, m))));
 
             masks.MaskFailed += (s, e) => actions.Raise(ActionEventType.MaskFail, e.Mask.Name, e.Buffer as CaptureBuffer);
             limits.LimitBreached += (s, measurement) => actions.Raise(ActionEventType.MeasurementLimit, FailureLimitsModel.SourceName(measurement), null);
@@ -119,6 +120,16 @@ namespace Velbebex.ViewModels
                 ScopeAction action = actions.Create();
                 OptionsPanelService.Instance.Show(new ActionOptionsPanelViewModel(action, actions));
             });
+
+            // "Add limit failure action" in a measurement's settings: a new action on that measurement's limit event.
+            MeasurementShortcutsSectionViewModel.AddFailureLimitActionRequested = measurement =>
+            {
+                limits.Watch(measurement);
+                ScopeAction action = actions.Create();
+                action.EventType = ActionEventType.MeasurementLimit;
+                action.EventSources.Add(FailureLimitsModel.SourceName(measurement));
+                OptionsPanelService.Instance.Show(new ActionOptionsPanelViewModel(action, actions));
+            };
         }
     }
 }

@@ -9,7 +9,6 @@ using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.MathsChannels;
 using Velbebex.ViewModels.OptionsPanel;
-using Velbebex.ViewModels.Persistence;
 
 namespace Velbebex.ViewModels
 {
@@ -18,8 +17,8 @@ namespace Velbebex.ViewModels
         /// <summary>
         /// Registers the maths channels (with the library in the settings folder), the reference
         /// waveforms, persistence and waveform overlay models; each captured buffer computes the
-        /// active maths channels and becomes the latest data of the reference sources; the maths,
-        /// references and persistence panels open from their tools.
+        /// active maths channels and becomes the latest data of the reference sources; the maths and
+        /// references panels open from their tools, persistence is set in the timebase panel.
         /// </summary>
         static partial void RegisterMathsModels()
         {
@@ -89,14 +88,7 @@ namespace Velbebex.ViewModels
             var panels = OptionsPanelService.Instance;
             tools.RegisterOpenAction("MathChannels", () => panels.Toggle(new MathLibraryOptionsPanelViewModel(maths)));
             tools.RegisterOpenAction("ReferenceWaveforms", () => panels.Toggle(new ReferenceWaveformOptionsPanelViewModel(references)));
-            tools.RegisterOpenAction("Persistence", () =>
-            {
-                // Persistence mode is on while its panel is open from the tool; the tool closes both.
-                panels.Toggle(new PersistenceOptionsPanelViewModel(persistence));
-                persistence.Enabled = panels.CurrentViewModel is PersistenceOptionsPanelViewModel;
-                persistence.Clear(1, 1);
-                persistence.RaiseChanged();
-            });
+            // Persistence is switched on and set in the timebase panel's Persistence tab (its preset Off or a preset).
         }
     }
 }

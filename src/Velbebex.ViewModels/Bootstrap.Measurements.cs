@@ -45,6 +45,7 @@ namespace Velbebex.ViewModels
                 var channels = ioc.Resolve<ChannelSettingsModel>().Channels;
                 measurements.SourceNames.Clear();
                 foreach (var c in channels) measurements.SourceNames.Add(c.Letter);
+                measurements.SourceUnit = i => i >= 0 && i < channels.Count ? channels[i].Unit : "V";
                 rulers.SignalRulers.Clear();
                 for (int i = 0; i < channels.Count; i++) rulers.SignalRulers.Add(new RulerPair(i, channels[i].Letter, channels[i].Unit));
             }
@@ -61,6 +62,8 @@ namespace Velbebex.ViewModels
                     renderer.SpectrumBottomDb = log ? -140 : 0;
                 }
 
+                // The selected measurements' indicators, while they are on.
+                renderer.Overlays.Add(new MeasurementIndicatorsOverlay(measurements).Draw);
                 ApplyAxis();
                 spectrum.Changed += (s, e) => ApplyAxis();
                 renderer.SpectrumDisplay = (channel, data, dt) =>
@@ -94,6 +97,7 @@ namespace Velbebex.ViewModels
                         if (deepMeasure.Enabled && deepMeasure.SourceIndex < samples.Count && samples[deepMeasure.SourceIndex] != null)
                         {
                             var source = samples[deepMeasure.SourceIndex];
+                            if (deepMeasure.SourceIndex < buffer.Channels.Length) deepMeasure.Unit = buffer.Channels[deepMeasure.SourceIndex].Unit ?? "V";
                             if (deepMeasure.BetweenTimeRulers && start.HasValue)
                                 deepMeasure.Process(source, dt, Math.Max(0, Math.Min(start.Value, end.Value)), Math.Min(source.Length, Math.Max(start.Value, end.Value)));
                             else
@@ -104,7 +108,8 @@ namespace Velbebex.ViewModels
             }
 
             // The DeepMeasure tile of the properties sheet, there while DeepMeasure is on.
-            ioc.RegisterInstance(new DeepMeasureSheetPopulator(deepMeasure, ioc.Resolve<PropertiesSheetViewModel>()));
+            ioc.RegisterInstance(new DeepMeasureSheetPopulator(deepMeasure, ioc.Resolve<PropertiesSheetViewModel>(),
+                () => ioc.IsRegistered<UtilityViewportGridViewModel>() ? ioc.Resolve<UtilityViewportGridViewModel>() : null));
             // The measurements table under the graphs, there while any measurement is.
             ioc.RegisterInstance(new MeasurementsViewportPopulator(measurements, rulers,
                 () => ioc.IsRegistered<UtilityViewportGridViewModel>() ? ioc.Resolve<UtilityViewportGridViewModel>() : null));

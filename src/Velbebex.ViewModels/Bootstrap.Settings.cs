@@ -136,11 +136,11 @@ namespace Velbebex.ViewModels
             }
         }
 
-        /// <summary>Notes are shown with the vehicle details (and saved with the capture).</summary>
+        /// <summary>Shows or hides the notes row under the graphs (the notes are saved with the capture).</summary>
         private static void OpenNotes()
         {
-            Lightboxes.Open(new VehicleDetails.VehicleDetailsViewModel(
-                Velbebex.GarraRio.Model.VehicleDetails.VehicleDetailsModel.Instance, true));
+            MainWindow.UtilityMembers.Toggle("Notes", () => new Viewports.UtilityViewports.Notes.NotesMemberHeaderViewModel(
+                new Viewports.UtilityViewports.Notes.NotesMemberBodyViewModel(new Notes.NotesViewModel(FilesModel.Instance))));
         }
 
         /// <summary>Adds a text note in the middle of the first graph.</summary>

@@ -13,7 +13,8 @@ namespace Velbebex.ViewModels
         /// <summary>
         /// Registers the trigger settings and the trigger locator, puts the locator into the
         /// capture engine (Single mode stops the capture after its buffer), and keeps the trigger
-        /// sources and the source range in step with the channel settings.
+        /// sources and the source range in step with the channel settings, and its availability and
+        /// demo flag with the device.
         /// </summary>
         static partial void RegisterTriggersModels()
         {
@@ -44,6 +45,20 @@ namespace Velbebex.ViewModels
                 };
             }
 
+            if (ioc.IsRegistered<CaptureSession>())
+            {
+                // The trigger can be set only while a device is open; the demo flag comes from the device.
+                DeviceController devices = ioc.Resolve<CaptureSession>().Devices;
+                void FollowDevice()
+                {
+                    settings.IsAvailable = devices.Device != null && devices.State == DeviceState.Open;
+                    settings.IsDemo = devices.Info?.IsDemo == true;
+                }
+
+                FollowDevice();
+                devices.DeviceChanged += (s, e) => FollowDevice();
+            }
+
             if (ioc.IsRegistered<ChannelSettingsModel>())
             {
                 ChannelSettingsModel channels = ioc.Resolve<ChannelSettingsModel>();
@@ -59,6 +74,7 @@ namespace Velbebex.ViewModels
                 }
 
                 Update();
+                channels.SettingsReset += (s, e) => settings.Reset();
                 foreach (ChannelSettings channel in channels.Channels)
                 {
                     channel.PropertyChanged += (s, e) => Update();

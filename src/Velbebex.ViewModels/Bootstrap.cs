@@ -14,7 +14,11 @@ using Velbebex.MVVM.ViewLocation;
 using Velbebex.Services.Feedback;
 using Velbebex.Services.Layouts;
 using Velbebex.Services.OptionsPanel;
+using Velbebex.GarraRio.Model.Channels;
+using Velbebex.Interfaces.UI.UIMessages;
+using Velbebex.Services.EventPublishers;
 using Velbebex.ViewModels.MoreTools;
+using Velbebex.ViewModels.Viewports.UtilityViewports.ChannelLabels;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Services.Lifetime;
 
@@ -208,6 +212,27 @@ namespace Velbebex.ViewModels
             if (!tools.CanOpen("FullscreenMode"))
             {
                 tools.RegisterOpenAction("FullscreenMode", FullscreenMode.Toggle);
+            }
+
+            var ioc = VelbebexIoC.Default;
+            if (ioc.IsRegistered<IKeyboardService>() && ioc.IsRegistered<IApplicationDisposables>())
+            {
+                ioc.Resolve<IApplicationDisposables>().Add(
+                    ioc.Resolve<IKeyboardService>().RegisterShortcut(FullscreenMode.ShortcutKey, FullscreenMode.Toggle));
+            }
+
+            // Reset configuration asks first, then resets what the channels area registered for it.
+            if (ioc.IsRegistered<ChannelSettingsModel>())
+            {
+                var channels = ioc.Resolve<ChannelSettingsModel>();
+                tools.RegisterOpenAction("ResetConfiguration", () => ioc.Resolve<IMessageService>().ShowConfirmation(
+                    "ResetConfiguration", "Toolbars.ResetConfig.Confirmation", DoNotDisplayAgainOption.DisableFeedback, channels.ResetConfiguration));
+            }
+
+            if (!tools.CanOpen("ChannelLabels") && ioc.IsRegistered<ChannelSettingsModel>())
+            {
+                tools.RegisterOpenAction("ChannelLabels", () => MainWindow.UtilityMembers.Toggle("ChannelLabels", () =>
+                    new ChannelLabelsMemberHeaderViewModel(new ChannelLabelsMemberBodyViewModel(ioc.Resolve<ChannelSettingsModel>()))));
             }
 
             ReactiveTracer.WriteLine(TraceLevel.Info, "View models started", "Application");

@@ -38,8 +38,9 @@ namespace Velbebex.Stubs.DemoDevice
                 IsDemo = true,
                 AnalogChannels = new[] { "A", "B", "C", "D" },
                 DigitalPorts = new[] { "Port0", "Port1" },
+                ConnectedProbes = new Dictionary<string, string> { { "D", "Demo" } },
                 InputRangesVolts = new[] { 0.01, 0.02, 0.05, 0.1, 0.2, 0.5, 1, 2, 5, 10, 20 },
-                Couplings = new[] { "AC", "DC" },
+                Couplings = new[] { "AC", "DC", "DC50" },
                 ResolutionsBits = new[] { 8, 12, 14, 15, 16 },
                 MaxSampleRateByResolution = new Dictionary<int, double>
                 {

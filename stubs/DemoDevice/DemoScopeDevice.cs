@@ -2,28 +2,38 @@
 // this demo device computes its samples from the demo-signal settings of each channel plus a
 // little noise, and digital samples for its two ports: a binary counter on port 0 (D0 toggles at
 // 1 kHz, D1 at 500 Hz, ...) and a walking one on port 1 (one pin high at a time, 1 ms each).
+// Like the hardware, a 50 Ω input trips when its signal goes beyond 5 V; a test can also drop
+// the device (Disconnect, as an unplugged USB cable) or set its supply state.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.Interfaces.DalDefinitions.Probes;
 
 namespace Velbebex.Stubs.DemoDevice
 {
     /// <summary>The demo oscilloscope: four analog channels A..D, two digital ports.</summary>
-    public sealed class DemoScopeDevice : IScopeDevice
+    public sealed class DemoScopeDevice : IScopeDevice, IDeviceConditions
     {
+        /// <summary>The most a 50 Ω input takes before it trips, volts.</summary>
+        public const double FiftyOhmLimitVolts = 5;
+
         private readonly DemoSignalSettings[] _signals;
         private readonly Func<double, double>[] _routes;
         private readonly Random _random = new Random(1234);
         private readonly Stopwatch _clock = new Stopwatch();
         private readonly object _lock = new object();
+        private readonly bool[] _fiftyOhm;
+        private readonly bool[] _tripped;
 
         public DemoScopeDevice(ScopeDeviceInfo info)
         {
             Info = info;
             _signals = info.AnalogChannels.Select((c, i) => CreateDefaultSignal(i)).ToArray();
             _routes = new Func<double, double>[_signals.Length];
+            _fiftyOhm = new bool[_signals.Length];
+            _tripped = new bool[_signals.Length];
         }
 
         public ScopeDeviceInfo Info { get; }
@@ -31,6 +41,23 @@ namespace Velbebex.Stubs.DemoDevice
         public bool IsOpen { get; private set; }
 
         public IReadOnlyList<DemoSignalSettings> DemoSignals => _signals;
+
+        /// <summary>The supply state the device reports; set it to raise a power warning.</summary>
+        public ProbePowerState PowerState { get; set; }
+
+        public bool IsTripped(int channel) => channel >= 0 && channel < _tripped.Length && _tripped[channel];
+
+        public void SetFiftyOhm(int channel, bool fiftyOhm)
+        {
+            if (channel < 0 || channel >= _fiftyOhm.Length) return;
+            _fiftyOhm[channel] = fiftyOhm;
+            if (!fiftyOhm) _tripped[channel] = false;
+        }
+
+        public void ResetTrips() => Array.Clear(_tripped, 0, _tripped.Length);
+
+        /// <summary>Drops the device as an unplugged cable does: the next block fails; opening it again recovers it.</summary>
+        public void Disconnect() => IsOpen = false;
 
         public void Open()
         {
@@ -88,6 +115,8 @@ namespace Velbebex.Stubs.DemoDevice
                             : signal.WaveType == DemoWaveType.WhiteNoise
                                 ? signal.Offset + signal.Amplitude * (2 * _random.NextDouble() - 1)
                                 : signal.ValueAt(t);
+                        if (_fiftyOhm[ch] && Math.Abs(v) > FiftyOhmLimitVolts) _tripped[ch] = true;
+                        if (_tripped[ch]) v = 0;
                         data[i] = (float)(v + noise * (_random.NextDouble() + _random.NextDouble() - 1));
                     }
 

@@ -1,3 +1,4 @@
+using Velbebex.Helpers.Files;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Dialogs;
 using Velbebex.ViewModels.Dialogs.File;
@@ -18,10 +19,28 @@ namespace Velbebex.ViewModels.Actions
             return Show(new SelectFileOpenDialogViewModel(path => chosen = path, null, directory)) ? chosen : null;
         }
 
+        /// <summary>Where the save callback writes its CSV files: the toolkit's own save dialog when there is one.</summary>
         public static string ChooseSave(string current)
         {
+            var ioc = VelbebexIoC.Default;
+            if (ioc.IsRegistered<INativeFileDialogService>())
+            {
+                var native = ioc.Resolve<INativeFileDialogService>();
+                var blank = string.IsNullOrWhiteSpace(current);
+                var types = new[] { GarraRioFileType.Csv };
+                return native.ShowNativeSaveDialog(blank ? null : System.IO.Path.GetFileName(current),
+                    blank ? null : System.IO.Path.GetDirectoryName(current), types, types[0]) == Result.Ok ? native.Filename : null;
+            }
+
             string chosen = null;
             return Show(new SaveFileActionDialogViewModel(path => chosen = path, current)) ? chosen : null;
+        }
+
+        /// <summary>Where the export decoder callback writes: the generic save dialog.</summary>
+        public static string ChooseExport(string current)
+        {
+            string chosen = null;
+            return Show(new ExportDecoderActionDialogViewModel(path => chosen = path, current)) ? chosen : null;
         }
 
         private static bool Show(FileDialogViewModelBase dialog)

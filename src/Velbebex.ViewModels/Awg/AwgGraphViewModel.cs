@@ -105,7 +105,8 @@ namespace Velbebex.ViewModels.Awg
         {
             if (_model.Mode == AwgInteractionMode.Draw && _model.DrawType == AwgDrawType.Free)
             {
-                _model.DrawLine(XToPosition(previous.X), YToVolts(previous.Y), XToPosition(current.X), YToVolts(current.Y));
+                // The press recorded the stroke's one undo step.
+                _model.DrawLine(XToPosition(previous.X), YToVolts(previous.Y), XToPosition(current.X), YToVolts(current.Y), false);
             }
             else if (_model.ZoomOverviewShowing && _tool.PanMode)
             {

@@ -1,23 +1,35 @@
 using System;
 using System.Linq;
 using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.GarraRio.Model.SerialDecoding;
+using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.SerialDecoding.Table;
+using Velbebex.ViewModels.Viewports;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
+using Velbebex.ViewModels.Viewports.UtilityViewports.SerialDecoding;
 
 namespace Velbebex.ViewModels.DeepMeasure
 {
     /// <summary>
     /// Keeps the DeepMeasure tile of the properties sheet in step with the model: the tile is there
     /// while DeepMeasure is on (opened from its tool) and goes when it is turned off or deleted.
+    /// While it is on, its per-cycle results table (the serial-decoding table) is a utility viewport
+    /// under the graphs; closing that viewport turns DeepMeasure off.
     /// </summary>
     public sealed class DeepMeasureSheetPopulator : IDisposable
     {
         private readonly DeepMeasureModel _model;
         private readonly PropertiesSheetViewModel _sheet;
+        private readonly Func<UtilityViewportGridViewModel> _grid;
+        private ViewportViewModel _table;
+        private MemberHeaderViewModel _header;
 
-        public DeepMeasureSheetPopulator(DeepMeasureModel model, PropertiesSheetViewModel sheet)
+        public DeepMeasureSheetPopulator(DeepMeasureModel model, PropertiesSheetViewModel sheet, Func<UtilityViewportGridViewModel> grid = null)
         {
             _model = model;
             _sheet = sheet;
+            _grid = grid;
             _model.Changed += OnChanged;
             Update();
         }
@@ -36,6 +48,42 @@ namespace Velbebex.ViewModels.DeepMeasure
                 _sheet.DeepMeasureList.Remove(tile);
                 tile.Dispose();
             }
+
+            UpdateTable();
+        }
+
+        private void UpdateTable()
+        {
+            var grid = _grid?.Invoke();
+            if (grid == null) return;
+            if (_model.Enabled && _table == null)
+            {
+                var serial = VelbebexIoC.Default.IsRegistered<SerialDecodingModel>() ? VelbebexIoC.Default.Resolve<SerialDecodingModel>() : new SerialDecodingModel();
+                _header = new SerialDecodingTableMemberHeaderViewModel(new SerialDecodingTableMemberBodyViewModel(new SerialDecodingTableViewModel(serial, _model.Results)), _model.Name);
+                _header.Closed += OnTableClosed;
+                _table = grid.ShowUtility(_header);
+            }
+            else if (!_model.Enabled && _table != null)
+            {
+                var table = _table;
+                _table = null;
+                _header.Closed -= OnTableClosed;
+                _header = null;
+                grid.CloseUtility(table);
+            }
+            else if (_header != null)
+            {
+                _header.Name = _model.Name;
+            }
+        }
+
+        private void OnTableClosed(object sender, EventArgs e)
+        {
+            _table = null;
+            _header.Closed -= OnTableClosed;
+            _header = null;
+            _model.Enabled = false;
+            _model.RaiseChanged();
         }
 
         public void Dispose()

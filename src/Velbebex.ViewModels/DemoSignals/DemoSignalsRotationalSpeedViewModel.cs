@@ -4,7 +4,7 @@ using Velbebex.ViewModels.CaptureSupport;
 
 namespace Velbebex.ViewModels.DemoSignals
 {
-    /// <summary>Rotational speed (rpm) of the selected demo channel's signal.</summary>
+    /// <summary>Rotational speed (rpm) of the selected demo channel's signal: 60 × its frequency, over the frequency's range.</summary>
     public class DemoSignalsRotationalSpeedViewModel : DemoSignalsValueViewModelBase
     {
         internal DemoSignalsRotationalSpeedViewModel(DemoSignalTarget target) : base(target)
@@ -17,12 +17,13 @@ namespace Velbebex.ViewModels.DemoSignals
             set => ValueNumber = value;
         }
 
-
         protected override string Unit => "rpm";
 
-        protected override double Min => 1;
+        public override bool IsCalculatorEnabled => Settings != null && Settings.WaveType != DemoWaveType.DcVoltage && Settings.WaveType != DemoWaveType.WhiteNoise;
 
-        protected override double Max => 100000;
+        protected override double Min => 6;
+
+        protected override double Max => 6e7;
 
         protected override double Read(DemoSignalSettings settings) => settings.RotationalSpeed;
 

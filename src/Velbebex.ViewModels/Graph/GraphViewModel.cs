@@ -173,7 +173,15 @@ namespace Velbebex.ViewModels.Graph
             if (_size.Width < 1 || _size.Height < 1) return null;
             lock (_renderLock)
             {
-                return _session.RenderSelected(_size.Width, _size.Height, _instrument, _channelVisible);
+                GraphRenderer.CurrentView = this;
+                try
+                {
+                    return _session.RenderSelected(_size.Width, _size.Height, _instrument, _channelVisible);
+                }
+                finally
+                {
+                    GraphRenderer.CurrentView = null;
+                }
             }
         }
 
@@ -287,7 +295,7 @@ namespace Velbebex.ViewModels.Graph
                 {
                     var data = buffer.Samples[ch];
                     int i = (int)Math.Round(t / buffer.SampleInterval);
-                    return data == null || i < 0 || i >= data.Length ? (double?)null : data[i];
+                    return data == null || i < 0 || i >= data.Length || float.IsNaN(data[i]) ? (double?)null : data[i];
                 }, buffer.Samples.Length);
                 for (int ch = 0; ch < buffer.Samples.Length; ch++)
                 {

@@ -6,8 +6,8 @@ using Velbebex.GarraRio.Model.Masks;
 namespace Velbebex.ViewModels.Masks
 {
     /// <summary>
-    /// The editor's graph: the source channel of the latest buffer with the generated mask,
-    /// rendered at the size the view reports.
+    /// The editor's graph: the source channel of the latest buffer (in the channel's colour) with
+    /// the generated mask, rendered at the size the view reports.
     /// </summary>
     public class MasksGraphViewModel : MasksModelViewModelBase
     {
@@ -46,8 +46,11 @@ namespace Velbebex.ViewModels.Masks
             }
             CaptureBuffer buffer = Model.LatestBuffer;
             float[] samples = MasksModel.ChannelSamples(buffer, Model.EditorSource);
+            // Drawn in the channel's colour, as on the scope graph.
+            int channel = string.IsNullOrEmpty(Model.EditorSource) ? -1 : Model.EditorSource[0] - 'A';
+            uint colour = buffer != null && channel >= 0 && channel < buffer.Channels.Length ? buffer.Channels[channel]?.Colour ?? 0x1E5AFF : 0x1E5AFF;
             Image = MaskGraphRenderer.Render(samples, buffer?.SampleInterval ?? 1e-6, buffer?.TriggerIndex ?? 0,
-                Model.Draft ?? Model.Editing, Size.Width, Size.Height, 0x1E5AFF);
+                Model.Draft ?? Model.Editing, Size.Width, Size.Height, colour);
         }
 
         protected override void OnModelChanged(string propertyName)

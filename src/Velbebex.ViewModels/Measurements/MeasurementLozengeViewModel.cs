@@ -25,7 +25,6 @@ namespace Velbebex.ViewModels.Measurements
         private readonly MeasurementsModel _model;
         private readonly Subject<IDisposable> _whenDisposing = new Subject<IDisposable>();
         private ValueLozengeStyle _lozengeStyle;
-        private bool _isIndicated;
         private bool _shouldAutoPop;
 
         public MeasurementLozengeViewModel(MeasurementsModel model, ActiveMeasurement measurement, RulersModel rulers = null)
@@ -37,6 +36,7 @@ namespace Velbebex.ViewModels.Measurements
             IndicateCommand = new RelayCommand(() => IsIndicated = !IsIndicated);
             EditSettingsViewModel = MeasurementEditViewModelBase.Create(model, measurement, rulers);
             Measurement.Updated += OnUpdated;
+            _model.SettingsChanged += OnUpdated;
         }
 
         public ActiveMeasurement Measurement { get; }
@@ -60,13 +60,19 @@ namespace Velbebex.ViewModels.Measurements
             }
         }
 
-        public string Unit => Measurement.Definition.UnitFor("V");
+        /// <summary>The unit shown: the measurement's, from its source channel's, in the measurement system of the settings.</summary>
+        public string Unit => MeasurementUnits.Convert(0, SourceUnit, _model.MeasurementSystem).Unit;
 
-        public string Value => Format(Measurement.Statistics.Value);
-        public string MinimumValue => Format(Measurement.Statistics.Minimum);
-        public string MaximumValue => Format(Measurement.Statistics.Maximum);
-        public string AverageValue => Format(Measurement.Statistics.Average);
-        public string StandardDeviationValue => Format(Measurement.Statistics.StandardDeviation);
+        private string SourceUnit => Measurement.Definition.UnitFor(_model.UnitOf(Measurement.ChannelIndex));
+
+        /// <summary>Whether the value is a span of the source's values (no temperature offset when converted).</summary>
+        private bool IsDifference => Measurement.Definition.Name == "PeakToPeak" || Measurement.Definition.Name == "Amplitude" || Measurement.Definition.Name == "AcRms";
+
+        public string Value => Format(Measurement.Statistics.Value, IsDifference);
+        public string MinimumValue => Format(Measurement.Statistics.Minimum, IsDifference);
+        public string MaximumValue => Format(Measurement.Statistics.Maximum, IsDifference);
+        public string AverageValue => Format(Measurement.Statistics.Average, IsDifference);
+        public string StandardDeviationValue => Format(Measurement.Statistics.StandardDeviation, true);
         public int CountValue => Measurement.Statistics.Count;
 
         public bool FailureLimitsEnabled => Measurement.LowerLimit.HasValue || Measurement.UpperLimit.HasValue;
@@ -87,8 +93,13 @@ namespace Velbebex.ViewModels.Measurements
         /// <summary>Whether the graph marks this measurement.</summary>
         public bool IsIndicated
         {
-            get => _isIndicated;
-            set => SetProperty(ref _isIndicated, value);
+            get => Measurement.IsIndicated;
+            set
+            {
+                if (Measurement.IsIndicated == value) return;
+                Measurement.IsIndicated = value;
+                RaisePropertyChanged();
+            }
         }
 
         /// <summary>Whether the settings open as soon as the tile appears (a newly added measurement).</summary>
@@ -108,14 +119,18 @@ namespace Velbebex.ViewModels.Measurements
 
         public void ResetStatistics() => Measurement.ResetStatistics();
 
-        private string Format(double value) =>
-            double.IsNaN(value) ? EngineeringNumber.NoValueText : new EngineeringNumber(value, Unit).ToString(4);
+        private string Format(double value, bool difference)
+        {
+            if (double.IsNaN(value)) return EngineeringNumber.NoValueText;
+            var shown = MeasurementUnits.Convert(value, SourceUnit, _model.MeasurementSystem, difference);
+            return new EngineeringNumber(shown.Value, shown.Unit).ToString(4);
+        }
 
         private void OnUpdated(object sender, EventArgs e)
         {
             RaisePropertiesChanged(nameof(Value), nameof(MinimumValue), nameof(MaximumValue), nameof(AverageValue),
                 nameof(StandardDeviationValue), nameof(CountValue), nameof(PassCount), nameof(FailCount), nameof(HasFailed),
-                nameof(FailureLimitsEnabled), nameof(FailureLimitColor), nameof(ChannelAndRulerViewName), nameof(Color));
+                nameof(FailureLimitsEnabled), nameof(FailureLimitColor), nameof(ChannelAndRulerViewName), nameof(Color), nameof(Unit));
         }
 
         protected override void Dispose(bool disposing)
@@ -123,6 +138,7 @@ namespace Velbebex.ViewModels.Measurements
             if (disposing)
             {
                 Measurement.Updated -= OnUpdated;
+                _model.SettingsChanged -= OnUpdated;
                 _whenDisposing.OnNext(this);
                 _whenDisposing.OnCompleted();
                 EditSettingsViewModel?.Dispose();

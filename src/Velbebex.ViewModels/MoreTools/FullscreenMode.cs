@@ -1,57 +1,55 @@
+using System.Linq;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
-using Velbebex.MVVM.ViewLocation;
+using Velbebex.ViewModels.Viewports;
+using Velbebex.ViewModels.Viewports.MainViewportGrid;
+using Velbebex.ViewModels.Viewports.UtilityViewports;
 
 namespace Velbebex.ViewModels.MoreTools
 {
     /// <summary>
-    /// The full-screen mode tool: its tiles switch the main window between full screen and its
-    /// normal size.
+    /// The full-screen mode tool (its tiles, F11, and the exit overlay through
+    /// IFullscreenModeService): the graphs (the body of the main viewport grid member) go into a
+    /// full-screen window of their own, and back.
     /// </summary>
     public static class FullscreenMode
     {
-        private static bool _isFullscreen;
+        /// <summary>The key that switches full-screen mode, as the exit overlay names it.</summary>
+        public const string ShortcutKey = "F11";
 
-        /// <summary>Whether the main window is in full-screen mode.</summary>
-        public static bool IsFullscreen => _isFullscreen;
+        /// <summary>Whether the graphs are in full-screen mode.</summary>
+        public static bool IsFullscreen => Body()?.ShouldFullscreen == true;
 
-        /// <summary>Switches the main window into full screen, or back.</summary>
+        /// <summary>Switches the graphs into full screen, or back.</summary>
         public static void Toggle()
         {
+            var body = Body();
+            if (body == null)
+            {
+                return;
+            }
+
             var ioc = VelbebexIoC.Default;
-            if (!ioc.IsRegistered<IViewLocator>())
-            {
-                return;
-            }
-
-            var window = ioc.Resolve<IViewLocator>().MainView;
-            if (window == null)
-            {
-                return;
-            }
-
-            _isFullscreen = !_isFullscreen;
-            var fullscreen = _isFullscreen;
-            void Apply()
-            {
-                if (fullscreen)
-                {
-                    window.Fullscreen();
-                }
-                else
-                {
-                    window.Unfullscreen();
-                }
-            }
-
             if (ioc.IsRegistered<ISynchronizer>())
             {
-                ioc.Resolve<ISynchronizer>().InvokeOnMainThread(Apply);
+                ioc.Resolve<ISynchronizer>().InvokeOnMainThread(() => body.ShouldFullscreen = !body.ShouldFullscreen);
             }
             else
             {
-                Apply();
+                body.ShouldFullscreen = !body.ShouldFullscreen;
             }
+        }
+
+        private static MemberBodyViewModel Body()
+        {
+            var ioc = VelbebexIoC.Default;
+            if (!ioc.IsRegistered<UtilityViewportGridViewModel>())
+            {
+                return null;
+            }
+
+            return ioc.Resolve<UtilityViewportGridViewModel>().ViewportGrid.Viewports
+                .SelectMany(v => v.MemberHeaders).OfType<MainViewportGridHeaderViewModel>().FirstOrDefault()?.Body;
         }
     }
 }

@@ -35,7 +35,8 @@ namespace Velbebex.ViewModels.OptionsPanel
             SerialDecodingToggleViewModel = new SerialDecodingToggleViewModel();
             DeepMeasureToggleViewModel = new DeepMeasureToggleViewModel();
             DigitalToggleViewModel = new DigitalToggleViewModel();
-            MaskToggleViewModel = new MaskToggleViewModel();
+            MaskToggleViewModel = new MaskToggleViewModel(null, () => SelectedGraph);
+            MaskToggleViewModel.MaskToggleItems.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(MaskToggleIsVisible));
             _selectionSubscription = grids.MainGrid.WhenPropertyChanged
                 .Where(p => p == nameof(ViewportGridViewModel.SelectedViewport))
                 .Subscribe(_ => OnSelectionChanged());
@@ -83,6 +84,7 @@ namespace Velbebex.ViewModels.OptionsPanel
         {
             ViewportNameViewModel.Refresh();
             ViewportChannelToggleViewModel.Refresh();
+            MaskToggleViewModel.Refresh();
             ViewportSquareViewModel.Invalidate();
             Invalidate();
         }

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Model.Capture;
@@ -53,6 +54,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
         private string _range = string.Empty;
         private string _selectedRange = RangeAll;
         private IReadOnlyList<string> _lastSavedFiles = new string[0];
+        private bool _isSaving;
 
         public SaveFileProcessViewModel(FilesModel files, VehicleDetailsModel vehicles = null, bool? isAutomotive = null,
             bool? extendedVehicleDetails = null)
@@ -201,7 +203,17 @@ namespace Velbebex.ViewModels.SaveFileProcess
         public bool IsFolderValid =>
             !string.IsNullOrWhiteSpace(FolderName) && FolderName.IndexOfAny(Path.GetInvalidPathChars()) < 0 && Directory.Exists(FolderName);
 
-        public bool IsSaveEnabled => IsRangeValid && IsFileValid && IsFolderValid;
+        public bool IsSaveEnabled => IsRangeValid && IsFileValid && IsFolderValid && !IsSaving;
+
+        /// <summary>Whether the files are being written (in the background; Save is off meanwhile).</summary>
+        public bool IsSaving
+        {
+            get => _isSaving;
+            private set
+            {
+                if (SetProperty(ref _isSaving, value)) Revalidate();
+            }
+        }
 
         public int FileCount => IsFileValid
             ? FilesModel.OutputPaths(FileName, SelectedFileType, SelectedBuffers?.Count ?? 0).Count
@@ -231,7 +243,8 @@ namespace Velbebex.ViewModels.SaveFileProcess
 
         /// <summary>
         /// Saves when every field passes its check; missing required vehicle details are listed
-        /// and need a "continue anyway" Yes. Returns whether the files were written.
+        /// and need a "continue anyway" Yes. Returns whether the save started: the files are
+        /// written off the main thread (a large capture takes seconds), then the lightbox closes.
         /// </summary>
         public bool TrySave(bool upload)
         {
@@ -260,25 +273,36 @@ namespace Velbebex.ViewModels.SaveFileProcess
                 _vehicles.AddRecent(Draft.Data);
             }
 
-            try
-            {
-                _lastSavedFiles = _files.Save(Path.Combine(FolderName, FileName), SelectedFileType, SelectedBuffers);
-            }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is InvalidDataException || e is NotSupportedException || e is ArgumentException)
+            var path = Path.Combine(FolderName, FileName);
+            var type = SelectedFileType;
+            var buffers = SelectedBuffers;
+            var content = _files.CreateFile(type == GarraRioFileType.Data ? buffers : null);
+            IsSaving = true;
+            Task.Run(() => FilesModel.Write(path, type, buffers, content))
+                .ContinueWith(write => Synchronizer.Current.InvokeOnMainThread(() => OnWritten(write, type, upload)));
+            return true;
+        }
+
+        private void OnWritten(Task<IReadOnlyList<string>> write, GarraRioFileType type, bool upload)
+        {
+            IsSaving = false;
+            var e = write.Exception?.GetBaseException();
+            if (e != null)
             {
                 ValidationErrorList.Add("The file could not be saved: " + e.Message);
-                return false;
+                return;
             }
 
+            _lastSavedFiles = write.Result;
+            _files.Remember(_lastSavedFiles, type);
             if (upload)
             {
                 // Stand-in: there is no upload service.
                 ValidationErrorList.Add("Saved. Upload is not available.");
-                return true;
+                return;
             }
 
             Lightboxes.Close(this);
-            return true;
         }
 
         private static string FileTypeName(GarraRioFileType type) => $"{type.GetDescription()} (*.{type.GetExtension()})";

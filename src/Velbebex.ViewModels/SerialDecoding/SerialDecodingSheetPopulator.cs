@@ -18,7 +18,11 @@ namespace Velbebex.ViewModels.SerialDecoding
     /// </summary>
     public sealed class SerialDecodingSheetPopulator : IDisposable
     {
+        /// <summary>The first tile index; the sheet's other virtual channels use 0 and 100–499.</summary>
+        public const int FirstDecoderIndex = 500;
+
         private readonly SerialDecodingModel _model;
+        private int _nextIndex = FirstDecoderIndex;
         private readonly PropertiesSheetViewModel _sheet;
         private readonly Func<UtilityViewportGridViewModel> _grid;
         private readonly Dictionary<SerialDecoderConfiguration, ViewportViewModel> _tables = new Dictionary<SerialDecoderConfiguration, ViewportViewModel>();
@@ -46,7 +50,7 @@ namespace Velbebex.ViewModels.SerialDecoding
                 }
 
                 foreach (var decoder in _model.Decoders)
-                    _sheet.SerialDecoderList.Add(new SerialDecoderGroupViewModel(_model, decoder));
+                    _sheet.SerialDecoderList.Add(new SerialDecoderGroupViewModel(_model, decoder, _nextIndex++));
             }
 
             var grid = _grid?.Invoke();

@@ -24,8 +24,8 @@ namespace Velbebex.ViewModels.Triggers
             ? Settings.Type + "_" + Settings.Direction
             : Settings.Type.ToString();
 
-        /// <summary>The demo device offers the simple edge only, and says so.</summary>
-        public bool IsDemoLabelVisible => Settings.IsDemo;
+        /// <summary>On the demo device, says so when some types are not offered.</summary>
+        public bool IsDemoLabelVisible => Settings.IsDemo && Settings.AvailableTypes.Count < TriggerSettings.AllTypes.Count;
 
         protected override void OnSettingsChanged(string propertyName)
         {

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Mouse;
 using Velbebex.GarraRio.Model.Capture;
@@ -181,6 +182,43 @@ namespace GarraRio.Tests.Capture
             Assert.Equal(0.25, session.Zoom.OffsetX, 6);
             graph.MouseDoubleClick.Execute(null);
             Assert.False(session.Zoom.IsZoomed);
+        }
+
+        [Fact]
+        public void StreamingShowsTheBufferGrowingUnlessPreviousBufferModeHoldsTheLastOne()
+        {
+            var session = OpenSession();
+            session.Timebase.StreamingTransition = 1e-3;
+            session.Timebase.TimePerDivision = 0.2; // 2 s a buffer
+            var previous = new Velbebex.ViewModels.Timebase.TimebaseStreamingPreviousBufferModeViewModel(session);
+            try
+            {
+                session.Engine.Start();
+                for (int i = 0; i < 100 && !(session.Buffers.Latest?.Samples[0][0] is float first && !float.IsNaN(first)); i++) Thread.Sleep(20);
+                Assert.False(float.IsNaN(session.Buffers.Latest.Samples[0][0]));
+                Assert.True(float.IsNaN(session.Buffers.Latest.Samples[0].Last()));
+
+                session.Engine.Stop();
+                session.Buffers.Clear();
+                previous.Enable.Execute(null);
+                session.Engine.Start();
+                Thread.Sleep(500);
+                Assert.Equal(0, session.Buffers.Count);
+            }
+            finally
+            {
+                session.Engine.Stop();
+            }
+        }
+
+        [Fact]
+        public void RotationalSpeedSetsTheDemoWaveFrequency()
+        {
+            var session = OpenSession();
+            var panel = new DemoSignalsOptionsPanelViewModel(session);
+            panel.RotationalSpeedViewModel.RotationalSpeed = new EngineeringNumber(3000, "rpm");
+            Assert.Equal(50, session.DemoSignals[0].Frequency, 6);
+            Assert.Equal(50, panel.FrequencyViewModel.Frequency.Value, 6);
         }
 
         private static MouseInput Mouse(int x, int y, MouseButtons buttons) =>

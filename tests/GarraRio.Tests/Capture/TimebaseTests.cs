@@ -26,6 +26,14 @@ namespace GarraRio.Tests.Capture
         }
 
         [Fact]
+        public void StepFromOffTheGridGoesToTheNextGridValueThatWay()
+        {
+            Assert.Equal(50000, TimebaseCalculator.Step125(60000, -1), 6);
+            Assert.Equal(100000, TimebaseCalculator.Step125(60000, 1), 6);
+            Assert.Equal(500, TimebaseCalculator.Step125(1000, -1), 6);
+        }
+
+        [Fact]
         public void ChoicesGroupBySiPrefix()
         {
             Assert.Equal(-3, TimebaseCalculator.PrefixGroup(5e-9));

@@ -39,6 +39,7 @@ namespace GarraRio.Tests.Files
             file.Settings["TimePerDivision"] = "0.001";
             file.Buffers.Add(Buffer(0));
             file.Buffers.Add(Buffer(1.25f));
+            file.Buffers[0].Digital = Enumerable.Range(0, 50).Select(i => (ushort)(i * 1311)).ToArray();
             file.VehicleDetails[VehicleDetailsFields.Make] = "Ford";
             var path = Path.Combine(_folder, "two.grdata");
 
@@ -54,8 +55,10 @@ namespace GarraRio.Tests.Files
                 Assert.Equal(10, loaded.Buffers[b].Channels[0].ProbeScale);
                 Assert.Equal(1e-6, loaded.Buffers[b].SampleInterval);
                 Assert.Equal(10, loaded.Buffers[b].TriggerIndex);
+                Assert.Equal(file.Buffers[b].Digital, loaded.Buffers[b].Digital);
             }
 
+            Assert.Equal(file.Buffers[0].Samples[0], WaveformFileFormat.LoadFirstBuffer(path).Samples[0]);
             Assert.Equal("0.001", loaded.Settings["TimePerDivision"]);
             Assert.Equal("line one\nline two", loaded.Notes);
             Assert.Equal("Ford", loaded.VehicleDetails[VehicleDetailsFields.Make]);

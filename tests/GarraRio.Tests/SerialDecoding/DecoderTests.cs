@@ -23,6 +23,15 @@ namespace GarraRio.Tests.SerialDecoding
         }
 
         [Fact]
+        public void A_start_bit_in_the_last_half_bit_of_the_buffer_gives_no_packet()
+        {
+            // The line falls 5 samples before the end: the middle of the start bit is past the end.
+            var line = SerialSignals.ToVolts(Enumerable.Repeat(true, 40).Concat(Enumerable.Repeat(false, 5)).ToList());
+
+            Assert.Empty(new UartDecoder { BaudRate = Baud }.Decode(new[] { line }, Interval));
+        }
+
+        [Fact]
         public void A_parity_error_sets_the_error_flag()
         {
             // 0x55 has four ones: even parity needs a 0 parity bit, so a 1 is wrong.

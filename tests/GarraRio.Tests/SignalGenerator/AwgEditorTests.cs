@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.SignalGenerator;
+using Velbebex.ViewModels.Awg.OptionsPanel.BitStream;
 using Velbebex.ViewModels.Awg.Toolbar;
 using Xunit;
 
@@ -49,11 +50,15 @@ namespace GarraRio.Tests.SignalGenerator
         }
 
         [Fact]
-        public void A_hex_bit_stream_a5_gives_10100101()
+        public void A_hex_bit_stream_a5_gives_10100101_at_the_logic_levels()
         {
-            var bits = AwgEditorModel.ParseBits("A5", true);
+            var awg = new AwgEditorModel(null, 800) { LogicHigh = 3.3, LogicLow = 0 };
 
-            Assert.Equal("10100101", string.Concat(bits.Select(b => b ? '1' : '0')));
+            new AwgHexBitStreamViewModel(awg).AwgBitStreamValue = "A5";
+
+            // 100 samples a bit: read the middle of each bit.
+            var bits = Enumerable.Range(0, 8).Select(b => awg.Samples[b * 100 + 50] == 3.3 ? '1' : awg.Samples[b * 100 + 50] == 0 ? '0' : '?');
+            Assert.Equal("10100101", string.Concat(bits));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.SignalGenerator;
+using Velbebex.ViewModels.Awg.Toolbar;
 using Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab;
 using GarraRio.GTK.Controls;
 using Xunit;
@@ -65,6 +66,22 @@ namespace GarraRio.Tests.SignalGenerator
             Assert.Equal(20, edges);
             settings.Enabled = false;
             Assert.Null(device.Routes[0]);
+        }
+
+        [Fact]
+        public void Apply_in_the_awg_puts_its_waveform_on_the_routed_channel()
+        {
+            var device = new RecordingDevice();
+            var settings = new SignalGeneratorSettings { Output = new RoutedSignalGeneratorOutput(() => device), Frequency = 1000, Enabled = true };
+            var awg = new AwgEditorModel(settings, 100);
+            awg.SetBitStream("10", false);
+
+            new AwgApplyViewModel(awg).Apply.Execute(null);
+
+            // One waveform a period of 1 ms: the first half at logic high, the second at low.
+            Assert.True(settings.IsArbitrary);
+            Assert.Equal(awg.LogicHigh, device.Routes[0](2.25e-3), 6);
+            Assert.Equal(awg.LogicLow, device.Routes[0](2.75e-3), 6);
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace GarraRio.GTK.ChannelOptions
         RowHomogeneous = true,
         Halign = Align.Start,
         Hexpand = false,
-        Margin = -2,
+        Margin = 0, // GTK 3 refuses negative margins (-2 gave a critical at every range list)
         WidthRequest = 190,
       };
 

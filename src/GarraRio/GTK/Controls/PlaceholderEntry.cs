@@ -153,7 +153,7 @@ namespace GarraRio.GTK.Controls
         /// Keeps the caret at position 0 and clears any selection while the hint shows, so the hint
         /// can't be selected or edited in the middle.
         /// </summary>
-        private void UpdateCaretPosition(object o, GLib.SignalArgs args)
+        private void UpdateCaretPosition(object o, EventArgs args)
         {
             if (isPlaceholderVisible)
             {
@@ -310,6 +310,8 @@ namespace GarraRio.GTK.Controls
             disposables.Add(Disposable.Create(() => entry.ButtonReleaseEvent -= UpdateCaretPosition));
             entry.FocusInEvent += UpdateCaretPosition;
             disposables.Add(Disposable.Create(() => entry.FocusInEvent -= UpdateCaretPosition));
+            entry.FocusGrabbed += UpdateCaretPosition;
+            disposables.Add(Disposable.Create(() => entry.FocusGrabbed -= UpdateCaretPosition));
             entry.KeyPressEvent += EntryKeyPressEvent;
             disposables.Add(Disposable.Create(() => entry.KeyPressEvent -= EntryKeyPressEvent));
             entry.FocusOutEvent += OnFocusOut;
@@ -351,7 +353,7 @@ namespace GarraRio.GTK.Controls
 
     entry selection {{
       background-color: {{{{TextBoxEnabledBorderColor}}}};
-      color: {{{{MainWindowForegroundColor}}}};
+      color: {{{{MainWindowBackgroundColor}}}};
     }}
 
     .entry_normal:{{{{$disabled}}}} {{

@@ -94,6 +94,8 @@ public class SignalGeneratorGroupView : Grid {
 
         ApplyTheme();
 
+        // Their visibility follows the view model (UpdateDisplay), not a ShowAll of the tile or its parents.
+        foreach (Widget w in new Widget[] { offLabel, waveTypeImage, triggerImage, amplitudeTextBox, frequencyLabel, sweepLabel }) w.NoShowAll = true;
         ShowAll();
     }
 

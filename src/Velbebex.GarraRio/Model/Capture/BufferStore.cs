@@ -18,7 +18,7 @@ namespace Velbebex.GarraRio.Model.Capture
         private int _selectedIndex = -1;
         private int _nextNumber = 1;
 
-        /// <summary>Raised after a buffer is added, the store is cleared or trimmed, or the selection moves.</summary>
+        /// <summary>Raised after a buffer is added or grows, the store is cleared or trimmed, or the selection moves.</summary>
         public event EventHandler Changed;
 
         public int MaxBuffers
@@ -95,6 +95,9 @@ namespace Velbebex.GarraRio.Model.Capture
 
             Changed?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Tells the listeners that the newest buffer's samples grew (streaming).</summary>
+        public void NotifyGrown() => Changed?.Invoke(this, EventArgs.Empty);
 
         public void Clear()
         {

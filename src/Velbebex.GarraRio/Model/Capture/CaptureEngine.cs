@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.Linq;
 using System.Threading;
+using Velbebex.Interfaces.DalDefinitions.Probes;
 
 namespace Velbebex.GarraRio.Model.Capture
 {
@@ -7,7 +10,8 @@ namespace Velbebex.GarraRio.Model.Capture
     /// The capture loop. While running it repeatedly asks the current device for a block at the
     /// timebase's interval and count, finds the trigger through <see cref="ITriggerLocator"/>,
     /// scales each enabled channel by its settings, and adds the buffer to the
-    /// <see cref="BufferStore"/>.
+    /// <see cref="BufferStore"/>. At a streaming timebase (see <see cref="TimebaseModel.IsStreaming"/>)
+    /// the samples arrive over the buffer's collection time.
     /// </summary>
     public sealed class CaptureEngine : IDisposable
     {
@@ -17,6 +21,8 @@ namespace Velbebex.GarraRio.Model.Capture
         private readonly object _lock = new object();
         private Thread _thread;
         private volatile bool _running;
+        private ProbePowerState _powerState;
+        private int[] _tripped = new int[0];
 
         public CaptureEngine(DeviceController device, TimebaseModel timebase, BufferStore store)
         {
@@ -37,6 +43,12 @@ namespace Velbebex.GarraRio.Model.Capture
 
         /// <summary>Raised when a capture fails (e.g. the device went away).</summary>
         public event EventHandler<Exception> CaptureFailed;
+
+        /// <summary>Raised on the capture thread when the device reports a new supply state.</summary>
+        public event EventHandler<ProbePowerState> PowerStateChanged;
+
+        /// <summary>Raised on the capture thread with the tripped channels when another 50 Ω input trips.</summary>
+        public event EventHandler<int[]> OvervoltageTripped;
 
         public ITriggerLocator TriggerLocator { get; set; } = new NoTriggerLocator();
 
@@ -90,7 +102,9 @@ namespace Velbebex.GarraRio.Model.Capture
         /// Captures now and stores the buffer (one per segment); the last one, or null when there
         /// is no device or no trigger.
         /// </summary>
-        public CaptureBuffer CaptureOnce()
+        public CaptureBuffer CaptureOnce() => Capture(false);
+
+        private CaptureBuffer Capture(bool stream)
         {
             var device = _device.Device;
             if (device == null) return null;
@@ -104,6 +118,8 @@ namespace Velbebex.GarraRio.Model.Capture
                 if (settings[i].Enabled) enabled++;
             }
 
+            var conditions = device as IDeviceConditions;
+            for (int i = 0; i < channelCount; i++) conditions?.SetFiftyOhm(i, settings[i].FiftyOhm);
             _timebase.EnabledChannels = Math.Max(1, enabled);
             var locator = TriggerLocator ?? new NoTriggerLocator();
             int count = _timebase.SampleCount;
@@ -118,10 +134,12 @@ namespace Velbebex.GarraRio.Model.Capture
 
                 int start = Math.Max(0, Math.Min(block.SampleCount - count, locator.BufferStart(trigger, count, block.SampleInterval)));
                 buffer = Scale(Crop(block, start, count), settings, trigger - start);
-                _store.Add(buffer);
+                if (!stream) _store.Add(buffer);
+                else if (!Stream(buffer)) break;
                 BufferCaptured?.Invoke(this, buffer);
             }
 
+            if (conditions != null) ReportConditions(conditions, channelCount);
             return buffer;
         }
 
@@ -184,6 +202,70 @@ namespace Velbebex.GarraRio.Model.Capture
                 block.StartTime + triggerIndex * block.SampleInterval, block.CaptureTime) { Digital = block.Digital };
         }
 
+        /// <summary>
+        /// Lets the buffer's samples arrive over its collection time, as in streaming mode: with
+        /// <see cref="TimebaseModel.PreviousBufferMode"/> the store gets the buffer when it is full (the
+        /// previous one stays on show), otherwise at once, its samples not yet arrived NaN, and shows
+        /// it growing. False when the capture stops first.
+        /// </summary>
+        private bool Stream(CaptureBuffer buffer)
+        {
+            bool live = !_timebase.PreviousBufferMode;
+            var full = live ? buffer.Samples.Select(s => (float[])s?.Clone()).ToArray() : null;
+            if (live)
+            {
+                foreach (var s in buffer.Samples)
+                {
+                    for (int i = 0; s != null && i < s.Length; i++) s[i] = float.NaN;
+                }
+
+                _store.Add(buffer);
+            }
+
+            int n = buffer.SampleCount, arrived = 0;
+            var clock = Stopwatch.StartNew();
+            while (_running && arrived < n)
+            {
+                Thread.Sleep(MinimumBlockPeriod);
+                int now = (int)Math.Min(n, clock.Elapsed.TotalSeconds / buffer.SampleInterval);
+                if (!live) { arrived = now; continue; }
+                for (int ch = 0; ch < full.Length; ch++)
+                {
+                    if (full[ch] != null) Array.Copy(full[ch], arrived, buffer.Samples[ch], arrived, now - arrived);
+                }
+
+                arrived = now;
+                _store.NotifyGrown();
+            }
+
+            if (arrived < n) return false;
+            if (!live) _store.Add(buffer);
+            return true;
+        }
+
+        /// <summary>Re-arms the device's tripped inputs; a trip after this is reported again.</summary>
+        public void ResetOvervoltage()
+        {
+            (_device.Device as IDeviceConditions)?.ResetTrips();
+            _tripped = new int[0];
+        }
+
+        /// <summary>Raises <see cref="PowerStateChanged"/> on a new supply state and <see cref="OvervoltageTripped"/> when another input trips.</summary>
+        private void ReportConditions(IDeviceConditions conditions, int channelCount)
+        {
+            var power = conditions.PowerState;
+            if (power != _powerState)
+            {
+                _powerState = power;
+                PowerStateChanged?.Invoke(this, power);
+            }
+
+            var tripped = Enumerable.Range(0, channelCount).Where(conditions.IsTripped).ToArray();
+            bool more = tripped.Except(_tripped).Any();
+            _tripped = tripped;
+            if (more) OvervoltageTripped?.Invoke(this, tripped);
+        }
+
         private void Loop()
         {
             while (_running)
@@ -191,7 +273,7 @@ namespace Velbebex.GarraRio.Model.Capture
                 var started = DateTime.UtcNow;
                 try
                 {
-                    CaptureOnce();
+                    Capture(_timebase.IsStreaming);
                 }
                 catch (Exception ex)
                 {

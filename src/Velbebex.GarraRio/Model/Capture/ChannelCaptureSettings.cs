@@ -17,6 +17,9 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>AC coupling removes the DC part of the signal.</summary>
         public bool AcCoupled { get; set; }
 
+        /// <summary>The input is 50 Ω terminated (DC); it trips on overvoltage.</summary>
+        public bool FiftyOhm { get; set; }
+
         /// <summary>Analog offset in volts added at the input before the range is applied.</summary>
         public double OffsetVolts { get; set; }
 

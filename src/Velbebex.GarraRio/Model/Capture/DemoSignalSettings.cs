@@ -3,8 +3,9 @@ using System;
 namespace Velbebex.GarraRio.Model.Capture
 {
     /// <summary>
-    /// The signal a demo device generates on one channel: wave type, frequency, amplitude, offset
-    /// and, for rotational signals, the speed in rpm. Thread-safe enough for one writer (the UI)
+    /// The signal a demo device generates on one channel: wave type, frequency, amplitude and offset.
+    /// The wave stands for a shaft turning once per cycle, so its rotational speed in rpm is the
+    /// frequency times 60: setting either sets the other. Thread-safe enough for one writer (the UI)
     /// and one reader (the capture loop): each property is a single field.
     /// </summary>
     public sealed class DemoSignalSettings
@@ -13,7 +14,6 @@ namespace Velbebex.GarraRio.Model.Capture
         private double _frequency = 1000;
         private double _amplitude = 1;
         private double _offset;
-        private double _rotationalSpeed = 1000;
 
         public event EventHandler Changed;
 
@@ -44,11 +44,11 @@ namespace Velbebex.GarraRio.Model.Capture
             set { if (_offset != value) { _offset = value; Changed?.Invoke(this, EventArgs.Empty); } }
         }
 
-        /// <summary>Rotational speed in revolutions per minute.</summary>
+        /// <summary>Rotational speed in revolutions per minute: one cycle of the wave per revolution.</summary>
         public double RotationalSpeed
         {
-            get => _rotationalSpeed;
-            set { if (_rotationalSpeed != value) { _rotationalSpeed = value; Changed?.Invoke(this, EventArgs.Empty); } }
+            get => _frequency * 60;
+            set => Frequency = value / 60;
         }
 
         /// <summary>The value of the wave (no noise) at time t seconds.</summary>

@@ -44,6 +44,12 @@ namespace Velbebex.GarraRio.Model.Capture
         /// </summary>
         public List<Action<Cairo.Context, CaptureBuffer, int, int, ZoomState>> Overlays { get; } = new List<Action<Cairo.Context, CaptureBuffer, int, int, ZoomState>>();
 
+        [ThreadStatic]
+        private static object _currentView;
+
+        /// <summary>The view (graph) being rendered on this thread, for overlays that differ per view; set by the graph around Render.</summary>
+        public static object CurrentView { get => _currentView; set => _currentView = value; }
+
         public RgbaImage Render(CaptureBuffer buffer, int width, int height, ZoomState zoom, InstrumentKind instrument, double timePerDivision, bool[] channelVisible = null)
         {
             width = Math.Max(1, width);
@@ -118,7 +124,7 @@ namespace Velbebex.GarraRio.Model.Capture
                 {
                     int a = (int)Math.Floor(first + px * span / width);
                     int b = (int)Math.Floor(first + (px + 1) * span / width);
-                    if (a >= n) break;
+                    if (a >= n || float.IsNaN(data[a])) break; // NaN: not arrived yet (streaming)
                     b = Math.Max(a, Math.Min(n - 1, b));
                     float min = data[a], max = data[a];
                     for (int i = a + 1; i <= b; i++)

@@ -25,6 +25,9 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>Digital port names, e.g. Port0, Port1.</summary>
         public IReadOnlyList<string> DigitalPorts { get; set; } = new string[0];
 
+        /// <summary>Intelligent probes the device reports, by channel letter: the probe's id.</summary>
+        public IReadOnlyDictionary<string, string> ConnectedProbes { get; set; } = new Dictionary<string, string>();
+
         /// <summary>Input ranges as full-scale volts (±), smallest first.</summary>
         public IReadOnlyList<double> InputRangesVolts { get; set; } = new double[0];
 

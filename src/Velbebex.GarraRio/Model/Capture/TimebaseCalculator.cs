@@ -85,7 +85,8 @@ namespace Velbebex.GarraRio.Model.Capture
 
         /// <summary>
         /// The 1-2-5 value <paramref name="steps"/> steps above (or below, when negative) the 1-2-5
-        /// value nearest to <paramref name="value"/>, e.g. Step125(1000, 1) = 2000, Step125(1000, -1) = 500.
+        /// value nearest to <paramref name="value"/>, e.g. Step125(1000, 1) = 2000, Step125(1000, -1) = 500;
+        /// from a value off the grid the first step goes to the next grid value that way (60 -> 100 or 50).
         /// </summary>
         public static double Step125(double value, int steps)
         {
@@ -93,6 +94,10 @@ namespace Velbebex.GarraRio.Model.Capture
             int e = (int)Math.Floor(Math.Log10(value) + 1e-9);
             double m = value / Math.Pow(10, e);
             int mi = m < 1.5 ? 0 : m < 3.5 ? 1 : m < 7.5 ? 2 : 3;
+            // Off the grid, the nearest value on the side of the step is the first step.
+            double nearest = (mi == 3 ? 10 : Mantissas[mi]) * Math.Pow(10, e);
+            if (steps < 0 && nearest < value * (1 - 1e-9)) steps++;
+            else if (steps > 0 && nearest > value * (1 + 1e-9)) steps--;
             int index = e * 3 + mi + steps;
             int exp = (int)Math.Floor(index / 3.0);
             int mant = index - exp * 3;

@@ -113,6 +113,12 @@ namespace Velbebex.GarraRio.Model.Channels
         /// <summary>Raised after auto setup chose the ranges, so that the capture side can choose a timebase.</summary>
         public event EventHandler AutoSetupDone;
 
+        /// <summary>The signal period of a channel in seconds, or null; set by the signal monitor.</summary>
+        public Func<int, double?> MeasurePeriod { get; set; }
+
+        /// <summary>The period auto setup found on the first enabled channel that has one, or null.</summary>
+        public double? AutoSetupPeriod { get; private set; }
+
         /// <summary>Raised after default setup or reset configuration.</summary>
         public event EventHandler SettingsReset;
 
@@ -145,7 +151,10 @@ namespace Velbebex.GarraRio.Model.Channels
             SetDeviceCapabilities(info.InputRangesVolts, couplings, bits);
             DigitalPortCount = info.DigitalPorts?.Count ?? 0;
             for (var i = 0; i < Channels.Count; i++)
+            {
                 Channels[i].IsAvailable = info.AnalogChannels == null || info.AnalogChannels.Count == 0 || i < info.AnalogChannels.Count;
+                Channels[i].ConnectedProbeName = info.ConnectedProbes != null && info.ConnectedProbes.TryGetValue(Channels[i].Letter, out var probe) ? probe : null;
+            }
         }
 
         private static Coupling ParseCoupling(string text)
@@ -172,6 +181,7 @@ namespace Velbebex.GarraRio.Model.Channels
                 ProbeScale = fs == 0 ? 1 : scale / fs,
                 Unit = c.Unit,
                 AcCoupled = c.Coupling == Coupling.Ac || c.Coupling == Coupling.Ac1M,
+                FiftyOhm = c.Coupling == Coupling.Dc50R,
                 OffsetVolts = c.AnalogOffsetVolts - (c.IsZeroOffsetActive ? c.ZeroOffsetVolts : 0),
                 Invert = c.IsInverted,
                 Colour = c.Colour
@@ -195,10 +205,11 @@ namespace Velbebex.GarraRio.Model.Channels
 
         /// <summary>
         /// Picks for each enabled channel the smallest range that holds its peak level with 10% to spare,
-        /// then raises <see cref="AutoSetupDone"/>.
+        /// notes the signal period for the timebase, then raises <see cref="AutoSetupDone"/>.
         /// </summary>
         public void AutoSetup()
         {
+            AutoSetupPeriod = Channels.Where(c => c.IsEnabled).Select(c => MeasurePeriod?.Invoke(c.Index)).FirstOrDefault(p => p.HasValue);
             foreach (var channel in Channels.Where(c => c.IsEnabled))
             {
                 var peak = MeasurePeakLevel?.Invoke(channel.Index);
@@ -209,6 +220,13 @@ namespace Velbebex.GarraRio.Model.Channels
             }
 
             AutoSetupDone?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>The fastest time per division that shows at least three periods on <paramref name="divisions"/> divisions.</summary>
+        public static double ChooseTimePerDivision(IReadOnlyList<double> choices, double period, int divisions)
+        {
+            var wanted = 3 * period / divisions;
+            return choices.Where(c => c >= wanted * (1 - 1e-9)).DefaultIfEmpty(choices[choices.Count - 1]).First();
         }
 
         /// <summary>The smallest range whose full scale holds the peak (volts at the input) with 10% headroom.</summary>
@@ -263,6 +281,32 @@ namespace Velbebex.GarraRio.Model.Channels
             }
 
             DefaultSetup();
+        }
+
+        /// <summary>Writes each channel's probe and whether it is on into a file's settings.</summary>
+        public void WriteProbeSettings(IDictionary<string, string> settings)
+        {
+            foreach (var channel in Channels.Where(c => c.Probe != null))
+            {
+                settings["Channel." + channel.Letter + ".Probe"] = ProbeLibrary.ToLine(channel.Probe);
+                settings["Channel." + channel.Letter + ".Enabled"] = channel.IsEnabled ? "1" : "0";
+            }
+        }
+
+        /// <summary>The probes a file's settings expect, by channel index, with whether each channel was on.</summary>
+        public List<KeyValuePair<int, (ProbeDefinition Probe, bool Enabled)>> ReadProbeSettings(IReadOnlyDictionary<string, string> settings)
+        {
+            var expected = new List<KeyValuePair<int, (ProbeDefinition Probe, bool Enabled)>>();
+            foreach (var channel in Channels)
+            {
+                if (!settings.TryGetValue("Channel." + channel.Letter + ".Probe", out var line)) continue;
+                var probe = ProbeLibrary.FromLine(line);
+                if (probe == null) continue;
+                settings.TryGetValue("Channel." + channel.Letter + ".Enabled", out var enabled);
+                expected.Add(new KeyValuePair<int, (ProbeDefinition, bool)>(channel.Index, (probe, enabled == "1")));
+            }
+
+            return expected;
         }
 
         /// <summary>Creates a digital group named "Group n" with no pins.</summary>

@@ -5,8 +5,8 @@ namespace Velbebex.GarraRio.Model.Channels
 {
     /// <summary>
     /// Watches the captured buffers: applies each channel's DSP (deskew, low-pass filter, resolution
-    /// enhancement) to its samples, keeps each channel's latest DC level and peak (volts at the
-    /// input) for zero offset and auto setup, and steps the range of channels in Auto mode.
+    /// enhancement) to its samples, keeps each channel's latest DC level, peak (volts at the
+    /// input) and period for zero offset and auto setup, and steps the range of channels in Auto mode.
     /// </summary>
     public sealed class ChannelSignalMonitor : IDisposable
     {
@@ -14,6 +14,7 @@ namespace Velbebex.GarraRio.Model.Channels
         private readonly CaptureEngine _engine;
         private readonly double?[] _dc;
         private readonly double?[] _peak;
+        private readonly double?[] _period;
 
         public ChannelSignalMonitor(ChannelSettingsModel model, CaptureEngine engine)
         {
@@ -21,8 +22,10 @@ namespace Velbebex.GarraRio.Model.Channels
             _engine = engine;
             _dc = new double?[model.Channels.Count];
             _peak = new double?[model.Channels.Count];
+            _period = new double?[model.Channels.Count];
             _model.MeasureDcLevel = i => i >= 0 && i < _dc.Length ? _dc[i] : null;
             _model.MeasurePeakLevel = i => i >= 0 && i < _peak.Length ? _peak[i] : null;
+            _model.MeasurePeriod = i => i >= 0 && i < _period.Length ? _period[i] : null;
             _engine.BufferCaptured += OnBufferCaptured;
         }
 
@@ -42,6 +45,7 @@ namespace Velbebex.GarraRio.Model.Channels
                 {
                     _dc[ch] = null;
                     _peak[ch] = null;
+                    _period[ch] = null;
                     continue;
                 }
 
@@ -62,6 +66,7 @@ namespace Velbebex.GarraRio.Model.Channels
 
                 _dc[ch] = sum / data.Length;
                 _peak[ch] = peak;
+                _period[ch] = Period(data, buffer.SampleInterval);
                 if (_model.Channels[ch].Mode == ChannelMode.Auto)
                 {
                     var channelIndex = ch;
@@ -70,6 +75,39 @@ namespace Velbebex.GarraRio.Model.Channels
                     else _model.AutoRange(channelIndex, peakVolts);
                 }
             }
+        }
+
+        /// <summary>
+        /// The mean time between rising crossings of the mid level (with a tenth of the swing as
+        /// hysteresis), or null with fewer than two crossings or a flat signal.
+        /// </summary>
+        public static double? Period(float[] data, double sampleInterval)
+        {
+            float min = float.MaxValue, max = float.MinValue;
+            foreach (var v in data)
+            {
+                min = Math.Min(min, v);
+                max = Math.Max(max, v);
+            }
+
+            var band = (max - min) / 10;
+            if (!(band > 0)) return null;
+            var mid = (max + min) / 2;
+            int first = -1, last = -1, count = 0;
+            var low = false;
+            for (var i = 0; i < data.Length; i++)
+            {
+                if (data[i] < mid - band) low = true;
+                else if (low && data[i] > mid + band)
+                {
+                    low = false;
+                    if (first < 0) first = i;
+                    else count++;
+                    last = i;
+                }
+            }
+
+            return count > 0 ? (last - first) * sampleInterval / count : (double?)null;
         }
 
         public void Dispose() => _engine.BufferCaptured -= OnBufferCaptured;

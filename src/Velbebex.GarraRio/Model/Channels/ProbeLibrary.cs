@@ -106,12 +106,7 @@ namespace Velbebex.GarraRio.Model.Channels
                 var sb = new StringBuilder();
                 foreach (var p in Probes.Where(p => p.Group == ProbeGroup.CustomProbes))
                 {
-                    sb.Append(string.Join("\t",
-                        Escape(p.Id), Escape(p.Name), Escape(p.ShortName), Escape(p.Unit), p.HardwareGroup.ToString(),
-                        p.Scaling?.Serialize() ?? string.Empty,
-                        p.LowCutoffFrequency.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
-                        Escape(p.SoftwareFilter), p.AutoRange ? "1" : "0",
-                        p.Coupling?.ToString() ?? string.Empty, p.BandwidthLimit ? "1" : "0"));
+                    sb.Append(ToLine(p));
                     sb.Append('\n');
                 }
 
@@ -144,28 +139,44 @@ namespace Velbebex.GarraRio.Model.Channels
 
             foreach (var line in lines)
             {
-                var f = line.Split('\t');
-                if (f.Length < 6) continue;
-                var scaling = ProbeScaling.Deserialize(f[5]);
-                if (scaling == null) continue;
-                var probe = new ProbeDefinition
-                {
-                    Id = Unescape(f[0]),
-                    Name = Unescape(f[1]),
-                    ShortName = Unescape(f[2]),
-                    Unit = Unescape(f[3]),
-                    HardwareGroup = Enum.TryParse<HardwareGroup>(f[4], out var hg) ? hg : HardwareGroup.Custom,
-                    Scaling = scaling,
-                    Group = ProbeGroup.CustomProbes
-                };
-                if (f.Length > 6 && double.TryParse(f[6], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var lc))
-                    probe.LowCutoffFrequency = lc;
-                if (f.Length > 7) probe.SoftwareFilter = Unescape(f[7]);
-                if (f.Length > 8) probe.AutoRange = f[8] == "1";
-                if (f.Length > 9 && Enum.TryParse<Coupling>(f[9], out var c)) probe.Coupling = c;
-                if (f.Length > 10) probe.BandwidthLimit = f[10] == "1";
-                if (Find(probe.Id) == null) Probes.Add(probe);
+                var probe = FromLine(line);
+                if (probe != null && Find(probe.Id) == null) Probes.Add(probe);
             }
+        }
+
+        /// <summary>A probe as one line of tab-separated fields (the library file's and the data files' form).</summary>
+        public static string ToLine(ProbeDefinition p) =>
+            string.Join("\t",
+                Escape(p.Id), Escape(p.Name), Escape(p.ShortName), Escape(p.Unit), p.HardwareGroup.ToString(),
+                p.Scaling?.Serialize() ?? string.Empty,
+                p.LowCutoffFrequency.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
+                Escape(p.SoftwareFilter), p.AutoRange ? "1" : "0",
+                p.Coupling?.ToString() ?? string.Empty, p.BandwidthLimit ? "1" : "0");
+
+        /// <summary>The custom probe a line of <see cref="ToLine"/> describes, or null when the line is not one.</summary>
+        public static ProbeDefinition FromLine(string line)
+        {
+            var f = (line ?? string.Empty).Split('\t');
+            if (f.Length < 6) return null;
+            var scaling = ProbeScaling.Deserialize(f[5]);
+            if (scaling == null) return null;
+            var probe = new ProbeDefinition
+            {
+                Id = Unescape(f[0]),
+                Name = Unescape(f[1]),
+                ShortName = Unescape(f[2]),
+                Unit = Unescape(f[3]),
+                HardwareGroup = Enum.TryParse<HardwareGroup>(f[4], out var hg) ? hg : HardwareGroup.Custom,
+                Scaling = scaling,
+                Group = ProbeGroup.CustomProbes
+            };
+            if (f.Length > 6 && double.TryParse(f[6], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var lc))
+                probe.LowCutoffFrequency = lc;
+            if (f.Length > 7) probe.SoftwareFilter = Unescape(f[7]);
+            if (f.Length > 8) probe.AutoRange = f[8] == "1";
+            if (f.Length > 9 && Enum.TryParse<Coupling>(f[9], out var c)) probe.Coupling = c;
+            if (f.Length > 10) probe.BandwidthLimit = f[10] == "1";
+            return probe;
         }
 
         private static string Escape(string s) => (s ?? string.Empty).Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n");

@@ -43,7 +43,7 @@ namespace Velbebex.GarraRio.Model.Files
                     var written = Convert(input, type);
                     ReactiveTracer.WriteLine(TraceLevel.Info, $"Converted {input} to {string.Join(", ", written)}", "Files");
                 }
-                catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is FormatException)
+                catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is FormatException || e is OverflowException)
                 {
                     ReactiveTracer.WriteLine(TraceLevel.Error, $"Batch conversion of {input} failed: {e.Message}", "Files");
                     ok = false;

@@ -15,7 +15,7 @@ namespace Velbebex.GarraRio.Model.Files
 {
     /// <summary>
     /// Saving and opening captures: the program's own data file (settings, buffers, vehicle
-    /// details and notes), settings files, CSV and text exports of the samples; the notes kept
+    /// details, notes and text annotations), settings files, CSV and text exports of the samples; the notes kept
     /// with the capture; and the recent files (kept in RecentFiles.txt in the settings folder).
     /// </summary>
     public sealed class FilesModel
@@ -42,6 +42,18 @@ namespace Velbebex.GarraRio.Model.Files
 
         /// <summary>Raised with the path after a file was opened.</summary>
         public event Action<string> FileOpened;
+
+        /// <summary>Raised with a file's content that CreateFile made, so other areas add their settings (e.g. the channels' probes).</summary>
+        public event Action<WaveformFile> ContentCreated;
+
+        /// <summary>Raised with a file's content after Apply put it into the capture, so other areas read their settings.</summary>
+        public event Action<WaveformFile> ContentApplied;
+
+        /// <summary>Raised with the text annotations of a file opened, which replace the graph's.</summary>
+        public event Action<IReadOnlyList<TextAnnotationData>> AnnotationsLoaded;
+
+        /// <summary>Gives the graph's text annotations that a file keeps (set where the graph is known).</summary>
+        public Func<IEnumerable<TextAnnotationData>> AnnotationsSource { get; set; }
 
         /// <summary>The capture session whose buffers and settings are saved and loaded; by default the registered one.</summary>
         public CaptureSession Session
@@ -93,6 +105,9 @@ namespace Velbebex.GarraRio.Model.Files
             }
 
             if (buffers != null) file.Buffers.AddRange(buffers.Where(b => b != null));
+            var annotations = AnnotationsSource?.Invoke();
+            if (annotations != null) file.Annotations.AddRange(annotations);
+            ContentCreated?.Invoke(file);
             return file;
         }
 
@@ -127,16 +142,25 @@ namespace Velbebex.GarraRio.Model.Files
         /// </summary>
         public IReadOnlyList<string> Save(string path, GarraRioFileType type, IReadOnlyList<CaptureBuffer> buffers)
         {
+            var paths = Write(path, type, buffers, CreateFile(type == GarraRioFileType.Data ? buffers : null));
+            Remember(paths, type);
+            return paths;
+        }
+
+        /// <summary>
+        /// Writes what <see cref="Save"/> writes, from a file content taken before. It raises no
+        /// event, so a long write may run off the main thread; <see cref="Remember"/> follows it.
+        /// </summary>
+        public static IReadOnlyList<string> Write(string path, GarraRioFileType type, IReadOnlyList<CaptureBuffer> buffers, WaveformFile content)
+        {
             if (string.IsNullOrWhiteSpace(path)) throw new ArgumentException("No file name", nameof(path));
             buffers = buffers ?? new CaptureBuffer[0];
             var paths = OutputPaths(path, type, buffers.Count);
             switch (type)
             {
                 case GarraRioFileType.Data:
-                    WaveformFileFormat.Save(paths[0], CreateFile(buffers));
-                    break;
                 case GarraRioFileType.Settings:
-                    WaveformFileFormat.Save(paths[0], CreateFile(null));
+                    WaveformFileFormat.Save(paths[0], content);
                     break;
                 case GarraRioFileType.Csv:
                 case GarraRioFileType.Text:
@@ -151,14 +175,16 @@ namespace Velbebex.GarraRio.Model.Files
                     throw new NotSupportedException("Cannot save as " + type.GetDescription());
             }
 
-            if (type == GarraRioFileType.Data || type == GarraRioFileType.Settings)
-            {
-                AddRecent(paths[0]);
-                PreferencesModel.Instance.LastFile = Path.GetFullPath(paths[0]);
-            }
-
             ReactiveTracer.WriteLine(TraceLevel.Info, "Saved " + string.Join(", ", paths), "Files");
             return paths;
+        }
+
+        /// <summary>Keeps a saved data or settings file as the last file and at the head of the recent files.</summary>
+        public void Remember(IReadOnlyList<string> paths, GarraRioFileType type)
+        {
+            if (paths == null || paths.Count == 0 || (type != GarraRioFileType.Data && type != GarraRioFileType.Settings)) return;
+            AddRecent(paths[0]);
+            PreferencesModel.Instance.LastFile = Path.GetFullPath(paths[0]);
         }
 
         /// <summary>
@@ -176,7 +202,7 @@ namespace Velbebex.GarraRio.Model.Files
             {
                 file = WaveformFileFormat.Load(path);
             }
-            catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is FormatException)
+            catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is FormatException || e is OverflowException)
             {
                 ReactiveTracer.WriteLine(TraceLevel.Warning, $"File {path} not opened: {e.Message}", "Files");
                 return false;
@@ -210,6 +236,8 @@ namespace Velbebex.GarraRio.Model.Files
 
             VehicleDetailsModel.Instance.Current = file.VehicleDetails;
             Notes = file.Notes;
+            AnnotationsLoaded?.Invoke(file.Annotations);
+            ContentApplied?.Invoke(file);
         }
 
         /// <summary>The recent files, the latest first; files that no longer exist are left out.</summary>

@@ -6,8 +6,8 @@ namespace Velbebex.GarraRio.Model.Files
 {
     /// <summary>
     /// The content of the program's own waveform file (.grdata): the capture settings, the
-    /// buffers, the vehicle details and the notes. A settings file (.grsettings) holds the same
-    /// without buffers.
+    /// buffers, the vehicle details, the notes and the text annotations of the graph. A settings
+    /// file (.grsettings) holds the same without buffers.
     /// </summary>
     public sealed class WaveformFile
     {
@@ -19,5 +19,7 @@ namespace Velbebex.GarraRio.Model.Files
         public VehicleDetailsData VehicleDetails { get; set; } = new VehicleDetailsData();
 
         public string Notes { get; set; } = string.Empty;
+
+        public List<TextAnnotationData> Annotations { get; } = new List<TextAnnotationData>();
     }
 }

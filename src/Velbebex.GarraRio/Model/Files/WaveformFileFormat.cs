@@ -13,8 +13,10 @@ namespace Velbebex.GarraRio.Model.Files
 {
     /// <summary>
     /// Reads and writes <see cref="WaveformFile"/> as plain XML (root element "GarraRioData"):
-    /// settings and vehicle details as name/value pairs, the notes as text, and each buffer with
-    /// its channels' settings and samples (space-separated, written to round-trip exactly).
+    /// settings and vehicle details as name/value pairs, the notes as text, the text annotations
+    /// with their place and size, and each buffer with
+    /// its channels' settings and samples (space-separated, written to round-trip exactly) and its
+    /// digital words (one per sample, bit n = pin Dn) when the device has digital inputs.
     /// </summary>
     public static class WaveformFileFormat
     {
@@ -29,6 +31,10 @@ namespace Velbebex.GarraRio.Model.Files
                 new XElement("Settings", file.Settings.Select(p => Pair("Setting", p.Key, p.Value))),
                 new XElement("VehicleDetails", (file.VehicleDetails ?? new VehicleDetailsData()).Values.Select(p => Pair("Field", p.Key, p.Value))),
                 new XElement("Notes", file.Notes ?? string.Empty),
+                new XElement("Annotations", file.Annotations.Select(a => new XElement("Annotation",
+                    new XAttribute("x", a.X.ToString("R", Invariant)), new XAttribute("y", a.Y.ToString("R", Invariant)),
+                    new XAttribute("width", a.Width.ToString("R", Invariant)), new XAttribute("height", a.Height.ToString("R", Invariant)),
+                    a.Text))),
                 new XElement("Buffers", file.Buffers.Select(BufferElement)));
             var directory = Path.GetDirectoryName(Path.GetFullPath(path));
             if (!string.IsNullOrEmpty(directory)) Directory.CreateDirectory(directory);
@@ -63,8 +69,35 @@ namespace Velbebex.GarraRio.Model.Files
                 details[(string)field.Attribute("name") ?? string.Empty] = (string)field.Attribute("value");
             file.VehicleDetails = details;
             file.Notes = (string)root.Element("Notes") ?? string.Empty;
+            foreach (var a in Elements(root, "Annotations", "Annotation"))
+            {
+                file.Annotations.Add(new TextAnnotationData(a.Value, Double(a.Attribute("x"), 0.5), Double(a.Attribute("y"), 0.5),
+                    Double(a.Attribute("width"), 160), Double(a.Attribute("height"), 40)));
+            }
+
             foreach (var buffer in Elements(root, "Buffers", "Buffer")) file.Buffers.Add(ReadBuffer(buffer));
             return file;
+        }
+
+        /// <summary>
+        /// The first buffer of a data file, or null when it has none, read without the rest of the
+        /// file (a picture of a large file takes a fraction of its load time).
+        /// </summary>
+        public static CaptureBuffer LoadFirstBuffer(string path)
+        {
+            try
+            {
+                using (var reader = XmlReader.Create(path))
+                {
+                    if (reader.MoveToContent() != XmlNodeType.Element || reader.LocalName != RootName)
+                        throw new InvalidDataException("Not a GarraRio data file: " + path);
+                    return reader.ReadToFollowing("Buffer") ? ReadBuffer((XElement)XNode.ReadFrom(reader)) : null;
+                }
+            }
+            catch (XmlException e)
+            {
+                throw new InvalidDataException("Not a GarraRio data file: " + path, e);
+            }
         }
 
         private static IEnumerable<XElement> Elements(XElement root, string group, string item) =>
@@ -105,6 +138,12 @@ namespace Velbebex.GarraRio.Model.Files
                 }
 
                 element.Add(channel);
+            }
+
+            if (buffer.Digital != null)
+            {
+                element.Add(new XElement("Digital", new XAttribute("samples", buffer.Digital.Length.ToString(Invariant)),
+                    string.Join(" ", buffer.Digital.Select(w => w.ToString(Invariant)))));
             }
 
             return element;
@@ -151,8 +190,13 @@ namespace Velbebex.GarraRio.Model.Files
             }
 
             DateTime.TryParse((string)element.Attribute("captureTime"), Invariant, DateTimeStyles.RoundtripKind, out var captureTime);
+            var digital = element.Element("Digital");
             return new CaptureBuffer(samples, settings, Double(element.Attribute("sampleInterval"), 1e-6),
-                Int(element.Attribute("triggerIndex"), 0), Double(element.Attribute("triggerTime"), 0), captureTime);
+                Int(element.Attribute("triggerIndex"), 0), Double(element.Attribute("triggerTime"), 0), captureTime)
+            {
+                Digital = digital?.Value.Split(new[] { ' ', '\n', '\r', '\t' }, StringSplitOptions.RemoveEmptyEntries)
+                    .Select(s => ushort.Parse(s, NumberStyles.Integer, Invariant)).ToArray(),
+            };
         }
 
         private static int Int(XAttribute attribute, int fallback) =>

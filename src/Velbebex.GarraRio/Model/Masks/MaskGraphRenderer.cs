@@ -6,8 +6,8 @@ using Velbebex.GarraRio.Model.Capture;
 namespace Velbebex.GarraRio.Model.Masks
 {
     /// <summary>
-    /// Draws a channel's waveform with a mask band over it: the band in a light tint, the
-    /// waveform as a line in the channel colour.
+    /// Draws a channel's waveform with a mask band over it: the band in a light tint of the
+    /// channel colour, the waveform as a line in the channel colour.
     /// </summary>
     public static class MaskGraphRenderer
     {
@@ -50,6 +50,8 @@ namespace Velbebex.GarraRio.Model.Masks
             int Y(double v) => (int)Math.Round((max - v) / (max - min) * (height - 1));
             if (mask != null)
             {
+                // The band is a light tint of the waveform's colour.
+                uint band = Tint(colour >> 16, 16) | Tint((colour >> 8) & 0xFF, 8) | Tint(colour & 0xFF, 0);
                 for (int x = 0; x < width; x++)
                 {
                     double t = tStart + (tEnd - tStart) * x / Math.Max(1, width - 1);
@@ -57,7 +59,7 @@ namespace Velbebex.GarraRio.Model.Masks
                     {
                         for (int y = Math.Max(0, Y(upper)); y <= Math.Min(height - 1, Y(lower)); y++)
                         {
-                            Set(pixels, width, x, y, 0xC8D7F0);
+                            Set(pixels, width, x, y, band);
                         }
                     }
                 }
@@ -118,6 +120,11 @@ namespace Velbebex.GarraRio.Model.Masks
                 cr.SetSourceRGBA(((c >> 16) & 0xFF) / 255.0, ((c >> 8) & 0xFF) / 255.0, (c & 0xFF) / 255.0, 0.2);
                 cr.Fill();
             }
+        }
+
+        private static uint Tint(uint component, int shift)
+        {
+            return (uint)(255 - (255 - (component & 0xFF)) * 0.25) << shift;
         }
 
         private static void Fill(byte[] pixels, uint rgb)

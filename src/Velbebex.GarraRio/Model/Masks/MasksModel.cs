@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.MVVM.Base;
 
@@ -25,6 +26,7 @@ namespace Velbebex.GarraRio.Model.Masks
         private Mask _editing;
         private bool _isEditorOpen;
         private IReadOnlyList<string> _availableChannels = new[] { "A", "B", "C", "D" };
+        private readonly ConditionalWeakTable<object, HashSet<Mask>> _hiddenInView = new ConditionalWeakTable<object, HashSet<Mask>>();
 
         public MasksModel() : this(null)
         {
@@ -160,6 +162,36 @@ namespace Velbebex.GarraRio.Model.Masks
         public void Remove(Mask mask)
         {
             Masks.Remove(mask);
+        }
+
+        /// <summary>Whether a mask is drawn in a view (a graph); every mask shows until hidden there.</summary>
+        public bool IsShownIn(object view, Mask mask)
+        {
+            lock (_hiddenInView)
+            {
+                return view == null || !_hiddenInView.TryGetValue(view, out HashSet<Mask> hidden) || !hidden.Contains(mask);
+            }
+        }
+
+        /// <summary>Shows or hides a mask in one view (the Viewports panel's mask toggles).</summary>
+        public void SetShownIn(object view, Mask mask, bool shown)
+        {
+            if (view == null || mask == null)
+            {
+                return;
+            }
+            lock (_hiddenInView)
+            {
+                HashSet<Mask> hidden = _hiddenInView.GetValue(view, v => new HashSet<Mask>());
+                if (shown)
+                {
+                    hidden.Remove(mask);
+                }
+                else
+                {
+                    hidden.Add(mask);
+                }
+            }
         }
 
         /// <summary>A name is valid when it is not blank, not too long and not used by another mask.</summary>

@@ -11,7 +11,7 @@ namespace Velbebex.GarraRio.Model.Maths
         private double[,] _intensity;
         private int[,] _age;
 
-        /// <summary>Persistence mode: the graph accumulates successive traces (the Persistence tool turns it on).</summary>
+        /// <summary>Persistence mode: the graph accumulates successive traces (the preset Off in the timebase panel's Persistence tab turns it off).</summary>
         public bool Enabled { get; set; }
 
         /// <summary>Custom, Fast, Slow, DigitalColour, AnalogIntensity.</summary>

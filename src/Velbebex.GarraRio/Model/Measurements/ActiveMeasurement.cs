@@ -48,6 +48,12 @@ namespace Velbebex.GarraRio.Model.Measurements
 
         public MeasurementStatistics Statistics { get; } = new MeasurementStatistics();
 
+        /// <summary>Whether the graph shows this measurement's indicators (selected in the table).</summary>
+        public bool IsIndicated { get; set; }
+
+        /// <summary>Where the last capture was measured; replaced whole on each update.</summary>
+        public MeasurementIndicator Indicator { get; private set; }
+
         public event EventHandler Updated;
 
         /// <summary>
@@ -72,6 +78,7 @@ namespace Velbebex.GarraRio.Model.Measurements
             }
 
             double value = MeasurementEngine.Compute(Definition.Name, input);
+            Indicator = MeasurementIndicator.From(Definition, input, value);
             bool? passed = null;
             if (LowerLimit.HasValue || UpperLimit.HasValue)
                 passed = !double.IsNaN(value) && (!LowerLimit.HasValue || value >= LowerLimit) && (!UpperLimit.HasValue || value <= UpperLimit);

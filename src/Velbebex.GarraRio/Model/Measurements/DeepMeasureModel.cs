@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Model.SerialDecoding;
 
 namespace Velbebex.GarraRio.Model.Measurements
@@ -54,6 +55,18 @@ namespace Velbebex.GarraRio.Model.Measurements
 
         public List<DeepMeasureCycle> Cycles { get; } = new List<DeepMeasureCycle>();
 
+        /// <summary>Unit of the source channel, for the values in the table.</summary>
+        public string Unit { get; set; } = "V";
+
+        /// <summary>The per-cycle results as a decoded table (one row per cycle), shown by the serial-decoding table.</summary>
+        public SerialDecoderConfiguration Results { get; } = new SerialDecoderConfiguration(null, "DeepMeasure");
+
+        /// <summary>The table's columns after Time (the cycle's start) and Error.</summary>
+        public static readonly string[] Columns =
+        {
+            "Cycle", "Frequency", "Period", "Positive width", "Duty cycle", "Maximum", "Minimum", "Peak to peak", "Mean", "RMS", "Rise time", "Fall time"
+        };
+
         public event EventHandler Changed;
 
         public void RaiseChanged() => Changed?.Invoke(this, EventArgs.Empty);
@@ -64,7 +77,12 @@ namespace Velbebex.GarraRio.Model.Measurements
             Cycles.Clear();
             if (end < 0 || end > samples.Length) end = samples.Length;
             var input = new MeasurementInput(samples, sampleInterval) { Start = start, End = end };
-            if (input.Count < 2) return Cycles;
+            if (input.Count < 2)
+            {
+                FillTable(0);
+                return Cycles;
+            }
+
             double level = Threshold;
             double hysteresis = Math.Max(Hysteresis, 1e-12);
             double fraction = RiseFallThreshold == "20/80" ? 0.2 : 0.1;
@@ -95,8 +113,28 @@ namespace Velbebex.GarraRio.Model.Measurements
                 });
             }
 
+            FillTable(start * sampleInterval);
             RaiseChanged();
             return Cycles;
+        }
+    
+        /// <summary>Puts the cycles in <see cref="Results"/>: the start time, then each value with its unit.</summary>
+        private void FillTable(double offset)
+        {
+            string V(double v, string unit) => double.IsNaN(v) || double.IsInfinity(v) ? EngineeringNumber.NoValueText : new EngineeringNumber(v, unit).ToString(4);
+            var rows = Cycles.Select(c =>
+            {
+                var row = new SerialPacket(offset + c.StartTime, offset + c.StartTime + c.Period);
+                var values = new object[]
+                {
+                    c.Number, V(c.Frequency, "Hz"), V(c.Period, "s"), V(c.PositiveWidth, "s"), V(c.DutyCycle, "%"), V(c.Maximum, Unit), V(c.Minimum, Unit),
+                    V(c.PeakToPeak, Unit), V(c.Mean, Unit), V(c.Rms, Unit), V(c.RiseTime, "s"), V(c.FallTime, "s")
+                };
+                for (int k = 0; k < Columns.Length; k++) row.Fields[Columns[k]] = values[k];
+                return row;
+            }).ToList();
+            Results.Table.HiddenColumns.Add(DecodedTable.ErrorColumn);
+            Results.Table.SetPackets(Columns, rows);
         }
     }
 }

@@ -21,6 +21,11 @@ namespace Velbebex.GarraRio.Model.Measurements
         /// <summary>Names of the channels measurements can use, by channel index.</summary>
         public ObservableCollection<string> SourceNames { get; } = new ObservableCollection<string> { "A", "B", "C", "D" };
 
+        /// <summary>The unit of a channel by index (its probe's, e.g. V, A or bar); V when not set.</summary>
+        public Func<int, string> SourceUnit { get; set; }
+
+        public string UnitOf(int channelIndex) => SourceUnit?.Invoke(channelIndex) ?? "V";
+
         /// <summary>Channel selected in the add-measurement panel.</summary>
         public int SelectedSourceIndex { get; set; }
 

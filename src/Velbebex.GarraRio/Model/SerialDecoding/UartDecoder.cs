@@ -48,7 +48,9 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
                 // A start bit is a falling edge from idle high.
                 if (!(line[i - 1] && !line[i])) { i++; continue; }
                 int start = i;
-                if (line[Sample(start, bit, 0.5, line.Length)]) { i++; continue; }
+                int mid = Sample(start, bit, 0.5, line.Length);
+                if (mid < 0) break;
+                if (line[mid]) { i++; continue; }
                 long value = 0;
                 int ones = 0;
                 bool complete = true;

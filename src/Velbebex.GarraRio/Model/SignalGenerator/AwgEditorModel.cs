@@ -40,6 +40,9 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
         {
             Settings = settings;
             _samples = new double[Math.Max(MinSamples, samples)];
+            // The editor opens on its selected standard shape, with nothing to undo.
+            GenerateStandard();
+            _undo.Clear();
         }
 
         public event EventHandler Changed;
@@ -159,8 +162,8 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
             if (recordUndo) Replace(s); else { _samples = s; Raise(); }
         }
 
-        /// <summary>Draws a straight line between two positions 0..1 of the buffer.</summary>
-        public void DrawLine(double x0, double v0, double x1, double v1)
+        /// <summary>Draws a straight line between two positions 0..1 of the buffer (recordUndo false: part of a stroke already recorded).</summary>
+        public void DrawLine(double x0, double v0, double x1, double v1, bool recordUndo = true)
         {
             int i0 = IndexOf(x0), i1 = IndexOf(x1);
             var s = (double[])_samples.Clone();
@@ -175,7 +178,7 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
                 }
             }
 
-            Replace(s);
+            if (recordUndo) Replace(s); else { _samples = s; Raise(); }
         }
 
         /// <summary>Imports a channel's samples (optionally between two indices), resampled to the buffer length.</summary>
@@ -296,7 +299,7 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
 
         public void Export(string path)
         {
-            using (var w = new StreamWriter(path, false, Encoding.UTF8)) Export(w);
+            using (var w = new StreamWriter(path, false, new UTF8Encoding(false))) Export(w);
         }
 
         /// <summary>Reads CSV samples (the last numeric field of each line); false when none.</summary>

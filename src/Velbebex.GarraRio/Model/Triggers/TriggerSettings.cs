@@ -133,7 +133,7 @@ namespace Velbebex.GarraRio.Model.Triggers
         /// <summary>False while the device or capture mode cannot trigger (the views grey out).</summary>
         public bool IsAvailable { get => _isAvailable; set => Set(ref _isAvailable, value); }
 
-        /// <summary>True on the demo device, where advanced types are not offered.</summary>
+        /// <summary>True while the connected device is the demo device.</summary>
         public bool IsDemo { get => _isDemo; set => Set(ref _isDemo, value); }
 
         public int DigitalPinCount { get; }
@@ -237,15 +237,47 @@ namespace Velbebex.GarraRio.Model.Triggers
             }
         }
 
-        /// <summary>The types offered: simple edge only on the demo device.</summary>
-        public IReadOnlyList<TriggerType> AvailableTypes => IsDemo
-            ? new[] { TriggerType.SimpleEdge }
-            : new[]
-            {
-                TriggerType.SimpleEdge, TriggerType.AdvancedEdge, TriggerType.Window, TriggerType.PulseWidth,
-                TriggerType.WindowPulseWidth, TriggerType.Interval, TriggerType.LevelDropout, TriggerType.WindowDropout,
-                TriggerType.RuntPulse, TriggerType.Logic, TriggerType.Digital
-            };
+        /// <summary>Every trigger type.</summary>
+        public static readonly IReadOnlyList<TriggerType> AllTypes = new[]
+        {
+            TriggerType.SimpleEdge, TriggerType.AdvancedEdge, TriggerType.Window, TriggerType.PulseWidth,
+            TriggerType.WindowPulseWidth, TriggerType.Interval, TriggerType.LevelDropout, TriggerType.WindowDropout,
+            TriggerType.RuntPulse, TriggerType.Logic, TriggerType.Digital
+        };
+
+        /// <summary>
+        /// The types offered: all of them, on the demo device too, because every trigger is found in
+        /// the captured samples.
+        /// </summary>
+        public IReadOnlyList<TriggerType> AvailableTypes => AllTypes;
+
+        /// <summary>Restores the default trigger (default setup); the device's flags and the sources stay.</summary>
+        public void Reset()
+        {
+            var d = new TriggerSettings();
+            Mode = d.Mode;
+            Segments = d.Segments;
+            Type = d.Type;
+            Source = d.Source;
+            Threshold1 = d.Threshold1;
+            Threshold2 = d.Threshold2;
+            Direction = d.Direction;
+            Hysteresis = d.Hysteresis;
+            Condition = d.Condition;
+            PulseTime1 = d.PulseTime1;
+            PulseTime2 = d.PulseTime2;
+            PreTrigger = d.PreTrigger;
+            DelayEnabled = d.DelayEnabled;
+            Delay = d.Delay;
+            HoldoffEnabled = d.HoldoffEnabled;
+            Holdoff = d.Holdoff;
+            DigitalPattern = d.DigitalPattern;
+            DigitalEdgePin = d.DigitalEdgePin;
+            DigitalEdge = d.DigitalEdge;
+            DigitalThreshold = d.DigitalThreshold;
+            LogicOperation = d.LogicOperation;
+            LogicDirection = d.LogicDirection;
+        }
 
         /// <summary>Sets the type and, when the direction does not fit it, its first direction.</summary>
         public void SetType(TriggerType type)

@@ -11,8 +11,9 @@ namespace Velbebex.ViewModels.Dialogs.Overvoltage
 {
     /// <summary>
     /// The overvoltage trip dialog: the channels whose 50 Ω input tripped. "Switch to 50 Ω"
-    /// resets the trips (the <see cref="ResetRequested"/> handler re-arms the inputs); Cancel
-    /// leaves them tripped. Either closes the dialog.
+    /// resets the trips (the <see cref="ResetRequested"/> handler re-arms the inputs); Cancel,
+    /// shown as "Switch to DC", asks the <see cref="SwitchToDcRequested"/> handler to put the
+    /// tripped channels on DC 1 MΩ. Either closes the dialog.
     /// </summary>
     public class OvervoltageResetConfirmationViewModel : ViewModelBase, ILightboxViewModel
     {
@@ -27,11 +28,18 @@ namespace Velbebex.ViewModels.Dialogs.Overvoltage
                 ResetRequested?.Invoke(this, EventArgs.Empty);
                 IsOpen = false;
             });
-            Cancel = new RelayCommand(() => IsOpen = false);
+            Cancel = new RelayCommand(() =>
+            {
+                SwitchToDcRequested?.Invoke(this, EventArgs.Empty);
+                IsOpen = false;
+            });
         }
 
         /// <summary>Raised when the user asks to reset the tripped inputs.</summary>
         public event EventHandler ResetRequested;
+
+        /// <summary>Raised when the user asks to switch the tripped channels to DC coupling.</summary>
+        public event EventHandler SwitchToDcRequested;
 
         public IReadOnlyList<ChannelOvervoltageTripItemViewModel> Statuses { get; }
 

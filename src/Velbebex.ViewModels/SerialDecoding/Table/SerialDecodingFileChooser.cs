@@ -31,7 +31,7 @@ namespace Velbebex.ViewModels.SerialDecoding.Table
         public static string ChooseCsvToExport()
         {
             string chosen = null;
-            Show(new SaveFileActionDialogViewModel(path => chosen = path, null, CsvFilter));
+            Show(new ExportFileDialogViewModel(path => chosen = path, CsvFilter));
             return chosen;
         }
 

@@ -17,11 +17,13 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
     public class MainViewportGridViewModel : ViewModelBase
     {
         private readonly CaptureSession _session;
+        private readonly ViewportDocking _docking;
         private int _viewCount;
 
         public MainViewportGridViewModel(CaptureSession session)
         {
             _session = session;
+            _docking = new ViewportDocking(this);
             MainGrid = new ViewportGridViewModel();
             AddView(InstrumentKind.Scope);
             ViewportGrids = new GridCollection(this);
@@ -45,6 +47,7 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
             var viewport = new ViewportViewModel(header);
             header.Closed += (s, e) => MainGrid.RemoveViewport(viewport);
             MainGrid.AddViewport(viewport);
+            _docking.Track(viewport);
             return viewport;
         }
 

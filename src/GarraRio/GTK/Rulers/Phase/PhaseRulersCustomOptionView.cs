@@ -22,7 +22,7 @@ namespace GarraRio.GTK.Rulers.Phase
 
 		#region User Interface widgets
 
-		private HBox UpperLowerBoundaryContainer;
+		private VBox UpperLowerBoundaryContainer;
 		private readonly Widget upperView;
 		private readonly Widget lowerView;
 		private readonly Widget unitsView;
@@ -75,12 +75,12 @@ namespace GarraRio.GTK.Rulers.Phase
 		}
 		private void InitialiseUpperLower()
 		{
-			UpperLowerBoundaryContainer = new HBox();
+			UpperLowerBoundaryContainer = new VBox(); // Lower above upper: side by side they are wider than the panel.
 			disposables.Add(UpperLowerBoundaryContainer);
 			UpperLowerBoundaryContainer.Halign = Align.Fill;
 			UpperLowerBoundaryContainer.MarginLeft = 10;
-			UpperLowerBoundaryContainer.MarginRight = 10;
-			// Lower is added before upper, so the lower bound appears on the left.
+			UpperLowerBoundaryContainer.MarginRight = 0;
+			// Lower is added before upper, so the lower bound appears above it.
 			UpperLowerBoundaryContainer.Add(lowerView);
 			UpperLowerBoundaryContainer.Add(upperView);
 			Add(UpperLowerBoundaryContainer);

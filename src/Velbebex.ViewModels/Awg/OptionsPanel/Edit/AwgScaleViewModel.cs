@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Input;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Model.Capture;
@@ -5,10 +6,14 @@ using Velbebex.GarraRio.Model.SignalGenerator;
 
 namespace Velbebex.ViewModels.Awg.OptionsPanel.Edit
 {
-    /// <summary>Scale of the waveform in percent (the ratio to the last value is applied).</summary>
+    /// <summary>
+    /// Scale of the waveform in percent (the ratio to the last value is applied); back to 100 %
+    /// once the buffer changes otherwise (undo, drawing, ...).
+    /// </summary>
     public class AwgScaleViewModel : AwgValueViewModelBase
     {
         private double _scale = 100;
+        private IReadOnlyList<double> _scaled;
 
         public AwgScaleViewModel(AwgEditorModel model) : base(model)
         {
@@ -28,11 +33,13 @@ namespace Velbebex.ViewModels.Awg.OptionsPanel.Edit
 
         protected override double StepSize => 10;
 
-        protected override double Read() => _scale;
+        protected override double Read() => ReferenceEquals(Model.Samples, _scaled) ? _scale : 100;
 
         protected override void Write(double value)
         {
-            Model.Scale(value / _scale); _scale = value;
+            Model.Scale(value / Read()); _scale = value;
+            _scaled = Model.Samples;
+            Invalidate();
         }
     }
 }

@@ -44,9 +44,9 @@ namespace Velbebex.ViewModels.Dialogs.File.RecentFiles
             CaptureBuffer buffer = null;
             try
             {
-                buffer = WaveformFileFormat.Load(path).Buffers.FirstOrDefault();
+                buffer = WaveformFileFormat.LoadFirstBuffer(path);
             }
-            catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is FormatException)
+            catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is FormatException || e is OverflowException)
             {
                 System.Diagnostics.Trace.WriteLine("No picture of " + path + ": " + e.Message);
             }

@@ -15,11 +15,13 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
     public abstract class FailureLimitsViewModelBase : ViewModelBase
     {
         private double _value;
+        private bool _valueChosen;
 
         protected FailureLimitsViewModelBase(ActiveMeasurement measurement)
         {
             Measurement = measurement ?? throw new ArgumentNullException(nameof(measurement));
             _value = Limit ?? DefaultValue();
+            _valueChosen = Limit.HasValue;
             OnCmd = new RelayCommand(() => SetOn(true));
             OffCmd = new RelayCommand(() => SetOn(false));
             UpCmd = new RelayCommand(() => Step(1));
@@ -72,15 +74,23 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
         protected void SetValue(double value)
         {
             _value = value;
+            _valueChosen = true;
             if (IsOn)
             {
+                // The counts are of the limits as they are now.
                 Limit = value;
+                Measurement.ResetStatistics();
             }
             Invalidate();
         }
 
         private void SetOn(bool on)
         {
+            // A limit switched on before any value was chosen starts at the measured value.
+            if (on && !_valueChosen)
+            {
+                _value = DefaultValue();
+            }
             Limit = on ? _value : (double?)null;
             Measurement.ResetStatistics();
             Invalidate();

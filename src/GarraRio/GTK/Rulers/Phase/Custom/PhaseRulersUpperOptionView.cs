@@ -49,7 +49,7 @@ public class PhaseRulersUpperOptionView : VBox
 
         _upDown.CaptionLabel.MarginBottom = 5;
         _upDown.MarginTop = 10;
-        _upDown.MarginLeft = 10;
+        _upDown.MarginLeft = 0;
         // This matches the width of the units entry in the sibling panel, so the two controls line
         // up.
         _upDown.PlusMinusGroup.WidthRequest = (int)(190 * GarraRio.GTK.Helpers.Definitions.UpDownGroupDimensions.DoubleWidthScaling);

@@ -1,6 +1,8 @@
 using System;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.Base;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
 
 namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions
 {
@@ -15,7 +17,10 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOption
 
         public DecoderOption Option { get; }
 
-        public string DisplayName => "SerialDecoding.Option." + Option.Name;
+        /// <summary>The option's localised name (the view shows it as it is).</summary>
+        public string DisplayName => VelbebexIoC.Default.IsRegistered<Localizer>()
+            ? VelbebexIoC.Default.Resolve<Localizer>().GetString("SerialDecoding.Option." + Option.Name)
+            : "SerialDecoding.Option." + Option.Name;
 
         public string InfoIconResourceId => "SerialDecoding.OptionInfo." + Option.Name;
 

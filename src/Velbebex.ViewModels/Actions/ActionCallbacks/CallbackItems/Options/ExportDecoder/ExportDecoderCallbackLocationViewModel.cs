@@ -33,7 +33,7 @@ namespace Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.Expo
         public ICommand SelectFile { get; }
 
         /// <summary>Asks for the file (gets the current path); null or empty cancels.</summary>
-        public Func<string, string> ChooseFile { get; set; } = ActionFileChooser.ChooseSave;
+        public Func<string, string> ChooseFile { get; set; } = ActionFileChooser.ChooseExport;
 
         /// <summary>The chosen path, or null.</summary>
         public string FileLocation => _callback.Location;

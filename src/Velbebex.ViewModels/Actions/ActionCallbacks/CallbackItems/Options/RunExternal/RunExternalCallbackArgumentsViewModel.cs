@@ -24,7 +24,7 @@ namespace Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.RunE
 
         public string Arguments
         {
-            get => _callback.Arguments;
+            get => _callback.Arguments ?? string.Empty;
             set => _callback.Arguments = value;
         }
 

@@ -24,7 +24,7 @@ namespace Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.RunE
 
         public string AppLocation
         {
-            get => _callback.AppLocation;
+            get => _callback.AppLocation ?? string.Empty;
             set => _callback.AppLocation = value;
         }
 
