@@ -24,6 +24,7 @@ namespace Velbebex.ViewModels.DeepMeasure
         private readonly Func<UtilityViewportGridViewModel> _grid;
         private ViewportViewModel _table;
         private MemberHeaderViewModel _header;
+        private SerialDecodingTableViewModel _content;
 
         public DeepMeasureSheetPopulator(DeepMeasureModel model, PropertiesSheetViewModel sheet, Func<UtilityViewportGridViewModel> grid = null)
         {
@@ -59,7 +60,8 @@ namespace Velbebex.ViewModels.DeepMeasure
             if (_model.Enabled && _table == null)
             {
                 var serial = VelbebexIoC.Default.IsRegistered<SerialDecodingModel>() ? VelbebexIoC.Default.Resolve<SerialDecodingModel>() : new SerialDecodingModel();
-                _header = new SerialDecodingTableMemberHeaderViewModel(new SerialDecodingTableMemberBodyViewModel(new SerialDecodingTableViewModel(serial, _model.Results)), _model.Name);
+                _content = new SerialDecodingTableViewModel(serial, _model.Results);
+                _header = new SerialDecodingTableMemberHeaderViewModel(new SerialDecodingTableMemberBodyViewModel(_content), _model.Name);
                 _header.Closed += OnTableClosed;
                 _table = grid.ShowUtility(_header);
             }
@@ -70,6 +72,7 @@ namespace Velbebex.ViewModels.DeepMeasure
                 _header.Closed -= OnTableClosed;
                 _header = null;
                 grid.CloseUtility(table);
+                ReleaseContent();
             }
             else if (_header != null)
             {
@@ -82,8 +85,16 @@ namespace Velbebex.ViewModels.DeepMeasure
             _table = null;
             _header.Closed -= OnTableClosed;
             _header = null;
+            ReleaseContent();
             _model.Enabled = false;
             _model.RaiseChanged();
+        }
+
+        /// <summary>The closed table stops following the results.</summary>
+        private void ReleaseContent()
+        {
+            _content?.Dispose();
+            _content = null;
         }
 
         public void Dispose()

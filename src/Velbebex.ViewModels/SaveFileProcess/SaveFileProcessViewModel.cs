@@ -277,9 +277,10 @@ namespace Velbebex.ViewModels.SaveFileProcess
             var type = SelectedFileType;
             var buffers = SelectedBuffers;
             var content = _files.CreateFile(type == GarraRioFileType.Data ? buffers : null);
+            var synchronizer = Synchronizer.Current;
             IsSaving = true;
             Task.Run(() => FilesModel.Write(path, type, buffers, content))
-                .ContinueWith(write => Synchronizer.Current.InvokeOnMainThread(() => OnWritten(write, type, upload)));
+                .ContinueWith(write => synchronizer.InvokeOnMainThread(() => OnWritten(write, type, upload)));
             return true;
         }
 

@@ -53,12 +53,14 @@ namespace GarraRio.Tests.SignalGenerator
         public void A_hex_bit_stream_a5_gives_10100101_at_the_logic_levels()
         {
             var awg = new AwgEditorModel(null, 800) { LogicHigh = 3.3, LogicLow = 0 };
+            var binary = new AwgBinaryBitStreamViewModel(awg);
 
             new AwgHexBitStreamViewModel(awg).AwgBitStreamValue = "A5";
 
-            // 100 samples a bit: read the middle of each bit.
+            // 100 samples a bit: read the middle of each bit. The binary box shows the same stream.
             var bits = Enumerable.Range(0, 8).Select(b => awg.Samples[b * 100 + 50] == 3.3 ? '1' : awg.Samples[b * 100 + 50] == 0 ? '0' : '?');
             Assert.Equal("10100101", string.Concat(bits));
+            Assert.Equal("10100101", binary.AwgBitStreamValue);
         }
 
         [Fact]

@@ -1,9 +1,12 @@
+using System.Linq;
+using GarraRio.Tests.MainWindow;
 using Velbebex.GarraRio.Model.SignalGenerator;
 using Velbebex.ViewModels.SignalGenerator;
 using Xunit;
 
 namespace GarraRio.Tests.SignalGenerator
 {
+    [Collection("Gtk")]
     public class SignalGeneratorTileTests
     {
         [Fact]
@@ -18,6 +21,20 @@ namespace GarraRio.Tests.SignalGenerator
                 tile.NextFrequency.Execute(null);
                 Assert.Equal(5000, settings.Frequency, 6);
             }
+        }
+
+        [Fact]
+        public void The_tile_in_the_main_window_reads_only_off_while_the_generator_is_off()
+        {
+            MainWindowRun.Run(window =>
+            {
+                // A ShowAll of the window once showed the frequency and "Sweep" over the title as well.
+                var tile = MainWindowRun.Find(window, "SignalGeneratorGroupView");
+                var shown = MainWindowRun.Descendants(tile).OfType<Gtk.Label>().Where(l => l.Visible).Select(l => l.Text).ToList();
+
+                // The title and "Off"; the frequency and sweep labels stay hidden.
+                Assert.Equal(2, shown.Count);
+            });
         }
     }
 }

@@ -95,9 +95,9 @@ namespace GarraRio.GTK.DeepMeasure
 			HBox hBox = new HBox()
 			{
 				MarginTop = 15,
-				Homogeneous = true,
+				Homogeneous = false, // equal halves were wider than the panel
 				Halign = Align.Fill,
-				Spacing = 16
+				Spacing = 6
 			};
 			Gtk.Widget widget = this.CreateThresholdSection();
 			((Box)hBox).PackStart(widget, true, true, 0U);

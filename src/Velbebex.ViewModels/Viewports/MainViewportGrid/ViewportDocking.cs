@@ -10,7 +10,7 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
     /// Floats and docks the graph members of a <see cref="MainViewportGridViewModel"/>: a member
     /// torn off (its header dragged out) moves into a grid of its own, which the host view shows
     /// in its own window; a member dropped on a viewport's edge glyph moves into a new viewport
-    /// before (left, top) or after (right, bottom) that one in the grid's order; closing a floating window docks its members back into the main grid.
+    /// before (left, top) or after (right, bottom) that one in the grid's order; closing a floating window closes its members.
     /// The last member of the main grid cannot be torn off.
     /// </summary>
     public sealed class ViewportDocking
@@ -83,15 +83,13 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
             Insert(grid, new ViewportViewModel(header), index < 0 ? grid.Viewports.Count : before ? index : index + 1);
         }
 
-        /// <summary>Closing a floating window docks its members back into the main grid.</summary>
+        /// <summary>Closing a floating window closes its members, as their close buttons do.</summary>
         private void OnFloatingGridCloseRequested(object sender, EventArgs e)
         {
             var grid = (ViewportGridViewModel)sender;
             foreach (var header in grid.Viewports.SelectMany(v => v.MemberHeaders).ToList())
             {
-                header.IsFloating = false;
-                Detach(header);
-                Insert(_owner.MainGrid, new ViewportViewModel(header), _owner.MainGrid.Viewports.Count);
+                header.CloseCommand.Execute(null);
             }
         }
 

@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GarraRio.Tests.Framework;
+using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.Files;
+using Velbebex.GarraRio.Reactive.Probes;
+using Velbebex.GarraRio.Model.Triggers;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.ViewLocation;
+using Velbebex.Stubs.DemoDevice;
+using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.ChannelOptions.Probes;
+using Velbebex.ViewModels.DigitalChannels;
+using Velbebex.ViewModels.Dialogs.ProbeMismatch;
+using Velbebex.ViewModels.MainWindow;
+using Xunit;
+using Bootstrap = Velbebex.ViewModels.Bootstrap;
+
+namespace GarraRio.Tests.Channels
+{
+    /// <summary>Digital threshold entry, intelligent probe, probe mismatch on load, auto and default setup, and label presets.</summary>
+    [Collection("Gtk")]
+    public class ChannelSetupTests
+    {
+        private static ChannelSettingsModel NewModel()
+        {
+            var model = new ChannelSettingsModel(new ProbeLibrary(Path.Combine(Path.GetTempPath(), "garrario-tests-" + Guid.NewGuid().ToString("N"), "probes.txt")));
+            VelbebexIoC.Default.RegisterInstance(model);
+            return model;
+        }
+
+        /// <summary>The program's start up to its view models (as Program runs it, without the main window).</summary>
+        internal static void StartProgram()
+        {
+            GtkFixture.Init();
+            Bootstrap.Initialise();
+            var bootstrapper = typeof(MainWindowViewModel).Assembly.GetType("GarraRioViews.Bootstrapper", true);
+            bootstrapper.GetMethod("Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            bootstrapper.GetMethod("RegisterViewModels", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
+        internal static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget root)
+        {
+            yield return root;
+            if (root is Gtk.Container container)
+            {
+                foreach (var w in container.AllChildren.OfType<Gtk.Widget>().SelectMany(Descendants))
+                {
+                    yield return w;
+                }
+            }
+        }
+
+        [Fact]
+        public void The_digital_threshold_entry_shows_the_ports_threshold()
+        {
+            StartProgram();
+            var port = VelbebexIoC.Default.Resolve<ChannelSettingsModel>().DigitalPorts[0];
+            var vm = new DigitalPortThresholdViewModel(port);
+            var view = (Gtk.Widget)VelbebexIoC.Default.Resolve<IViewLocator>().CreateView(typeof(DigitalPortThresholdViewModel), vm);
+            var window = new Gtk.Window("t") { WidthRequest = 90 };
+            try
+            {
+                window.Add(view);
+                window.ShowAll();
+                vm.IncreaseThresholdValue.Execute(null);
+                while (Gtk.Application.EventsPending())
+                {
+                    Gtk.Application.RunIteration();
+                }
+
+                var entry = Descendants(view).OfType<Gtk.Label>().Single(l => l.GetType().Name.StartsWith("CalculatorEntry"));
+                Assert.Equal("1.6 V", entry.Text);
+                Assert.True(entry.Allocation.Width > 20, "the entry gets room for its value");
+            }
+            finally
+            {
+                window.Dispose();
+                Bootstrap.ShutDown();
+            }
+        }
+
+        [Fact]
+        public void The_demo_devices_intelligent_probe_on_D_is_named_and_calibrates_the_channel()
+        {
+            var model = NewModel();
+            model.ApplyDeviceInfo(DemoDeviceDriver.CreateInfo());
+            model.MeasureDcLevel = i => 0.02;
+            var vm = new VelbebexConnectProbeOptionViewModel(model.Channels[3]);
+
+            Assert.False(new VelbebexConnectProbeOptionViewModel(model.Channels[0]).IsAvailable);
+            Assert.True(vm.IsAvailable);
+            Assert.Equal("Demo", vm.ProbeName);
+            Assert.False(vm.CalibrateProbe.CanExecute(null));
+
+            model.Channels[3].Mode = ChannelMode.Manual;
+            vm.CalibrateProbe.Execute(null);
+
+            Assert.True(model.Channels[3].IsZeroOffsetActive);
+            Assert.Equal(0.02, model.Channels[3].ZeroOffsetVolts, 6);
+        }
+
+        [Fact]
+        public void Auto_setup_sets_the_timebase_from_the_signal_and_default_setup_restores_it()
+        {
+            StartProgram();
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
+            var model = VelbebexIoC.Default.Resolve<ChannelSettingsModel>();
+            var trigger = VelbebexIoC.Default.Resolve<TriggerSettings>();
+            try
+            {
+                session.Engine.Stop();
+                if (session.Devices.Device == null)
+                {
+                    session.Devices.OpenFirst();
+                }
+                session.DemoSignals[0].WaveType = DemoWaveType.Sine;
+                session.DemoSignals[0].Frequency = 1000;
+                session.Timebase.TimePerDivision = 5e-3;
+                session.Engine.CaptureOnce();
+
+                model.AutoSetup();
+
+                // Three periods of 1 ms take at least 300 µs per division: 500 µs.
+                Assert.Equal(5e-4, session.Timebase.TimePerDivision, 9);
+
+                trigger.Threshold1 = 0.5;
+                model.DefaultSetup();
+
+                Assert.Equal(1e-3, session.Timebase.TimePerDivision, 9);
+                Assert.Equal(0, trigger.Threshold1, 9);
+            }
+            finally
+            {
+                Bootstrap.ShutDown();
+                session.Engine.Stop();
+                session.Devices.Close();
+            }
+        }
+
+        [Fact]
+        public void A_file_whose_probe_is_no_longer_in_the_library_asks_which_probe_to_use()
+        {
+            StartProgram();
+            var model = VelbebexIoC.Default.Resolve<ChannelSettingsModel>();
+            var files = FilesModel.Instance;
+            var probe = new ProbeDefinition { Name = "Clamp 7", Unit = "A", Scaling = ProbeScaling.Gain(7) };
+            ProbeMismatchDialogViewModel dialog = null;
+            ChannelDialogs.Presenter = d => dialog = d as ProbeMismatchDialogViewModel;
+            try
+            {
+                model.ProbeLibrary.AddOrUpdate(probe);
+                model.Channels[0].Probe = probe;
+                var file = files.CreateFile(null);
+                model.ProbeLibrary.Delete(probe);
+                model.Channels[0].Probe = model.ProbeLibrary.DefaultProbe;
+
+                files.Apply(file, false);
+
+                var a = dialog.MismatchItemList.Single(i => i.Channel == "A");
+                Assert.Equal(ProbeMatchItemState.Missing, a.State);
+                Assert.Equal(ProbeMatchItemState.Full, dialog.MismatchItemList.Single(i => i.Channel == "B").State);
+
+                dialog.Run.Execute(null);
+
+                Assert.Equal("Clamp 7", model.Channels[0].Probe.Name);
+                Assert.Equal("A", model.Channels[0].CurrentRange.Unit);
+            }
+            finally
+            {
+                ChannelDialogs.Presenter = null;
+                model.ProbeLibrary.Delete(model.ProbeLibrary.Find(probe.Id));
+                Bootstrap.ShutDown();
+            }
+        }
+
+        [Fact]
+        public void A_flat_signal_has_no_period()
+        {
+            Assert.Null(ChannelSignalMonitor.Period(new float[100], 1e-6));
+            var square = Enumerable.Range(0, 1000).Select(i => (i / 50) % 2 == 0 ? 0f : 1f).ToArray();
+            Assert.Equal(100e-6, ChannelSignalMonitor.Period(square, 1e-6).Value, 9);
+        }
+
+        [Fact]
+        public void A_typed_label_is_added_as_a_preset_and_a_deleted_preset_leaves_the_list()
+        {
+            var model = NewModel();
+            var a = new ChannelLabelsAutoCompleteListBoxViewModel(model, model.Channels[0]);
+            var b = new ChannelLabelsAutoCompleteListBoxViewModel(model, model.Channels[1]);
+
+            a.FilterString = "Rail pressure";
+            a.AddListItemCommand.Execute(null);
+
+            Assert.Equal("Rail pressure", model.Channels[0].Label);
+            Assert.Contains(b.ItemSource, i => i.Name == "Rail pressure");
+            Assert.False(b.DeleteListItemCommand.CanExecute(null));
+
+            b.SelectedItem = b.ItemSource.Single(i => i.Name == "Rail pressure");
+            b.DeleteListItemCommand.Execute(null);
+
+            Assert.DoesNotContain("Rail pressure", model.LabelPresets);
+            Assert.Equal(string.Empty, model.Channels[1].Label);
+        }
+    }
+}
