@@ -2,6 +2,7 @@ using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Model.Files;
 using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.Interfaces.UI.UIMessages;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.ChannelOptions;
@@ -95,7 +96,9 @@ namespace Velbebex.ViewModels
             var tools = MoreToolsModel.Instance;
             tools.RegisterOpenAction("AutoSetup", model.AutoSetup);
             tools.RegisterOpenAction("DefaultSetup", model.DefaultSetup);
-            tools.RegisterOpenAction("ResetConfiguration", model.ResetConfiguration);
+            // Reset configuration asks first.
+            tools.RegisterOpenAction("ResetConfiguration", () => ioc.Resolve<IMessageService>().ShowConfirmation(
+                "ResetConfiguration", "Toolbars.ResetConfig.Confirmation", DoNotDisplayAgainOption.DisableFeedback, model.ResetConfiguration));
         }
     }
 }

@@ -15,7 +15,6 @@ using Velbebex.Services.Feedback;
 using Velbebex.Services.Layouts;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.GarraRio.Model.Channels;
-using Velbebex.Interfaces.UI.UIMessages;
 using Velbebex.Services.EventPublishers;
 using Velbebex.ViewModels.MoreTools;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ChannelLabels;
@@ -219,14 +218,6 @@ namespace Velbebex.ViewModels
             {
                 ioc.Resolve<IApplicationDisposables>().Add(
                     ioc.Resolve<IKeyboardService>().RegisterShortcut(FullscreenMode.ShortcutKey, FullscreenMode.Toggle));
-            }
-
-            // Reset configuration asks first, then resets what the channels area registered for it.
-            if (ioc.IsRegistered<ChannelSettingsModel>())
-            {
-                var channels = ioc.Resolve<ChannelSettingsModel>();
-                tools.RegisterOpenAction("ResetConfiguration", () => ioc.Resolve<IMessageService>().ShowConfirmation(
-                    "ResetConfiguration", "Toolbars.ResetConfig.Confirmation", DoNotDisplayAgainOption.DisableFeedback, channels.ResetConfiguration));
             }
 
             if (!tools.CanOpen("ChannelLabels") && ioc.IsRegistered<ChannelSettingsModel>())
