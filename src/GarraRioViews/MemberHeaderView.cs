@@ -567,6 +567,9 @@ namespace GarraRioViews
 				_performingSelectClickAction = false;
 				RenderHoverStates();
 				_box.QueueDraw();
+				// The release of a select click stops here, so the main window does not take it
+				// as a click outside an options panel that the select opened, and close it.
+				return true;
 			}
 			return base.OnButtonReleaseEvent(evnt);
 		}

@@ -19,6 +19,13 @@ namespace GarraRio.GTK.MoreTools {
 			base.InitializeComponents();
 			this.ThemedButton.Clicked += this.OnThemedButtonClicked;
 		}
+		/// <summary>
+		/// The left-button release that opened the panel stops here, so the main window does not
+		/// take it as a click outside the panel and close it again.
+		/// </summary>
+		protected override bool OnButtonReleaseEvent (Gdk.EventButton evnt) {
+			return evnt.Button == 1 || base.OnButtonReleaseEvent(evnt);
+		}
 		void OnThemedButtonClicked (object sender, EventArgs e) {
 			this.viewModel.ShowPanel.Execute(null);
 		}

@@ -1,12 +1,23 @@
+using Velbebex.GarraRio.Model.MainWindow;
+
 namespace Velbebex.ViewModels.Viewports.MainViewportGrid
 {
-    /// <summary>Header of the main viewport grid member; it cannot be torn off or closed.</summary>
+    /// <summary>
+    /// Header of the main viewport grid member; it cannot be torn off or closed. Selecting it
+    /// opens, or closes, the Viewports options panel.
+    /// </summary>
     public class MainViewportGridHeaderViewModel : MemberHeaderViewModel
     {
         public MainViewportGridHeaderViewModel(MainViewportGridMemberBodyViewModel body) : base(body, "Viewports.MainGrid")
         {
             CanTear = false;
             CanClose = false;
+        }
+
+        protected override void Select()
+        {
+            base.Select();
+            MoreToolsModel.Instance.TryOpen("Viewports");
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.CaptureSupport;
 
 namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Fields
 {
@@ -32,7 +33,8 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Fields
             foreach (var c in _table.Columns) Fields.Add(new SerialDecodingFieldItemViewModel(_table, c));
         }
 
-        private void OnChanged(object sender, EventArgs e) => Fill();
+        // The table changes on the capture thread; the list is rebuilt on the UI thread, where its view reads it.
+        private void OnChanged(object sender, EventArgs e) => UiThread.Run(Fill);
 
         protected override void Dispose(bool disposing)
         {

@@ -1,0 +1,74 @@
+using System.Runtime.InteropServices;
+using Velbebex.MVVM.Resources;
+using Velbebex.Services.OptionsPanel;
+using Velbebex.ViewModels.OptionsPanel;
+using Xunit;
+using static GarraRio.Tests.MainWindow.MainWindowRun;
+
+namespace GarraRio.Tests.MainWindow
+{
+    /// <summary>
+    /// The toolbar's More tools tile and the graph's Viewports tab, clicked in the main window as
+    /// Program builds it: the click opens the panel and its release does not reach the window, which
+    /// closes the panel on a release outside it. And the image keys of the form "CommonTerms.*" find
+    /// their files.
+    /// </summary>
+    [Collection("Gtk")]
+    public class MainWindowToolbarTests
+    {
+        /// <summary>Gives the widget a left-button event as GDK delivers it; true when the widget stopped it.</summary>
+        private static bool SendLeftButton(Gtk.Widget widget, Gdk.EventType type)
+        {
+            var evnt = Gdk.EventHelper.New(type);
+            // GdkEventButton: type, window (8), ..., state (48), button (52) (x86-64 layout).
+            Marshal.WriteIntPtr(evnt.Handle, 8, widget.Window.Handle);
+            Marshal.WriteInt32(evnt.Handle, 52, 1);
+            var handled = widget.ProcessEvent(evnt);
+            Pump();
+            return handled;
+        }
+
+        [Fact]
+        public void ToolbarMoreToolsTile_OpensThePanel_AndItsReleaseDoesNotCloseIt()
+        {
+            Run(window =>
+            {
+                var tile = Find(window, "MoreToolsToolbarView");
+                Click(tile);
+
+                Assert.True(SendLeftButton(tile, Gdk.EventType.ButtonRelease));
+                Assert.IsType<MoreToolsOptionsPanelViewModel>(OptionsPanelService.Instance.CurrentViewModel);
+                Assert.True(Has(window, "MoreToolsOptionsPanelView"));
+            });
+        }
+
+        [Fact]
+        public void ViewportsTab_OpensTheViewportsPanel_AndASecondClickClosesIt()
+        {
+            Run(window =>
+            {
+                var tab = Find(window, "MainViewportGridHeaderView");
+                SendLeftButton(tab, Gdk.EventType.ButtonPress);
+                Assert.True(SendLeftButton(tab, Gdk.EventType.ButtonRelease));
+                Assert.IsType<ViewportsOptionsPanelViewModel>(OptionsPanelService.Instance.CurrentViewModel);
+                Assert.True(Has(window, "ViewportsOptionsPanelView"));
+
+                SendLeftButton(tab, Gdk.EventType.ButtonPress);
+                Assert.Null(OptionsPanelService.Instance.CurrentViewModel);
+            });
+        }
+
+        [Theory]
+        [InlineData("CommonTerms.YellowWarningTriangle")]
+        [InlineData("CommonTerms.Spinner")]
+        [InlineData("CommonTerms.Logo.Image")]
+        public void CommonTermsImageKey_GivesThePngOfItsFile(string key)
+        {
+            var bytes = new Localizer().GetObject(key) as byte[];
+
+            Assert.NotNull(bytes);
+            Assert.True(bytes.Length > 200, key + " gave the blank image");
+            Assert.Equal(0x89, bytes[0]);
+        }
+    }
+}
