@@ -153,10 +153,8 @@ namespace Velbebex.MVVM.Resources
         {
             if (string.IsNullOrEmpty(key)) return null;
             var image = LooksLikeImage(key);
+            if (!image && HasString(key)) return GetString(key);
             var file = FindFile(key);
-            // A file named after the whole key wins over a string of the same key (an image key
-            // such as "CommonTerms.YellowWarningTriangle" may also have a text).
-            if (!image && HasString(key) && !string.Equals(Path.GetFileNameWithoutExtension(file), key, StringComparison.OrdinalIgnoreCase)) return GetString(key);
             if (file != null)
             {
                 try

@@ -1,3 +1,4 @@
+using GarraRio.Tests.MainWindow;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,33 +33,10 @@ namespace GarraRio.Tests.Channels
             VelbebexIoC.Default.RegisterInstance(model);
             return model;
         }
-
-        /// <summary>The program's start up to its view models (as Program runs it, without the main window).</summary>
-        internal static void StartProgram()
-        {
-            GtkFixture.Init();
-            Bootstrap.Initialise();
-            var bootstrapper = typeof(MainWindowViewModel).Assembly.GetType("GarraRioViews.Bootstrapper", true);
-            bootstrapper.GetMethod("Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            bootstrapper.GetMethod("RegisterViewModels", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-        }
-
-        internal static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget root)
-        {
-            yield return root;
-            if (root is Gtk.Container container)
-            {
-                foreach (var w in container.AllChildren.OfType<Gtk.Widget>().SelectMany(Descendants))
-                {
-                    yield return w;
-                }
-            }
-        }
-
         [Fact]
         public void The_digital_threshold_entry_shows_the_ports_threshold()
         {
-            StartProgram();
+            MainWindowRun.StartProgram();
             var port = VelbebexIoC.Default.Resolve<ChannelSettingsModel>().DigitalPorts[0];
             var vm = new DigitalPortThresholdViewModel(port);
             var view = (Gtk.Widget)VelbebexIoC.Default.Resolve<IViewLocator>().CreateView(typeof(DigitalPortThresholdViewModel), vm);
@@ -73,7 +51,7 @@ namespace GarraRio.Tests.Channels
                     Gtk.Application.RunIteration();
                 }
 
-                var entry = Descendants(view).OfType<Gtk.Label>().Single(l => l.GetType().Name.StartsWith("CalculatorEntry"));
+                var entry = MainWindowRun.Descendants(view).OfType<Gtk.Label>().Single(l => l.GetType().Name.StartsWith("CalculatorEntry"));
                 Assert.Equal("1.6 V", entry.Text);
                 Assert.True(entry.Allocation.Width > 20, "the entry gets room for its value");
             }
@@ -107,7 +85,7 @@ namespace GarraRio.Tests.Channels
         [Fact]
         public void Auto_setup_sets_the_timebase_from_the_signal_and_default_setup_restores_it()
         {
-            StartProgram();
+            MainWindowRun.StartProgram();
             var session = VelbebexIoC.Default.Resolve<CaptureSession>();
             var model = VelbebexIoC.Default.Resolve<ChannelSettingsModel>();
             var trigger = VelbebexIoC.Default.Resolve<TriggerSettings>();
@@ -145,7 +123,7 @@ namespace GarraRio.Tests.Channels
         [Fact]
         public void A_file_whose_probe_is_no_longer_in_the_library_asks_which_probe_to_use()
         {
-            StartProgram();
+            MainWindowRun.StartProgram();
             var model = VelbebexIoC.Default.Resolve<ChannelSettingsModel>();
             var files = FilesModel.Instance;
             var probe = new ProbeDefinition { Name = "Clamp 7", Unit = "A", Scaling = ProbeScaling.Gain(7) };

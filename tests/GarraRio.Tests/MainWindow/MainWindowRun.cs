@@ -13,13 +13,19 @@ namespace GarraRio.Tests.MainWindow
     /// <summary>Builds the main window as Program does (without the GTK main loop) and drives it.</summary>
     internal static class MainWindowRun
     {
-        public static void Run(Action<MainWindowView> job)
+        /// <summary>The program's start up to its view models, as Program runs it (without the main window).</summary>
+        public static void StartProgram()
         {
             GtkFixture.Init();
             Bootstrap.Initialise();
             var bootstrapper = typeof(MainWindowViewModel).Assembly.GetType("GarraRioViews.Bootstrapper", true);
             bootstrapper.GetMethod("Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             bootstrapper.GetMethod("RegisterViewModels", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
+        public static void Run(Action<MainWindowView> job)
+        {
+            StartProgram();
             var model = new MainWindowViewModel();
             var window = new MainWindowView(model);
             try

@@ -20,11 +20,7 @@ namespace GarraRio.Tests.MainWindow
         [Fact]
         public void StartPathBuildsTheMainWindowWithAllItsParts()
         {
-            GtkFixture.Init();
-            Bootstrap.Initialise();
-            var bootstrapper = typeof(MainWindowViewModel).Assembly.GetType("GarraRioViews.Bootstrapper", true);
-            bootstrapper.GetMethod("Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            bootstrapper.GetMethod("RegisterViewModels", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            MainWindowRun.StartProgram();
 
             var model = new MainWindowViewModel();
             var window = new MainWindowView(model);
@@ -44,16 +40,16 @@ namespace GarraRio.Tests.MainWindow
                 Assert.Equal(1280, width);
                 Assert.Equal(768, height);
 
-                var parts = Descendants(window).Select(w => w.GetType().Name).ToList();
+                var parts = MainWindowRun.Descendants(window).Select(w => w.GetType().Name).ToList();
                 Assert.Contains("ToolbarTrayView", parts);
                 Assert.Contains("PropertiesSheetView", parts);
                 Assert.Contains("UtilityViewportGridView", parts);
                 Assert.Contains("LightBoxOverlayView", parts);
                 var optionsPanelView = VelbebexIoC.Default.Resolve<IViewLocator>().GetViewType(model.OptionsPanel.GetType());
-                Assert.Contains(Descendants(window), w => w.GetType() == optionsPanelView);
+                Assert.Contains(MainWindowRun.Descendants(window), w => w.GetType() == optionsPanelView);
 
                 // No lightbox opens at start, so the overlay is hidden.
-                var overlay = Descendants(window).OfType<GarraRio.GTK.MainWindow.LightBoxOverlayView>().Single();
+                var overlay = MainWindowRun.Descendants(window).OfType<GarraRio.GTK.MainWindow.LightBoxOverlayView>().Single();
                 Assert.False(overlay.IsLightBoxOpen);
                 Assert.False(overlay.Visible);
 
@@ -70,21 +66,6 @@ namespace GarraRio.Tests.MainWindow
             // The shut-down stops the capture and closes the device.
             Assert.False(session.Engine.IsRunning);
             Assert.Null(session.Devices.Device);
-        }
-
-        private static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget root)
-        {
-            yield return root;
-            if (root is Gtk.Container container)
-            {
-                foreach (var child in container.AllChildren.OfType<Gtk.Widget>())
-                {
-                    foreach (var w in Descendants(child))
-                    {
-                        yield return w;
-                    }
-                }
-            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using GarraRio.Tests.MainWindow;
 using System;
 using System.Linq;
 using System.Reflection;
@@ -23,16 +24,6 @@ namespace GarraRio.Tests.Masks
     [Collection("Gtk")]
     public class MasksByUseTests
     {
-        /// <summary>The program's start up to its view models (as Program runs it, without the main window).</summary>
-        internal static void StartProgram()
-        {
-            GtkFixture.Init();
-            Bootstrap.Initialise();
-            var bootstrapper = typeof(MainWindowViewModel).Assembly.GetType("GarraRioViews.Bootstrapper", true);
-            bootstrapper.GetMethod("Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            bootstrapper.GetMethod("RegisterViewModels", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-        }
-
         /// <summary>Counts its runs (a probe at the end of an action's callbacks).</summary>
         private sealed class CountingCallback : ActionCallback
         {
@@ -52,7 +43,7 @@ namespace GarraRio.Tests.Masks
         [Fact]
         public void A_limit_failure_action_from_the_measurement_settings_runs_on_a_breach_and_a_new_limit_restarts_the_counts()
         {
-            StartProgram();
+            MainWindowRun.StartProgram();
             var actions = VelbebexIoC.Default.Resolve<ActionsModel>();
             var measurement = new ActiveMeasurement(MeasurementEngine.Find("Maximum"), 0);
             try
@@ -91,7 +82,7 @@ namespace GarraRio.Tests.Masks
         [Fact]
         public void The_views_panel_has_a_toggle_per_mask_that_hides_it_in_the_selected_view_only()
         {
-            StartProgram();
+            MainWindowRun.StartProgram();
             var masks = VelbebexIoC.Default.Resolve<MasksModel>();
             var panel = VelbebexIoC.Default.Resolve<ViewportsOptionsPanelViewModel>();
             var mask = new Mask("Sine", "A", new[] { new MaskPoint(0, -1, 1), new MaskPoint(1e-3, -1, 1) });
@@ -139,7 +130,7 @@ namespace GarraRio.Tests.Masks
         [Fact]
         public void Without_a_sound_device_the_sound_callback_fails_quietly_and_the_next_callbacks_run()
         {
-            StartProgram();
+            MainWindowRun.StartProgram();
             try
             {
                 var model = new ActionsModel { SoundFactory = VelbebexIoC.Default.Resolve<ISoundFactory>() };

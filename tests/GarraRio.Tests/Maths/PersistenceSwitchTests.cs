@@ -1,3 +1,4 @@
+using GarraRio.Tests.MainWindow;
 using GarraRio.Tests.Masks;
 using Velbebex.GarraRio.Model.Maths;
 using Velbebex.MVVM.IoC;
@@ -14,7 +15,7 @@ namespace GarraRio.Tests.Maths
         [Fact]
         public void The_persistence_tab_preset_switches_persistence_on_and_off()
         {
-            MasksByUseTests.StartProgram();
+            MainWindowRun.StartProgram();
             var persistence = VelbebexIoC.Default.Resolve<PersistenceModel>();
             var tab = VelbebexIoC.Default.Resolve<TimebaseOptionsPanelViewModel>().PersistenceOptionsPanelVM;
             try

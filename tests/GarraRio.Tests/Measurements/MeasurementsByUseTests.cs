@@ -85,11 +85,7 @@ namespace GarraRio.Tests.Measurements
         {
             // The program's models and view models as it starts (the table view itself is the
             // serial-decoding table's, shown for this view model).
-            GtkFixture.Init();
-            Bootstrap.Initialise();
-            var bootstrapper = typeof(MainWindowViewModel).Assembly.GetType("GarraRioViews.Bootstrapper", true);
-            bootstrapper.GetMethod("Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            bootstrapper.GetMethod("RegisterViewModels", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            MainWindowRun.StartProgram();
             var main = new MainWindowViewModel();
             try
             {

@@ -1,3 +1,4 @@
+using GarraRio.Tests.MainWindow;
 using System.Linq;
 using GarraRio.Tests.Channels;
 using Velbebex.GarraRio.Model.Capture;
@@ -19,7 +20,7 @@ namespace GarraRio.Tests.Triggers
         [Fact]
         public void The_trigger_is_available_while_the_demo_device_is_open_and_offers_every_type()
         {
-            ChannelSetupTests.StartProgram();
+            MainWindowRun.StartProgram();
             var session = VelbebexIoC.Default.Resolve<CaptureSession>();
             var settings = VelbebexIoC.Default.Resolve<TriggerSettings>();
             var toolbar = new TriggerOptionsToolbarViewModel(settings);
@@ -55,12 +56,12 @@ namespace GarraRio.Tests.Triggers
         [Fact]
         public void The_digital_trigger_toggles_draw_their_images_at_the_row_size()
         {
-            ChannelSetupTests.StartProgram();
+            MainWindowRun.StartProgram();
             var vm = new DigitalTriggerToggleItemViewModel(new TriggerSettings(), 0);
             var view = (Gtk.Widget)VelbebexIoC.Default.Resolve<IViewLocator>().CreateView(typeof(DigitalTriggerToggleItemViewModel), vm);
             try
             {
-                var images = ChannelSetupTests.Descendants(view).OfType<Gtk.Image>().Where(i => i.Pixbuf != null).ToList();
+                var images = MainWindowRun.Descendants(view).OfType<Gtk.Image>().Where(i => i.Pixbuf != null).ToList();
 
                 Assert.NotEmpty(images);
                 Assert.All(images, i => Assert.Equal(16, i.Pixbuf.Height));

@@ -1,3 +1,4 @@
+using GarraRio.Tests.MainWindow;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -20,11 +21,7 @@ namespace GarraRio.Tests.Triggers
         [Fact]
         public void The_panel_sections_show_and_hide_with_the_trigger_type()
         {
-            GtkFixture.Init();
-            Bootstrap.Initialise();
-            var bootstrapper = typeof(MainWindowViewModel).Assembly.GetType("GarraRioViews.Bootstrapper", true);
-            bootstrapper.GetMethod("Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            bootstrapper.GetMethod("RegisterViewModels", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            MainWindowRun.StartProgram();
             var settings = new TriggerSettings();
             var model = new TriggerOptionsPanelViewModel(settings);
             var view = (Gtk.Widget)VelbebexIoC.Default.Resolve<IViewLocator>().CreateView(typeof(TriggerOptionsPanelViewModel), model);
@@ -61,22 +58,7 @@ namespace GarraRio.Tests.Triggers
         /// <summary>Whether a widget of the type is drawn: it and all its parents are visible.</summary>
         private static bool Shown(Gtk.Widget root, string typeName)
         {
-            return Descendants(root).Where(w => w.GetType().Name == typeName).Any(w => w.IsDrawable);
-        }
-
-        private static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget root)
-        {
-            yield return root;
-            if (root is Gtk.Container container)
-            {
-                foreach (var child in container.AllChildren.OfType<Gtk.Widget>())
-                {
-                    foreach (var w in Descendants(child))
-                    {
-                        yield return w;
-                    }
-                }
-            }
+            return MainWindowRun.Descendants(root).Where(w => w.GetType().Name == typeName).Any(w => w.IsDrawable);
         }
     }
 }
