@@ -25,6 +25,9 @@ namespace GarraRio.Tests.MainWindow
 
         public static void Run(Action<MainWindowView> job)
         {
+            // Widgets of earlier tests are finalized now, not while this window is built and searched.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             StartProgram();
             var model = new MainWindowViewModel();
             var window = new MainWindowView(model);

@@ -1,6 +1,5 @@
 using System.Linq;
 using GarraRio.Tests.MainWindow;
-using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.IoC;
 using Xunit;
@@ -16,9 +15,6 @@ namespace GarraRio.Tests.SerialDecoding
         {
             MainWindowRun.Run(window =>
             {
-                // The tile is the job here, not live decoding: capture stops first, so the sheet is not
-                // rebuilt under the test by every new buffer.
-                VelbebexIoC.Default.Resolve<CaptureSession>().Engine.Stop();
                 var model = VelbebexIoC.Default.Resolve<SerialDecodingModel>();
                 model.StartNew();
                 model.FinishEditing();
