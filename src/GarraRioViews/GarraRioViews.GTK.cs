@@ -1567,6 +1567,8 @@ namespace GarraRioViews
                 SetupWizardItemView>();
             viewLocator.Register<ViewModels.SetupWizard.SetupWizardAutoCompleteListBoxViewModel,
                 GTK.SetupWizard.SetupWizardAutoCompleteListBoxView>();
+            viewLocator.Register<ViewModels.SetupByChannelLabel.SetupByChannelLabelAutoCompleteListBoxViewModel,
+                GTK.SetupByChannelLabel.SetupByChannelLabelAutoCompleteListBoxView>();
 
             viewLocator.Register<ViewModels.Settings.Shortcuts.ManageShortcutsViewModel,
                 ManageShortcutsDialog>();

@@ -5,9 +5,11 @@ using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.Interfaces.UI.UIMessages;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
+using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.Dialogs.ProbeMismatch;
 using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.SetupByChannelLabel;
 
 namespace Velbebex.ViewModels
 {
@@ -99,6 +101,9 @@ namespace Velbebex.ViewModels
             // Reset configuration asks first.
             tools.RegisterOpenAction("ResetConfiguration", () => ioc.Resolve<IMessageService>().ShowConfirmation(
                 "ResetConfiguration", "Toolbars.ResetConfig.Confirmation", DoNotDisplayAgainOption.DisableFeedback, model.ResetConfiguration));
+            // Setup by channel label: the label list opens in the options panel.
+            tools.RegisterOpenAction("SetupByChannelLabel", () => OptionsPanelService.Instance.Toggle(
+                new SetupByChannelLabelAutoCompleteListBoxViewModel(model)));
         }
     }
 }

@@ -18,6 +18,11 @@ using Velbebex.ViewModels.ChannelOptions.Probes;
 using Velbebex.ViewModels.DigitalChannels;
 using Velbebex.ViewModels.Dialogs.ProbeMismatch;
 using Velbebex.ViewModels.MainWindow;
+using Velbebex.ViewModels.Dialogs.ChannelSetup;
+using Velbebex.ViewModels.SetupByChannelLabel;
+using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.Services.OptionsPanel;
+using GarraRio.GTK.SetupByChannelLabel;
 using Xunit;
 using Bootstrap = Velbebex.ViewModels.Bootstrap;
 
@@ -153,6 +158,41 @@ namespace GarraRio.Tests.Channels
                 ChannelDialogs.Presenter = null;
                 model.ProbeLibrary.Delete(model.ProbeLibrary.Find(probe.Id));
                 Bootstrap.ShutDown();
+            }
+        }
+
+        [Fact]
+        public void Setup_by_channel_label_opens_its_list_and_a_picked_label_sets_up_the_first_channel_that_is_off()
+        {
+            var tools = MoreToolsModel.Instance;
+            var file = tools.FavouritesFile;
+            tools.FavouritesFile = Path.Combine(Path.GetTempPath(), "garrario-favourites-" + Path.GetRandomFileName());
+            ChannelSetupViewModel confirmation = null;
+            ChannelDialogs.Presenter = d => confirmation = d as ChannelSetupViewModel;
+            try
+            {
+                tools.SetFavourite("SetupByChannelLabel", true);
+                MainWindowRun.Run(window =>
+                {
+                    var model = VelbebexIoC.Default.Resolve<ChannelSettingsModel>();
+                    MainWindowRun.Click(MainWindowRun.Find(window, "SetupByChannelLabelToolbarView"));
+
+                    var list = (SetupByChannelLabelAutoCompleteListBoxView)MainWindowRun.Find(window, "SetupByChannelLabelAutoCompleteListBoxView");
+                    Assert.True(list.IsDrawable);
+                    var vm = (SetupByChannelLabelAutoCompleteListBoxViewModel)OptionsPanelService.Instance.CurrentViewModel;
+                    vm.SelectedItem = vm.ItemSource.Single(i => i.Name == "Crank sensor");
+                    var channel = model.Channels.First(c => !c.IsEnabled);
+                    confirmation.Yes.Execute(null);
+
+                    Assert.True(channel.IsEnabled);
+                    Assert.Equal("Crank sensor", channel.Label);
+                });
+            }
+            finally
+            {
+                ChannelDialogs.Presenter = null;
+                File.Delete(tools.FavouritesFile);
+                tools.FavouritesFile = file;
             }
         }
 

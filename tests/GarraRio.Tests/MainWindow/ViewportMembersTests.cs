@@ -73,6 +73,37 @@ namespace GarraRio.Tests.MainWindow
         }
 
         [Fact]
+        public void Graph_DroppedOnTheCentreGlyph_JoinsTheViewportAsATab_AndOnlyTheSelectedTabShowsItsBody()
+        {
+            Run(window =>
+            {
+                var main = Grids.Main;
+                var first = main.MainGrid.Viewports[0].MemberHeaders[0];
+                var second = main.AddView(InstrumentKind.Scope).MemberHeaders[0];
+                Pump();
+                Register("DockRequestRegister", second);
+                second.TearCommand.Execute(null);
+                Pump();
+
+                Register("ViewRequestRegister", second);
+                second.DockCommand.Execute(null);
+                main.MainGrid.Viewports[0].DockCommand.Execute(new DockingRequest(second.MemberId, DockPosition.Tabbed));
+                Pump();
+                Assert.Single(main.ViewportGrids);
+                Assert.Equal(new[] { first, second }, main.MainGrid.Viewports.Single().MemberHeaders);
+                Assert.True(second.Body.IsVisible && !first.Body.IsVisible);
+
+                first.SelectCommand.Execute(null);
+                Assert.True(first.Body.IsVisible && !second.Body.IsVisible);
+
+                first.CloseCommand.Execute(null);
+                Pump();
+                Assert.Same(second, main.MainGrid.Viewports.Single().MemberHeaders.Single());
+                Assert.True(second.Body.IsVisible);
+            });
+        }
+
+        [Fact]
         public void ClosingAFloatingWindow_ClosesItsGraph()
         {
             Run(window =>

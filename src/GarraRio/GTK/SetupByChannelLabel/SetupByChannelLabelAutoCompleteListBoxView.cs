@@ -10,7 +10,10 @@ namespace GarraRio.GTK.SetupByChannelLabel
     {
         public SetupByChannelLabelAutoCompleteListBoxView(SetupByChannelLabelAutoCompleteListBoxViewModel viewModel) : base(viewModel)
         {
-
+            // The options panel that shows it gives it no size.
+            WidthRequest = 200;
+            HeightRequest = 22;
+            Valign = Gtk.Align.Start;
         }
     }
 }

@@ -1,4 +1,6 @@
 using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
 
 namespace Velbebex.ViewModels.Viewports.MainViewportGrid
 {
@@ -8,7 +10,8 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
     /// </summary>
     public class MainViewportGridHeaderViewModel : MemberHeaderViewModel
     {
-        public MainViewportGridHeaderViewModel(MainViewportGridMemberBodyViewModel body) : base(body, "Viewports.MainGrid")
+        public MainViewportGridHeaderViewModel(MainViewportGridMemberBodyViewModel body) : base(body, VelbebexIoC.Default.IsRegistered<Localizer>()
+            ? VelbebexIoC.Default.Resolve<Localizer>().GetString("Viewports.MainGrid") : "Viewports.MainGrid")
         {
             CanTear = false;
             CanClose = false;

@@ -45,7 +45,6 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
             var graph = new GraphViewModel(_session) { Instrument = _viewCount == 1 ? (InstrumentKind?)null : instrument };
             var header = new GraphMemberHeaderViewModel(new GraphMemberBodyViewModel(graph), instrument + " " + _viewCount);
             var viewport = new ViewportViewModel(header);
-            header.Closed += (s, e) => MainGrid.RemoveViewport(viewport);
             MainGrid.AddViewport(viewport);
             _docking.Track(viewport);
             return viewport;

@@ -10,7 +10,9 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
     /// Floats and docks the graph members of a <see cref="MainViewportGridViewModel"/>: a member
     /// torn off (its header dragged out) moves into a grid of its own, which the host view shows
     /// in its own window; a member dropped on a viewport's edge glyph moves into a new viewport
-    /// before (left, top) or after (right, bottom) that one in the grid's order; closing a floating window closes its members.
+    /// before (left, top) or after (right, bottom) that one in the grid's order, and one dropped on
+    /// its centre glyph joins it as a tab (the selected tab shows its body); closing a floating
+    /// window closes its members.
     /// The last member of the main grid cannot be torn off.
     /// </summary>
     public sealed class ViewportDocking
@@ -25,8 +27,8 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
         /// <summary>Follows a viewport's members (tear, close) and its docking glyphs.</summary>
         public void Track(ViewportViewModel viewport)
         {
-            // Graphs dock beside each other (edge glyphs); a viewport holds one graph, so no tab glyph.
-            viewport.GlyphShape = GlyphShape.XFalse | GlyphShape.YFalse;
+            // Graphs dock beside each other (edge glyphs) or as tabs of one viewport (centre glyph).
+            viewport.GlyphShape = GlyphShape.All;
             viewport.DockRequested += OnDockRequested;
             foreach (var header in viewport.MemberHeaders) Track(header);
             RefreshCanTear();
@@ -38,6 +40,8 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
             header.PropertyChanged += OnHeaderPropertyChanged;
             header.Closed -= OnHeaderClosed;
             header.Closed += OnHeaderClosed;
+            header.Selected -= OnHeaderSelected;
+            header.Selected += OnHeaderSelected;
         }
 
         /// <summary>The main grid keeps at least one member: tearing is off while it holds only one.</summary>
@@ -73,10 +77,18 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
             var target = (ViewportViewModel)sender;
             var header = _owner.ViewportGrids.SelectMany(g => g.Viewports).SelectMany(v => v.MemberHeaders)
                 .FirstOrDefault(h => request != null && h.MemberId == request.MemberId);
-            if (header == null) return;
+            if (header == null || target.MemberHeaders.Contains(header)) return;
 
             header.IsFloating = false;
             Detach(header);
+            if (request.Position == DockPosition.Tabbed)
+            {
+                target.MemberHeaders.Add(header);
+                header.SelectCommand.Execute(null);
+                RefreshCanTear();
+                return;
+            }
+
             var grid = _owner.ViewportGrids.FirstOrDefault(g => g.Viewports.Contains(target)) ?? _owner.MainGrid;
             var index = grid.Viewports.IndexOf(target);
             var before = request.Position == DockPosition.Left || request.Position == DockPosition.Top;
@@ -90,6 +102,18 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
             foreach (var header in grid.Viewports.SelectMany(v => v.MemberHeaders).ToList())
             {
                 header.CloseCommand.Execute(null);
+            }
+        }
+
+        /// <summary>The selected tab of a viewport shows its body; the other tabs hide theirs.</summary>
+        private void OnHeaderSelected(object sender, EventArgs e)
+        {
+            var header = (MemberHeaderViewModel)sender;
+            if (Find(header, out var viewport) == null) return;
+            foreach (var member in viewport.MemberHeaders)
+            {
+                member.Body.IsVisible = member.IsVisible && ReferenceEquals(member, header);
+                member.IsByTypeSelected = member.IsVisuallySelected = ReferenceEquals(member, header);
             }
         }
 
@@ -120,6 +144,12 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
             var grid = Find(header, out var viewport);
             if (grid == null) return null;
             viewport.MemberHeaders.Remove(header);
+            header.Body.IsVisible = header.IsVisible;
+            if (viewport.MemberHeaders.Count > 0 && !viewport.MemberHeaders.Any(m => m.Body.IsVisible))
+            {
+                viewport.MemberHeaders[0].SelectCommand.Execute(null);
+            }
+
             if (viewport.MemberHeaders.Count == 0)
             {
                 viewport.DockRequested -= OnDockRequested;
