@@ -11,6 +11,7 @@ using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.DeepMeasure;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.Measurements;
+using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
 
 namespace Velbebex.ViewModels
@@ -93,7 +94,13 @@ namespace Velbebex.ViewModels
                             end = (int)Math.Round((rulers.TimeRulers.Second - t0) / dt) + buffer.TriggerIndex;
                         }
 
+                        var failCounts = measurements.Measurements.ToDictionary(m => m, m => m.Statistics.FailCount);
                         measurements.ProcessCapture(samples, dt, start, end);
+                        foreach (var m in measurements.Measurements.Where(m => failCounts.TryGetValue(m, out var n) && m.Statistics.FailCount > n))
+                        {
+                            buffer.Tags.Add(m.FailureTag);
+                        }
+
                         if (deepMeasure.Enabled && deepMeasure.SourceIndex < samples.Count && samples[deepMeasure.SourceIndex] != null)
                         {
                             var source = samples[deepMeasure.SourceIndex];
@@ -113,6 +120,15 @@ namespace Velbebex.ViewModels
             // The measurements table under the graphs, there while any measurement is.
             ioc.RegisterInstance(new MeasurementsViewportPopulator(measurements, rulers,
                 () => ioc.IsRegistered<UtilityViewportGridViewModel>() ? ioc.Resolve<UtilityViewportGridViewModel>() : null));
+
+            // Show failed waveforms: the navigator lists only the buffers the measurement failed on.
+            MeasurementShortcutsSectionViewModel.ShowFailedWaveformsRequested = m =>
+            {
+                if (!ioc.IsRegistered<CaptureSession>() || !ioc.IsRegistered<UtilityViewportGridViewModel>()) return;
+                ioc.Resolve<CaptureSession>().Navigator.Filter = m.FailureTag;
+                var grid = ioc.Resolve<UtilityViewportGridViewModel>();
+                if (!grid.IsNavigatorShown) grid.ToggleNavigator();
+            };
 
             var tools = MoreToolsModel.Instance;
             var panels = OptionsPanelService.Instance;

@@ -99,9 +99,9 @@ namespace Velbebex.ViewModels.WaveformNavigator
         {
             if (IsDisposed) return;
             var buffers = _session.Buffers.ToList().ToList();
-            // The "MaskFailures" filter lists only the buffers a mask test failed on.
+            // A filter other than "All" lists only the buffers with its mark, e.g. those a mask test failed on.
             string filter = _session.Navigator.Filter;
-            var listed = buffers.Where(b => filter != CaptureBuffer.MaskFailureTag || b.Tags.Contains(CaptureBuffer.MaskFailureTag)).ToList();
+            var listed = buffers.Where(b => filter == ThumbnailFilterViewModel.All || b.Tags.Contains(filter)).ToList();
             _total = listed.Count;
 
             int rows = Math.Max(1, _thumbnailMatrixDimensions.Height);

@@ -11,6 +11,8 @@ using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.Graph;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.Measurements;
+using Velbebex.ViewModels.Measurements.MeasurementEditSettings;
+using Velbebex.ViewModels.WaveformNavigator;
 using Velbebex.ViewModels.SerialDecoding.Table;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.Services.OptionsPanel;
@@ -78,6 +80,43 @@ namespace GarraRio.Tests.Measurements
                 var time = VelbebexIoC.Default.Resolve<RulersMeasurementViewModel>().RulerList.Single();
                 Assert.True(time.IsSecondActive);
             });
+        }
+
+        [Fact]
+        public void Show_failed_waveforms_lists_in_the_navigator_only_the_buffers_the_measurement_failed_on()
+        {
+            MainWindowRun.StartProgram();
+            var main = new MainWindowViewModel();
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
+            try
+            {
+                var measurement = VelbebexIoC.Default.Resolve<MeasurementsModel>().Add("Frequency", 0);
+                measurement.UpperLimit = 1; // the 1 kHz demo sine on A fails every capture
+                for (int i = 0; i < 250 && measurement.Statistics.FailCount < 2; i++)
+                {
+                    for (int k = 0; k < 200 && Gtk.Application.EventsPending(); k++) Gtk.Application.RunIteration(false);
+                    System.Threading.Thread.Sleep(20);
+                }
+
+                session.Engine.Stop();
+                measurement.UpperLimit = null; // later captures pass, so only the failed ones keep the mark
+                session.Engine.CaptureOnce();
+                MainWindowRun.Pump();
+
+                new MeasurementShortcutsSectionViewModel(measurement).ShowFailedWaveforms.Execute(null);
+
+                var grid = (UtilityViewportGridViewModel)main.UtilityViewportGridViewModel;
+                Assert.True(grid.IsNavigatorShown);
+                var viewer = new ThumbnailViewerViewModel(session);
+                Assert.InRange(viewer.TotalBufferNumber, 2, session.Buffers.Count - 1);
+                viewer.Dispose();
+            }
+            finally
+            {
+                session.Navigator.Filter = ThumbnailFilterViewModel.All;
+                main.Dispose();
+                Bootstrap.ShutDown();
+            }
         }
 
         [Fact]

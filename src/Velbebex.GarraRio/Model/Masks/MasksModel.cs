@@ -221,6 +221,7 @@ namespace Velbebex.GarraRio.Model.Masks
                 }
                 if (!mask.Test(samples, buffer.SampleInterval, buffer.TriggerIndex))
                 {
+                    buffer.Tags.Add(CaptureBuffer.MaskFailureTag);
                     MaskFailed?.Invoke(this, new MaskFailedEventArgs(mask, buffer));
                 }
             }

@@ -48,6 +48,9 @@ namespace Velbebex.GarraRio.Model.Measurements
 
         public MeasurementStatistics Statistics { get; } = new MeasurementStatistics();
 
+        /// <summary>The mark put on the capture buffers this measurement failed its limits on.</summary>
+        public string FailureTag { get; } = "MeasurementFailures:" + Guid.NewGuid().ToString("N");
+
         /// <summary>Whether the graph shows this measurement's indicators (selected in the table).</summary>
         public bool IsIndicated { get; set; }
 
