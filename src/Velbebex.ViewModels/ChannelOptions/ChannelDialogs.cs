@@ -36,5 +36,23 @@ namespace Velbebex.ViewModels.ChannelOptions
             VelbebexIoC.Default.Resolve<IDialogService>().Show(dialogViewModel);
             return true;
         }
+
+        /// <summary>
+        /// Runs a dialog until it closes; for the zero offset dialogs, whose views only hide when
+        /// they are done and leave their disposal to the one who ran them.
+        /// </summary>
+        public static bool ShowModal(ViewModelBase dialogViewModel)
+        {
+            var presenter = Presenter;
+            if (presenter != null)
+            {
+                presenter(dialogViewModel);
+                return true;
+            }
+
+            if (!VelbebexIoC.Default.IsRegistered<IDialogService>()) return false;
+            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(dialogViewModel);
+            return true;
+        }
     }
 }

@@ -29,7 +29,7 @@ namespace Velbebex.ViewModels.ChannelOptions
         private void StartZero()
         {
             var confirmation = new ZeroOffsetConfirmationViewModel(Model, Channel);
-            if (!ChannelDialogs.Show(confirmation)) confirmation.Continue.Execute(null);
+            if (!ChannelDialogs.ShowModal(confirmation)) confirmation.Continue.Execute(null);
         }
 
         protected override void OnChannelChanged(string propertyName)

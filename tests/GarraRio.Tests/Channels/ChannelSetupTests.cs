@@ -15,7 +15,9 @@ using Velbebex.MVVM.ViewLocation;
 using Velbebex.Stubs.DemoDevice;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.ChannelOptions.Probes;
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs;
 using Velbebex.ViewModels.DigitalChannels;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
 using Velbebex.ViewModels.Dialogs.ProbeMismatch;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.Dialogs.ChannelSetup;
@@ -63,6 +65,56 @@ namespace GarraRio.Tests.Channels
             finally
             {
                 window.Dispose();
+                Bootstrap.ShutDown();
+            }
+        }
+
+        [Fact]
+        public void Typing_in_the_probe_editors_gradient_and_table_cell_keeps_the_focus_there()
+        {
+            MainWindowRun.StartProgram();
+            var model = VelbebexIoC.Default.Resolve<ChannelSettingsModel>();
+            var editor = new CustomProbeEditorViewModel(model, model.ProbeLibrary, model.Channels[0], null);
+            var view = (Gtk.Widget)VelbebexIoC.Default.Resolve<IViewLocator>().CreateView(typeof(TabbedLightboxViewModel), editor);
+            var window = new Gtk.Window("t");
+            try
+            {
+                window.Add(view);
+                window.ShowAll();
+                editor.NextCommand.Execute(null);
+                MainWindowRun.Pump();
+
+                // Clearing the gradient makes the tab invalid, the next key valid again.
+                var gradient = MainWindowRun.Descendants(MainWindowRun.Find(view, "ProbesScalingEquationView")).OfType<Gtk.Entry>()
+                    .Single(e => e.Text == editor.Scaling.ProbesScalingEquationViewModel.Gradient);
+                gradient.GrabFocus();
+                foreach (var text in new[] { "", "2", "25" })
+                {
+                    gradient.Text = text;
+                    MainWindowRun.Pump();
+                }
+
+                Assert.True(window.Focus == gradient, "the gradient keeps the focus");
+                Assert.Equal("25", editor.Scaling.ProbesScalingEquationViewModel.Gradient);
+
+                editor.Scaling.ShowTableCommand.Execute(null);
+                MainWindowRun.Pump();
+                // The grid lists its cells last attached first: the first entry is the trailing row's output.
+                var cell = MainWindowRun.Descendants(MainWindowRun.Find(view, "ProbesScalingTableView")).OfType<Gtk.Entry>().First();
+                cell.GrabFocus();
+                foreach (var text in new[] { "1", "10" })
+                {
+                    cell.Text = text;
+                    MainWindowRun.Pump();
+                }
+
+                Assert.True(window.Focus == cell, "the table cell keeps the focus");
+                Assert.Equal("10", editor.Scaling.ProbesScalingTableViewModel.TableItems[0].OutputValue);
+            }
+            finally
+            {
+                window.Dispose();
+                editor.Dispose();
                 Bootstrap.ShutDown();
             }
         }

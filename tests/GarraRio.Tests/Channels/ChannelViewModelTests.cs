@@ -6,6 +6,7 @@ using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
+using Velbebex.ViewModels.ChannelOptions.Tabs;
 using Velbebex.ViewModels.Dialogs.ZeroOffset;
 using Velbebex.Stubs.DemoDevice;
 using Xunit;
@@ -105,8 +106,10 @@ namespace GarraRio.Tests.Channels
 
             table.TableItems[0].InputValue = "1";
             table.TableItems[0].OutputValue = "10";
+            table.RebuildTableRows.Execute(null); // leaving the cell brings the trailing empty row
             table.TableItems[1].InputValue = "0";
             table.TableItems[1].OutputValue = "0";
+            table.RebuildTableRows.Execute(null);
 
             Assert.Equal(3, table.TableItems.Count);
             Assert.True(table.TableItems.Last().IsEmpty);
@@ -141,6 +144,34 @@ namespace GarraRio.Tests.Channels
 
             Assert.False(vm.IsValid);
             Assert.Equal("A", model.Channels[0].Name);
+        }
+
+        [Fact]
+        public void The_axis_scale_and_offset_of_the_display_tab_move_the_trace_on_the_graph()
+        {
+            var model = NewModel();
+            var tab = new AxisScaleDisplayTabViewModel(model.Channels[0]);
+            tab.ScaleNext.Execute(null); // x2
+            tab.Offset = ChannelValues.Number(10, "%");
+            var buffer = new CaptureBuffer(new[] { Enumerable.Repeat(1f, 1000).ToArray() }, new[] { model.GetChannelSettings(0) }, 1e-6, 0, 0, System.DateTime.Now);
+
+            // 1 V of ±5 V zoomed x2 and raised by a tenth of the height: row 16 of 81 (unscaled: row 32).
+            var image = new GraphRenderer().Render(buffer, 100, 81, null, InstrumentKind.Scope, 1e-4);
+            Assert.NotEqual(0xFFFFFFu, image.RgbAt(55, 16));
+            Assert.Equal(0xFFFFFFu, image.RgbAt(55, 32));
+        }
+
+        [Fact]
+        public void The_inverted_ht_pickup_mode_flips_the_channels_samples()
+        {
+            var model = NewModel();
+            model.Channels[0].Probe = model.ProbeLibrary.Find("htPickup");
+            new ChannelHtPickupProbeModeViewModel(model.Channels[0]).ProbeMode = "Inverted";
+            var block = new CaptureBlock(new[] { new[] { 0.5f } }, 1e-6, 0, System.DateTime.Now);
+
+            var buffer = CaptureEngine.Scale(block, new[] { model.GetChannelSettings(0) }, 0);
+
+            Assert.Equal(-5000, buffer.Samples[0][0], 3);
         }
     }
 }

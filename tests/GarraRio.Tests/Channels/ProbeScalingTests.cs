@@ -1,6 +1,7 @@
 using System.IO;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Reactive.Probes;
+using Velbebex.ViewModels.ChannelOptions.Probes;
 using Xunit;
 
 namespace GarraRio.Tests.Channels
@@ -78,6 +79,21 @@ namespace GarraRio.Tests.Channels
 
             Assert.True(reloaded.Delete(probe));
             Assert.DoesNotContain(new ProbeLibrary(path).Probes, p => p.Name == "Clamp\tA");
+        }
+
+        [Fact]
+        public void Picking_a_probe_puts_its_low_pass_filter_on_the_channel()
+        {
+            var model = new ChannelSettingsModel(new ProbeLibrary(Path.Combine(Path.GetTempPath(), "garrario-tests-" + System.Guid.NewGuid().ToString("N"), "probes.txt")));
+            var probe = new ProbeDefinition { Name = "Filtered", ShortName = "Filtered", SoftwareFilter = "LowPass", LowCutoffFrequency = 500 };
+            model.ProbeLibrary.AddOrUpdate(probe);
+            var channel = model.Channels[0];
+
+            new CustomProbeParentButtonViewModel(channel, probe).SelectProbe.Execute(null);
+
+            Assert.True(channel.LowPassEnabled);
+            Assert.Equal(500, channel.LowPassCutoffHz);
+            Assert.True(ChannelDsp.IsActive(channel));
         }
 
         [Fact]

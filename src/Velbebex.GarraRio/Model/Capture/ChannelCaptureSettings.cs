@@ -25,6 +25,12 @@ namespace Velbebex.GarraRio.Model.Capture
 
         public bool Invert { get; set; }
 
+        /// <summary>Vertical zoom of the channel's axis on the graph (2 = trace twice as tall).</summary>
+        public double AxisScale { get; set; } = 1;
+
+        /// <summary>Upward shift of the channel's axis on the graph, as a fraction of the graph height.</summary>
+        public double AxisOffset { get; set; }
+
         /// <summary>Trace colour as 0xRRGGBB.</summary>
         public uint Colour { get; set; } = 0x1E64FF;
     }

@@ -111,6 +111,11 @@ namespace Velbebex.GarraRio.Model.Channels
                 if (!value.HasKFactor) _kFactor = 1;
                 if (value.Coupling.HasValue) Coupling = value.Coupling.Value;
                 if (value.BandwidthLimit) BandwidthLimit = true;
+                if (value.SoftwareFilter == "LowPass" && value.LowCutoffFrequency > 0)
+                {
+                    LowPassCutoffHz = value.LowCutoffFrequency;
+                    LowPassEnabled = true;
+                }
                 RaisePropertyChanged();
                 RaisePropertyChanged(nameof(KFactor));
                 RaisePropertyChanged(nameof(Unit));

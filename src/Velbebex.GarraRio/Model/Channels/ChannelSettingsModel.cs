@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.Interfaces.DalDefinitions;
+using Velbebex.Interfaces.Probes;
 using Velbebex.MVVM.Base;
 
 namespace Velbebex.GarraRio.Model.Channels
@@ -183,7 +184,9 @@ namespace Velbebex.GarraRio.Model.Channels
                 AcCoupled = c.Coupling == Coupling.Ac || c.Coupling == Coupling.Ac1M,
                 FiftyOhm = c.Coupling == Coupling.Dc50R,
                 OffsetVolts = c.AnalogOffsetVolts - (c.IsZeroOffsetActive ? c.ZeroOffsetVolts : 0),
-                Invert = c.IsInverted,
+                Invert = c.IsInverted != (c.HtPickupMode == "Inverted" && c.Probe?.HardwareGroup == HardwareGroup.HtPickup),
+                AxisScale = c.AxisScale,
+                AxisOffset = c.AxisOffset,
                 Colour = c.Colour
             };
         }

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using Velbebex.Common.Types.Tracer;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.Settings;
 using Velbebex.GarraRio.Model.VehicleDetails;
 using Velbebex.Helpers.Files;
@@ -185,6 +186,7 @@ namespace Velbebex.GarraRio.Model.Files
             if (paths == null || paths.Count == 0 || (type != GarraRioFileType.Data && type != GarraRioFileType.Settings)) return;
             AddRecent(paths[0]);
             PreferencesModel.Instance.LastFile = Path.GetFullPath(paths[0]);
+            ApplicationStateModel.Instance.FilePath = PreferencesModel.Instance.LastFile;
         }
 
         /// <summary>
@@ -211,6 +213,7 @@ namespace Velbebex.GarraRio.Model.Files
             Apply(file, type == GarraRioFileType.Data);
             AddRecent(path);
             PreferencesModel.Instance.LastFile = Path.GetFullPath(path);
+            ApplicationStateModel.Instance.FilePath = PreferencesModel.Instance.LastFile;
             FileOpened?.Invoke(path);
             return true;
         }

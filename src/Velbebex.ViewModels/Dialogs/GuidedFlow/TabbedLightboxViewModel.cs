@@ -165,7 +165,11 @@ namespace Velbebex.ViewModels.Dialogs.GuidedFlow
         {
             if (ReferenceEquals(sender, SelectedTab) && e.PropertyName == nameof(ValidatingTabViewModelBase.IsValid))
             {
-                RaiseStateChanged();
+                // Only the validity and the commands follow: re-raising IsLastTab makes the view ShowAll,
+                // and a hidden tab shown by it takes the focus from the entry being typed in.
+                RaisePropertyChanged(nameof(IsSelectedTabValid));
+                _next.RaiseCanExecuteChanged();
+                _finish.RaiseCanExecuteChanged();
             }
         }
 

@@ -47,7 +47,7 @@ namespace Velbebex.ViewModels.Dialogs.ZeroOffset
             HasFinished = true;
             if (!Result.Succeeded)
             {
-                ChannelDialogs.Show(new ZeroOffsetResultsViewModel(_model, _channel, Result));
+                ChannelDialogs.ShowModal(new ZeroOffsetResultsViewModel(_model, _channel, Result));
             }
         }
     }

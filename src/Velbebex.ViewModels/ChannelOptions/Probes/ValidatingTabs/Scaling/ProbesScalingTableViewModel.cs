@@ -67,9 +67,8 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling
         internal void OnRowEdited(ProbeScalingTableRowViewModel row)
         {
             if (_rebuilding) return;
-            // Typing in the trailing row adds a new empty row after it.
-            if (ReferenceEquals(row, TableItems.LastOrDefault()) && !row.IsEmpty)
-                TableItems.Add(new ProbeScalingTableRowViewModel(this, string.Empty, string.Empty));
+            // The new trailing empty row comes when the cell is left (RebuildTableRows): adding it while
+            // typing would make the view rebuild its cells and take the focus from the one typed in.
             Validate();
         }
 
