@@ -43,5 +43,19 @@ namespace GarraRio.Tests.Widgets
             reactor.CommitValue();
             Assert.Equal(-7.0, vm.Value.Value, 6);
         }
+
+        [Fact]
+        public void TypedUnitLetterMeansNoPrefix()
+        {
+            var vm = new VoltageViewModel { Value = new EngineeringNumber(0.005, "V") }; // shown in mV
+            using var reactor = Create(vm, CalculatorCommitModel.WhenFinished);
+
+            reactor.Input.OnNext("5");
+            reactor.Input.OnNext("0");
+            reactor.Input.OnNext("V"); // typed "50 V"
+            reactor.CommitValue();
+
+            Assert.Equal(50.0, vm.Value.Value, 6);
+        }
     }
 }

@@ -192,6 +192,12 @@ namespace GarraRio.GTK.Controls
                 magnitude = prefixMagnitude;
                 unitChanged = true;
             }
+            else if (unit.Length > 0 && unit.StartsWith(token, StringComparison.Ordinal) && magnitudeValues.Contains(0))
+            {
+                // The unit's own letter (as in "50 V") means no prefix.
+                magnitude = 0;
+                unitChanged = true;
+            }
             else
             {
                 return;
