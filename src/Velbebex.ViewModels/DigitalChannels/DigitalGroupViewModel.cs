@@ -4,13 +4,14 @@ using Velbebex.MVVM.Commands;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.VirtualChannels;
 
 namespace Velbebex.ViewModels.DigitalChannels
 {
     /// <summary>
     /// The tile of a digital group: its name, and a click that opens the group's options panel.
     /// </summary>
-    public class DigitalGroupViewModel : DigitalViewModelBase
+    public class DigitalGroupViewModel : DigitalViewModelBase, IVirtualChannelGroupViewModelBase
     {
         /// <summary>Channel indices of the digital groups start here.</summary>
         public const int FirstGroupChannelIndex = 200;

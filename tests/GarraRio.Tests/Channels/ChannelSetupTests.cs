@@ -249,6 +249,23 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
+        public void A_deleted_digital_group_leaves_the_properties_sheet()
+        {
+            MainWindowRun.Run(window =>
+            {
+                var model = VelbebexIoC.Default.Resolve<ChannelSettingsModel>();
+                var group = model.CreateDigitalGroup();
+                MainWindowRun.Pump();
+                Assert.True(MainWindowRun.Has(window, "DigitalGroupView"));
+
+                new Velbebex.ViewModels.DigitalChannels.Groups.DigitalGroupDeleteViewModel(model, group).DeleteCommand.Execute(null);
+                MainWindowRun.Pump();
+
+                Assert.False(MainWindowRun.Has(window, "DigitalGroupView"));
+            });
+        }
+
+        [Fact]
         public void A_flat_signal_has_no_period()
         {
             Assert.Null(ChannelSignalMonitor.Period(new float[100], 1e-6));
