@@ -17,7 +17,15 @@ namespace Velbebex.ViewModels.ChannelOptions
         /// <summary>Shows a dialog's view model (non-blocking).</summary>
         public static Action<ViewModelBase> Presenter { get; set; }
 
-        public static bool Show(ViewModelBase dialogViewModel)
+        public static bool Show(ViewModelBase dialogViewModel) => Present(dialogViewModel, service => service.Show(dialogViewModel));
+
+        /// <summary>
+        /// Runs a dialog until it closes; for the zero offset dialogs, whose views only hide when
+        /// they are done and leave their disposal to the one who ran them.
+        /// </summary>
+        public static bool ShowModal(ViewModelBase dialogViewModel) => Present(dialogViewModel, service => service.ShowModal(dialogViewModel));
+
+        private static bool Present(ViewModelBase dialogViewModel, Action<IDialogService> show)
         {
             var presenter = Presenter;
             if (presenter != null)
@@ -33,25 +41,7 @@ namespace Velbebex.ViewModels.ChannelOptions
             }
 
             if (!VelbebexIoC.Default.IsRegistered<IDialogService>()) return false;
-            VelbebexIoC.Default.Resolve<IDialogService>().Show(dialogViewModel);
-            return true;
-        }
-
-        /// <summary>
-        /// Runs a dialog until it closes; for the zero offset dialogs, whose views only hide when
-        /// they are done and leave their disposal to the one who ran them.
-        /// </summary>
-        public static bool ShowModal(ViewModelBase dialogViewModel)
-        {
-            var presenter = Presenter;
-            if (presenter != null)
-            {
-                presenter(dialogViewModel);
-                return true;
-            }
-
-            if (!VelbebexIoC.Default.IsRegistered<IDialogService>()) return false;
-            VelbebexIoC.Default.Resolve<IDialogService>().ShowModal(dialogViewModel);
+            show(VelbebexIoC.Default.Resolve<IDialogService>());
             return true;
         }
     }

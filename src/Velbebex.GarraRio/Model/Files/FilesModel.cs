@@ -184,8 +184,14 @@ namespace Velbebex.GarraRio.Model.Files
         public void Remember(IReadOnlyList<string> paths, GarraRioFileType type)
         {
             if (paths == null || paths.Count == 0 || (type != GarraRioFileType.Data && type != GarraRioFileType.Settings)) return;
-            AddRecent(paths[0]);
-            PreferencesModel.Instance.LastFile = Path.GetFullPath(paths[0]);
+            KeepAsCurrent(paths[0]);
+        }
+
+        /// <summary>The file becomes the last file, heads the recent files and names the window.</summary>
+        private void KeepAsCurrent(string path)
+        {
+            AddRecent(path);
+            PreferencesModel.Instance.LastFile = Path.GetFullPath(path);
             ApplicationStateModel.Instance.FilePath = PreferencesModel.Instance.LastFile;
         }
 
@@ -211,9 +217,7 @@ namespace Velbebex.GarraRio.Model.Files
             }
 
             Apply(file, type == GarraRioFileType.Data);
-            AddRecent(path);
-            PreferencesModel.Instance.LastFile = Path.GetFullPath(path);
-            ApplicationStateModel.Instance.FilePath = PreferencesModel.Instance.LastFile;
+            KeepAsCurrent(path);
             FileOpened?.Invoke(path);
             return true;
         }

@@ -1,5 +1,4 @@
 using Velbebex.GarraRio.Model.MainWindow;
-using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 
 namespace Velbebex.ViewModels.Viewports.MainViewportGrid
@@ -10,8 +9,7 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
     /// </summary>
     public class MainViewportGridHeaderViewModel : MemberHeaderViewModel
     {
-        public MainViewportGridHeaderViewModel(MainViewportGridMemberBodyViewModel body) : base(body, VelbebexIoC.Default.IsRegistered<Localizer>()
-            ? VelbebexIoC.Default.Resolve<Localizer>().GetString("Viewports.MainGrid") : "Viewports.MainGrid")
+        public MainViewportGridHeaderViewModel(MainViewportGridMemberBodyViewModel body) : base(body, "Viewports.MainGrid".Translate())
         {
             CanTear = false;
             CanClose = false;
