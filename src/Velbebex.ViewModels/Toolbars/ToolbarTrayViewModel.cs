@@ -48,8 +48,9 @@ namespace Velbebex.ViewModels.Toolbars
             _owned.Add(MoreTools);
             _owned.Add(NotificationLogo);
 
-            toolbars.Add(Favourites);
+            // More tools comes before the favourites, as in the tools panel.
             toolbars.Add(MoreTools);
+            toolbars.Add(Favourites);
             toolbars.Add(NotificationLogo);
             Toolbars = toolbars;
         }

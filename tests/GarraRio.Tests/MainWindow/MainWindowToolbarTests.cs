@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Runtime.InteropServices;
 using Velbebex.MVVM.Resources;
 using Velbebex.Services.OptionsPanel;
@@ -55,6 +56,27 @@ namespace GarraRio.Tests.MainWindow
 
                 SendLeftButton(tab, Gdk.EventType.ButtonPress);
                 Assert.Null(OptionsPanelService.Instance.CurrentViewModel);
+            });
+        }
+
+        [Fact]
+        public void TrayLogo_ShowsInTheRowsSpareWidth_WithoutABadgeWhenNothingIsNew()
+        {
+            Run(window =>
+            {
+                var logo = Find(window, "NotificationLogoToolbarView");
+                var image = Descendants(logo).OfType<Gtk.Image>().Single();
+                var badge = Descendants(logo).OfType<Gtk.Button>().Single();
+                var toolbars = ((Gtk.Container)Descendants(window).First(w => w.Name == "toolbarsHBox")).Children;
+
+                Assert.True(image.IsMapped);
+                Assert.False(badge.Visible);
+                image.TranslateCoordinates(window, 0, 0, out var x, out _);
+                foreach (var toolbar in toolbars.Where(t => !(t is GarraRio.GTK.Toolbars.FavouritesToolbarTrayView)))
+                {
+                    toolbar.TranslateCoordinates(window, 0, 0, out var left, out _);
+                    Assert.True(left + toolbar.Allocation.Width <= x || left >= x + image.Allocation.Width, toolbar.GetType().Name + " covers the logo");
+                }
             });
         }
 

@@ -32,6 +32,7 @@ namespace GarraRio.GTK.Toolbars {
         private void BuildView() {
             this.numberOfNotificationButton = new NotificationButton {
                 Visible = false,
+                NoShowAll = true,
                 WidthRequest = 22,
                 HeightRequest = 22,
                 Halign = Align.Center,

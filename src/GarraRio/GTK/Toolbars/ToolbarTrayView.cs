@@ -94,6 +94,8 @@ namespace GarraRio.GTK.Toolbars
             var eBox = new HBox();
 
             hBox.Remove(nlv);
+            // The logo sits at the end of the row, in the spare width the favourites leave.
+            nlv.Halign = Align.End;
             eBox.PackStart(nlv, true, true, 5);
 
             Attach(eBox, 0, 0, 1, 1);
