@@ -77,7 +77,9 @@ namespace Velbebex.Services.Themes
                 case ThemedIconState.InfoSmallHover:
                     return "ButtonHoverForegroundColor";
                 default:
-                    return inverted ? "MainWindowBackgroundColor" : "MainWindowForegroundColor";
+                    // Inverted icons sit on dark glyphs and on light delete buttons alike, so they
+                    // take the border grey, which shows on both.
+                    return inverted ? "MainWindowBorderColor" : "MainWindowForegroundColor";
             }
         }
 

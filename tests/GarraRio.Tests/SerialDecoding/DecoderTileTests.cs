@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Runtime.InteropServices;
 using GarraRio.Tests.MainWindow;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.IoC;
+using Velbebex.Services.Themes;
 using Xunit;
 
 namespace GarraRio.Tests.SerialDecoding
@@ -11,7 +13,7 @@ namespace GarraRio.Tests.SerialDecoding
     public class DecoderTileTests
     {
         [Fact]
-        public void The_tiles_delete_button_removes_the_decoder_and_its_tile()
+        public void The_tiles_delete_button_shows_its_cross_and_removes_the_decoder_and_its_tile()
         {
             MainWindowRun.Run(window =>
             {
@@ -20,6 +22,14 @@ namespace GarraRio.Tests.SerialDecoding
                 model.FinishEditing();
                 MainWindowRun.Pump();
                 var tile = MainWindowRun.Find(window, "SerialDecoderGroupView");
+                var icon = ((Gtk.Image)MainWindowRun.Descendants(tile).OfType<Gtk.Button>().First().Image).Pixbuf;
+                var background = ThemeHelpers.ResolveResource(Theme.Instance.GetFullResourcePath("UpDownButtonNormalBackgroundColor")) as string;
+                Assert.True(ThemedIcon<object>.TryParseColor(background, out var r, out var g, out var b));
+                var opaque = Enumerable.Range(0, icon.Width * icon.Height)
+                    .Select(i => icon.Pixels + (i / icon.Width) * icon.Rowstride + (i % icon.Width) * icon.NChannels)
+                    .First(p => Marshal.ReadByte(p, 3) > 200);
+                Assert.True(System.Math.Abs(Marshal.ReadByte(opaque) - r) + System.Math.Abs(Marshal.ReadByte(opaque, 1) - g) + System.Math.Abs(Marshal.ReadByte(opaque, 2) - b) > 60,
+                    "the delete cross is drawn in the button's own background colour");
 
                 MainWindowRun.Click(tile);
 
