@@ -9,10 +9,9 @@ using Velbebex.Helpers.Files;
 namespace PPS
 {
     /// <summary>
-    /// Associated files: files of kinds handed to the part of the program that owns their kind. A
-    /// kind is associated by registering its extension. The program's own data and settings files
-    /// are associated from the start, so that a second launch with one hands it to the running
-    /// instance, which opens it through the file loader.
+    /// Associated files: files of kinds handed to the part of the program that owns their kind, by
+    /// extension. The program's own data and settings files are associated, so that a second launch
+    /// with one hands it to the running instance, which opens it through the file loader.
     /// </summary>
     public static class ake
     {
@@ -28,15 +27,6 @@ namespace PPS
             if (!Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.gu(LoadFileSettings.CreateFromProgress(path, true), out _, false))
             {
                 ReactiveTracer.WriteLine(TraceLevel.Warning, "File not opened: " + path, "Files");
-            }
-        }
-
-        /// <summary>Makes files with the extension (with its dot, e.g. ".xyz") associated, opened by the handler.</summary>
-        public static void Register(string extension, Action<string> open)
-        {
-            lock (Handlers)
-            {
-                Handlers[extension] = open;
             }
         }
 

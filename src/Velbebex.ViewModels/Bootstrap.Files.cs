@@ -45,7 +45,6 @@ namespace Velbebex.ViewModels
             ioc.RegisterInstance(VehicleDetailsModel.Instance);
 
             Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.Loader = (settings, type) => files.Open(settings.Path);
-            PPS.ln.Converter = (args, session) => BatchConverter.Run(args);
             files.AnnotationsSource = () => MainGraph()?.TextAnnotations
                 .Select(a => new TextAnnotationData(a.Value, a.ProportionalX, a.ProportionalY, a.AbsoluteWidth, a.AbsoluteHeight)).ToList();
             files.AnnotationsLoaded -= ShowAnnotations;

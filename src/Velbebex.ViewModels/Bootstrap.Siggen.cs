@@ -29,9 +29,11 @@ namespace Velbebex.ViewModels
             if (ioc.IsRegistered<CaptureSession>())
             {
                 var session = ioc.Resolve<CaptureSession>();
+                settings.IsDemo = session.Devices.Info?.IsDemo == true;
                 if (session.Devices.Info != null) settings.Capabilities = session.Devices.Info.SignalGenerator;
                 session.Devices.DeviceChanged += (s, e) =>
                 {
+                    settings.IsDemo = session.Devices.Info?.IsDemo == true;
                     if (session.Devices.Info != null) settings.Capabilities = session.Devices.Info.SignalGenerator;
                 };
                 // A device with a generator driver of its own takes the settings; otherwise (the demo

@@ -33,15 +33,6 @@ namespace Velbebex.Services.FeatureFlagging
             }
         }
 
-        /// <summary>Removes every source (for tests).</summary>
-        public static void ClearProviders()
-        {
-            lock (Gate)
-            {
-                Providers.Clear();
-            }
-        }
-
         /// <summary>The flag's text, or "" when no source sets it.</summary>
         public static string GetValue(string name)
         {

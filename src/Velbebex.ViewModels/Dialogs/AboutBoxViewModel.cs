@@ -7,6 +7,7 @@ using Velbebex.Interfaces.UI;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
 using Velbebex.Services.FeatureFlagging;
+using Velbebex.Services.WebServices;
 using Velbebex.ViewModels.Helpers;
 using Velbebex.ViewModels.SaveFileProcess;
 
@@ -85,8 +86,8 @@ namespace Velbebex.ViewModels.Dialogs
 
         private void CheckForUpdates()
         {
-            // Stand-in for the update service: no network, the program is up to date.
-            UpdateStatus = "The program is up to date.";
+            var latest = UpdateService.LatestVersion();
+            UpdateStatus = latest == UpdateService.InstalledVersion ? "The program is up to date." : "Version " + latest + " is available.";
             FileActions.ShowModal(new MessageViewModel(MessageType.Information, UpdateStatus));
         }
     }

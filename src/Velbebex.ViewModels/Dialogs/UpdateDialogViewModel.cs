@@ -1,13 +1,12 @@
-using System.Reflection;
 using System.Windows.Input;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.Services.WebServices;
 
 namespace Velbebex.ViewModels.Dialogs
 {
     /// <summary>
-    /// The software update notice. The update service here is a stand-in that never finds an
-    /// update, so the available version is the installed one.
+    /// The software update notice: the installed version and the one the update service offers.
     /// </summary>
     public class UpdateDialogViewModel : ViewModelBase
     {
@@ -16,8 +15,8 @@ namespace Velbebex.ViewModels.Dialogs
 
         public UpdateDialogViewModel()
         {
-            InstalledSoftwareVersion = Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? "1.0.0";
-            AvailableSoftwareVersion = InstalledSoftwareVersion;
+            InstalledSoftwareVersion = UpdateService.InstalledVersion;
+            AvailableSoftwareVersion = UpdateService.LatestVersion();
             OkCommand = new RelayCommand(() => Accepted = true);
             CancelCommand = new RelayCommand(() => Accepted = false);
             DontShowCommand = new RelayCommand(o => DontShowAgain = o is bool b && b);

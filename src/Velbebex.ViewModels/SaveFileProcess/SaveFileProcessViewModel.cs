@@ -18,6 +18,7 @@ using Velbebex.MVVM.Commands;
 using Velbebex.Common.Types.Oem;
 using Velbebex.Common.Types.Oem;
 using Velbebex.Services.FeatureFlagging;
+using Velbebex.Services.WebServices;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.File;
 using Velbebex.ViewModels.Helpers;
@@ -296,9 +297,8 @@ namespace Velbebex.ViewModels.SaveFileProcess
 
             _lastSavedFiles = write.Result;
             _files.Remember(_lastSavedFiles, type);
-            if (upload)
+            if (upload && !UploadService.Upload(_lastSavedFiles))
             {
-                // Stand-in: there is no upload service.
                 ValidationErrorList.Add("Saved. Upload is not available.");
                 return;
             }

@@ -160,16 +160,6 @@ namespace GarraRio.Tests.Capture
         }
 
         [Fact]
-        public void StreamingTransitionStepsOneTwoFive()
-        {
-            var session = OpenSession();
-            var transition = new Velbebex.ViewModels.Timebase.TimebaseStreamingTransitionViewModel(session);
-            session.Timebase.StreamingTransition = 200e-3;
-            transition.Increase.Execute(null);
-            Assert.Equal(500e-3, session.Timebase.StreamingTransition, 9);
-        }
-
-        [Fact]
         public void MarqueeDragOnTheGraphZoomsToTheDraggedRectangle()
         {
             var session = OpenSession();

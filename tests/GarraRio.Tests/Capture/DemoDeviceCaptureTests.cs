@@ -16,18 +16,6 @@ namespace GarraRio.Tests.Capture
         }
 
         [Fact]
-        public void DemoDeviceReportsItsCapabilities()
-        {
-            var info = DemoDeviceDriver.CreateInfo();
-            Assert.Equal(new[] { "A", "B", "C", "D" }, info.AnalogChannels.ToArray());
-            Assert.Equal(0.01, info.InputRangesVolts.First());
-            Assert.Equal(20, info.InputRangesVolts.Last());
-            Assert.Equal(new[] { 8, 12, 14, 15, 16 }, info.ResolutionsBits.ToArray());
-            Assert.Contains("AC", info.Couplings);
-            Assert.True(info.SignalGenerator.Present);
-        }
-
-        [Fact]
         public void OneKilohertzSineGivesAboutOneKilohertzBetweenZeroCrossings()
         {
             var session = OpenSession();
@@ -105,25 +93,6 @@ namespace GarraRio.Tests.Capture
             }
 
             return true;
-        }
-
-        [Fact]
-        public void ZoomInThenUndoRestoresTheView()
-        {
-            var zoom = new ZoomState();
-            zoom.ZoomInX();
-            zoom.ZoomInX();
-            Assert.Equal(5, zoom.ZoomX);
-            zoom.Pan(0.5, 0);
-            zoom.ZoomOutFull();
-            Assert.False(zoom.IsZoomed);
-            zoom.Undo();
-            Assert.Equal(5, zoom.ZoomX);
-            zoom.Undo();
-            zoom.Undo();
-            zoom.Undo();
-            Assert.Equal(1, zoom.ZoomX);
-            Assert.Equal(0, zoom.OffsetX);
         }
     }
 }

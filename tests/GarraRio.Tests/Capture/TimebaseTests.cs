@@ -34,16 +34,6 @@ namespace GarraRio.Tests.Capture
         }
 
         [Fact]
-        public void ChoicesGroupBySiPrefix()
-        {
-            Assert.Equal(-3, TimebaseCalculator.PrefixGroup(5e-9));
-            Assert.Equal(-2, TimebaseCalculator.PrefixGroup(1e-6));
-            Assert.Equal(-2, TimebaseCalculator.PrefixGroup(500e-6));
-            Assert.Equal(-1, TimebaseCalculator.PrefixGroup(1e-3));
-            Assert.Equal(0, TimebaseCalculator.PrefixGroup(2));
-        }
-
-        [Fact]
         public void SampleRateIsBoundedByTheDevice()
         {
             var timebase = OpenTimebase();

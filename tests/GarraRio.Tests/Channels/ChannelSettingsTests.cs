@@ -90,17 +90,6 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
-        public void Invert_and_probe_scaling_act_on_the_displayed_value()
-        {
-            var model = NewModel();
-            var channel = model.Channels[0];
-            channel.Probe = model.ProbeLibrary.Find("x10");
-            channel.IsInverted = true;
-
-            Assert.Equal(-5, channel.ToDisplayValue(0.5), 9);
-        }
-
-        [Fact]
         public void The_capture_engine_reads_range_probe_scale_offset_and_inversion()
         {
             var model = NewModel();

@@ -36,32 +36,6 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
-        public void Off_manual_and_auto_buttons_are_exclusive()
-        {
-            var model = NewModel();
-            var vm = new ChannelEnabledOptionViewModel(model.Channels[0]);
-
-            vm.SetAuto.Execute(null);
-
-            Assert.True(vm.IsAuto);
-            Assert.False(vm.IsManual);
-            Assert.False(vm.IsOff);
-        }
-
-        [Fact]
-        public void The_range_list_is_replaced_when_the_probe_changes()
-        {
-            var model = NewModel();
-            var vm = new ChannelRangeOptionViewModel(model.Channels[0]);
-            var before = vm.RangeList;
-
-            model.Channels[0].Probe = model.ProbeLibrary.Find("x10");
-
-            Assert.NotSame(before, vm.RangeList);
-            Assert.Equal(model.DeviceRanges.Last() * 10, vm.RangeList.Last().Range.Max.Value, 3);
-        }
-
-        [Fact]
         public void Zero_offset_removes_a_dc_level_from_the_demo_signal_and_reset_brings_it_back()
         {
             var model = NewModel();

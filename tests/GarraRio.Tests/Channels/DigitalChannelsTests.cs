@@ -19,9 +19,6 @@ namespace GarraRio.Tests.Channels
 
             Assert.Equal(0xA, group.ReadValue(0b1010));
             Assert.Equal("A", group.Format(group.ReadValue(0b1010)));
-
-            group.ReversePins();
-            Assert.Equal(0x5, group.ReadValue(0b1010));
         }
 
         [Fact]

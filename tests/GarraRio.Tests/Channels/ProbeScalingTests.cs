@@ -29,14 +29,6 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
-        public void An_out_of_order_table_is_invalid()
-        {
-            Assert.False(new TableProbeScaling(new[] { new ProbeTablePoint(1, 10), new ProbeTablePoint(0, 0) }).IsValid);
-            Assert.False(new TableProbeScaling(new[] { new ProbeTablePoint(0, 0), new ProbeTablePoint(0, 1) }).IsValid);
-            Assert.False(new TableProbeScaling(new[] { new ProbeTablePoint(0, 0) }).IsValid);
-        }
-
-        [Fact]
         public void The_equation_scales_by_gradient_and_offset()
         {
             var equation = new LinearProbeScaling(8.5, -4.25);

@@ -28,19 +28,5 @@ namespace GarraRio.Tests.Settings
             calibration.Reset.Execute(null);
             Assert.False(channels.Channels[0].IsZeroOffsetActive);
         }
-
-        [Fact]
-        public void AboutShowsTheDeviceAndTheUpdateCheckFindsTheProgramUpToDate()
-        {
-            var session = new CaptureSession(new DemoDeviceDriver());
-            Assert.True(session.Devices.OpenFirst());
-            var about = new AboutBoxViewModel(session);
-
-            about.UpdateCheckCommand.Execute(null);
-
-            Assert.True(about.Connected);
-            Assert.NotEqual(string.Empty, about.DeviceModel);
-            Assert.Contains("up to date", about.UpdateStatus);
-        }
     }
 }

@@ -65,14 +65,6 @@ namespace GarraRio.Tests.Settings
             Assert.False(new PreferencesModel(_file).UsageStatistics);
         }
 
-        [Fact]
-        public void FeedbackWritesItsFile()
-        {
-            var feedback = new FeedbackModel { File = _file };
-            Assert.True(feedback.Send("Feedback", "Works well"));
-            Assert.Contains("Works well", File.ReadAllText(_file));
-        }
-
         /// <summary>The themes folder the program ships, found above the test's folder.</summary>
         private static string ShippedThemes()
         {

@@ -195,52 +195,6 @@ namespace Velbebex.Common.Types.Drawing
             return (max + min) / 2;
         }
 
-        /// <summary>The HSL saturation, from 0 to 1.</summary>
-        public float GetSaturation()
-        {
-            var max = Math.Max(R, Math.Max(G, B)) / 255f;
-            var min = Math.Min(R, Math.Min(G, B)) / 255f;
-            if (max == min)
-            {
-                return 0;
-            }
-
-            var l = (max + min) / 2;
-            return l <= 0.5f ? (max - min) / (max + min) : (max - min) / (2 - max - min);
-        }
-
-        /// <summary>The hue in degrees, from 0 to 360.</summary>
-        public float GetHue()
-        {
-            if (R == G && G == B)
-            {
-                return 0;
-            }
-
-            var r = R / 255f;
-            var g = G / 255f;
-            var b = B / 255f;
-            var max = Math.Max(r, Math.Max(g, b));
-            var min = Math.Min(r, Math.Min(g, b));
-            var delta = max - min;
-            float hue;
-            if (r == max)
-            {
-                hue = (g - b) / delta;
-            }
-            else if (g == max)
-            {
-                hue = 2 + (b - r) / delta;
-            }
-            else
-            {
-                hue = 4 + (r - g) / delta;
-            }
-
-            hue *= 60;
-            return hue < 0 ? hue + 360 : hue;
-        }
-
         public bool Equals(Color other)
         {
             return _isSet == other._isSet && A == other.A && R == other.R && G == other.G && B == other.B;

@@ -341,12 +341,6 @@ namespace Velbebex.Common.Types.Engineering
             return ToString(3);
         }
 
-        /// <summary>A number with the same unit and another value.</summary>
-        public EngineeringNumber WithValue(double value)
-        {
-            return new EngineeringNumber(value, Unit);
-        }
-
         public bool Equals(EngineeringNumber other)
         {
             if (ReferenceEquals(other, null))

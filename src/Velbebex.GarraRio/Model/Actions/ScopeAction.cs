@@ -64,16 +64,6 @@ namespace Velbebex.GarraRio.Model.Actions
             return callback;
         }
 
-        /// <summary>Moves a callback to a new place in the order.</summary>
-        public void MoveCallback(ActionCallback callback, int newIndex)
-        {
-            int index = Callbacks.IndexOf(callback);
-            if (index >= 0)
-            {
-                Callbacks.Move(index, Math.Max(0, Math.Min(Callbacks.Count - 1, newIndex)));
-            }
-        }
-
         /// <summary>Runs the callbacks in order; returns how many did their work.</summary>
         public int Run(ActionContext context, ActionsModel model)
         {

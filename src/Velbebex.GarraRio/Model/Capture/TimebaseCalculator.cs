@@ -37,20 +37,6 @@ namespace Velbebex.GarraRio.Model.Capture
         }
 
         /// <summary>
-        /// The SI prefix group of a value, as the power of 1000 (-3 for nano, -2 micro, -1 milli,
-        /// 0 for units, 1 kilo). Values 1..999 of a unit share a group.
-        /// </summary>
-        public static int PrefixGroup(double value)
-        {
-            if (value <= 0)
-            {
-                return 0;
-            }
-
-            return (int)Math.Floor(Math.Log10(value) / 3 + 1e-9);
-        }
-
-        /// <summary>
         /// Sample interval for a collection time when the sample count is the target: the
         /// smallest multiple of the device's fastest interval that keeps the count within
         /// <paramref name="targetSamples"/>.

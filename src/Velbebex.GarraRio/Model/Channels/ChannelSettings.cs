@@ -372,14 +372,6 @@ namespace Velbebex.GarraRio.Model.Channels
             set => SetProperty(ref _labelNotes, value ?? string.Empty);
         }
 
-        /// <summary>Converts a voltage at the input into the value shown: zero offset removed, probe scaled, inverted.</summary>
-        public double ToDisplayValue(double inputVolts)
-        {
-            var v = inputVolts - (_isZeroOffsetActive ? _zeroOffsetVolts : 0);
-            var y = ScaleOutput(v);
-            return _isInverted ? -y : y;
-        }
-
         /// <summary>The probe's output (times the k-factor) for an input voltage.</summary>
         public double ScaleOutput(double inputVolts)
         {

@@ -70,14 +70,6 @@ namespace Velbebex.GarraRio.Model.Channels
             set => SetProperty(ref _channelsExpanded, value);
         }
 
-        /// <summary>Reverses the order of the pins (MSB becomes LSB).</summary>
-        public void ReversePins()
-        {
-            var reversed = Pins.Reverse().ToList();
-            Pins.Clear();
-            foreach (var pin in reversed) Pins.Add(pin);
-        }
-
         /// <summary>The group's value in a 16-bit digital sample: the first pin is the most significant bit.</summary>
         public long ReadValue(ushort digitalWord)
         {

@@ -279,12 +279,6 @@ namespace Velbebex.GarraRio.Model.Files
             RecentFilesChanged?.Invoke();
         }
 
-        /// <summary>Forgets the recent files read, so the next use reads the file again.</summary>
-        public void ReloadRecent()
-        {
-            lock (_sync) _recent = null;
-        }
-
         private List<string> LoadedRecent()
         {
             if (_recent != null) return _recent;

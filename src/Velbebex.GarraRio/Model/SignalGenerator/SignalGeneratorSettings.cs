@@ -59,6 +59,9 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
 
         public bool Present => _caps.Present;
 
+        /// <summary>Whether the device is a demo device, whose generator output is simulated.</summary>
+        public bool IsDemo { get; set; }
+
         public bool Enabled { get => _enabled; set => Set(ref _enabled, value); }
 
         public DemoWaveType WaveType { get => _waveType; set { _arbitrary = false; Set(ref _waveType, value); } }

@@ -134,17 +134,6 @@ namespace Velbebex.GarraRio.Model.VehicleDetails
             RecentVehiclesChanged?.Invoke();
         }
 
-        public void ClearRecent()
-        {
-            lock (_sync)
-            {
-                LoadedRecent().Clear();
-                SaveRecent(_recent);
-            }
-
-            RecentVehiclesChanged?.Invoke();
-        }
-
         /// <summary>Forgets what was read, so the next use reads the files again.</summary>
         public void Reload()
         {

@@ -10,7 +10,7 @@ namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab
         }
 
         /// <summary>Shown under the buttons: the demo device only simulates the output.</summary>
-        public bool ShowWarningText => false;
+        public bool ShowWarningText => Settings.IsDemo;
 
         protected override bool Read() => Settings.Enabled;
 

@@ -31,7 +31,7 @@ namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.TriggersTab
 
         public SignalGeneratorManualTriggerViewModel SignalGeneratorManualTriggerViewModel { get; }
 
-        /// <summary>True with the demo device: its generator output is simulated.</summary>
+        /// <summary>Whether the tab shows only the demo-mode message: false, since the stand-in device generates the output.</summary>
         public bool IsDemoMode => false;
 
         public string AwgHyperlinkId => "SigGen.Help";

@@ -1,3 +1,5 @@
+// Stand-in for the maker's feedback web service, which cannot be had here: each piece of feedback is
+// appended to Feedback.txt in the settings folder, and no network is used.
 using System;
 using System.Globalization;
 using System.IO;
@@ -6,8 +8,8 @@ using System.Text;
 namespace Velbebex.GarraRio.Model.Settings
 {
     /// <summary>
-    /// Feedback from the user. The feedback web service is a stand-in: each piece of feedback is
-    /// appended to Feedback.txt in the settings folder, and no network is used.
+    /// Stand-in for the feedback web service: feedback from the user is appended to Feedback.txt
+    /// in the settings folder.
     /// </summary>
     public sealed class FeedbackModel
     {
