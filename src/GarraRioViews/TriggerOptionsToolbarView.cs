@@ -487,6 +487,9 @@ namespace GarraRioViews
             sourceText.Visible = isTriggerOn && hasSource;
             preTriggerLabel.Visible = isTriggerOn;
             typeLabel.Visible = isTriggerOn;
+            // None mode has no threshold for the plus/minus buttons to step.
+            thresholdGroup.DownButton.Sensitive = isTriggerOn;
+            thresholdGroup.UpButton.Sensitive = isTriggerOn;
             thresholdBox.QueueDraw();
         }
 
@@ -507,8 +510,8 @@ namespace GarraRioViews
         private void UpdateSourceVisibility()
         {
             // Digital and logic triggers have no single source channel, so the source text is
-            // hidden for them.
-            sourceText.Visible = !viewModel.IsDigitalTrigger && !viewModel.IsLogicTrigger;
+            // hidden for them, as it is in None mode.
+            sourceText.Visible = viewModel.IsTriggerOn && !viewModel.IsDigitalTrigger && !viewModel.IsLogicTrigger;
         }
 
         private void OnSourceIsDigitalChanged(bool sourceIsDigital)
@@ -521,7 +524,7 @@ namespace GarraRioViews
             bool isDigitalTrigger = viewModel.IsDigitalTrigger;
             bool isLogicTrigger = viewModel.IsLogicTrigger;
             bool sourceIsDigital = viewModel.SourceIsDigital;
-            thresholdBox.Visible = !(isDigitalTrigger || isLogicTrigger || sourceIsDigital);
+            thresholdBox.Visible = viewModel.IsTriggerOn && !(isDigitalTrigger || isLogicTrigger || sourceIsDigital);
         }
 
         private void UpdateTriggerImages()
@@ -532,7 +535,7 @@ namespace GarraRioViews
             // the digital image takes priority.
             if (!isDigitalTrigger && !isLogicTrigger)
             {
-                directionImage.Visible = true;
+                directionImage.Visible = viewModel.IsTriggerOn;
                 digitalImage.Visible = false;
                 logicImage.Visible = false;
             }

@@ -36,13 +36,6 @@ namespace Velbebex.ViewModels
                 // Stop() joins the capture thread, so it must not run on that thread: the engine
                 // skips the join when called from it.
                 locator.SingleCaptureCompleted += (s, e) => System.Threading.ThreadPool.QueueUserWorkItem(_ => engine.Stop());
-                engine.RunningChanged += (s, e) =>
-                {
-                    if (engine.IsRunning)
-                    {
-                        locator.Rearm();
-                    }
-                };
             }
 
             if (ioc.IsRegistered<CaptureSession>())

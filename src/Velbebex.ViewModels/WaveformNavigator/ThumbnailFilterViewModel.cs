@@ -1,10 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.MVVM.IoC;
 using Velbebex.Services.AutoCompleteListBox;
 using Velbebex.ViewModels.Controls;
 
 namespace Velbebex.ViewModels.WaveformNavigator
 {
-    /// <summary>Which buffers the navigator shows: all, or only those a mask failed on.</summary>
+    /// <summary>Which buffers the navigator shows: all, or only those a mask or a measurement's limits failed on.</summary>
     public class ThumbnailFilterViewModel : AutoCompleteListBoxViewModelBase
     {
         public const string All = "All";
@@ -15,8 +19,17 @@ namespace Velbebex.ViewModels.WaveformNavigator
         public ThumbnailFilterViewModel(CaptureSession session)
         {
             _session = session;
-            SetItems(new[] { new AutoCompleteListBoxListItem(All), new AutoCompleteListBoxListItem(MaskFailures) });
-            SelectByName(_session.Navigator.Filter);
+            var items = new List<AutoCompleteListBoxListItem> { new AutoCompleteListBoxListItem(All), new AutoCompleteListBoxListItem(MaskFailures) };
+            if (VelbebexIoC.Default.IsRegistered<MeasurementsModel>())
+            {
+                // A measurement with limits is listed by its name and source; its item stands for its failure tag.
+                var measurements = VelbebexIoC.Default.Resolve<MeasurementsModel>();
+                items.AddRange(measurements.Measurements.Where(m => m.LowerLimit.HasValue || m.UpperLimit.HasValue).Select(m =>
+                    new AutoCompleteListBoxListItem(m.Definition.Name + " (" + measurements.SourceNames.ElementAtOrDefault(m.ChannelIndex) + ")", m.FailureTag)));
+            }
+
+            SetItems(items);
+            SelectedItem = ItemSource.FirstOrDefault(i => (i.Tag as string ?? i.Name) == _session.Navigator.Filter);
         }
 
         /// <summary>The filter can be chosen once there are buffers.</summary>
@@ -28,7 +41,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
 
         protected override void OnSelectedItemChanged(AutoCompleteListBoxListItem item)
         {
-            if (item != null) _session.Navigator.Filter = item.Name;
+            if (item != null) _session.Navigator.Filter = item.Tag as string ?? item.Name;
         }
     }
 }

@@ -67,6 +67,7 @@ namespace Velbebex.GarraRio.Model.Capture
             {
                 if (_running || !CanRun) return;
                 _running = true;
+                TriggerLocator?.Rearm();
                 _thread = new Thread(Loop) { IsBackground = true, Name = "Capture" };
                 _thread.Start();
             }

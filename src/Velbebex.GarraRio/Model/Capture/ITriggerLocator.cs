@@ -20,5 +20,8 @@ namespace Velbebex.GarraRio.Model.Capture
 
         /// <summary>Rapid capture: triggered buffers (segments) taken per capture, at least 1.</summary>
         int Segments { get; }
+
+        /// <summary>Arms the trigger for a new capture; the engine calls it when it starts, before its thread runs.</summary>
+        void Rearm();
     }
 }

@@ -8,5 +8,9 @@ namespace Velbebex.GarraRio.Model.Capture
         public int BufferStart(int triggerIndex, int bufferLength, double sampleInterval) => 0;
 
         public int Segments => 1;
+
+        public void Rearm()
+        {
+        }
     }
 }

@@ -1,11 +1,13 @@
 using GarraRio.GTK.Helpers.Events;
 using GarraRioViews;
 using System;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reflection;
 using Gtk;
+using Velbebex.GarraRio.Model.Triggers;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
@@ -81,9 +83,11 @@ public class DigitalTriggerEntryItemEntry<TViewModel> : Entry where TViewModel :
 
   protected override void OnTextInserted(string new_text, ref int position) {
     // The whole inserted text replaces the property value instead of being merged into the buffer;
-    // the base insert is not called, and the buffer changes only through UpdateText.
+    // the base insert is not called, and the buffer changes only through UpdateText. A refused
+    // character keeps the focus here.
     _textProperty.SetValue(_viewModel, new_text);
-    PassFocus(true);
+    if (new_text.Replace(" ", string.Empty).All(TriggerSettings.IsValidPatternCharacter))
+      PassFocus(true);
   }
 
   protected override void OnFocusGrabbed() {
