@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Triggers;
 using Velbebex.Interfaces.Triggers;
@@ -53,6 +54,25 @@ namespace GarraRio.Tests.Triggers
             Assert.Null(session.Engine.CaptureOnce());
             locator.Rearm();
             Assert.NotNull(session.Engine.CaptureOnce());
+        }
+
+        [Fact]
+        public void Starting_arms_single_mode_before_the_capture_thread_runs()
+        {
+            var settings = new TriggerSettings { Mode = TriggerMode.Single, Threshold1 = 0, Segments = 3 };
+            var session = OpenSession(settings, out TriggerLocator locator);
+            session.Engine.CaptureOnce();
+            int stored = 0;
+            var completed = new ManualResetEventSlim();
+            session.Engine.BufferCaptured += (s, b) => stored++;
+            locator.SingleCaptureCompleted += (s, e) => completed.Set();
+
+            session.Engine.Start();
+            bool armed = completed.Wait(5000);
+            session.Engine.Stop();
+
+            Assert.True(armed);
+            Assert.Equal(3, stored);
         }
 
         [Fact]
