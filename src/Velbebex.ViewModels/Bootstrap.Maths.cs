@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
@@ -53,6 +54,17 @@ namespace Velbebex.ViewModels
             // Maths channels, references, overlaid buffers and persistence are drawn over the traces.
             var session = ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null;
             session?.Renderer.Overlays.Add(new MathsGraphOverlay(maths, references, persistence, overlay, session).Draw);
+            // They are drawn again when they change, also while capture is stopped.
+            EventHandler redraw = (s, e) => session?.Renderer.RaiseOverlaysChanged();
+            references.Changed += redraw;
+            overlay.Changed += redraw;
+            // A deleted (or renamed) maths channel is no longer a reference source.
+            var channelSources = references.SourceNames.ToList();
+            maths.Changed += (s, e) =>
+            {
+                foreach (var name in references.SourceNames.Where(n => !channelSources.Contains(n) && maths.All.All(c => c.Name != n)).ToList()) references.RemoveSource(name);
+                redraw(s, e);
+            };
 
             if (ioc.IsRegistered<CaptureEngine>())
             {

@@ -89,11 +89,14 @@ namespace Velbebex.ViewModels
                         int? start = null, end = null;
                         if (rulers.TimeRulers.IsSecondActive && dt > 0)
                         {
-                            double t0 = buffer.TriggerTime;
-                            start = (int)Math.Round((rulers.TimeRulers.First - t0) / dt) + buffer.TriggerIndex;
-                            end = (int)Math.Round((rulers.TimeRulers.Second - t0) / dt) + buffer.TriggerIndex;
+                            // The time rulers are seconds from the buffer's start.
+                            start = (int)Math.Round(rulers.TimeRulers.First / dt);
+                            end = (int)Math.Round(rulers.TimeRulers.Second / dt);
                         }
 
+                        // The channel rulers threshold is the first signal ruler of the measured channel, while it is on.
+                        foreach (var m in measurements.Measurements)
+                            m.RulerLevel = rulers.SignalRulersOf(m.ChannelIndex) is RulerPair r && r.IsFirstActive ? r.First : (double?)null;
                         var failCounts = measurements.Measurements.ToDictionary(m => m, m => m.Statistics.FailCount);
                         measurements.ProcessCapture(samples, dt, start, end);
                         foreach (var m in measurements.Measurements.Where(m => failCounts.TryGetValue(m, out var n) && m.Statistics.FailCount > n))

@@ -55,6 +55,7 @@ namespace Velbebex.ViewModels.Graph
             _session.Buffers.Changed += OnDataChanged;
             _session.Zoom.Changed += OnZoomChanged;
             _session.Timebase.Changed += OnDataChanged;
+            _session.Renderer.OverlaysChanged += OnOverlaysChanged;
             TextAnnotations.CollectionChanged += (s, e) => UpdateAnnotationBounds();
             if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.Model.Measurements.RulersModel>())
             {
@@ -305,6 +306,8 @@ namespace Velbebex.ViewModels.Graph
             });
         }
 
+        private void OnOverlaysChanged(object sender, EventArgs e) => RequestRender();
+
         private void OnZoomChanged(object sender, EventArgs e)
         {
             RequestRender();
@@ -321,6 +324,7 @@ namespace Velbebex.ViewModels.Graph
                 _session.Buffers.Changed -= OnDataChanged;
                 _session.Zoom.Changed -= OnZoomChanged;
                 _session.Timebase.Changed -= OnDataChanged;
+                _session.Renderer.OverlaysChanged -= OnOverlaysChanged;
                 if (_timeRulers != null) _timeRulers.Changed -= OnRulersChanged;
                 ZoomOverviewViewModel.Dispose();
             }

@@ -21,7 +21,6 @@ namespace Velbebex.ViewModels.Measurements
     {
         private readonly SynchronizedCollection<MeasurementSourceItemViewModel> _secondaryChoices = new SynchronizedCollection<MeasurementSourceItemViewModel>();
         private readonly SynchronizedCollection<SynchronizedChoiceItemViewModelBase> _windows = new SynchronizedCollection<SynchronizedChoiceItemViewModelBase>();
-        private string _selectedPhaseRange = "±180°";
 
         public MeasurementEditSettingsViewModel(MeasurementsModel model, ActiveMeasurement measurement) : base(model, measurement)
         {
@@ -101,8 +100,14 @@ namespace Velbebex.ViewModels.Measurements
 
         public string SelectedPhaseRange
         {
-            get => _selectedPhaseRange;
-            set { if (value != null) SetProperty(ref _selectedPhaseRange, value); }
+            get => Measurement.PhaseFrom0To360 ? "0-360°" : "±180°";
+            set
+            {
+                if (value == null || value == SelectedPhaseRange) return;
+                Measurement.PhaseFrom0To360 = value == "0-360°";
+                Measurement.ResetStatistics();
+                RaisePropertyChanged();
+            }
         }
 
         public ICommand SetThresholdToTen { get; }

@@ -25,6 +25,11 @@ namespace Velbebex.ViewModels.ReferenceWaveforms
         {
             foreach (var s in _model.SourceNames.Where(s => AddButtons.All(b => b.Name != s)).ToList())
                 AddButtons.Insert(AddButtons.Count - 1, new ReferenceWaveformAddDataSourceButtonViewModel(_model, s));
+            foreach (var gone in AddButtons.OfType<ReferenceWaveformAddDataSourceButtonViewModel>().Where(b => !_model.SourceNames.Contains(b.Name)).ToList())
+            {
+                AddButtons.Remove(gone);
+                gone.Dispose();
+            }
         }
 
         protected override void Dispose(bool disposing)

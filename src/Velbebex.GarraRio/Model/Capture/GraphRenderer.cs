@@ -44,6 +44,11 @@ namespace Velbebex.GarraRio.Model.Capture
         /// </summary>
         public List<Action<Cairo.Context, CaptureBuffer, int, int, ZoomState>> Overlays { get; } = new List<Action<Cairo.Context, CaptureBuffer, int, int, ZoomState>>();
 
+        /// <summary>Raised when what the overlays draw has changed (also while capture is stopped); the graphs render again.</summary>
+        public event EventHandler OverlaysChanged;
+
+        public void RaiseOverlaysChanged() => OverlaysChanged?.Invoke(this, EventArgs.Empty);
+
         [ThreadStatic]
         private static object _currentView;
 

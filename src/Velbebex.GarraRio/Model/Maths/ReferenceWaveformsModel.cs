@@ -33,6 +33,14 @@ namespace Velbebex.GarraRio.Model.Maths
             RaiseChanged();
         }
 
+        /// <summary>Forgets a source that is gone (a deleted maths channel).</summary>
+        public void RemoveSource(string name)
+        {
+            _sources.Remove(name);
+            SourceNames.Remove(name);
+            RaiseChanged();
+        }
+
         public bool HasData(string source) => _sources.TryGetValue(source, out var s) && s.Samples != null && s.Samples.Length > 0;
 
         /// <summary>Snapshots a source as a new reference; null when the source has no data.</summary>

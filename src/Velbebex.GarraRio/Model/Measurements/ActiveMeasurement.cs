@@ -29,6 +29,7 @@ namespace Velbebex.GarraRio.Model.Measurements
         /// <summary>Whether the ruler level replaces the automatic mid level.</summary>
         public bool UseRulerThreshold { get; set; }
 
+        /// <summary>The level of the channel's signal ruler, set from the rulers before each capture is measured.</summary>
         public double? RulerLevel { get; set; }
         public int HighestHarmonic { get; set; } = 9;
 
@@ -41,6 +42,9 @@ namespace Velbebex.GarraRio.Model.Measurements
         /// <summary>Bins either side of each harmonic searched for its peak.</summary>
         public int HarmonicSearchRange { get; set; } = 5;
         public WindowFunction Window { get; set; } = WindowFunction.Hann;
+
+        /// <summary>Whether a phase shows as 0 to 360° instead of ±180°.</summary>
+        public bool PhaseFrom0To360 { get; set; }
 
         /// <summary>Optional failure limits; a value outside them fails.</summary>
         public double? LowerLimit { get; set; }
@@ -72,7 +76,11 @@ namespace Velbebex.GarraRio.Model.Measurements
                 HysteresisFraction = HysteresisPercent / 100.0,
                 LevelOverride = UseRulerThreshold ? RulerLevel : null,
                 HighestHarmonic = HighestHarmonic,
-                Window = Window
+                PeakSpan = PeakSpan,
+                HarmonicNoiseFloor = HarmonicNoiseFloor,
+                HarmonicSearchRange = HarmonicSearchRange,
+                Window = Window,
+                PhaseFrom0To360 = PhaseFrom0To360
             };
             if (Scope == MeasurementScope.BetweenRulers && rulerStart.HasValue && rulerEnd.HasValue)
             {

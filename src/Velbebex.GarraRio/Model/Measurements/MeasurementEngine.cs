@@ -291,7 +291,7 @@ namespace Velbebex.GarraRio.Model.Measurements
             double d = Delay(i), p = Period(i);
             if (double.IsNaN(d) || double.IsNaN(p) || p <= 0) return double.NaN;
             double deg = 360 * d / p % 360;
-            return deg > 180 ? deg - 360 : deg;
+            return deg > 180 && !i.PhaseFrom0To360 ? deg - 360 : deg;
         }
 
         private static double RealPower(MeasurementInput i)
@@ -313,8 +313,6 @@ namespace Velbebex.GarraRio.Model.Measurements
             return bins;
         }
 
-        private const int PeakHalfWidth = 3;
-
         private static double FrequencyAtPeak(MeasurementInput i)
         {
             var bins = Bins(i, out double width);
@@ -335,7 +333,7 @@ namespace Velbebex.GarraRio.Model.Measurements
         {
             var bins = Bins(i, out _);
             int k = Spectrum.PeakBin(bins);
-            return Math.Sqrt(Spectrum.BandPower(bins, k, PeakHalfWidth));
+            return Math.Sqrt(Spectrum.BandPower(bins, k, i.PeakSpan));
         }
 
         private static double TotalPower(MeasurementInput i)
@@ -347,7 +345,7 @@ namespace Velbebex.GarraRio.Model.Measurements
         private static double FundamentalPower(MeasurementInput i)
         {
             var bins = Bins(i, out _);
-            return Spectrum.BandPower(bins, Spectrum.PeakBin(bins), PeakHalfWidth);
+            return Spectrum.BandPower(bins, Spectrum.PeakBin(bins), i.PeakSpan);
         }
 
         private static double HarmonicPower(MeasurementInput i)
@@ -356,7 +354,13 @@ namespace Velbebex.GarraRio.Model.Measurements
             int f = Spectrum.PeakBin(bins);
             double p = 0;
             for (int h = 2; h <= i.HighestHarmonic && h * f < bins.Length; h++)
-                p += Spectrum.BandPower(bins, h * f, PeakHalfWidth);
+            {
+                // The harmonic's peak within the search range; below the noise floor it is noise.
+                int k = Enumerable.Range(h * f - i.HarmonicSearchRange, 2 * i.HarmonicSearchRange + 1).Where(b => b > 0 && b < bins.Length).OrderByDescending(b => bins[b]).First();
+                double power = Spectrum.BandPower(bins, k, i.PeakSpan);
+                if (10 * Math.Log10(power) >= i.HarmonicNoiseFloor) p += power;
+            }
+
             return p;
         }
 
@@ -365,7 +369,7 @@ namespace Velbebex.GarraRio.Model.Measurements
             var bins = Bins(i, out _);
             int f = Spectrum.PeakBin(bins);
             double all = Spectrum.BandPower(bins, bins.Length / 2, bins.Length);
-            return Math.Max(0, all - Spectrum.BandPower(bins, f, PeakHalfWidth));
+            return Math.Max(0, all - Spectrum.BandPower(bins, f, i.PeakSpan));
         }
 
         private static double Sfdr(MeasurementInput i)
@@ -374,7 +378,7 @@ namespace Velbebex.GarraRio.Model.Measurements
             int f = Spectrum.PeakBin(bins);
             double spur = 0;
             for (int k = 1; k < bins.Length; k++)
-                if (Math.Abs(k - f) > PeakHalfWidth) spur = Math.Max(spur, bins[k]);
+                if (Math.Abs(k - f) > i.PeakSpan) spur = Math.Max(spur, bins[k]);
             return spur <= 0 ? double.NaN : 20 * Math.Log10(bins[f] / spur);
         }
     }

@@ -41,8 +41,20 @@ namespace Velbebex.GarraRio.Model.Measurements
         /// <summary>Highest harmonic counted by total harmonic distortion.</summary>
         public int HighestHarmonic { get; set; } = 9;
 
+        /// <summary>Bins either side of a spectrum peak counted as the peak.</summary>
+        public int PeakSpan { get; set; } = 3;
+
+        /// <summary>Level in dB below which a harmonic counts as noise.</summary>
+        public double HarmonicNoiseFloor { get; set; } = -100;
+
+        /// <summary>Bins either side of each harmonic searched for its peak.</summary>
+        public int HarmonicSearchRange { get; set; } = 5;
+
         /// <summary>Window function for spectrum measurements.</summary>
         public WindowFunction Window { get; set; } = WindowFunction.Hann;
+
+        /// <summary>Whether a phase is given as 0 to 360° instead of ±180°.</summary>
+        public bool PhaseFrom0To360 { get; set; }
 
         /// <summary>Clamps Start and End into the samples and returns the count.</summary>
         public int Count
@@ -66,7 +78,11 @@ namespace Velbebex.GarraRio.Model.Measurements
                 HysteresisFraction = HysteresisFraction,
                 LevelOverride = LevelOverride,
                 HighestHarmonic = HighestHarmonic,
-                Window = Window
+                PeakSpan = PeakSpan,
+                HarmonicNoiseFloor = HarmonicNoiseFloor,
+                HarmonicSearchRange = HarmonicSearchRange,
+                Window = Window,
+                PhaseFrom0To360 = PhaseFrom0To360
             };
         }
     }
