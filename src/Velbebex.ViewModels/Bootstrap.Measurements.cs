@@ -65,6 +65,12 @@ namespace Velbebex.ViewModels
 
                 // The selected measurements' indicators, while they are on.
                 renderer.Overlays.Add(new MeasurementIndicatorsOverlay(measurements).Draw);
+                // The rulers that are on, drawn again when they change.
+                renderer.Overlays.Add(new RulersGraphOverlay(rulers).Draw);
+                EventHandler redraw = (s, e) => renderer.RaiseOverlaysChanged();
+                rulers.Changed += redraw;
+                rulers.TimeRulers.Changed += redraw;
+                foreach (var r in rulers.SignalRulers) r.Changed += redraw;
                 ApplyAxis();
                 spectrum.Changed += (s, e) => ApplyAxis();
                 renderer.SpectrumDisplay = (channel, data, dt) =>

@@ -19,7 +19,7 @@ namespace Velbebex.ViewModels.Graph
     /// <summary>
     /// The graph: renders grid, axes and one trace per enabled channel of the selected buffer
     /// into the image the graph surface paints, again when the data, the size or the zoom
-    /// change. Dragging pans (pointer tool) or zooms to a rectangle (marquee tool); the wheel
+    /// change. Dragging a drawn ruler moves it; dragging elsewhere pans (pointer tool) or zooms to a rectangle (marquee tool); the wheel
     /// zooms the time axis; a double click zooms out full; holding the button shows the values
     /// under the pointer.
     /// </summary>
@@ -40,6 +40,8 @@ namespace Velbebex.ViewModels.Graph
         private InstrumentKind? _instrument;
         private bool[] _channelVisible;
         private readonly Velbebex.GarraRio.Model.Measurements.RulerPair _timeRulers;
+        private readonly Velbebex.GarraRio.Model.Measurements.RulersGraphOverlay _rulers;
+        private Action<int, int> _rulerDrag;
 
         public GraphViewModel(CaptureSession session)
         {
@@ -59,7 +61,9 @@ namespace Velbebex.ViewModels.Graph
             TextAnnotations.CollectionChanged += (s, e) => UpdateAnnotationBounds();
             if (VelbebexIoC.Default.IsRegistered<Velbebex.GarraRio.Model.Measurements.RulersModel>())
             {
-                _timeRulers = VelbebexIoC.Default.Resolve<Velbebex.GarraRio.Model.Measurements.RulersModel>().TimeRulers;
+                var rulers = VelbebexIoC.Default.Resolve<Velbebex.GarraRio.Model.Measurements.RulersModel>();
+                _timeRulers = rulers.TimeRulers;
+                _rulers = new Velbebex.GarraRio.Model.Measurements.RulersGraphOverlay(rulers);
                 _timeRulers.Changed += OnRulersChanged;
             }
         }
@@ -229,6 +233,10 @@ namespace Velbebex.ViewModels.Graph
             if (input == null) return;
             if (input.IsDown && input.IsLeft)
             {
+                // A press on a ruler of a scope graph drags the ruler.
+                _rulerDrag = (_instrument ?? _session.Timebase.Instrument) != InstrumentKind.Scope ? null
+                    : _rulers?.RulerAt(_session.Buffers.Selected, _size.Width, _size.Height, _session.Zoom, input.Location.X, input.Location.Y);
+                if (_rulerDrag != null) return;
                 _dragStart = _dragLast = input.Location;
                 IsToolInProgress = true;
                 TooltipLocation = input.Location;
@@ -238,6 +246,7 @@ namespace Velbebex.ViewModels.Graph
             }
             else if (input.IsUp)
             {
+                _rulerDrag = null;
                 if (IsToolInProgress && _session.Zoom.Tool == ZoomTool.Marquee && _size.Width > 0 && _size.Height > 0)
                 {
                     _session.Zoom.ZoomToRectangle(
@@ -253,6 +262,7 @@ namespace Velbebex.ViewModels.Graph
 
         private void OnMove(MouseInput input)
         {
+            if (input != null) _rulerDrag?.Invoke(input.Location.X, input.Location.Y);
             if (input == null || !IsToolInProgress || _size.Width < 1 || _size.Height < 1) return;
             if (_session.Zoom.Tool == ZoomTool.Pointer)
             {

@@ -6,7 +6,12 @@ using Velbebex.GarraRio.Model.Maths;
 using Velbebex.ViewModels.MathsChannels;
 using Velbebex.ViewModels.MathsChannels.ValidatingTabs;
 using Velbebex.ViewModels.ReferenceWaveforms;
+using GarraRio.Tests.MainWindow;
+using Velbebex.Common.Types.Drawing;
+using Velbebex.MVVM.IoC;
+using Velbebex.ViewModels.Graph;
 using Xunit;
+using Bootstrap = Velbebex.ViewModels.Bootstrap;
 
 namespace GarraRio.Tests.Maths
 {
@@ -150,6 +155,43 @@ namespace GarraRio.Tests.Maths
             renderer.Render(Capture(-2.5), 100, 81, null, InstrumentKind.Scope, 1e-4);
             renderer.Render(Capture(-2.5), 100, 81, null, InstrumentKind.Scope, 1e-4);
             Assert.Equal(0, persistence.Intensity[50, y]);
+        }
+
+        [Fact]
+        public void Ticking_A_plus_B_while_capture_is_stopped_draws_it()
+        {
+            MainWindowRun.StartProgram();
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
+            var maths = VelbebexIoC.Default.Resolve<MathsModel>();
+            var sum = maths.Loaded.Single(c => c.Name == "A+B");
+            session.Engine.Stop();
+            session.Engine.CaptureOnce();
+            var graph = new GraphViewModel(session) { Size = new Size(200, 100) };
+            try
+            {
+                for (int i = 0; i < 150 && graph.Image == null; i++)
+                {
+                    MainWindowRun.Pump();
+                    System.Threading.Thread.Sleep(20);
+                }
+
+                var before = graph.Image;
+                new MathLibraryChannelViewModel(maths, sum, null).Active = true; // its tick box in the maths panel
+                for (int i = 0; i < 150 && graph.Image == before; i++)
+                {
+                    MainWindowRun.Pump();
+                    System.Threading.Thread.Sleep(20);
+                }
+
+                var image = (RgbaImage)graph.Image;
+                Assert.Contains(0xFF0000u, Enumerable.Range(0, 200).SelectMany(x => Enumerable.Range(0, 100).Select(y => image.RgbAt(x, y))));
+            }
+            finally
+            {
+                sum.Active = false;
+                graph.Dispose();
+                Bootstrap.ShutDown();
+            }
         }
 
         [Fact]

@@ -17,6 +17,8 @@ using Velbebex.ViewModels.SerialDecoding.Table;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.Settings;
+using Velbebex.Common.Types.Drawing;
+using Velbebex.Common.Types.Mouse;
 using Xunit;
 using Bootstrap = Velbebex.ViewModels.Bootstrap;
 
@@ -80,6 +82,97 @@ namespace GarraRio.Tests.Measurements
                 var time = VelbebexIoC.Default.Resolve<RulersMeasurementViewModel>().RulerList.Single();
                 Assert.True(time.IsSecondActive);
             });
+        }
+
+        private static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 250 && !done(); i++)
+            {
+                for (int k = 0; k < 200 && Gtk.Application.EventsPending(); k++) Gtk.Application.RunIteration(false);
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        [Fact]
+        public void A_measurement_between_the_time_rulers_measures_the_part_between_them()
+        {
+            MainWindowRun.StartProgram();
+            var rulers = VelbebexIoC.Default.Resolve<RulersModel>();
+            var model = VelbebexIoC.Default.Resolve<MeasurementsModel>();
+            var measurement = model.Add("Frequency", 0);
+            try
+            {
+                rulers.TimeRulers.Mode = "Both";
+                rulers.TimeRulers.Second = 5e-3; // the first half of the 10 ms buffer
+                measurement.Scope = MeasurementScope.BetweenRulers;
+                WaitFor(() => measurement.Statistics.Count > 0);
+                Assert.InRange(measurement.Statistics.Value, 990, 1010); // the 1 kHz sine on A
+            }
+            finally
+            {
+                model.Remove(measurement);
+                rulers.TimeRulers.Reset();
+                Bootstrap.ShutDown();
+            }
+        }
+
+        [Fact]
+        public void The_channel_rulers_threshold_is_the_level_of_the_channels_signal_ruler()
+        {
+            MainWindowRun.StartProgram();
+            var ruler = VelbebexIoC.Default.Resolve<RulersModel>().SignalRulersOf(0);
+            var model = VelbebexIoC.Default.Resolve<MeasurementsModel>();
+            var measurement = model.Add("DutyCycle", 0);
+            try
+            {
+                ruler.Mode = "First";
+                ruler.First = 0.5; // the 1 V sine on A is above 0.5 V for a third of its period
+                new MeasurementEditSettingsViewModel(model, measurement).SetRulerThreshold.Execute(null);
+                WaitFor(() => measurement.Statistics.Count > 0);
+                Assert.InRange(measurement.Statistics.Value, 31, 36);
+            }
+            finally
+            {
+                model.Remove(measurement);
+                ruler.Reset();
+                Bootstrap.ShutDown();
+            }
+        }
+
+        [Fact]
+        public void The_rulers_that_are_on_are_drawn_on_the_graph_and_a_drag_moves_one()
+        {
+            MainWindowRun.StartProgram();
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
+            var rulers = VelbebexIoC.Default.Resolve<RulersModel>();
+            var graph = new GraphViewModel(session) { Size = new Size(1001, 801) };
+            try
+            {
+                session.Engine.Stop();
+                var buffer = session.Engine.CaptureOnce();
+                double duration = buffer.SampleCount * buffer.SampleInterval;
+                var a = buffer.Channels[0];
+                rulers.TimeRulers.Mode = "First";
+                rulers.TimeRulers.First = duration / 4; // column 250
+                rulers.SignalRulersOf(0).Mode = "First";
+                rulers.SignalRulersOf(0).First = a.RangeVolts * a.ProbeScale / a.AxisScale / 2; // row 200
+
+                var image = graph.RenderNow();
+                Assert.True(Enumerable.Range(0, 801).Count(y => image.RgbAt(250, y) == 0x404040u) > 700);
+                Assert.True(Enumerable.Range(0, 1001).Count(x => image.RgbAt(x, 200) == a.Colour) > 900);
+
+                graph.MouseEvent.Execute(new MouseInput(new Point(251, 600), MouseButtons.Down | MouseButtons.Left, 0));
+                graph.MoveEvent.Execute(new MouseInput(new Point(750, 610), MouseButtons.None, 0));
+                graph.MouseEvent.Execute(new MouseInput(new Point(750, 610), MouseButtons.Up | MouseButtons.Left, 0));
+                Assert.Equal(duration * 3 / 4, rulers.TimeRulers.First, 9);
+            }
+            finally
+            {
+                rulers.TimeRulers.Reset();
+                rulers.SignalRulersOf(0).Reset();
+                graph.Dispose();
+                Bootstrap.ShutDown();
+            }
         }
 
         [Fact]
