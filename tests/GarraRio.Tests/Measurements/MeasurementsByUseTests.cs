@@ -102,9 +102,11 @@ namespace GarraRio.Tests.Measurements
             var measurement = model.Add("Frequency", 0);
             try
             {
+                var later = DateTime.Now.AddSeconds(0.5);
+                WaitFor(() => DateTime.Now > later); // the device has captured for a while
                 rulers.TimeRulers.Mode = "Both";
                 rulers.TimeRulers.Second = 5e-3; // the first half of the 10 ms buffer
-                measurement.Scope = MeasurementScope.BetweenRulers;
+                new MeasurementEditSettingsViewModel(model, measurement).SelectedScope = nameof(MeasurementScope.BetweenRulers);
                 WaitFor(() => measurement.Statistics.Count > 0);
                 Assert.InRange(measurement.Statistics.Value, 990, 1010); // the 1 kHz sine on A
             }
