@@ -559,14 +559,14 @@ namespace GarraRio.GTK.Measurements
             settingsGrid.Attach(GtkHelpers.GenerateGridCellBox(_alarmLimitsImage, 64), 0, 1, 1, 1);
 
             Widget imageContainer = CreateImageContainer();
-            Widget cellContainer = CreateStatisticsCellContainer(30, 55);
+            Widget cellContainer = CreateStatisticsCellContainer(85, 55);
 
             container.Attach(GtkHelpers.GenerateGridCellBox(imageContainer, 54, 0, _boxesWithBorder), 0, 0, 1, 1);
             // This box spans columns 1 and 2, and the settings grid is also attached at column 2,
             // so the two overlap in that column.
             container.Attach(GtkHelpers.GenerateGridCellBox(box, 125, 0, _boxesWithBorder), 1, 0, 2, 1);
             container.Attach(GtkHelpers.GenerateGridCellBox(settingsGrid, 64), 2, 0, 1, 1);
-            container.Attach(GtkHelpers.GenerateGridCellBox(cellContainer, 85, 0, _boxesWithBorder), 3, 0, 1, 1);
+            container.Attach(GtkHelpers.GenerateGridCellBox(cellContainer, 140, 0, _boxesWithBorder), 3, 0, 1, 1);
             return container;
         }
 
@@ -593,6 +593,8 @@ namespace GarraRio.GTK.Measurements
             _compositeDisposable.Add(corner2);
             Layout corner3 = new Layout(null, null) { Name = "BR", WidthRequest = 2, HeightRequest = 2 };
             _compositeDisposable.Add(corner3);
+            Layout corner4 = new Layout(null, null) { Name = "InnerAdj", WidthRequest = borderSize, HeightRequest = 2 };
+            _compositeDisposable.Add(corner4);
 
             _nameImage.Valign = Align.Center;
             _nameImage.Halign = Align.Center;
@@ -605,8 +607,6 @@ namespace GarraRio.GTK.Measurements
 
             // row 0
             container.Attach(corner, 0, 0, 1, 1);
-            // This corner2 is attached again to row 4 further down. A GTK widget can have only one
-            // parent at a time.
             container.Attach(corner2, 1, 0, 1, 1);
 
             // row 1
@@ -624,7 +624,7 @@ namespace GarraRio.GTK.Measurements
 
             // row 4
 
-            container.Attach(corner2, 3, 4, 1, 1);
+            container.Attach(corner4, 3, 4, 1, 1);
             container.Attach(corner3, 4, 4, 1, 1);
 
             container.Hexpand = true;
@@ -635,8 +635,8 @@ namespace GarraRio.GTK.Measurements
 
         /// <summary>
         /// Five rows (min, max, mean, sd, count), each a label in a box firstRowWidth wide and a
-        /// value in a box secondRowWidth wide. The caller passes 30 and 55, which fit the 85 px
-        /// cell it reserves.
+        /// value in a box secondRowWidth wide. The caller passes 85 and 55, which fit the labels
+        /// (up to "Capture counter") and values with their units in the 140 px cell it reserves.
         /// </summary>
         Widget CreateStatisticsCellContainer(int firstRowWidth, int secondRowWidth)
         {
@@ -1082,7 +1082,7 @@ namespace GarraRio.GTK.Measurements
                     break;
             }
             // The size is set after the sections change, so the tile becomes Compact 31/360,
-            // Complex 70/360 or Large 113/475.
+            // Complex 70/410 or Large 113/475.
             _upDownGroup.HeightRequest = GetHeightOfView(lozengeStyle);
             _upDownGroup.WidthRequest = GetWidthOfView(lozengeStyle);
         }
@@ -1139,7 +1139,7 @@ namespace GarraRio.GTK.Measurements
         }
 
         /// <summary>
-        /// Only Large is wider, at 475 px. Compact and Complex share 360 px.
+        /// Compact is 360 px; Complex is 410 px, for its statistics; Large is 475 px.
         /// </summary>
         public override int GetWidthOfView(ValueLozengeStyle lozengeStyle)
         {
@@ -1148,7 +1148,7 @@ namespace GarraRio.GTK.Measurements
                 return 475;
             }
 
-            return 360;
+            return lozengeStyle == ValueLozengeStyle.Complex ? 410 : 360;
         }
 
         public ScrolledWindow ScrolledParentContainer { get; set; }
