@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Velbebex.GarraRio.Model.Actions;
 using Velbebex.GarraRio.Model.Capture;
@@ -5,6 +6,7 @@ using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.GarraRio.SerialDecoding.Helpers;
+using Velbebex.GarraRio.Services;
 using Velbebex.Interfaces.Helpers;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.Helpers;
@@ -42,6 +44,17 @@ namespace Velbebex.ViewModels
 
             // The decoded packets are drawn over the traces.
             session?.Renderer.Overlays.Add(new SerialDecodingGraphOverlay(model).Draw);
+            // ... and drawn again when a decoder or its table changes, also while the capture is stopped.
+            EventHandler redraw = (s, e) => UiDispatcher.Run(() =>
+            {
+                var graphs = ioc.IsRegistered<UtilityViewportGridViewModel>() ? ioc.Resolve<UtilityViewportGridViewModel>().Main?.Graphs : null;
+                foreach (var graph in graphs ?? new Graph.GraphViewModel[0]) graph.RequestRender();
+            });
+            model.Decoders.CollectionChanged += (s, e) =>
+            {
+                foreach (SerialDecoderConfiguration decoder in e.NewItems ?? new SerialDecoderConfiguration[0]) decoder.Table.Changed += redraw;
+                redraw(s, e);
+            };
 
             if (ioc.IsRegistered<RulersModel>())
             {

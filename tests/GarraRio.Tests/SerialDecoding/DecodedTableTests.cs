@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.GarraRio.SerialDecoding.Helpers;
+using Velbebex.ViewModels.SerialDecoding.Table;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter;
 using Velbebex.ViewModels.SerialDecoding.Table.Controls.Lookup;
 using Xunit;
@@ -43,6 +44,25 @@ namespace GarraRio.Tests.SerialDecoding
 
             chips.Items.Single().Delete.Execute(null);
             Assert.Equal(4, table.Rows.Count);
+        }
+
+        [Fact]
+        public void The_filter_offers_the_decoded_columns_and_a_filter_drops_a_search_match_past_its_rows()
+        {
+            var config = new SerialDecoderConfiguration(new UartDecoder(), "UART 1");
+            var vm = new SerialDecodingTableViewModel(new SerialDecodingModel(), config);
+            config.Table.SetPackets(config.Decoder.FieldNames, Decoded(0x55, 0x12, 0x55, 0x7F).Table.Packets);
+            vm.TableSearchViewModel.SearchString = "0x55";
+            vm.TableSearchViewModel.SearchDown.Execute(null);
+            vm.TableSearchViewModel.SearchDown.Execute(null);
+
+            var setup = vm.FilterAddViewModel.SetupViewModel;
+            Assert.Equal(new[] { "Time", "Error", "Data", "Parity" }, setup.ColumnViewModel.ItemSource.Select(i => i.Name));
+            setup.QueryViewModel.Query = "0x7F";
+            vm.FilterAddViewModel.Add.Execute(null);
+
+            Assert.Single(config.Table.Rows);
+            Assert.Equal(-1, vm.TableSearchViewModel.CurrentMatch);
         }
 
         [Fact]

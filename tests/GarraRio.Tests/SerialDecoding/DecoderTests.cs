@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using Velbebex.GarraRio.Model.SerialDecoding;
+using Velbebex.ViewModels.SerialDecoding.Wizard.Decoders;
 using Xunit;
 
 namespace GarraRio.Tests.SerialDecoding
@@ -20,6 +22,34 @@ namespace GarraRio.Tests.SerialDecoding
             var packet = Assert.Single(packets);
             Assert.Equal(0x55L, packet.Fields["Data"]);
             Assert.False(packet.IsError);
+        }
+
+        [Fact]
+        public void Back_to_back_frames_from_a_sender_0_2_percent_fast_decode_as_0x41_0xDA()
+        {
+            var bits = new List<bool> { true, true };
+            foreach (int value in new[] { 0x41, 0xDA })
+            {
+                bits.Add(false);
+                for (int b = 0; b < 8; b++) bits.Add(((value >> b) & 1) == 1);
+                bits.Add(true);
+            }
+
+            bits.Add(true);
+            var packets = new UartDecoder { BaudRate = Baud }.Decode(new[] { SerialSignals.Expand(bits, SamplesPerBit) }, Interval / 1.002);
+
+            Assert.Equal(new[] { 0x41L, 0xDAL }, packets.Select(p => (long)p.Fields["Data"]));
+        }
+
+        [Fact]
+        public void A_new_decoder_switched_to_i2c_in_the_wizard_is_named_i2c_1()
+        {
+            var model = new SerialDecodingModel();
+            model.StartNew();
+
+            new SerialDecoderChoiceViewModel(model, "I2C").SelectCommand.Execute(null);
+
+            Assert.Equal("I2C 1", model.Editing.Name);
         }
 
         [Fact]

@@ -37,5 +37,27 @@ namespace GarraRio.Tests.SerialDecoding
                 Assert.False(MainWindowRun.Has(window, "SerialDecoderGroupView"));
             });
         }
+
+        [Fact]
+        public void A_decode_with_the_same_columns_keeps_the_tables_rows_store()
+        {
+            MainWindowRun.Run(window =>
+            {
+                var model = VelbebexIoC.Default.Resolve<SerialDecodingModel>();
+                model.StartNew();
+                model.FinishEditing();
+                MainWindowRun.Pump();
+                model.DecodeAll();
+                MainWindowRun.Pump();
+                var tree = MainWindowRun.Descendants(MainWindowRun.Find(window, "SerialDecodingTableView")).OfType<Gtk.TreeView>().First();
+                var store = tree.Model;
+
+                model.DecodeAll();
+                MainWindowRun.Pump();
+
+                Assert.NotNull(store);
+                Assert.Same(store, tree.Model);
+            });
+        }
     }
 }

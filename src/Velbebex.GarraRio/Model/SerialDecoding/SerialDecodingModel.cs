@@ -54,6 +54,7 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
         {
             if (Editing == null) StartNew(protocol);
             if (Editing.Decoder.Protocol == protocol) return;
+            if (Editing.Name.StartsWith(Editing.Decoder.Protocol + " ")) Editing.Name = protocol + Editing.Name.Substring(Editing.Decoder.Protocol.Length);
             Editing.Decoder = SerialDecoderConfiguration.Create(protocol);
             EditingChanged?.Invoke(this, EventArgs.Empty);
         }

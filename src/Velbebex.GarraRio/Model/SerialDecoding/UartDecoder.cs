@@ -88,7 +88,7 @@ namespace Velbebex.GarraRio.Model.SerialDecoding
                 }
 
                 packets.Add(packet);
-                i = (int)Math.Ceiling(start + bit * (next + 0.5));
+                i = (int)Math.Ceiling(start + bit * next);
             }
 
             return packets;

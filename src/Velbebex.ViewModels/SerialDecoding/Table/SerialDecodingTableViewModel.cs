@@ -22,6 +22,7 @@ namespace Velbebex.ViewModels.SerialDecoding.Table
     {
         private readonly SerialDecoderConfiguration _config;
         private double _ratio;
+        private string _columns;
 
         public SerialDecodingTableViewModel(SerialDecodingModel model, SerialDecoderConfiguration config)
         {
@@ -39,6 +40,8 @@ namespace Velbebex.ViewModels.SerialDecoding.Table
             TableFontSizeViewModel.PropertyChanged += (s, e) => RaisePropertyChanged(nameof(TableFontSize));
             TableSearchViewModel.SearchResultChanged += (s, e) => Push();
             _config.Table.Changed += OnTableChanged;
+            // A (new) tree view starts without columns.
+            if (VelbebexIoC.Default.IsRegistered<ITableBackendStore>()) VelbebexIoC.Default.Resolve<ITableBackendStore>().GetOrCreateTableBackend(MemberId).TreeViewSet += (s, e) => _columns = null;
         }
 
         public Guid MemberId { get; }
@@ -70,7 +73,10 @@ namespace Velbebex.ViewModels.SerialDecoding.Table
             if (!VelbebexIoC.Default.IsRegistered<ITableBackendStore>()) return;
             var backend = VelbebexIoC.Default.Resolve<ITableBackendStore>().GetOrCreateTableBackend(MemberId);
             var table = _config.Table;
-            backend.UpdateColumns(table.Columns.Select(c => (ITableColumn)new DecodedTableColumn(c, !table.HiddenColumns.Contains(c))).ToList());
+            // A new set of columns makes a new, empty store: only when the columns change, so the table does not blink at each decode.
+            string columns = string.Join("\n", table.Columns.Select(c => c + (table.HiddenColumns.Contains(c) ? "-" : "+")));
+            if (columns != _columns) backend.UpdateColumns(table.Columns.Select(c => (ITableColumn)new DecodedTableColumn(c, !table.HiddenColumns.Contains(c))).ToList());
+            _columns = columns;
             var rows = table.Rows.Select(p => (ITableRow)new DecodedTableRow(table.Columns.Select(c => table.Text(p, c)).ToList(), !p.IsError)).ToArray();
             backend.UpdateRows(rows, TableSearchViewModel.Matches.ToArray());
         }

@@ -19,6 +19,8 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls
             _table = table;
             TableSearchColumnVm = new SerialDecodingTableSearchColumnViewModel(table);
             TableSearchColumnVm.ColumnChanged += (s, e) => Invalidate();
+            // The match is an index in the rows, which a new decode or filter replaces.
+            _table.Changed += (s, e) => _current = -1;
             SearchUp = new RelayCommand(() => Step(false));
             SearchDown = new RelayCommand(() => Step(true));
             SetQueryToTrue = new RelayCommand(() => SearchString = "True");

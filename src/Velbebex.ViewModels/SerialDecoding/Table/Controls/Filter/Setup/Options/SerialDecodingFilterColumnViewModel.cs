@@ -9,10 +9,23 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter.Setup.Options
     /// <summary>The filter's column.</summary>
     public class SerialDecodingFilterColumnViewModel : AutoCompleteListBoxViewModelBase
     {
+        private readonly DecodedTable _table;
+
         public SerialDecodingFilterColumnViewModel(DecodedTable table, string column)
         {
-            SetItems(table.Columns.Select(c => new AutoCompleteListBoxListItem(c)));
-            SelectByName(column ?? table.Columns.Skip(2).FirstOrDefault());
+            _table = table;
+            // The list follows the table's columns (there are only Time and Error before the first decode).
+            _table.Changed += (s, e) =>
+            {
+                if (!ItemSource.Select(i => i.Name).SequenceEqual(_table.Columns)) Fill(null);
+            };
+            Fill(column);
+        }
+
+        private void Fill(string column)
+        {
+            SetItems(_table.Columns.Select(c => new AutoCompleteListBoxListItem(c)));
+            SelectByName(column ?? Column ?? _table.Columns.Skip(2).FirstOrDefault());
         }
 
         public event EventHandler Changed;
