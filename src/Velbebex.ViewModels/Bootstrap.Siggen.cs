@@ -29,16 +29,18 @@ namespace Velbebex.ViewModels
             if (ioc.IsRegistered<CaptureSession>())
             {
                 var session = ioc.Resolve<CaptureSession>();
-                if (session.Devices.Info != null) settings.Capabilities = session.Devices.Info.SignalGenerator;
-                session.Devices.DeviceChanged += (s, e) =>
-                {
-                    if (session.Devices.Info != null) settings.Capabilities = session.Devices.Info.SignalGenerator;
-                };
-                // A device with a generator driver of its own takes the settings; otherwise (the demo
-                // device) the generator's output is routed into channel A. A device change sets the
+                // A device with a generator driver of its own (the demo device) takes the settings;
+                // otherwise the generator's output is routed into channel A. A device change sets the
                 // capabilities, which hands the settings on again.
-                settings.Output = session.Devices.Device as ISignalGeneratorOutput
-                                  ?? new RoutedSignalGeneratorOutput(() => session.Devices.Device);
+                var routed = new RoutedSignalGeneratorOutput(() => session.Devices.Device);
+                void FollowDevice()
+                {
+                    settings.Output = session.Devices.Device as ISignalGeneratorOutput ?? routed;
+                    if (session.Devices.Info != null) settings.Capabilities = session.Devices.Info.SignalGenerator;
+                }
+
+                FollowDevice();
+                session.Devices.DeviceChanged += (s, e) => FollowDevice();
             }
 
             var awg = new AwgEditorModel(settings);

@@ -4,17 +4,23 @@
 // 1 kHz, D1 at 500 Hz, ...) and a walking one on port 1 (one pin high at a time, 1 ms each).
 // Like the hardware, a 50 Ω input trips when its signal goes beyond 5 V; a test can also drop
 // the device (Disconnect, as an unplugged USB cable) or set its supply state.
+// Its signal generator's output is wired to channel A and its external trigger input to the
+// signal of channel B. With the generator's trigger on, the output waits at its offset for a
+// trigger (the scope's, the external input crossing the threshold, or Trigger now) and then
+// plays the set number of cycles (a gate plays while the input is above or below the threshold);
+// the output filter is a low-pass a decade above the generator's frequency.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.SignalGenerator;
 using Velbebex.Interfaces.DalDefinitions.Probes;
 
 namespace Velbebex.Stubs.DemoDevice
 {
     /// <summary>The demo oscilloscope: four analog channels A..D, two digital ports.</summary>
-    public sealed class DemoScopeDevice : IScopeDevice, IDeviceConditions
+    public sealed class DemoScopeDevice : IScopeDevice, IDeviceConditions, ISignalGeneratorOutput
     {
         /// <summary>The most a 50 Ω input takes before it trips, volts.</summary>
         public const double FiftyOhmLimitVolts = 5;
@@ -26,6 +32,20 @@ namespace Velbebex.Stubs.DemoDevice
         private readonly object _lock = new object();
         private readonly bool[] _fiftyOhm;
         private readonly bool[] _tripped;
+
+        // The signal generator: its wave from the start of a burst, its trigger and filter settings.
+        private Func<double, double> _generator;
+        private bool _generatorTriggered;
+        private TriggerSource _generatorSource;
+        private ExtTriggerType _extType;
+        private double _extThreshold;
+        private double _burstSeconds;
+        private double _idleVolts;
+        private double _filterSeconds;
+        private bool _triggerNow;
+        private double _burstStart = double.NaN;
+        private double _lastExt = double.NaN;
+        private double _filtered = double.NaN;
 
         public DemoScopeDevice(ScopeDeviceInfo info)
         {
@@ -80,6 +100,86 @@ namespace Velbebex.Stubs.DemoDevice
             }
         }
 
+        public void Apply(SignalGeneratorSettings settings)
+        {
+            lock (_lock)
+            {
+                _generator = settings.Enabled ? RoutedSignalGeneratorOutput.CreateWave(settings) : null;
+                _generatorTriggered = settings.TriggerEnabled;
+                _generatorSource = settings.TriggerSource;
+                _extType = settings.ExtTriggerType;
+                _extThreshold = settings.ExtTriggerThreshold;
+                _burstSeconds = settings.CyclesPerTrigger / settings.Frequency;
+                _idleVolts = settings.Offset;
+                _filterSeconds = settings.FilterEnabled ? 1 / (2 * Math.PI * 10 * settings.Frequency) : 0;
+                _burstStart = double.NaN;
+            }
+        }
+
+        public void TriggerNow()
+        {
+            lock (_lock)
+            {
+                _triggerNow = _generatorTriggered;
+            }
+        }
+
+        /// <summary>The scope triggered at this sample: a generator waiting for the scope's trigger plays its cycles from there.</summary>
+        public void ScopeTriggered(CaptureBlock block, int triggerIndex)
+        {
+            lock (_lock)
+            {
+                if (_generator == null || !_generatorTriggered || _generatorSource != TriggerSource.ScopeTrigger || triggerIndex < 0) return;
+                // The output waited at its offset, so the burst (filtered) adds on to what was measured.
+                var data = block.Samples[0];
+                double burst = 0;
+                for (int i = triggerIndex; i < data.Length; i++)
+                {
+                    double t = (i - triggerIndex) * block.SampleInterval;
+                    burst = Filter(burst, t < _burstSeconds ? _generator(t) - _idleVolts : 0, block.SampleInterval);
+                    data[i] += (float)burst;
+                }
+            }
+        }
+
+        /// <summary>The generator's output at device time t (called for each sample in turn).</summary>
+        private double GeneratorAt(double t, double dt)
+        {
+            double v;
+            if (!_generatorTriggered)
+            {
+                v = _generator(t);
+            }
+            else
+            {
+                double ext = _signals[1].ValueAt(t);
+                bool gate = _extType == ExtTriggerType.GateHigh ? ext > _extThreshold : ext < _extThreshold;
+                bool wasGate = _extType == ExtTriggerType.GateHigh ? _lastExt > _extThreshold : _lastExt < _extThreshold;
+                bool edge = _extType == ExtTriggerType.Rising ? _lastExt < _extThreshold && ext >= _extThreshold : _lastExt > _extThreshold && ext <= _extThreshold;
+                bool playing = t - _burstStart < _burstSeconds;
+                bool isGate = _extType == ExtTriggerType.GateHigh || _extType == ExtTriggerType.GateLow;
+                _lastExt = ext;
+                if (_triggerNow && !playing)
+                {
+                    _triggerNow = false;
+                    _burstStart = t;
+                }
+                else if (_generatorSource == TriggerSource.External && (isGate ? gate && !wasGate : edge && !playing))
+                {
+                    _burstStart = t;
+                }
+
+                bool on = _generatorSource == TriggerSource.External && isGate ? gate && !double.IsNaN(_burstStart) : t - _burstStart < _burstSeconds;
+                v = on ? _generator(t - _burstStart) : _idleVolts;
+            }
+
+            _filtered = Filter(double.IsNaN(_filtered) ? v : _filtered, v, dt);
+            return _filtered;
+        }
+
+        /// <summary>One step of the output filter (none when it is off).</summary>
+        private double Filter(double last, double v, double dt) => _filterSeconds > 0 ? last + (v - last) * (1 - Math.Exp(-dt / _filterSeconds)) : v;
+
         public CaptureBlock GetBlock(int sampleCount, double sampleIntervalSeconds, int resolutionBits)
         {
             if (!IsOpen)
@@ -110,7 +210,9 @@ namespace Velbebex.Stubs.DemoDevice
                     for (int i = 0; i < sampleCount; i++)
                     {
                         double t = start + i * sampleIntervalSeconds;
-                        double v = route != null
+                        double v = ch == 0 && _generator != null
+                            ? GeneratorAt(t, sampleIntervalSeconds)
+                            : route != null
                             ? route(t)
                             : signal.WaveType == DemoWaveType.WhiteNoise
                                 ? signal.Offset + signal.Amplitude * (2 * _random.NextDouble() - 1)

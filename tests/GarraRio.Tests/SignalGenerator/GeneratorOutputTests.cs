@@ -1,14 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using GarraRio.Tests.MainWindow;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.SignalGenerator;
+using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.Awg.Toolbar;
 using Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab;
 using GarraRio.GTK.Controls;
 using Xunit;
+using Bootstrap = Velbebex.ViewModels.Bootstrap;
 
 namespace GarraRio.Tests.SignalGenerator
 {
+    [Collection("Gtk")]
     public class GeneratorOutputTests
     {
         /// <summary>Records the routes the output sets.</summary>
@@ -82,6 +87,40 @@ namespace GarraRio.Tests.SignalGenerator
             Assert.True(settings.IsArbitrary);
             Assert.Equal(awg.LogicHigh, device.Routes[0](2.25e-3), 6);
             Assert.Equal(awg.LogicLow, device.Routes[0](2.75e-3), 6);
+        }
+
+        [Fact]
+        public void With_manual_triggers_the_demo_output_waits_for_trigger_now_and_then_plays_one_cycle()
+        {
+            MainWindowRun.StartProgram();
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
+            var settings = VelbebexIoC.Default.Resolve<SignalGeneratorSettings>();
+            try
+            {
+                if (session.Devices.Device == null) session.Devices.OpenFirst();
+                session.Engine.Stop();
+                session.Timebase.TimePerDivision = 1e-3;
+                settings.WaveType = DemoWaveType.Square;
+                settings.Frequency = 1000;
+                settings.TriggerSource = TriggerSource.Manual;
+                settings.TriggerEnabled = true;
+                settings.Enabled = true;
+
+                var waiting = session.Engine.CaptureOnce().Samples[0];
+                settings.TriggerNow();
+                var played = session.Engine.CaptureOnce().Samples[0];
+
+                // 10 ms at the 0 V offset, then a 1 ms cycle of the ±1 V square.
+                Assert.All(waiting, v => Assert.InRange(v, -0.2, 0.2));
+                Assert.Contains(played, v => v > 0.5);
+                Assert.InRange(played.Count(v => Math.Abs(v) > 0.5), 1, played.Length / 8);
+            }
+            finally
+            {
+                Bootstrap.ShutDown();
+                session.Engine.Stop();
+                session.Devices.Close();
+            }
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using Velbebex.GarraRio.Model.SignalGenerator;
 using Velbebex.Interfaces.DalDefinitions.Probes;
 
 namespace Velbebex.GarraRio.Model.Capture
@@ -131,6 +132,7 @@ namespace Velbebex.GarraRio.Model.Capture
                 var block = device.GetBlock(count * 2, _timebase.SampleInterval, _timebase.ResolutionBits);
                 int trigger = locator.FindTrigger(block, count);
                 if (trigger < 0) continue;
+                (device as ISignalGeneratorOutput)?.ScopeTriggered(block, trigger);
 
                 int start = Math.Max(0, Math.Min(block.SampleCount - count, locator.BufferStart(trigger, count, block.SampleInterval)));
                 buffer = Scale(Crop(block, start, count), settings, trigger - start);

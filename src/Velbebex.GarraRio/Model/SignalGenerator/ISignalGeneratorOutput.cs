@@ -1,3 +1,5 @@
+using Velbebex.GarraRio.Model.Capture;
+
 namespace Velbebex.GarraRio.Model.SignalGenerator
 {
     /// <summary>
@@ -11,5 +13,11 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
 
         /// <summary>A software ("Trigger now") trigger.</summary>
         void TriggerNow();
+
+        /// <summary>
+        /// The scope triggered at this sample of the block the device returned (before it is cut
+        /// and scaled): a generator that waits for the scope's trigger starts there.
+        /// </summary>
+        void ScopeTriggered(CaptureBlock block, int triggerIndex);
     }
 }

@@ -6,11 +6,11 @@ using Velbebex.GarraRio.Model.Capture;
 namespace Velbebex.GarraRio.Model.SignalGenerator
 {
     /// <summary>
-    /// Hands the generator's output to a device that has no generator driver of its own (the demo
-    /// device): each change routes the wave (standard, swept or arbitrary) into one analog channel
-    /// of the device through <see cref="IScopeDevice.RouteSignal"/>, as if the generator's output
-    /// were wired to that channel; switching the generator off removes the route. The generator
-    /// runs free (the trigger settings only count "Trigger now").
+    /// Hands the generator's output to a device that has no generator driver of its own: each
+    /// change routes the wave (standard, swept or arbitrary) into one analog channel of the device
+    /// through <see cref="IScopeDevice.RouteSignal"/>, as if the generator's output were wired to
+    /// that channel; switching the generator off removes the route. A routed wave runs free: the
+    /// trigger and filter settings are played by a device that takes the settings itself.
     /// </summary>
     public sealed class RoutedSignalGeneratorOutput : ISignalGeneratorOutput
     {
@@ -44,9 +44,14 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
         {
         }
 
+        public void ScopeTriggered(CaptureBlock block, int triggerIndex)
+        {
+        }
+
         /// <summary>
         /// The output voltage as a function of time, from a copy of the settings (so the capture
-        /// thread reads no state the user is changing, and the sweep list is made once).
+        /// thread reads no state the user is changing, and the sweep list is made once). The
+        /// amplitude is the arbitrary waveform's peak-to-peak, about its middle.
         /// </summary>
         public static Func<double, double> CreateWave(SignalGeneratorSettings settings)
         {
@@ -56,6 +61,8 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
             double[] sweep = settings.SweepEnabled ? settings.SweepFrequencies().ToArray() : null;
             double interval = settings.SweepInterval;
             double[] arbitrary = settings.IsArbitrary ? settings.ArbitraryWaveform.ToArray() : null;
+            double middle = arbitrary?.Length > 0 ? (arbitrary.Max() + arbitrary.Min()) / 2 : 0;
+            double scale = arbitrary?.Length > 0 && arbitrary.Max() > arbitrary.Min() ? settings.Amplitude / (arbitrary.Max() - arbitrary.Min()) : 1;
             // Read only by the capture thread, which calls the route one block at a time.
             var wave = new DemoSignalSettings { WaveType = settings.WaveType, Amplitude = half, Offset = offset, Frequency = frequency };
 
@@ -71,7 +78,7 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
                 if (arbitrary != null && arbitrary.Length > 0)
                 {
                     double phase = f * t - Math.Floor(f * t);
-                    return arbitrary[Math.Min(arbitrary.Length - 1, (int)(phase * arbitrary.Length))] + offset;
+                    return middle + (arbitrary[Math.Min(arbitrary.Length - 1, (int)(phase * arbitrary.Length))] - middle) * scale + offset;
                 }
 
                 wave.Frequency = f;

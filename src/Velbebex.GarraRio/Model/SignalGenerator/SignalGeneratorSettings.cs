@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
 
 namespace Velbebex.GarraRio.Model.SignalGenerator
@@ -106,12 +107,13 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
         /// <summary>The arbitrary waveform, samples in volts.</summary>
         public IReadOnlyList<double> ArbitraryWaveform => _arbitraryWaveform;
 
-        /// <summary>Loads an arbitrary waveform and switches the output to it.</summary>
+        /// <summary>Loads an arbitrary waveform and switches the output to it, at its own peak-to-peak amplitude.</summary>
         public void ApplyArbitrary(IReadOnlyList<double> samples)
         {
             var copy = new double[samples?.Count ?? 0];
             for (int i = 0; i < copy.Length; i++) copy[i] = samples[i];
             _arbitraryWaveform = copy;
+            if (copy.Length > 0) _amplitude = Clamp(copy.Max() - copy.Min(), 0, _caps.MaxPeakToPeakVolts);
             _arbitrary = _caps.HasArbitrary && copy.Length > 0;
             Raise();
         }
