@@ -166,13 +166,13 @@ public class SignalGeneratorGroupView : Grid {
         var grid = new Grid() {MarginLeft = 5, MarginRight = 5, Vexpand = true, Valign = Align.Fill, Hexpand = true, Halign = Align.Fill};
 
         titleLabel = new Label() {
-            Halign = Align.Start, Valign = Align.Center
+            Halign = Align.Start, Valign = Align.Center, Ellipsize = Pango.EllipsizeMode.End
         };
 
         disposables.Add(titleLabel);
 
-        // Title and value labels overlap in one cell; the title aligns to the start and the values
-        // to the end.
+        // The title aligns to the start and the values, in the next cell, to the end; where both do
+        // not fit, the title is shortened.
         grid.Attach(titleLabel, 0, 0, 1, 1);
 
         frequencyLabel = new Label() {
@@ -181,7 +181,7 @@ public class SignalGeneratorGroupView : Grid {
 
         disposables.Add(frequencyLabel);
 
-        grid.Attach(frequencyLabel, 0, 0, 1, 1);
+        grid.Attach(frequencyLabel, 1, 0, 1, 1);
 
         sweepLabel = new Label() {
             Valign = Align.Center, Vexpand = true, Halign = Align.End, Hexpand = true, Visible = viewModel.ShowSweepLabel
@@ -189,7 +189,7 @@ public class SignalGeneratorGroupView : Grid {
 
         disposables.Add(sweepLabel);
 
-        grid.Attach(sweepLabel, 0, 0, 1, 1);
+        grid.Attach(sweepLabel, 1, 0, 1, 1);
 
         return grid;
     }

@@ -111,7 +111,7 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource
             themeApplicator.ThemeWidget(msbLabel, "small_label_colour", false);
 
             var invertLabel = CreateLabel("SerialDecoding.Invert");
-            invertLabel.MarginLeft = 11;
+            invertLabel.MarginLeft = 10;
             invertLabel.Valign = Align.End;
             headerBox.PackStart(invertLabel, false, false, 0);
             themeApplicator.ThemeWidget(invertLabel, "title_label_colour", false);
@@ -120,13 +120,13 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource
             // The left margins here and on the footer are fixed pixel offsets chosen to line the
             // headings up over the row columns. Changing the row layout means changing these
             // margins as well.
-            thresholdLabel.MarginLeft = 57;
+            thresholdLabel.MarginLeft = 52;
             thresholdLabel.Valign = Align.End;
             headerBox.PackStart(thresholdLabel, false, false, 0);
             themeApplicator.ThemeWidget(thresholdLabel, "title_label_colour", false);
             
             var hysteresisBox = new HBox();
-            hysteresisBox.MarginLeft = 45;
+            hysteresisBox.MarginLeft = 38;
             hysteresisBox.Valign = Align.End;
             var hysteresisLabel = CreateLabel("SerialDecoding.Hysteresis");
             hysteresisLabel.Valign = Align.End;
@@ -146,7 +146,7 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource
             hysteresisHelpContainer.Hexpand = false;
             hysteresisHelpContainer.Vexpand = false;
             hysteresisHelpContainer.Valign = Align.End;
-            hysteresisHelpContainer.MarginLeft = 10;
+            hysteresisHelpContainer.MarginLeft = 3;
             hysteresisBox.PackStart(hysteresisHelpContainer, false, false, 0);
 
             headerBox.PackStart(hysteresisBox, false, false, 0);

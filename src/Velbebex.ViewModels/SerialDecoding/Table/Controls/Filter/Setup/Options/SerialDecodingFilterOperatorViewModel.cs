@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Velbebex.GarraRio.Model.SerialDecoding;
+using Velbebex.MVVM.Resources;
 using Velbebex.Services.AutoCompleteListBox;
 using Velbebex.ViewModels.Controls;
 
@@ -11,8 +12,9 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter.Setup.Options
     {
         public SerialDecodingFilterOperatorViewModel(FilterOperator op)
         {
-            SetItems(Enum.GetNames(typeof(FilterOperator)).Select(n => new AutoCompleteListBoxListItem(n)));
-            SelectByName(op.ToString());
+            // The list shows each operator's text ("Greater than") and keeps the operator as the item's tag.
+            SetItems(Enum.GetNames(typeof(FilterOperator)).Select(n => new AutoCompleteListBoxListItem(("SerialDecoding.FilterOperators." + n).Translate(), n)));
+            SelectedItem = ItemSource.FirstOrDefault(i => (string)i.Tag == op.ToString());
         }
 
         private bool _isVisible;
@@ -26,7 +28,7 @@ namespace Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter.Setup.Options
             set => SetProperty(ref _isVisible, value);
         }
 
-        public FilterOperator Operator => SelectedItem != null && Enum.TryParse(SelectedItem.Name, out FilterOperator o) ? o : FilterOperator.Equals;
+        public FilterOperator Operator => SelectedItem != null && Enum.TryParse((string)SelectedItem.Tag, out FilterOperator o) ? o : FilterOperator.Equals;
 
         protected override void OnSelectedItemChanged(AutoCompleteListBoxListItem item)
         {
