@@ -29,18 +29,19 @@ namespace Velbebex.ViewModels
             if (ioc.IsRegistered<CaptureSession>())
             {
                 var session = ioc.Resolve<CaptureSession>();
-                settings.IsDemo = session.Devices.Info?.IsDemo == true;
-                if (session.Devices.Info != null) settings.Capabilities = session.Devices.Info.SignalGenerator;
-                session.Devices.DeviceChanged += (s, e) =>
+                // A device with a generator driver of its own (the demo device) takes the settings;
+                // otherwise the generator's output is routed into channel A. A device change sets the
+                // capabilities, which hands the settings on again.
+                var routed = new RoutedSignalGeneratorOutput(() => session.Devices.Device);
+                void FollowDevice()
                 {
+                    settings.Output = session.Devices.Device as ISignalGeneratorOutput ?? routed;
                     settings.IsDemo = session.Devices.Info?.IsDemo == true;
                     if (session.Devices.Info != null) settings.Capabilities = session.Devices.Info.SignalGenerator;
-                };
-                // A device with a generator driver of its own takes the settings; otherwise (the demo
-                // device) the generator's output is routed into channel A. A device change sets the
-                // capabilities, which hands the settings on again.
-                settings.Output = session.Devices.Device as ISignalGeneratorOutput
-                                  ?? new RoutedSignalGeneratorOutput(() => session.Devices.Device);
+                }
+
+                FollowDevice();
+                session.Devices.DeviceChanged += (s, e) => FollowDevice();
             }
 
             var awg = new AwgEditorModel(settings);
