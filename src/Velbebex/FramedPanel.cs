@@ -25,7 +25,7 @@ namespace Velbebex {
 
 		public bool IsDisposed { get; private set;	}
 
-		public override void Dispose() {
+		public new void Dispose() {
 			if (!IsDisposed) {
 				Destroy();
 				this.IsDisposed = true;

@@ -47,7 +47,7 @@ namespace Velbebex
 
         public bool IsDisposed { get; private set; }
 
-        public override void Dispose()
+        public new void Dispose()
         {
             if (!IsDisposed)
             {
