@@ -17,15 +17,19 @@ namespace GarraRio.Tests.Widgets
     [Collection("Gtk")]
     public class CalculatorEntryTests
     {
-        /// <summary>Sends the widget a press of the key, as GDK would deliver it.</summary>
-        private static void PressKey(Gtk.Widget widget, Gdk.Key key)
+        /// <summary>A press of the key on the widget's window, as GDK would deliver it.</summary>
+        private static Gdk.Event KeyPress(Gtk.Widget widget, Gdk.Key key)
         {
             var evnt = Gdk.EventHelper.New(Gdk.EventType.KeyPress);
-            // GdkEventKey: type, window, send_event, time, state, keyval (x86-64 layout).
+            // GdkEventKey: type, window, send_event, time, state, keyval, ..., hardware_keycode (x86-64 layout).
             Marshal.WriteIntPtr(evnt.Handle, 8, widget.Window.Handle);
             Marshal.WriteInt32(evnt.Handle, 28, (int)key);
-            widget.ProcessEvent(evnt);
+            Marshal.WriteInt16(evnt.Handle, 48, (short)Gdk.Keymap.Default.GetEntriesForKeyval((uint)key)[0].Keycode);
+            return evnt;
         }
+
+        /// <summary>Sends the widget a press of the key.</summary>
+        private static void PressKey(Gtk.Widget widget, Gdk.Key key) => widget.ProcessEvent(KeyPress(widget, key));
 
         [Fact]
         public void Typed_litres_reach_the_view_model_and_a_value_outside_the_range_is_refused()
@@ -55,11 +59,11 @@ namespace GarraRio.Tests.Widgets
                 Assert.False(calculator.Visible);
                 Assert.Equal("4.7 L", entry.Text);
 
-                // Opened again it starts from the value; 45 L is above the 30 L maximum, so 4 L stays, with an error.
+                // Opened again it starts from the value; 45 L is above the 30 L maximum, so the 4.7 L from before the entry stays, with an error.
                 entry.ShowPopup();
                 PressKey(calculator, Gdk.Key.Key_4);
                 PressKey(calculator, Gdk.Key.Key_5);
-                Assert.Equal(4.0, litres.Litres.Value, 6);
+                Assert.Equal(4.7, litres.Litres.Value, 6);
                 Assert.NotEmpty(litres.GetErrors(nameof(litres.Litres)).Cast<string>());
 
                 // Closed and opened again, the refused entry's error is gone; a prefix scales what is typed.
@@ -74,6 +78,36 @@ namespace GarraRio.Tests.Widgets
             finally
             {
                 window.Destroy();
+                entry.Dispose();
+            }
+        }
+
+        [Fact]
+        public void Return_in_the_calculator_does_not_fire_the_dialogs_default_button()
+        {
+            GtkFixture.Init();
+            var litres = new VehicleDetailsCapacityLitresViewModel(new VehicleDetailsDraft());
+            var entry = new CalculatorEntry<VehicleDetailsCapacityLitresViewModel>(litres, vm => vm.Litres, vm => vm.Range);
+            var dialog = new Gtk.Dialog { Title = "calculator" };
+            dialog.AddButton("OK", Gtk.ResponseType.Ok);
+            dialog.DefaultResponse = Gtk.ResponseType.Ok;
+            dialog.ContentArea.Add(entry);
+            int responses = 0;
+            dialog.Response += (s, e) => responses++;
+            dialog.ShowAll();
+            try
+            {
+                entry.ShowPopup();
+                while (Gtk.Application.EventsPending()) Gtk.Application.RunIteration();
+                // Through GTK's main loop: the open calculator has the first go, then the dialog's key bindings.
+                Gtk.Main.DoEvent(KeyPress(dialog, Gdk.Key.Return));
+                // A default button activated by a key clicks after a quarter of a second.
+                for (var until = System.DateTime.Now.AddMilliseconds(400); System.DateTime.Now < until;) Gtk.Main.IterationDo(false);
+                Assert.Equal(0, responses);
+            }
+            finally
+            {
+                dialog.Destroy();
                 entry.Dispose();
             }
         }

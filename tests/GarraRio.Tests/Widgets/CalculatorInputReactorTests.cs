@@ -1,7 +1,11 @@
+using System;
+using System.IO;
 using GarraRio.GTK.Controls;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
+using Velbebex.GarraRio.Model.Maths;
 using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.MathsChannels.ValidatingTabs;
 using Xunit;
 
 namespace GarraRio.Tests.Widgets
@@ -56,6 +60,44 @@ namespace GarraRio.Tests.Widgets
             reactor.CommitValue();
 
             Assert.Equal(50.0, vm.Value.Value, 6);
+        }
+
+        [Fact]
+        public void RefusedEntryLeavesThePreviousValue()
+        {
+            var vm = new VoltageViewModel();
+            using var reactor = Create(vm, CalculatorCommitModel.OnClose);
+
+            reactor.Input.OnNext("2"); // 2 V is written as typed
+            for (int i = 0; i < 4; i++) reactor.Input.OnNext("0"); // 20 kV is above 10 kV
+
+            Assert.Equal(1.0, vm.Value.Value, 6);
+        }
+
+        [Fact]
+        public void WideRangeOffersThePlainUnitAroundTheValue()
+        {
+            var model = new MathsModel(new MathsLibrary(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt")));
+            model.BeginNew();
+            var vm = new MathsChannelRangeViewModel(model) { RangeMin = new EngineeringNumber(-5.0, "V") };
+            using var reactor = new CalculatorInputReactor<MathsChannelRangeViewModel>(vm, m => m.RangeMin, m => m.MathsChannelRange, () => 3, CalculatorCommitModel.OnClose);
+
+            Assert.Equal("-5", reactor.Value); // not -0.005 kV
+            reactor.Input.OnNext("2");
+            reactor.Input.OnNext("V");
+            Assert.Equal(2.0, vm.RangeMin.Value, 6);
+        }
+
+        [Fact]
+        public void MinusTypedFirstStartsANegativeEntry()
+        {
+            var vm = new VoltageViewModel();
+            using var reactor = Create(vm, CalculatorCommitModel.WhenFinished);
+
+            foreach (var key in new[] { "-", "0", ".", "5" }) reactor.Input.OnNext(key);
+            reactor.CommitValue();
+
+            Assert.Equal(-0.5, vm.Value.Value, 6);
         }
     }
 }

@@ -191,6 +191,8 @@ namespace GarraRio.GTK.Controls
                 case Gdk.Key.Return:
                 case Gdk.Key.Escape:
                     CloseCalculator();
+                    // Handled here, so the dialog's default button does not fire too.
+                    args.RetVal = true;
                     break;
                 default:
                     _calculator.OnKeyPressedEvent(sender, args);

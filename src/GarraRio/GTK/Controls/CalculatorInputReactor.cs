@@ -16,7 +16,7 @@ namespace GarraRio.GTK.Controls
     /// prefixes build a number; it is written to the view model's EngineeringNumber property at
     /// each keystroke (every model but WhenFinished) or on <see cref="CommitValue"/>
     /// (WhenFinished). A value that does not parse or lies outside the range is not written: the
-    /// property keeps its value and gets an error instead.
+    /// property keeps, or gets back, the value it had when the entry began, and gets an error.
     /// </summary>
     public sealed class CalculatorInputReactor<TViewModel> : IReactor
         where TViewModel : ViewModelBase
@@ -36,6 +36,7 @@ namespace GarraRio.GTK.Controls
         private string text = "0";
         private int magnitude;
         private string unit = string.Empty;
+        private EngineeringNumber entered;
         private bool replaceOnNextDigit = true;
 
         public CalculatorInputReactor(
@@ -86,9 +87,10 @@ namespace GarraRio.GTK.Controls
         public void Reset(bool replaceOnNextDigit)
         {
             var current = valueProperty.GetValue(viewModel) as EngineeringNumber;
+            entered = current;
             unit = current?.Unit ?? Range?.Max?.Unit ?? string.Empty;
-            magnitudeValues = ComputeMagnitudes();
             double value = current?.IsValid == true ? current.Value : 0d;
+            magnitudeValues = ComputeMagnitudes(EngineeringNumber.MagnitudeOf(value));
             magnitude = Nearest(EngineeringNumber.MagnitudeOf(value));
             double mantissa = value / Math.Pow(10, magnitude);
             int places = Math.Max(0, Math.Min(9, precision()));
@@ -109,6 +111,7 @@ namespace GarraRio.GTK.Controls
             string propertyName = valueProperty.Name;
             if (typed == null || !typed.IsValid)
             {
+                Write(entered);
                 viewModel.SetErrors(propertyName, new[] { "The value is not a number." });
                 return;
             }
@@ -116,15 +119,21 @@ namespace GarraRio.GTK.Controls
             var range = Range;
             if (range != null && range.Min != null && range.Max != null && (typed.Value < range.Min.Value || typed.Value > range.Max.Value))
             {
+                Write(entered);
                 viewModel.SetErrors(propertyName, new[] { string.Format(CultureInfo.CurrentCulture, "The value must be between {0} and {1}.", range.Min, range.Max) });
                 return;
             }
 
             viewModel.SetErrors(propertyName, null);
+            Write(typed);
+        }
+
+        private void Write(EngineeringNumber value)
+        {
             var current = valueProperty.GetValue(viewModel) as EngineeringNumber;
-            if (!Equals(current, typed) && valueProperty.CanWrite)
+            if (!Equals(current, value) && valueProperty.CanWrite)
             {
-                valueProperty.SetValue(viewModel, typed);
+                valueProperty.SetValue(viewModel, value);
             }
         }
 
@@ -166,7 +175,8 @@ namespace GarraRio.GTK.Controls
             }
             else if (token == "-")
             {
-                text = text.StartsWith("-", StringComparison.Ordinal) ? text.Substring(1) : "-" + text;
+                // Typed first, "-" starts a new negative entry; later it changes the sign of what is typed.
+                text = replaceOnNextDigit ? "-0" : text.StartsWith("-", StringComparison.Ordinal) ? text.Substring(1) : "-" + text;
             }
             else if (token == "Bak")
             {
@@ -221,10 +231,11 @@ namespace GarraRio.GTK.Controls
         }
 
         /// <summary>
-        /// The prefixes between the range's smallest and largest magnitudes, at most four, largest
-        /// kept; without a range milli, unit and kilo.
+        /// The prefixes between the range's smallest and largest magnitudes (any below the largest
+        /// when the range holds zero), at most four: the unit's plain one and those nearest the
+        /// value's, the larger on a tie; without a range milli, unit and kilo.
         /// </summary>
-        private List<int> ComputeMagnitudes()
+        private List<int> ComputeMagnitudes(int around)
         {
             var range = Range;
             if (range?.Min == null || range.Max == null)
@@ -237,14 +248,14 @@ namespace GarraRio.GTK.Controls
                 ? Math.Abs(range.SmallestAbsolute.Value)
                 : range.Min.Value <= 0 && range.Max.Value >= 0 ? 0 : Math.Min(Math.Abs(range.Min.Value), Math.Abs(range.Max.Value));
             int high = EngineeringNumber.MagnitudeOf(largest == 0 ? 1 : largest);
-            int low = smallest == 0 ? high - 9 : EngineeringNumber.MagnitudeOf(smallest);
+            int low = smallest == 0 ? PrefixMagnitudes[0] : EngineeringNumber.MagnitudeOf(smallest);
             var result = PrefixMagnitudes.Where(m => m >= Math.Min(low, high) && m <= high).ToList();
             if (result.Count == 0)
             {
                 result.Add(Math.Max(-12, Math.Min(9, high)));
             }
 
-            return result.Skip(Math.Max(0, result.Count - 4)).ToList();
+            return result.OrderBy(m => m == 0 ? -1 : Math.Abs(m - around)).ThenByDescending(m => m).Take(4).OrderBy(m => m).ToList();
         }
 
         private int Nearest(int wanted)
