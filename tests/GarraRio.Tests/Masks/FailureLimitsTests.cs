@@ -1,3 +1,4 @@
+using GarraRio.GTK.Controls;
 using Velbebex.GarraRio.Model.Masks;
 using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits;
@@ -44,6 +45,20 @@ namespace GarraRio.Tests.Masks
                 Assert.True(vm.LowerLimitsViewModel.IsOff);
                 Assert.Null(measurement.LowerLimit);
                 Assert.Equal(0, measurement.Statistics.FailCount);
+            }
+        }
+
+        [Fact]
+        public void A_period_limit_is_typed_in_micro_seconds()
+        {
+            var measurement = new ActiveMeasurement(MeasurementEngine.Find("Period"), 0);
+            using (var vm = new FailureLimitsViewModel(measurement))
+            {
+                vm.UpperLimitsViewModel.OnCmd.Execute(null);
+                using var reactor = new CalculatorInputReactor<FailureLimitsViewModelBase>(vm.UpperLimitsViewModel, m => m.CurrentValue, m => m.Range, () => 3, CalculatorCommitModel.OnClose);
+                foreach (var key in new[] { "9", "0", "0", "u" }) reactor.Input.OnNext(key);
+
+                Assert.Equal(900e-6, measurement.UpperLimit.Value, 9);
             }
         }
     }

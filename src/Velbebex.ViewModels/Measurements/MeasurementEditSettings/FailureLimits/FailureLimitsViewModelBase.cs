@@ -66,7 +66,18 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
             }
         }
 
-        public Range<EngineeringNumber> Range => new Range<EngineeringNumber>(new EngineeringNumber(-1e12, Unit), new EngineeringNumber(1e12, Unit));
+        /// <summary>
+        /// Either side of zero, up to a thousand times the prefix of the measurement's scale (the
+        /// larger of its measured value and the limit), in its unit: 1.2 ms gives ±1 s.
+        /// </summary>
+        public Range<EngineeringNumber> Range
+        {
+            get
+            {
+                double limit = Math.Pow(10, EngineeringNumber.MagnitudeOf(Math.Max(Math.Abs(_value), Math.Abs(DefaultValue()))) + 3);
+                return new Range<EngineeringNumber>(new EngineeringNumber(-limit, Unit), new EngineeringNumber(limit, Unit));
+            }
+        }
 
         /// <summary>The measurement's limit (null while off).</summary>
         protected abstract double? Limit { get; set; }
