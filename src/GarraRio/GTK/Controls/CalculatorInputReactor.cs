@@ -249,7 +249,7 @@ namespace GarraRio.GTK.Controls
                 : range.Min.Value <= 0 && range.Max.Value >= 0 ? 0 : Math.Min(Math.Abs(range.Min.Value), Math.Abs(range.Max.Value));
             int high = EngineeringNumber.MagnitudeOf(largest == 0 ? 1 : largest);
             int low = smallest == 0 ? PrefixMagnitudes[0] : EngineeringNumber.MagnitudeOf(smallest);
-            var result = PrefixMagnitudes.Where(m => m >= Math.Min(low, high) && m <= high).ToList();
+            var result = PrefixMagnitudes.Where(m => m >= Math.Min(Math.Min(low, high), 0) && m <= high).ToList();
             if (result.Count == 0)
             {
                 result.Add(Math.Max(-12, Math.Min(9, high)));
