@@ -231,9 +231,9 @@ namespace GarraRio.GTK.Controls
         }
 
         /// <summary>
-        /// The prefixes between the range's smallest and largest magnitudes (any below the largest
-        /// when the range holds zero), at most four: the unit's plain one and those nearest the
-        /// value's, the larger on a tie; without a range milli, unit and kilo.
+        /// The prefixes up to the range's largest magnitude, from its smallest (from any when the
+        /// range holds zero) or the unit's plain one, whichever is lower; at most four: the plain
+        /// one and those nearest the value's, the larger on a tie; without a range milli, unit and kilo.
         /// </summary>
         private List<int> ComputeMagnitudes(int around)
         {
