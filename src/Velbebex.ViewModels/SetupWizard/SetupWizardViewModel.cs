@@ -43,18 +43,7 @@ namespace Velbebex.ViewModels.SetupWizard
             new EngineeringNumber(TimePerDivision, "s/div");
 
         /// <summary>The sample rate the timebase gives.</summary>
-        public EngineeringNumber SampleRate
-        {
-            get
-            {
-                var timebase = _model.Timebase;
-                if (timebase == null) return new EngineeringNumber(0.0, "S/s");
-                var rate = timebase.SampleMode == CaptureSampleMode.Sample
-                    ? timebase.TargetSamples / (TimePerDivision * TimebaseModel.Divisions)
-                    : timebase.SampleRate;
-                return new EngineeringNumber(System.Math.Min(rate, timebase.MaxSampleRate), "S/s");
-            }
-        }
+        public EngineeringNumber SampleRate => new EngineeringNumber(_model.Timebase?.SampleRateFor(TimePerDivision) ?? 0.0, "S/s");
 
         public bool IsAnyPresetVisible => ChannelItems.Any(i => i.IsPresetVisible);
 

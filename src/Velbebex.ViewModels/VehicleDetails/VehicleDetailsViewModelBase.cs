@@ -18,8 +18,18 @@ namespace Velbebex.ViewModels.VehicleDetails
 
         public VehicleDetailsDraft Draft { get; }
 
-        /// <summary>Called after a field of the draft changed (null: all); by default re-raises every property.</summary>
-        protected virtual void OnDraftChanged(string field) => Invalidate();
+        /// <summary>
+        /// Called after a field of the draft changed (null: all); by default re-raises every property
+        /// but those holding view models, which stay the same (a view rebuilds what they show).
+        /// </summary>
+        protected virtual void OnDraftChanged(string field)
+        {
+            foreach (var property in GetType().GetProperties())
+            {
+                if (property.GetIndexParameters().Length == 0 && !typeof(ViewModelBase).IsAssignableFrom(property.PropertyType))
+                    RaisePropertyChanged(property.Name);
+            }
+        }
 
         /// <summary>A choice list of the given names.</summary>
         protected static ObservableCollection<string> Choices(IEnumerable<string> names) => new ObservableCollection<string>(names);

@@ -222,7 +222,7 @@ namespace GarraRio.GTK.Controls
 
         /// <summary>
         /// The prefixes between the range's smallest and largest magnitudes, at most four, largest
-        /// kept; without a range milli, unit and kilo.
+        /// kept; without a range milli, unit and kilo; none for a whole-number range.
         /// </summary>
         private List<int> ComputeMagnitudes()
         {
@@ -230,6 +230,12 @@ namespace GarraRio.GTK.Controls
             if (range?.Min == null || range.Max == null)
             {
                 return new List<int> { -3, 0, 3 };
+            }
+
+            // A whole-number range (its smallest step whole) is typed without a decimal point, so in digits without a prefix.
+            if (range.IsSmallestAbsoluteSet && range.SmallestAbsolute != null && range.SmallestAbsolute.Value == Math.Round(range.SmallestAbsolute.Value))
+            {
+                return new List<int> { 0 };
             }
 
             double largest = Math.Max(Math.Abs(range.Min.Value), Math.Abs(range.Max.Value));

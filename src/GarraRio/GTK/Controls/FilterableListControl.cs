@@ -434,7 +434,10 @@ namespace GarraRio.GTK.Controls
             this.ignoreRefiltering = true;
             // After refiltering, the view scrolls back to the top so the first match is visible.
             this.filteredStore.Refilter();
-            treeView.ScrollToPoint(0, 0);
+            // Scrolling before the view is realized is skipped.
+            if (treeView.IsRealized) {
+                treeView.ScrollToPoint(0, 0);
+            }
 
             this.ignoreRefiltering = false;
         }

@@ -5,12 +5,13 @@ using Velbebex.ViewModels.VehicleDetails.Properties;
 using GarraRio.GTK.Controls;
 using GarraRioViews;
 using System.Reactive.Disposables;
+using Velbebex.Services.Engineering.NumberFormat;
 
 namespace GarraRio.GTK.VehicleDetails
 {
     /// <summary>
     /// Year field shown as a calculator entry whose value and allowed range come from the view
-    /// model.
+    /// model; the year is typed and shown in digits.
     /// </summary>
     public class VehicleDetailsYearView : Grid
     {
@@ -32,7 +33,8 @@ namespace GarraRio.GTK.VehicleDetails
 
         private void CreateContent()
         {
-            calculator = new(viewModel, (vm) => vm.Year, (vm) => vm.Range, Gtk.PositionType.Bottom)
+            var digits = new NumberFormatWholeNumber(localizer.GetString("CommonTerms.--.--"));
+            calculator = new(viewModel, (vm) => vm.Year, (vm) => vm.Range, digits, digits, Gtk.PositionType.Bottom)
             {
                 Halign = Align.Fill,
                 Valign = Align.Fill,

@@ -120,9 +120,14 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>Samples per channel that the memory holds with the enabled channels.</summary>
         public long MaxSamplesPerChannel => (DeviceInfo?.MemorySamples ?? 256000000L) / _enabledChannels;
 
-        public double SampleInterval => _sampleMode == CaptureSampleMode.Time
-            ? TimebaseCalculator.IntervalForSampleTarget(CollectionTime, (int)Math.Min(_targetSamples, MaxSamplesPerChannel), MaxSampleRate)
-            : Math.Max(TimebaseCalculator.IntervalForRateTarget(_targetSampleRate, MaxSampleRate), CollectionTime / MaxSamplesPerChannel);
+        public double SampleInterval => IntervalFor(CollectionTime);
+
+        /// <summary>The sample rate a time per division would give with the other settings as they are.</summary>
+        public double SampleRateFor(double timePerDivision) => 1.0 / IntervalFor(timePerDivision * Divisions);
+
+        private double IntervalFor(double collectionTime) => _sampleMode == CaptureSampleMode.Time
+            ? TimebaseCalculator.IntervalForSampleTarget(collectionTime, (int)Math.Min(_targetSamples, MaxSamplesPerChannel), MaxSampleRate)
+            : Math.Max(TimebaseCalculator.IntervalForRateTarget(_targetSampleRate, MaxSampleRate), collectionTime / MaxSamplesPerChannel);
 
         public double SampleRate => 1.0 / SampleInterval;
 

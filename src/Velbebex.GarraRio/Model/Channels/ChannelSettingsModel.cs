@@ -191,6 +191,20 @@ namespace Velbebex.GarraRio.Model.Channels
             };
         }
 
+        /// <summary>Puts settings a capture was made with (on or off, range, coupling, offset) back onto the channels.</summary>
+        public void SetChannelSettings(IReadOnlyList<ChannelCaptureSettings> settings)
+        {
+            for (var i = 0; i < settings.Count && i < Channels.Count; i++)
+            {
+                var c = Channels[i];
+                var s = settings[i];
+                c.Mode = !s.Enabled ? ChannelMode.Off : c.IsEnabled ? c.Mode : ChannelMode.Manual;
+                c.RebuildRanges(s.RangeVolts);
+                if (s.AcCoupled != (c.Coupling == Coupling.Ac || c.Coupling == Coupling.Ac1M)) c.Coupling = s.AcCoupled ? Coupling.Ac1M : Coupling.Dc1M;
+                c.AnalogOffsetVolts = s.OffsetVolts + (c.IsZeroOffsetActive ? c.ZeroOffsetVolts : 0);
+            }
+        }
+
         /// <summary>
         /// Measures the DC level of the channel with its input shorted and stores it as the channel's
         /// zero correction. A level beyond <see cref="MaxZeroOffsetVolts"/> is reported as over-range.

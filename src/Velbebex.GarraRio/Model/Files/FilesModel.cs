@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using Velbebex.Common.Types.Tracer;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.Settings;
 using Velbebex.GarraRio.Model.VehicleDetails;
@@ -197,7 +198,8 @@ namespace Velbebex.GarraRio.Model.Files
 
         /// <summary>
         /// Opens a data or settings file: its settings go to the timebase, its buffers (data files)
-        /// replace the capture's, and its vehicle details and notes become the capture's. Returns
+        /// replace the capture's and the latest's channel settings go onto the channels, and its
+        /// vehicle details and notes become the capture's. Returns
         /// false for a file that is missing or not of those kinds.
         /// </summary>
         public bool Open(string path)
@@ -234,10 +236,15 @@ namespace Velbebex.GarraRio.Model.Files
                 if (file.Settings.TryGetValue("SampleMode", out var mode) && Enum.TryParse(mode, out CaptureSampleMode sampleMode))
                     timebase.SampleMode = sampleMode;
                 if (TryDouble(file, "TargetSamples", out var target)) timebase.TargetSamples = (int)target;
+                if (TryDouble(file, "ResolutionBits", out var bits)) timebase.ResolutionBits = (int)bits;
+                if (file.Settings.TryGetValue("Instrument", out var instrument) && Enum.TryParse(instrument, out InstrumentKind kind))
+                    timebase.Instrument = kind;
                 if (withBuffers)
                 {
                     session.Buffers.Clear();
                     foreach (var buffer in file.Buffers) session.Buffers.Add(buffer);
+                    if (file.Buffers.Count > 0 && session.Engine.Channels is ChannelSettingsModel channels)
+                        channels.SetChannelSettings(file.Buffers[file.Buffers.Count - 1].Channels);
                 }
             }
 

@@ -41,7 +41,9 @@ namespace Velbebex.ViewModels.SetupWizard.TestSelection
         public EngineeringNumber Timebase =>
             new EngineeringNumber(SelectedTest?.TimePerDivision ?? _timebase?.TimePerDivision ?? 1e-3, "s/div");
 
-        public EngineeringNumber SampleRate => new EngineeringNumber(_timebase?.SampleRate ?? 0, "S/s");
+        /// <summary>The sample rate the test's timebase gives.</summary>
+        public EngineeringNumber SampleRate =>
+            new EngineeringNumber(_timebase?.SampleRateFor(SelectedTest?.TimePerDivision ?? _timebase.TimePerDivision) ?? 0, "S/s");
 
         private void OnTestChanged(SetupWizardPreset test)
         {

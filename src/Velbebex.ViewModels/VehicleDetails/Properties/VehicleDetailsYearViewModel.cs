@@ -23,6 +23,7 @@ namespace Velbebex.ViewModels.VehicleDetails.Properties
             }
         }
 
-        public Range<EngineeringNumber> Range => NumberRange;
+        /// <summary>Whole years (smallest step 1), so the calculator takes them in digits.</summary>
+        public Range<EngineeringNumber> Range => new Range<EngineeringNumber>(NumberRange.Min, NumberRange.Max, new EngineeringNumber(1.0));
     }
 }
