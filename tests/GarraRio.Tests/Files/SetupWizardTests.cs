@@ -29,6 +29,19 @@ namespace GarraRio.Tests.Files
         }
 
         [Fact]
+        public void TheSampleRateShownIsTheRateThatApplyGives()
+        {
+            var timebase = new TimebaseModel(null);
+            var wizard = new SetupWizardViewModel(NewChannels(), timebase);
+            wizard.ChannelItems[0].AutoCompleteListBoxVm.SelectedPreset = SetupWizardPreset.All.First(p => p.TimePerDivision > timebase.TimePerDivision);
+            var shown = wizard.SampleRate.Value;
+
+            wizard.OK.Execute(null);
+
+            Assert.Equal(timebase.SampleRate, shown, 3);
+        }
+
+        [Fact]
         public void AGuidedTestWithAWarningFinishesOnlyOnceTheWarningIsConfirmed()
         {
             var channels = NewChannels();

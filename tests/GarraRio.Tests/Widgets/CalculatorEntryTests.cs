@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using GarraRio.GTK.Controls;
+using GarraRio.GTK.VehicleDetails;
+using GarraRio.Tests.MainWindow;
 using GarraRio.Tests.Framework;
 using Velbebex.ViewModels.VehicleDetails;
 using Velbebex.ViewModels.VehicleDetails.Properties;
@@ -75,6 +77,36 @@ namespace GarraRio.Tests.Widgets
             {
                 window.Destroy();
                 entry.Dispose();
+            }
+        }
+
+        [Fact]
+        public void A_vehicle_year_is_typed_and_shown_in_four_digits()
+        {
+            GtkFixture.Init();
+            var year = new VehicleDetailsYearViewModel(new VehicleDetailsDraft());
+            var view = new VehicleDetailsYearView(year);
+            var window = new Gtk.Window("year");
+            window.Add(view);
+            window.ShowAll();
+            try
+            {
+                var entry = MainWindowRun.Descendants(view).OfType<CalculatorEntry<VehicleDetailsYearViewModel>>().Single();
+                entry.ShowPopup();
+                while (Gtk.Application.EventsPending()) Gtk.Application.RunIteration();
+                var popovers = new List<Gtk.Widget>();
+                window.Forall(w => { if (w is Gtk.Popover) popovers.Add(w); });
+
+                foreach (var key in new[] { Gdk.Key.Key_1, Gdk.Key.Key_9, Gdk.Key.Key_9, Gdk.Key.Key_8, Gdk.Key.Escape })
+                    PressKey(popovers.Single(), key);
+
+                Assert.Equal(1998, year.Year.Value);
+                Assert.Equal("1998", entry.Text);
+            }
+            finally
+            {
+                window.Destroy();
+                view.Dispose();
             }
         }
     }
