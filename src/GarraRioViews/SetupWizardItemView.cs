@@ -183,11 +183,11 @@ namespace GarraRioViews
                 Attach(lblSettingOffValue, 2, 0, 1, 1);
                 lblSettingOffValue.ShowAll();
             }
-            //min, max, coupling and probe name are hidden
-            //when no preset is shown
+            //min, max and probe name are hidden
+            //when no preset is shown; a channel that is on shows its coupling
             lblRangeMin.Visible = vm.IsPresetVisible;
             lblRangeMax.Visible = vm.IsPresetVisible;
-            lblRangeCoupling.Visible = vm.IsPresetVisible;
+            lblRangeCoupling.Visible = vm.IsEnabled;
             lblProbeName.Visible = vm.IsPresetVisible;
             // Keeps the toggle state in line with IsEnabled after the command runs.
             btnEnable.Toggled = vm.IsEnabled;

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using System.Windows.Input;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Model.SetupWizard;
@@ -69,9 +70,15 @@ namespace Velbebex.ViewModels.SetupWizard
 
         public string RangeMax => Preset == null ? string.Empty : "+" + Preset.Range.ToString("G4", CultureInfo.CurrentCulture) + " " + Unit;
 
-        /// <summary>"DC" or "AC".</summary>
-        public string Coupling =>
-            Preset == null ? "DC" : Preset.Coupling == Velbebex.Interfaces.DalDefinitions.Coupling.Ac || Preset.Coupling == Velbebex.Interfaces.DalDefinitions.Coupling.Ac1M ? "AC" : "DC";
+        /// <summary>"DC" or "AC": the preset's coupling, or with no preset the channel's own.</summary>
+        public string Coupling
+        {
+            get
+            {
+                var coupling = Preset?.Coupling ?? _channels?.Channels.FirstOrDefault(c => c.Letter == Name)?.Coupling;
+                return coupling == Velbebex.Interfaces.DalDefinitions.Coupling.Ac || coupling == Velbebex.Interfaces.DalDefinitions.Coupling.Ac1M ? "AC" : "DC";
+            }
+        }
 
         private void OnPresetChanged(SetupWizardPreset preset)
         {
