@@ -194,8 +194,6 @@ namespace GarraRio.GTK.Dialogs
                 Valign = Align.End
             };
             mainBox.PackStart(headerBox, expand: true, fill: true, 5);
-            // The slider is packed here as well as in the message box.
-            mainBox.PackStart(throttledSlider, false, false, 5);
             mainBox.PackEnd(buttonsBox, false, false, 5);
             ContentArea.PackStart(mainBox, true, true, 5);
 
