@@ -11,7 +11,7 @@ namespace GarraRio.GTK.VehicleDetails
 {
     /// <summary>
     /// Year field shown as a calculator entry whose value and allowed range come from the view
-    /// model; the year is typed and shown in digits.
+    /// model; the year is typed and shown in digits (no slider with its prefixed range ends).
     /// </summary>
     public class VehicleDetailsYearView : Grid
     {
@@ -34,7 +34,7 @@ namespace GarraRio.GTK.VehicleDetails
         private void CreateContent()
         {
             var digits = new NumberFormatWholeNumber(localizer.GetString("CommonTerms.--.--"));
-            calculator = new(viewModel, (vm) => vm.Year, (vm) => vm.Range, digits, digits, Gtk.PositionType.Bottom)
+            calculator = new(viewModel, (vm) => vm.Year, (vm) => vm.Range, digits, digits, Gtk.PositionType.Bottom, hideSlider: true)
             {
                 Halign = Align.Fill,
                 Valign = Align.Fill,
