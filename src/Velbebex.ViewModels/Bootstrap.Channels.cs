@@ -1,3 +1,4 @@
+using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Model.Files;
@@ -73,8 +74,8 @@ namespace Velbebex.ViewModels
                 ioc.RegisterInstance(monitor);
             }
 
-            // Files keep the channels' probes; a file whose probes do not all match the library asks
-            // which probes to use, otherwise its probes go onto the channels.
+            // Files keep the channels' probes and whether each is on; a file whose probes do not all
+            // match the library asks which probes to use, otherwise its probes go onto the channels.
             // (FilesModel is one per process: a model that is no longer the registered one does nothing.)
             var files = FilesModel.Instance;
             bool IsCurrent() => ioc.IsRegistered<ChannelSettingsModel>() && ReferenceEquals(ioc.Resolve<ChannelSettingsModel>(), model);
@@ -86,6 +87,9 @@ namespace Velbebex.ViewModels
             {
                 var expected = IsCurrent() ? model.ReadProbeSettings(file.Settings) : null;
                 if (expected == null || expected.Count == 0) return;
+                // The channels come back on or off as the file kept them (a settings file has no buffers that say so).
+                foreach (var item in expected.Where(e => e.Value.Enabled != model.Channels[e.Key].IsEnabled))
+                    model.Channels[item.Key].Mode = item.Value.Enabled ? ChannelMode.Manual : ChannelMode.Off;
                 var dialog = new ProbeMismatchDialogViewModel(model, expected);
                 if (dialog.HasMismatch && ChannelDialogs.Show(dialog)) return;
                 dialog.Run.Execute(null);
