@@ -233,7 +233,8 @@ namespace GarraRio.GTK.Controls
         /// <summary>
         /// The prefixes up to the range's largest magnitude, from its smallest (from any when the
         /// range holds zero) or the unit's plain one, whichever is lower; at most four: the plain
-        /// one and those nearest the value's, the larger on a tie; without a range milli, unit and kilo.
+        /// one and those nearest the value's, the larger on a tie; without a range milli, unit and
+        /// kilo; only the plain one for a whole-number range.
         /// </summary>
         private List<int> ComputeMagnitudes(int around)
         {
@@ -241,6 +242,12 @@ namespace GarraRio.GTK.Controls
             if (range?.Min == null || range.Max == null)
             {
                 return new List<int> { -3, 0, 3 };
+            }
+
+            // A whole-number range (its smallest step whole) is typed without a decimal point, so in digits without a prefix.
+            if (range.IsSmallestAbsoluteSet && range.SmallestAbsolute != null && range.SmallestAbsolute.Value == Math.Round(range.SmallestAbsolute.Value))
+            {
+                return new List<int> { 0 };
             }
 
             double largest = Math.Max(Math.Abs(range.Min.Value), Math.Abs(range.Max.Value));
