@@ -208,8 +208,9 @@ namespace GarraRioViews
             // The close button is bound to CloseCommand through AttachObserver, which runs it once
             // per click.
             Disposables.Add(_closeButton.AttachObserver(_vm.CloseCommand));
-            // The licence link opens the licences in the browser (xdg-open) in place of the label URI.
-            _licenceButton.ActivateLink += (o, args) => { args.RetVal = true; _vm.OpenLicence.Execute(null); };
+            // The licence link opens the licences in the browser (xdg-open) in place of the label URI:
+            // connected before GTK's own handler, which would take the link and stop the signal.
+            _licenceButton.ActivateLink += [GLib.ConnectBefore] (o, args) => { args.RetVal = true; _vm.OpenLicence.Execute(null); };
             if (_updateFeatureAvailable)
             {
                 _updateCheckButton.Clicked += HandleUpdateButtonClicked;

@@ -12,7 +12,9 @@ namespace Velbebex.GarraRio
         /// Creates the device controller (the capture session registered by the view models'
         /// RegisterCaptureModels, or a new one on the demo driver), joins it to the trigger and
         /// channel models when they are registered, opens the first device found and starts
-        /// capturing. The shut-down (the application disposables) stops the capture and closes the device.
+        /// capturing, unless a data file opened at start-up ("Last file") holds the capture: then it
+        /// stays stopped on the file, as when a file is opened by hand. The shut-down (the
+        /// application disposables) stops the capture and closes the device.
         /// </summary>
         public static CaptureSession CreateDeviceController()
         {
@@ -39,7 +41,7 @@ namespace Velbebex.GarraRio
             }
 
             session.Devices.Refresh();
-            if (session.Devices.Device == null && session.Devices.OpenFirst())
+            if (session.Devices.Device == null && session.Devices.OpenFirst() && session.Buffers.Count == 0)
             {
                 session.Engine.Start();
             }

@@ -18,8 +18,9 @@ namespace Velbebex.ViewModels
         /// <summary>
         /// Registers the channels model (analog channels, probe library, digital ports and groups),
         /// offers it to the capture engine as its channel settings, follows the device's ranges and
-        /// the timebase's resolution, keeps the probes in files (asking on a mismatch when one is
-        /// opened), fills the properties sheet with the channel tiles, and registers
+        /// the timebase's resolution, keeps the probes, ranges and couplings in files (asking about
+        /// the probes on a mismatch when one is opened), fills the properties sheet with the channel
+        /// tiles, and registers
         /// the auto setup, default setup and reset configuration tools.
         /// </summary>
         static partial void RegisterChannelsModels()
@@ -73,8 +74,9 @@ namespace Velbebex.ViewModels
                 ioc.RegisterInstance(monitor);
             }
 
-            // Files keep the channels' probes; a file whose probes do not all match the library asks
-            // which probes to use, otherwise its probes go onto the channels.
+            // Files keep the channels' probes, ranges and couplings; a file's ranges and couplings go
+            // onto the channels, and a file whose probes do not all match the library asks which
+            // probes to use, otherwise its probes go onto the channels.
             // (FilesModel is one per process: a model that is no longer the registered one does nothing.)
             var files = FilesModel.Instance;
             bool IsCurrent() => ioc.IsRegistered<ChannelSettingsModel>() && ReferenceEquals(ioc.Resolve<ChannelSettingsModel>(), model);
@@ -84,6 +86,7 @@ namespace Velbebex.ViewModels
             };
             files.ContentApplied += file =>
             {
+                if (IsCurrent()) model.ReadRangeAndCouplingSettings(file.Settings);
                 var expected = IsCurrent() ? model.ReadProbeSettings(file.Settings) : null;
                 if (expected == null || expected.Count == 0) return;
                 var dialog = new ProbeMismatchDialogViewModel(model, expected);

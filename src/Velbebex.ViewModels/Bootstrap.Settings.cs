@@ -7,6 +7,7 @@ using Velbebex.Common.Types.Tracer;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Files;
 using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.GarraRio.Model.Settings;
 using Velbebex.Helpers.Files;
 using Velbebex.MVVM.IoC;
@@ -17,6 +18,7 @@ using Velbebex.ViewModels.Annotations;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Feedback;
 using Velbebex.ViewModels.Helpers;
+using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.SaveFileProcess;
 using Velbebex.MVVM.Interfaces;
@@ -31,9 +33,10 @@ namespace Velbebex.ViewModels
 
         /// <summary>
         /// Registers the preferences, keyboard shortcuts and feedback models; applies the
-        /// preferences (theme, usage statistics, language, trace line thickness, start-up
-        /// behaviour); attaches the chosen shortcut configuration to the keyboard service; and
-        /// registers what opens the Settings, Notes, Annotations, Help, Send feedback and About tools.
+        /// preferences (theme, usage statistics, language, trace line thickness, measurement system,
+        /// start-up behaviour); attaches the chosen shortcut configuration to the keyboard service; adds the
+        /// usage-statistics notice to the start-up dialogs; and registers what opens the Settings,
+        /// Notes, Annotations, Help, Send feedback (unless "do not show again" was ticked) and About tools.
         /// </summary>
         static partial void RegisterSettingsModels()
         {
@@ -73,6 +76,14 @@ namespace Velbebex.ViewModels
                 shortcuts.RegisterCommand("StartStopCapture", session.Engine.Toggle);
             }
 
+            // The measurement system is kept with the preferences.
+            if (ioc.IsRegistered<MeasurementsModel>())
+            {
+                var measurements = ioc.Resolve<MeasurementsModel>();
+                measurements.MeasurementSystem = preferences.MeasurementSystem;
+                measurements.SettingsChanged += (s, e) => preferences.MeasurementSystem = measurements.MeasurementSystem;
+            }
+
             // This runs before Velbebex.Services.Bootstrap.RegisterTypes, which leaves a keyboard
             // service registered here as it is: the main window resolves this same instance.
             if (!ioc.IsRegistered<IKeyboardService>())
@@ -84,13 +95,22 @@ namespace Velbebex.ViewModels
 
             ApplyStartUp(preferences);
 
+            // The usage-statistics notice shows at start-up until it has been answered once.
+            StartUpDialogs.Add(() =>
+            {
+                if (!preferences.UsageStatisticsNoticeShown && !(LightboxModel.Instance.Current is UsageStatisticsNotificationViewModel))
+                    Lightboxes.Open(new UsageStatisticsNotificationViewModel());
+            });
+
             var tools = MoreToolsModel.Instance;
             tools.RegisterOpenAction("Settings", () => TogglePanel<SettingsOptionPanelViewModel>());
             tools.RegisterOpenAction("Notes", OpenNotes);
             tools.RegisterOpenAction("Annotations", AddAnnotation);
             tools.RegisterOpenAction("Help", () => Browser.Open(Browser.HelpUrl));
             tools.RegisterOpenAction("SendFeedback", () =>
-                FileActions.ShowModal(new FeedbackDialogViewModel(FeedbackModel.Instance, preferences)));
+            {
+                if (!preferences.FeedbackDoNotShowAgain) FileActions.ShowModal(new FeedbackDialogViewModel(FeedbackModel.Instance, preferences));
+            });
             tools.RegisterOpenAction("About", () =>
                 Lightboxes.Open(new AboutBoxViewModel(ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null)));
             ReactiveTracer.WriteLine(TraceLevel.Info, "Settings models registered", "Settings");

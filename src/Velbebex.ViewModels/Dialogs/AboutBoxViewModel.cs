@@ -43,8 +43,8 @@ namespace Velbebex.ViewModels.Dialogs
 
         public string DriverVersion { get; }
 
-        /// <summary>Whether port, calibration and hardware details are known (not for the stand-in device).</summary>
-        public bool HasExtendedInfo => false;
+        /// <summary>Whether the device's port, calibration, hardware and firmware details are shown: when a device is connected.</summary>
+        public bool HasExtendedInfo => Connected;
 
         public bool IsUSBPort => true;
 

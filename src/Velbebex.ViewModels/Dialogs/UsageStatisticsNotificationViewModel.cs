@@ -1,5 +1,6 @@
 using System.Windows.Input;
 using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.GarraRio.Model.Settings;
 using Velbebex.Interfaces.UI;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
@@ -8,7 +9,7 @@ namespace Velbebex.ViewModels.Dialogs
 {
     /// <summary>
     /// The lightbox that tells the user once that usage statistics are collected; Continue closes
-    /// it.
+    /// it and keeps with the preferences that the notice was answered.
     /// </summary>
     public class UsageStatisticsNotificationViewModel : ViewModelBase, ILightboxViewModel
     {
@@ -21,6 +22,7 @@ namespace Velbebex.ViewModels.Dialogs
             {
                 IsOpen = false;
                 DialogOpen = false;
+                PreferencesModel.Instance.UsageStatisticsNoticeShown = true;
                 if (ReferenceEquals(LightboxModel.Instance.Current, this)) LightboxModel.Instance.Close();
             });
         }

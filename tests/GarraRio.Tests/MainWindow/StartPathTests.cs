@@ -4,6 +4,8 @@ using System.Linq;
 using System.Reflection;
 using GarraRio.Tests.Framework;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.GarraRio.Model.Settings;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.ViewModels.MainWindow;
@@ -66,6 +68,36 @@ namespace GarraRio.Tests.MainWindow
             // The shut-down stops the capture and closes the device.
             Assert.False(session.Engine.IsRunning);
             Assert.Null(session.Devices.Device);
+        }
+    
+        [Fact]
+        public void FirstStartShowsTheUsageStatisticsNotice_OnceAnsweredItIsNotShownAgain()
+        {
+            var preferences = PreferencesModel.Instance;
+            var shown = preferences.UsageStatisticsNoticeShown;
+            preferences.UsageStatisticsNoticeShown = false;
+            MainWindowRun.StartProgram();
+            var model = new MainWindowViewModel();
+            var window = new MainWindowView(model);
+            try
+            {
+                model.SetupDialogs();
+                window.Show();
+                MainWindowRun.Pump();
+                MainWindowRun.Click(MainWindowRun.Find(window, "UsageStatisticsNotificationView"));
+
+                Assert.Null(LightboxModel.Instance.Current);
+                Assert.True(new PreferencesModel(preferences.File).UsageStatisticsNoticeShown);
+                model.SetupDialogs();
+                Assert.Null(LightboxModel.Instance.Current);
+            }
+            finally
+            {
+                window.Dispose();
+                model.Dispose();
+                Bootstrap.ShutDown();
+                preferences.UsageStatisticsNoticeShown = shown;
+            }
         }
     }
 }

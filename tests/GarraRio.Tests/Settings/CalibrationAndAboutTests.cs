@@ -1,15 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
+using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.Stubs.DemoDevice;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Settings;
 using Xunit;
+using static GarraRio.Tests.MainWindow.MainWindowRun;
 
 namespace GarraRio.Tests.Settings
 {
+    [Collection("Gtk")]
     public class CalibrationAndAboutTests
     {
         [Fact]
@@ -41,6 +44,23 @@ namespace GarraRio.Tests.Settings
             Assert.True(about.Connected);
             Assert.NotEqual(string.Empty, about.DeviceModel);
             Assert.Contains("up to date", about.UpdateStatus);
+        }
+    
+        [Fact]
+        public void AboutShowsTheDevicesFirmware_AndItsLicenceLinkIsOurs()
+        {
+            Run(window =>
+            {
+                Assert.True(MoreToolsModel.Instance.TryOpen("About"));
+                Pump();
+                var about = Find(window, "AboutBoxView");
+                Assert.Contains("Firmware version: Demo", Descendants(about).OfType<Gtk.Label>().Single(l => l.Name == "Comments").Text);
+
+                var link = Descendants(about).OfType<Gtk.LinkButton>().Single();
+                link.Click();
+                Pump();
+                Assert.False(link.Visited); // GTK's own handler, which follows the label's URI, did not take the click
+            });
         }
     }
 }

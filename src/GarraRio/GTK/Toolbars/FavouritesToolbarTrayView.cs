@@ -172,9 +172,9 @@ namespace GarraRio.GTK.Toolbars {
                     spaceUsed += Math.Max(item.AllocatedWidth, item.WidthRequest);
                 } else {
                     validItem = false;
-                    // Hidden items are moved to a negative y equal to their height, which places
-                    // them just above the visible area.
-                    favourites.Move(item, 0, 0 - item.AllocatedHeight);
+                    // Hidden items are moved to a negative y equal to their height (their height
+                    // request before the first layout), which places them just above the visible area.
+                    favourites.Move(item, 0, 0 - Math.Max(item.AllocatedHeight, item.HeightRequest));
                 }
             }
             SetBorders(false);

@@ -38,6 +38,7 @@ namespace GarraRio.GTK.Toolbars
             hBox.Name = "toolbarsHBox";
 
             NotificationLogoToolbarView nlv = null;
+            Widget favourites = null;
             
             foreach (var vmToolbar in vm.Toolbars)
             {
@@ -63,6 +64,7 @@ namespace GarraRio.GTK.Toolbars
                 // keeps its natural size.
                 if (newToolbar is FavouritesToolbarTrayView)
                 {
+                    favourites = newToolbar;
                     hBox.PackStart(newToolbar, true, true, 5);
                 }
                 else
@@ -97,6 +99,13 @@ namespace GarraRio.GTK.Toolbars
             // The logo sits at the end of the row, in the spare width the favourites leave.
             nlv.Halign = Align.End;
             eBox.PackStart(nlv, true, true, 5);
+            // The favourites (the last toolbar of the row) leave the logo's width free, so no
+            // favourite lies under it.
+            if (favourites != null)
+            {
+                nlv.GetPreferredWidth(out _, out var logoWidth);
+                favourites.MarginEnd = logoWidth;
+            }
 
             Attach(eBox, 0, 0, 1, 1);
             _disposables.Add(nlv);

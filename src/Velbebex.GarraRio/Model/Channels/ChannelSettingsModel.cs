@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.Interfaces.DalDefinitions;
@@ -286,13 +287,28 @@ namespace Velbebex.GarraRio.Model.Channels
             DefaultSetup();
         }
 
-        /// <summary>Writes each channel's probe and whether it is on into a file's settings.</summary>
+        /// <summary>Writes each channel's probe, whether it is on, its range and its coupling into a file's settings.</summary>
         public void WriteProbeSettings(IDictionary<string, string> settings)
         {
             foreach (var channel in Channels.Where(c => c.Probe != null))
             {
                 settings["Channel." + channel.Letter + ".Probe"] = ProbeLibrary.ToLine(channel.Probe);
                 settings["Channel." + channel.Letter + ".Enabled"] = channel.IsEnabled ? "1" : "0";
+                settings["Channel." + channel.Letter + ".Range"] = (channel.CurrentRange?.FullScaleVolts ?? 5).ToString("R", CultureInfo.InvariantCulture);
+                settings["Channel." + channel.Letter + ".Coupling"] = channel.Coupling.ToString();
+            }
+        }
+
+        /// <summary>Puts the ranges and couplings that a file's settings keep back onto the channels.</summary>
+        public void ReadRangeAndCouplingSettings(IReadOnlyDictionary<string, string> settings)
+        {
+            foreach (var channel in Channels)
+            {
+                if (settings.TryGetValue("Channel." + channel.Letter + ".Range", out var range)
+                    && double.TryParse(range, NumberStyles.Float, CultureInfo.InvariantCulture, out var fullScale))
+                    channel.RebuildRanges(fullScale);
+                if (settings.TryGetValue("Channel." + channel.Letter + ".Coupling", out var coupling) && Enum.TryParse(coupling, out Coupling c))
+                    channel.Coupling = c;
             }
         }
 

@@ -11,7 +11,8 @@ namespace Velbebex.GarraRio.Model.Settings
     /// The user's preferences, kept in Preferences.txt in the settings folder: the start-up
     /// behaviour, usage statistics (which gate <see cref="AnalyticsReporter"/>), the theme (applied
     /// to <see cref="Theme.Instance"/>), the trace line thickness the graph renderer draws with,
-    /// the language, the keyboard shortcut configuration and the notices already answered. Panel
+    /// the language, the keyboard shortcut configuration, the measurement system and the notices
+    /// already answered. Panel
     /// behaviour and position are kept by <see cref="LayoutPreferences"/>.
     /// </summary>
     public sealed class PreferencesModel
@@ -32,6 +33,7 @@ namespace Velbebex.GarraRio.Model.Settings
         private int _lineThickness = 1;
         private string _language = "en";
         private string _shortcutConfiguration = "Default";
+        private string _measurementSystem = "Default";
         private bool _feedbackDoNotShowAgain;
         private string _lastFile = string.Empty;
 
@@ -115,6 +117,13 @@ namespace Velbebex.GarraRio.Model.Settings
             set => Set(ref _shortcutConfiguration, string.IsNullOrEmpty(value) ? "Default" : value, nameof(ShortcutConfiguration));
         }
 
+        /// <summary>The measurement system the measurements are shown in: Default, Metric or Imperial.</summary>
+        public string MeasurementSystem
+        {
+            get => _measurementSystem;
+            set => Set(ref _measurementSystem, string.IsNullOrEmpty(value) ? "Default" : value, nameof(MeasurementSystem));
+        }
+
         /// <summary>Whether the feedback prompt is not to be shown again.</summary>
         public bool FeedbackDoNotShowAgain
         {
@@ -144,6 +153,7 @@ namespace Velbebex.GarraRio.Model.Settings
                     _lineThickness = Math.Max(MinLineThickness, Math.Min(MaxLineThickness, thickness));
                 if (values.TryGetValue(nameof(Language), out s) && s.Length > 0) _language = s;
                 if (values.TryGetValue(nameof(ShortcutConfiguration), out s) && s.Length > 0) _shortcutConfiguration = s;
+                if (values.TryGetValue(nameof(MeasurementSystem), out s) && s.Length > 0) _measurementSystem = s;
                 if (values.TryGetValue(nameof(FeedbackDoNotShowAgain), out s) && bool.TryParse(s, out b)) _feedbackDoNotShowAgain = b;
                 if (values.TryGetValue(nameof(LastFile), out s)) _lastFile = s;
             }
@@ -176,6 +186,7 @@ namespace Velbebex.GarraRio.Model.Settings
                 { nameof(TraceLineThickness), _lineThickness.ToString(CultureInfo.InvariantCulture) },
                 { nameof(Language), _language },
                 { nameof(ShortcutConfiguration), _shortcutConfiguration },
+                { nameof(MeasurementSystem), _measurementSystem },
                 { nameof(FeedbackDoNotShowAgain), _feedbackDoNotShowAgain.ToString() },
                 { nameof(LastFile), _lastFile },
             });
