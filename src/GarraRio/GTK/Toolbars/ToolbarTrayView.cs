@@ -103,8 +103,7 @@ namespace GarraRio.GTK.Toolbars
             // favourite lies under it.
             if (favourites != null)
             {
-                nlv.GetPreferredWidth(out _, out var logoWidth);
-                favourites.MarginEnd = logoWidth;
+                nlv.SizeAllocated += (o, args) => favourites.MarginEnd = args.Allocation.Width;
             }
 
             Attach(eBox, 0, 0, 1, 1);
