@@ -76,12 +76,10 @@ namespace Velbebex.ViewModels
                 shortcuts.RegisterCommand("StartStopCapture", session.Engine.Toggle);
             }
 
-            // The measurement system is kept with the preferences.
+            // The measurement system the preferences keep.
             if (ioc.IsRegistered<MeasurementsModel>())
             {
-                var measurements = ioc.Resolve<MeasurementsModel>();
-                measurements.MeasurementSystem = preferences.MeasurementSystem;
-                measurements.SettingsChanged += (s, e) => preferences.MeasurementSystem = measurements.MeasurementSystem;
+                ioc.Resolve<MeasurementsModel>().MeasurementSystem = preferences.MeasurementSystem;
             }
 
             // This runs before Velbebex.Services.Bootstrap.RegisterTypes, which leaves a keyboard

@@ -1,18 +1,21 @@
 using System.Windows.Input;
 using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.GarraRio.Model.Settings;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
 
 namespace Velbebex.ViewModels.Settings
 {
-    /// <summary>The measurement system: Default, Metric or Imperial.</summary>
+    /// <summary>The measurement system: Default, Metric or Imperial; kept with the preferences.</summary>
     public class SettingsMeasurementSystemViewModel : ViewModelBase
     {
         private readonly MeasurementsModel _model;
+        private readonly PreferencesModel _preferences;
 
-        public SettingsMeasurementSystemViewModel(MeasurementsModel model)
+        public SettingsMeasurementSystemViewModel(MeasurementsModel model, PreferencesModel preferences = null)
         {
             _model = model;
+            _preferences = preferences ?? PreferencesModel.Instance;
             SelectDefaultCommand = new RelayCommand(() => Select("Default"));
             SelectMetricCommand = new RelayCommand(() => Select("Metric"));
             SelectImperialCommand = new RelayCommand(() => Select("Imperial"));
@@ -29,6 +32,7 @@ namespace Velbebex.ViewModels.Settings
         private void Select(string system)
         {
             _model.MeasurementSystem = system;
+            _preferences.MeasurementSystem = system;
             RaisePropertyChanged(nameof(DefaultModeSelected));
             RaisePropertyChanged(nameof(MetricModeSelected));
             RaisePropertyChanged(nameof(ImperialModeSelected));

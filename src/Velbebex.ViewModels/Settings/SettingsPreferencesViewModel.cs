@@ -19,7 +19,7 @@ namespace Velbebex.ViewModels.Settings
             SettingsLineThicknessViewModel = new SettingsLineThicknessViewModel(preferences);
             PanelBehaviourViewModel = new PanelBehaviourViewModel(layout);
             PanelLayoutViewModel = new PanelLayoutViewModel(layout);
-            if (measurements != null) SettingsMeasurementSystemViewModel = new SettingsMeasurementSystemViewModel(measurements);
+            if (measurements != null) SettingsMeasurementSystemViewModel = new SettingsMeasurementSystemViewModel(measurements, preferences);
             SettingsKeyboardShortcutsViewModel = new SettingsKeyboardShortcutsViewModel(shortcuts);
         }
 
