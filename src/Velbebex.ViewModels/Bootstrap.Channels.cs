@@ -20,8 +20,7 @@ namespace Velbebex.ViewModels
         /// offers it to the capture engine as its channel settings, follows the device's ranges and
         /// the timebase's resolution, keeps the probes, ranges and couplings in files (asking about
         /// the probes on a mismatch when one is opened), fills the properties sheet with the channel
-        /// tiles, and registers
-        /// the auto setup, default setup and reset configuration tools.
+        /// tiles, and registers the auto setup, default setup and reset configuration tools.
         /// </summary>
         static partial void RegisterChannelsModels()
         {

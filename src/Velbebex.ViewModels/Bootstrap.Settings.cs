@@ -33,10 +33,11 @@ namespace Velbebex.ViewModels
 
         /// <summary>
         /// Registers the preferences, keyboard shortcuts and feedback models; applies the
-        /// preferences (theme, usage statistics, language, trace line thickness, measurement system,
-        /// start-up behaviour); attaches the chosen shortcut configuration to the keyboard service; adds the
-        /// usage-statistics notice to the start-up dialogs; and registers what opens the Settings,
-        /// Notes, Annotations, Help, Send feedback (unless "do not show again" was ticked) and About tools.
+        /// preferences (theme, usage statistics, language, trace line thickness, measurement
+        /// system, start-up behaviour); attaches the chosen shortcut configuration to the keyboard
+        /// service; adds the usage-statistics notice to the start-up dialogs; and registers what
+        /// opens the Settings, Notes, Annotations, Help, Send feedback (unless "do not show again"
+        /// was ticked) and About tools.
         /// </summary>
         static partial void RegisterSettingsModels()
         {
@@ -93,7 +94,7 @@ namespace Velbebex.ViewModels
 
             ApplyStartUp(preferences);
 
-            // The usage-statistics notice shows at start-up until it has been answered once.
+            // The usage-statistics notice shows at start-up (once at a time) until it has been answered.
             StartUpDialogs.Add(() =>
             {
                 if (!preferences.UsageStatisticsNoticeShown && !(LightboxModel.Instance.Current is UsageStatisticsNotificationViewModel))

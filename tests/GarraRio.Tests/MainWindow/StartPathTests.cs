@@ -69,7 +69,7 @@ namespace GarraRio.Tests.MainWindow
             Assert.False(session.Engine.IsRunning);
             Assert.Null(session.Devices.Device);
         }
-    
+
         [Fact]
         public void FirstStartShowsTheUsageStatisticsNotice_OnceAnsweredItIsNotShownAgain()
         {

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.Stubs.DemoDevice;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Settings;
@@ -45,7 +45,7 @@ namespace GarraRio.Tests.Settings
             Assert.NotEqual(string.Empty, about.DeviceModel);
             Assert.Contains("up to date", about.UpdateStatus);
         }
-    
+
         [Fact]
         public void AboutShowsTheDevicesFirmware_AndItsLicenceLinkIsOurs()
         {

@@ -12,8 +12,7 @@ namespace Velbebex.GarraRio.Model.Settings
     /// behaviour, usage statistics (which gate <see cref="AnalyticsReporter"/>), the theme (applied
     /// to <see cref="Theme.Instance"/>), the trace line thickness the graph renderer draws with,
     /// the language, the keyboard shortcut configuration, the measurement system and the notices
-    /// already answered. Panel
-    /// behaviour and position are kept by <see cref="LayoutPreferences"/>.
+    /// already answered. Panel behaviour and position are kept by <see cref="LayoutPreferences"/>.
     /// </summary>
     public sealed class PreferencesModel
     {
