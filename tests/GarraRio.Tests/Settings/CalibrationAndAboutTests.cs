@@ -3,13 +3,16 @@ using System.IO;
 using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.Stubs.DemoDevice;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Settings;
 using Xunit;
+using static GarraRio.Tests.MainWindow.MainWindowRun;
 
 namespace GarraRio.Tests.Settings
 {
+    [Collection("Gtk")]
     public class CalibrationAndAboutTests
     {
         [Fact]
@@ -27,6 +30,23 @@ namespace GarraRio.Tests.Settings
 
             calibration.Reset.Execute(null);
             Assert.False(channels.Channels[0].IsZeroOffsetActive);
+        }
+
+        [Fact]
+        public void AboutShowsTheDevicesFirmware_AndItsLicenceLinkIsOurs()
+        {
+            Run(window =>
+            {
+                Assert.True(MoreToolsModel.Instance.TryOpen("About"));
+                Pump();
+                var about = Find(window, "AboutBoxView");
+                Assert.Contains("Firmware version: Demo", Descendants(about).OfType<Gtk.Label>().Single(l => l.Name == "Comments").Text);
+
+                var link = Descendants(about).OfType<Gtk.LinkButton>().Single();
+                link.Click();
+                Pump();
+                Assert.False(link.Visited); // GTK's own handler, which follows the label's URI, did not take the click
+            });
         }
     }
 }
