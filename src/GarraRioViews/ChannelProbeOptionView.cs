@@ -86,11 +86,11 @@ namespace GarraRioViews
 			_disposables.Add(_viewModel.AttachMethodUp(() => _viewModel.Probe, probe =>
 			{
 				// The delay lets the buttons update their selection state before the scroll target
-				// is looked up; the continuation runs on a thread-pool thread, not the GTK main
-				// thread.
-				Task.Delay(100).ContinueWith(task =>
+				// is looked up, on the GTK main thread; a view closed meanwhile scrolls nothing.
+				GLib.Timeout.Add(100, () =>
 				{
-					ScrollSelectedIntoView();
+					if (!_disposables.IsDisposed) ScrollSelectedIntoView();
+					return false;
 				});
 			}));
 		}

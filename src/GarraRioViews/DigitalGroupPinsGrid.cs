@@ -183,8 +183,8 @@ internal sealed class DigitalGroupPinsGrid : Grid
         // view models.
         includedPinDisposables.Clear();
         includedPinRows.Clear();
-        // On the first call includedPinsGrid is still null.
-        Remove(includedPinsGrid);
+        // On the first call includedPinsGrid is still null: there is nothing to remove.
+        if (includedPinsGrid != null) Remove(includedPinsGrid);
         includedPinsGrid = new Grid
         {
             ColumnHomogeneous = true,
@@ -206,7 +206,7 @@ internal sealed class DigitalGroupPinsGrid : Grid
     private void RebuildExcludedPins()
     {
         excludedPinDisposables.Clear();
-        Remove(excludedPinsGrid);
+        if (excludedPinsGrid != null) Remove(excludedPinsGrid);
         excludedPinsGrid = new Grid
         {
             ColumnHomogeneous = true,

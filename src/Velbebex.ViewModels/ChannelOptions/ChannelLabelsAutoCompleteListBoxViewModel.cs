@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.Services.AutoCompleteListBox;
@@ -22,9 +23,15 @@ namespace Velbebex.ViewModels.ChannelOptions
             _channel = channel;
             Refresh();
             _model.LabelPresets.CollectionChanged += OnPresetsChanged;
+            _channel.PropertyChanged += OnChannelChanged;
         }
 
         private void OnPresetsChanged(object sender, NotifyCollectionChangedEventArgs e) => Refresh();
+
+        private void OnChannelChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(ChannelSettings.Label) && SelectedItem?.Name != _channel.Label) Refresh();
+        }
 
         private void Refresh()
         {
@@ -62,7 +69,12 @@ namespace Velbebex.ViewModels.ChannelOptions
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing) _model.LabelPresets.CollectionChanged -= OnPresetsChanged;
+            if (disposing)
+            {
+                _model.LabelPresets.CollectionChanged -= OnPresetsChanged;
+                _channel.PropertyChanged -= OnChannelChanged;
+            }
+
             base.Dispose(disposing);
         }
     }
