@@ -189,18 +189,7 @@ namespace GarraRio.GTK.Controls
     {
       if (disposing)
       {
-        if (Disposable.IsDisposed) return;
         Disposable.Dispose();
-        // GTK may still signal the button (its own click handler disposed it, or its parent's
-        // destruction takes its hover state away): the wrapper is released once GTK is idle, after
-        // the button is destroyed, else those signals find no wrapper (MissingIntPtrCtorException).
-        GLib.Idle.Add(() =>
-        {
-          Destroy();
-          base.Dispose(true);
-          return false;
-        });
-        return;
       }
 
       base.Dispose(disposing);

@@ -243,6 +243,11 @@ border-radius: {{$noneCornerRadius}} {{$noneCornerRadius}} {{$normalCornerRadius
         Disposable.Dispose();
         // Detaches the widget from its parent once its providers are disposed.
         this.SafeRemove();
+        // GTK may still signal the button (its own click handler disposed it, or the pointer still
+        // rests on it): its wrapper stays until GTK lets the button go and the finaliser releases it
+        // then. Released now, those signals would find none (GLib.MissingIntPtrCtorException).
+        System.GC.ReRegisterForFinalize(this);
+        return;
       }
 
       base.Dispose(disposing);
