@@ -2,7 +2,8 @@
 // this demo device computes its samples from the demo-signal settings of each channel plus a
 // little noise, and digital samples for its two ports: a binary counter on port 0 (D0 toggles at
 // 1 kHz, D1 at 500 Hz, ...) and a walking one on port 1 (one pin high at a time, 1 ms each).
-// Like the hardware, a 50 Ω input trips when its signal goes beyond 5 V; a test can also drop
+// Like the hardware, a 50 Ω input trips when its signal goes beyond 5 V and a bandwidth-limited
+// input passes its signal through a 20 MHz low-pass filter; a test can also drop
 // the device (Disconnect, as an unplugged USB cable) or set its supply state.
 using System;
 using System.Collections.Generic;
@@ -19,6 +20,9 @@ namespace Velbebex.Stubs.DemoDevice
         /// <summary>The most a 50 Ω input takes before it trips, volts.</summary>
         public const double FiftyOhmLimitVolts = 5;
 
+        /// <summary>The cutoff of a bandwidth-limited input, Hz.</summary>
+        public const double BandwidthLimitHz = 20e6;
+
         private readonly DemoSignalSettings[] _signals;
         private readonly Func<double, double>[] _routes;
         private readonly Random _random = new Random(1234);
@@ -26,6 +30,7 @@ namespace Velbebex.Stubs.DemoDevice
         private readonly object _lock = new object();
         private readonly bool[] _fiftyOhm;
         private readonly bool[] _tripped;
+        private readonly bool[] _bandwidthLimit;
 
         public DemoScopeDevice(ScopeDeviceInfo info)
         {
@@ -34,6 +39,7 @@ namespace Velbebex.Stubs.DemoDevice
             _routes = new Func<double, double>[_signals.Length];
             _fiftyOhm = new bool[_signals.Length];
             _tripped = new bool[_signals.Length];
+            _bandwidthLimit = new bool[_signals.Length];
         }
 
         public ScopeDeviceInfo Info { get; }
@@ -52,6 +58,11 @@ namespace Velbebex.Stubs.DemoDevice
             if (channel < 0 || channel >= _fiftyOhm.Length) return;
             _fiftyOhm[channel] = fiftyOhm;
             if (!fiftyOhm) _tripped[channel] = false;
+        }
+
+        public void SetBandwidthLimit(int channel, bool limited)
+        {
+            if (channel >= 0 && channel < _bandwidthLimit.Length) _bandwidthLimit[channel] = limited;
         }
 
         public void ResetTrips() => Array.Clear(_tripped, 0, _tripped.Length);
@@ -107,6 +118,8 @@ namespace Velbebex.Stubs.DemoDevice
                     var route = _routes[ch];
                     var data = new float[sampleCount];
                     double noise = Math.Abs(signal.Amplitude) * (0.005 + 2 / codes) + 0.0005;
+                    // A single-pole low-pass at the bandwidth limit, over the signal and its noise.
+                    double alpha = _bandwidthLimit[ch] ? 1 / (1 + 1 / (2 * Math.PI * BandwidthLimitHz * sampleIntervalSeconds)) : 1, y = 0;
                     for (int i = 0; i < sampleCount; i++)
                     {
                         double t = start + i * sampleIntervalSeconds;
@@ -117,7 +130,9 @@ namespace Velbebex.Stubs.DemoDevice
                                 : signal.ValueAt(t);
                         if (_fiftyOhm[ch] && Math.Abs(v) > FiftyOhmLimitVolts) _tripped[ch] = true;
                         if (_tripped[ch]) v = 0;
-                        data[i] = (float)(v + noise * (_random.NextDouble() + _random.NextDouble() - 1));
+                        v += noise * (_random.NextDouble() + _random.NextDouble() - 1);
+                        y = i == 0 ? v : y + alpha * (v - y);
+                        data[i] = (float)y;
                     }
 
                     samples[ch] = data;

@@ -102,7 +102,7 @@ namespace GarraRio.GTK.ChannelOptions
 			Disposable.Add(_vm.AttachMethodUp(() => _vm.AutoEnabled, _ => ResetStyle()));
 
 			// The text is set once here, not bound, so a later change to Range is not reflected.
-			_label.ContentText = _localizer.GetString(_vm.Range.ToResourceString(1));
+			_label.ContentText = _localizer.GetString(_vm.Range.ToResourceString());
 
 			ResetStyle();
 		}

@@ -119,7 +119,12 @@ namespace Velbebex.GarraRio.Model.Capture
             }
 
             var conditions = device as IDeviceConditions;
-            for (int i = 0; i < channelCount; i++) conditions?.SetFiftyOhm(i, settings[i].FiftyOhm);
+            for (int i = 0; i < channelCount; i++)
+            {
+                conditions?.SetFiftyOhm(i, settings[i].FiftyOhm);
+                conditions?.SetBandwidthLimit(i, settings[i].BandwidthLimit);
+            }
+
             _timebase.EnabledChannels = Math.Max(1, enabled);
             var locator = TriggerLocator ?? new NoTriggerLocator();
             int count = _timebase.SampleCount;
@@ -166,8 +171,8 @@ namespace Velbebex.GarraRio.Model.Capture
 
         /// <summary>
         /// Applies each channel's settings to the raw volts: AC coupling removes the mean, the
-        /// offset is added, the value is clipped to the range, inverted if asked, then multiplied
-        /// by the probe scale. Disabled channels get null.
+        /// offset is added, the value is clipped to the range, inverted if asked, then goes through
+        /// the probe's scaling; the channel's DSP comes last. Disabled channels get null.
         /// </summary>
         public static CaptureBuffer Scale(CaptureBlock block, ChannelCaptureSettings[] settings, int triggerIndex)
         {
@@ -192,9 +197,10 @@ namespace Velbebex.GarraRio.Model.Capture
                     if (v > range) v = range;
                     else if (v < -range) v = -range;
                     if (s.Invert) v = -v;
-                    data[i] = (float)(v * s.ProbeScale);
+                    data[i] = (float)(s.ScaleOutput?.Invoke(v) ?? v * s.ProbeScale);
                 }
 
+                s.Process?.Invoke(data, block.SampleInterval);
                 samples[ch] = data;
             }
 

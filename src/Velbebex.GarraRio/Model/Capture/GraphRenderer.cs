@@ -113,7 +113,7 @@ namespace Velbebex.GarraRio.Model.Capture
                 var data = buffer.Samples[ch];
                 if (data == null || data.Length == 0 || !IsVisible(channelVisible, ch)) continue;
                 var s = buffer.Channels[ch];
-                double full = s.RangeVolts * s.ProbeScale / s.AxisScale, yc = y0 + s.AxisOffset;
+                double mid = (s.RangeMax + s.RangeMin) / 2, full = (s.RangeMax - s.RangeMin) / 2 / s.AxisScale, yc = y0 + s.AxisOffset;
                 SetColour(cr, s.Colour);
                 int n = data.Length;
                 // Visible sample span, then one min/max column per pixel when there are more
@@ -133,8 +133,8 @@ namespace Velbebex.GarraRio.Model.Capture
                         if (data[i] > max) max = data[i];
                     }
 
-                    double yMin = ToY(min, full, yc, vh, height);
-                    double yMax = ToY(max, full, yc, vh, height);
+                    double yMin = ToY(min - mid, full, yc, vh, height);
+                    double yMax = ToY(max - mid, full, yc, vh, height);
                     if (!started) { cr.MoveTo(px, yMin); started = true; }
                     cr.LineTo(px, yMin);
                     if (yMax != yMin) cr.LineTo(px, yMax);
@@ -144,7 +144,7 @@ namespace Velbebex.GarraRio.Model.Capture
             }
         }
 
-        /// <summary>Pixel row for a value: +full at the top of the full view, -full at the bottom.</summary>
+        /// <summary>Pixel row for a value from the axis middle: +full at the top of the full view, -full at the bottom.</summary>
         private static double ToY(double value, double full, double y0, double vh, int height)
         {
             double frac = (1 - (value / full + 1) / 2 - y0) / vh;
@@ -222,7 +222,7 @@ namespace Velbebex.GarraRio.Model.Capture
                 {
                     var s = buffer.Channels[firstChannel];
                     SetColour(cr, s.Colour);
-                    text = Format((1 - 2 * (frac + s.AxisOffset)) * s.RangeVolts * s.ProbeScale / s.AxisScale, s.Unit);
+                    text = Format((s.RangeMax + s.RangeMin) / 2 + (1 - 2 * (frac + s.AxisOffset)) * (s.RangeMax - s.RangeMin) / 2 / s.AxisScale, s.Unit);
                 }
 
                 double y = j * (height - 1) / (double)VerticalDivisions;

@@ -17,6 +17,9 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>Sets whether the channel's input is 50 Ω terminated (only such an input trips).</summary>
         void SetFiftyOhm(int channel, bool fiftyOhm);
 
+        /// <summary>Sets whether the channel's input is limited to the device's 20 MHz bandwidth.</summary>
+        void SetBandwidthLimit(int channel, bool limited);
+
         /// <summary>Re-arms the tripped inputs.</summary>
         void ResetTrips();
     }

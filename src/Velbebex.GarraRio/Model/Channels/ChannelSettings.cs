@@ -388,6 +388,14 @@ namespace Velbebex.GarraRio.Model.Channels
             return y * _kFactor;
         }
 
+        /// <summary>The input voltage that gives a probe output (the inverse of <see cref="ScaleOutput"/>).</summary>
+        public double ScaleInput(double output)
+        {
+            var scaling = _probe?.Scaling;
+            var x = output / _kFactor;
+            return scaling != null && scaling.IsValid ? scaling.ToInput(x) : x;
+        }
+
         /// <summary>Rebuilds the range list from the device's ranges through the probe, keeping the nearest full scale.</summary>
         public void RebuildRanges(double preferredFullScale)
         {

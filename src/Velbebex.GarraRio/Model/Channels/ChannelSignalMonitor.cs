@@ -4,9 +4,9 @@ using Velbebex.GarraRio.Model.Capture;
 namespace Velbebex.GarraRio.Model.Channels
 {
     /// <summary>
-    /// Watches the captured buffers: applies each channel's DSP (deskew, low-pass filter, resolution
-    /// enhancement) to its samples, keeps each channel's latest DC level, peak (volts at the
-    /// input) and period for zero offset and auto setup, and steps the range of channels in Auto mode.
+    /// Watches the captured buffers (their channel DSP already applied by the capture engine): keeps
+    /// each channel's latest DC level, peak (volts at the input) and period for zero offset and auto
+    /// setup, and steps the range of channels in Auto mode.
     /// </summary>
     public sealed class ChannelSignalMonitor : IDisposable
     {
@@ -34,7 +34,7 @@ namespace Velbebex.GarraRio.Model.Channels
 
         private void OnBufferCaptured(object sender, CaptureBuffer buffer) => Observe(buffer);
 
-        /// <summary>Takes one buffer: input levels are recovered by undoing the probe scale, inversion and offset (which carries the zero correction).</summary>
+        /// <summary>Takes one buffer: input levels are recovered by undoing the probe's scaling, inversion and offset (which carries the zero correction).</summary>
         public void Observe(CaptureBuffer buffer)
         {
             for (var ch = 0; ch < _dc.Length && ch < buffer.Samples.Length; ch++)
@@ -49,14 +49,11 @@ namespace Velbebex.GarraRio.Model.Channels
                     continue;
                 }
 
-                if (ch < _model.Channels.Count && ChannelDsp.IsActive(_model.Channels[ch]))
-                    ChannelDsp.Process(_model.Channels[ch], data, buffer.SampleInterval);
-
                 double sum = 0;
                 double peak = 0;
                 foreach (var sample in data)
                 {
-                    var v = sample / s.ProbeScale;
+                    var v = _model.Channels[ch].ScaleInput(sample);
                     if (s.Invert) v = -v;
                     // OffsetVolts already holds the analog offset less the zero correction.
                     v -= s.OffsetVolts;
