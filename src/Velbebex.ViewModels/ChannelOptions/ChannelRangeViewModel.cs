@@ -7,17 +7,27 @@ using Velbebex.MVVM.Commands;
 namespace Velbebex.ViewModels.ChannelOptions
 {
     /// <summary>
-    /// One button of the input-range list.
+    /// One button of the input-range list, or of the frequency ranges of a frequency-counting channel.
     /// </summary>
     public class ChannelRangeViewModel : ChannelViewModelBase
     {
-        public ChannelRangeViewModel(ChannelSettings channel, int rangeIndex)
+        private readonly bool _frequency;
+
+        public ChannelRangeViewModel(ChannelSettings channel, int rangeIndex, bool frequency = false)
             : base(channel)
         {
             RangeIndex = rangeIndex;
-            Range = rangeIndex < channel.Ranges.Count ? ChannelValues.Range(channel.Ranges[rangeIndex]) : null;
+            _frequency = frequency;
+            Range = frequency ? ChannelValues.Range(0, ChannelSettings.FrequencyRangesHz[rangeIndex], "Hz")
+                : rangeIndex < channel.Ranges.Count ? ChannelValues.Range(channel.Ranges[rangeIndex]) : null;
             SelectRange = new RelayCommand(() =>
             {
+                if (_frequency)
+                {
+                    Channel.FrequencyRangeIndex = RangeIndex;
+                    return;
+                }
+
                 if (Channel.Mode != ChannelMode.Manual) Channel.Mode = ChannelMode.Manual;
                 Channel.RangeIndex = RangeIndex;
             });
@@ -27,7 +37,7 @@ namespace Velbebex.ViewModels.ChannelOptions
 
         public Range<EngineeringNumber> Range { get; }
 
-        public bool Selected => Channel.RangeIndex == RangeIndex;
+        public bool Selected => (_frequency ? Channel.FrequencyRangeIndex : Channel.RangeIndex) == RangeIndex;
 
         public bool ChannelEnabled => Channel.IsEnabled;
 
@@ -38,7 +48,7 @@ namespace Velbebex.ViewModels.ChannelOptions
 
         protected override void OnChannelChanged(string propertyName)
         {
-            if (propertyName == nameof(ChannelSettings.RangeIndex)) RaisePropertyChanged(nameof(Selected));
+            if (propertyName == nameof(ChannelSettings.RangeIndex) || propertyName == nameof(ChannelSettings.FrequencyRangeIndex)) RaisePropertyChanged(nameof(Selected));
             else if (propertyName == nameof(ChannelSettings.Mode)) RaisePropertiesChanged(nameof(ChannelEnabled), nameof(AutoEnabled));
         }
     }

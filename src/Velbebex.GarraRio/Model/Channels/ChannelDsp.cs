@@ -3,14 +3,14 @@ using System;
 namespace Velbebex.GarraRio.Model.Channels
 {
     /// <summary>
-    /// The per-channel processing of captured samples: deskew (a time shift), the low-pass filter
-    /// and resolution enhancement (a moving average over 4^bits samples).
+    /// The per-channel processing of captured samples: deskew (a time shift), the low-pass filter,
+    /// resolution enhancement (a moving average over 4^bits samples) and frequency counting.
     /// </summary>
     public static class ChannelDsp
     {
         /// <summary>Whether <see cref="Process"/> would change the samples of the channel.</summary>
         public static bool IsActive(ChannelSettings channel) =>
-            channel.LowPassEnabled || channel.ResolutionEnhancementBits > 0 || (channel.IsDeskewEnabled && channel.DeskewSeconds != 0);
+            channel.LowPassEnabled || channel.ResolutionEnhancementBits > 0 || (channel.IsDeskewEnabled && channel.DeskewSeconds != 0) || channel.FrequencyCounting;
 
         /// <summary>Processes the samples in place.</summary>
         public static void Process(ChannelSettings channel, float[] samples, double sampleIntervalSeconds)
@@ -21,6 +21,32 @@ namespace Velbebex.GarraRio.Model.Channels
             if (channel.LowPassEnabled) LowPass(samples, channel.LowPassCutoffHz, sampleIntervalSeconds);
             if (channel.ResolutionEnhancementBits > 0)
                 MovingAverage(samples, (int)Math.Round(Math.Pow(4, channel.ResolutionEnhancementBits)));
+            if (channel.FrequencyCounting)
+                CountFrequency(samples, channel.FrequencyLowerThreshold, channel.FrequencyUpperThreshold, sampleIntervalSeconds);
+        }
+
+        /// <summary>
+        /// Replaces the samples by the signal's frequency in Hz: at each sample, one over the time
+        /// between the last two rising crossings (below the lower threshold, then above the upper);
+        /// 0 before the second crossing.
+        /// </summary>
+        public static void CountFrequency(float[] samples, double lower, double upper, double sampleIntervalSeconds)
+        {
+            int last = -1;
+            double frequency = 0;
+            var low = false;
+            for (var i = 0; i < samples.Length; i++)
+            {
+                if (samples[i] < lower) low = true;
+                else if (low && samples[i] > upper)
+                {
+                    low = false;
+                    if (last >= 0) frequency = 1 / ((i - last) * sampleIntervalSeconds);
+                    last = i;
+                }
+
+                samples[i] = (float)frequency;
+            }
         }
 
         /// <summary>Delays the samples by <paramref name="count"/> (negative advances them); the edge value fills the gap.</summary>

@@ -17,6 +17,9 @@ namespace Velbebex.GarraRio.Model.Channels
 
         public const int MaxNameLength = 30;
 
+        /// <summary>The frequency ranges (0 Hz up to each) a frequency-counting channel is shown on.</summary>
+        public static readonly double[] FrequencyRangesHz = { 10, 100, 1e3, 1e4, 1e5, 1e6, 1e7 };
+
         private readonly Func<IReadOnlyList<double>> _deviceRanges;
         private ChannelMode _mode;
         private string _name;
@@ -45,6 +48,7 @@ namespace Velbebex.GarraRio.Model.Channels
         private bool _frequencyCounting;
         private double _frequencyLowerThreshold;
         private double _frequencyUpperThreshold;
+        private int _frequencyRangeIndex = 3;
         private string _label = string.Empty;
         private string _labelStatus = "None";
         private string _labelNotes = string.Empty;
@@ -354,6 +358,13 @@ namespace Velbebex.GarraRio.Model.Channels
             }
         }
 
+        /// <summary>The frequency range (index into <see cref="FrequencyRangesHz"/>) the channel is shown on while counting.</summary>
+        public int FrequencyRangeIndex
+        {
+            get => _frequencyRangeIndex;
+            set => SetProperty(ref _frequencyRangeIndex, Math.Max(0, Math.Min(FrequencyRangesHz.Length - 1, value)));
+        }
+
         public string Label
         {
             get => _label;
@@ -445,6 +456,7 @@ namespace Velbebex.GarraRio.Model.Channels
             AxisScale = 1;
             AxisOffset = 0;
             FrequencyCounting = false;
+            FrequencyRangeIndex = 3;
             _analogOffsetVolts = 0;
             RaisePropertiesChanged(nameof(Probe), nameof(KFactor), nameof(Unit));
             RebuildRanges(5);

@@ -41,7 +41,8 @@ namespace Velbebex.GarraRio.Model.Channels
             {
                 var data = buffer.Samples[ch];
                 var s = buffer.Channels != null && ch < buffer.Channels.Length ? buffer.Channels[ch] : null;
-                if (data == null || data.Length == 0 || s == null || s.ProbeScale == 0)
+                // A frequency-counting channel's samples are frequencies, not levels.
+                if (data == null || data.Length == 0 || s == null || s.ProbeScale == 0 || _model.Channels[ch].FrequencyCounting)
                 {
                     _dc[ch] = null;
                     _peak[ch] = null;
