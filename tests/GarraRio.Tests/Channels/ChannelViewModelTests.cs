@@ -162,6 +162,69 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
+        public void A_probe_with_an_offset_scales_the_samples_through_its_equation()
+        {
+            var model = NewModel();
+            model.Channels[0].Probe = model.ProbeLibrary.Find("pressure");
+            var block = new CaptureBlock(new[] { new[] { 0.5f } }, 1e-6, 0, System.DateTime.Now);
+
+            var buffer = CaptureEngine.Scale(block, new[] { model.GetChannelSettings(0) }, 0);
+
+            // 0.5 V is 0 bar on the 8.5 bar/V transducer with its -4.25 bar offset.
+            Assert.Equal(0, buffer.Samples[0][0], 3);
+        }
+
+        [Fact]
+        public void The_low_pass_filter_acts_on_the_live_buffer_before_it_is_stored()
+        {
+            var model = NewModel();
+            var session = new CaptureSession(new DemoDeviceDriver());
+            Assert.True(session.Devices.OpenFirst());
+            model.ApplyDeviceInfo(session.Devices.Info);
+            session.Engine.Channels = model;
+            var monitor = new ChannelSignalMonitor(model, session.Engine);
+            model.Channels[0].LowPassCutoffHz = 200;
+            model.Channels[0].LowPassEnabled = true;
+            double peakWhenStored = 0;
+            session.Buffers.Changed += (s, e) => peakWhenStored = session.Buffers.Latest.Samples[0].Skip(5000).Max(v => System.Math.Abs(v));
+            try
+            {
+                session.Engine.CaptureOnce();
+
+                // The 1 V, 1 kHz demo sine through a 200 Hz low-pass is about a fifth as tall (once the filter settled).
+                Assert.InRange(peakWhenStored, 0.05, 0.4);
+            }
+            finally
+            {
+                monitor.Dispose();
+                session.Dispose();
+            }
+        }
+
+        [Fact]
+        public void A_frequency_counting_channel_shows_its_signals_frequency()
+        {
+            var model = NewModel();
+            var session = new CaptureSession(new DemoDeviceDriver());
+            Assert.True(session.Devices.OpenFirst());
+            model.ApplyDeviceInfo(session.Devices.Info);
+            session.Engine.Channels = model;
+            new ChannelFrequencyCountingViewModel(model.Channels[0]).Enable.Execute(null);
+            try
+            {
+                var buffer = session.Engine.CaptureOnce();
+
+                // The demo sine on A is 1 kHz.
+                Assert.InRange(buffer.Samples[0].Last(), 990, 1010);
+                Assert.Equal("Hz", buffer.Channels[0].Unit);
+            }
+            finally
+            {
+                session.Dispose();
+            }
+        }
+
+        [Fact]
         public void The_inverted_ht_pickup_mode_flips_the_channels_samples()
         {
             var model = NewModel();
