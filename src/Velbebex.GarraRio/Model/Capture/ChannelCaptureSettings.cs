@@ -55,7 +55,7 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>Upward shift of the channel's axis on the graph, as a fraction of the graph height.</summary>
         public double AxisOffset { get; set; }
 
-        /// <summary>The channel's DSP (deskew, low-pass, resolution enhancement) on its scaled samples, given the sample interval; null for none.</summary>
+        /// <summary>The channel's DSP (deskew, low-pass, resolution enhancement, frequency counting) on its scaled samples, given the sample interval; null for none.</summary>
         public Action<float[], double> Process { get; set; }
 
         /// <summary>Trace colour as 0xRRGGBB.</summary>
