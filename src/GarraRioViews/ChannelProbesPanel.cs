@@ -47,12 +47,14 @@ namespace GarraRioViews
 			// RIGHT
 			_rightBox = viewLocator.CreateView(vm.ManageProbesViewModel.GetType(), vm.ManageProbesViewModel) as Widget;
 
+			// The left views go with the panel too, so that a closed panel's probe list no longer
+			// follows the probe (and scrolls a list that is gone).
+			_disposable.Add(velbebexConnectProbeView);
+			_disposable.Add(probeOptionView);
 			if (_rightBox != null)
 			{
 				_rightBox.WidthRequest = 182;
 				_rightBox.MarginRight = 9;
-				// Only the right-hand view is added to the disposable set; the left views are
-				// owned through leftBox.
 				_disposable.Add(_rightBox);
 			}
 
