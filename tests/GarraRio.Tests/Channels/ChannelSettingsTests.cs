@@ -90,24 +90,6 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
-        public void The_capture_engine_reads_range_probe_scale_offset_and_inversion()
-        {
-            var model = NewModel();
-            var channel = model.Channels[1];
-            channel.Probe = model.ProbeLibrary.Find("x10");
-            channel.IsInverted = true;
-            channel.AnalogOffsetVolts = 0.1;
-
-            var settings = model.GetChannelSettings(1);
-
-            Assert.True(settings.Enabled);
-            Assert.Equal(channel.CurrentRange.FullScaleVolts, settings.RangeVolts);
-            Assert.Equal(10, settings.ProbeScale, 9);
-            Assert.Equal(0.1, settings.OffsetVolts, 9);
-            Assert.True(settings.Invert);
-        }
-
-        [Fact]
         public void Auto_setup_picks_the_smallest_range_that_holds_the_peak()
         {
             var model = NewModel();

@@ -34,7 +34,7 @@ namespace Velbebex.GarraRio.Model.Maths
             if (buffer == null || buffer.SampleCount == 0 || buffer.SampleInterval <= 0) return;
             double duration = buffer.SampleCount * buffer.SampleInterval;
             int first = Array.FindIndex(buffer.Samples, s => s != null);
-            double full = first < 0 ? 5 : buffer.Channels[first].RangeVolts * buffer.Channels[first].ProbeScale;
+            double low = first < 0 ? -5 : buffer.Channels[first].RangeMin, high = first < 0 ? 5 : buffer.Channels[first].RangeMax;
 
             if (_persistence.Enabled) DrawPersistence(cr, buffer, width, height);
 
@@ -45,20 +45,19 @@ namespace Velbebex.GarraRio.Model.Maths
                 for (int ch = 0; ch < b.Samples.Length; ch++)
                 {
                     if (b.Samples[ch] == null) continue;
-                    double f = b.Channels[ch].RangeVolts * b.Channels[ch].ProbeScale;
-                    DrawTrace(cr, b.Samples[ch].Select(v => (double)v).ToArray(), b.SampleInterval, 0, duration, -f, f, b.Channels[ch].Colour, 0.35, width, height, zoom);
+                    DrawTrace(cr, b.Samples[ch].Select(v => (double)v).ToArray(), b.SampleInterval, 0, duration, b.Channels[ch].RangeMin, b.Channels[ch].RangeMax, b.Channels[ch].Colour, 0.35, width, height, zoom);
                 }
             }
 
             foreach (var r in _references.References.Where(r => r.IsVisible).ToList())
-                DrawTrace(cr, r.DisplaySamples, r.SampleInterval, r.Delay, duration, -full, full, ParseColour(r.Colour), 1, width, height, zoom);
+                DrawTrace(cr, r.DisplaySamples, r.SampleInterval, r.Delay, duration, low, high, ParseColour(r.Colour), 1, width, height, zoom);
 
             var samples = buffer.Samples.Select(ch => ch?.Select(v => (double)v).ToArray()).ToList();
             foreach (var c in _maths.All.Where(c => c.Active).ToList())
             {
                 var values = c.Compute(samples, buffer.SampleInterval);
                 var range = c.EffectiveRange(_maths.ChannelRange);
-                if (double.IsNaN(range.Min) || double.IsNaN(range.Max) || range.Max <= range.Min) range = (-full, full);
+                if (double.IsNaN(range.Min) || double.IsNaN(range.Max) || range.Max <= range.Min) range = (low, high);
                 DrawTrace(cr, values, buffer.SampleInterval, 0, duration, range.Min, range.Max, ParseColour(c.Colour), 1, width, height, zoom);
             }
         }
@@ -73,8 +72,8 @@ namespace Velbebex.GarraRio.Model.Maths
                 {
                     var data = buffer.Samples[ch];
                     if (data == null) continue;
-                    double f = buffer.Channels[ch].RangeVolts * buffer.Channels[ch].ProbeScale;
-                    _persistence.Accumulate(data.Select(v => (v / f + 1) / 2).ToArray(), width, height);
+                    double min = buffer.Channels[ch].RangeMin, max = buffer.Channels[ch].RangeMax;
+                    _persistence.Accumulate(data.Select(v => (v - min) / (max - min)).ToArray(), width, height);
                 }
             }
 
