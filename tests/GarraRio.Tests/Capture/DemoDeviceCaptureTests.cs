@@ -97,6 +97,19 @@ namespace GarraRio.Tests.Capture
             Assert.False(Near(image.RgbAt(100, 90), traceColour));
         }
 
+        [Fact]
+        public void StoppedBufferKeepsItsTimeAxisWhenTheTimebaseSteps()
+        {
+            var session = OpenSession();
+            session.Timebase.TimePerDivision = 1e-3;
+            session.Engine.CaptureOnce();
+            var before = session.RenderSelected(400, 200).Pixels;
+
+            session.Timebase.Step(1);
+
+            Assert.Equal(before, session.RenderSelected(400, 200).Pixels);
+        }
+
         private static bool Near(uint a, uint b)
         {
             for (int shift = 0; shift <= 16; shift += 8)

@@ -40,10 +40,12 @@ namespace Velbebex.GarraRio.Model.Capture
         public System.Collections.Generic.IReadOnlyList<DemoSignalSettings> DemoSignals =>
             Devices.Device?.DemoSignals ?? new DemoSignalSettings[0];
 
-        /// <summary>Renders the selected buffer at this size with the current zoom and instrument.</summary>
+        /// <summary>Renders the selected buffer at this size with the current zoom and instrument; the time axis spans the buffer's own duration.</summary>
         public RgbaImage RenderSelected(int width, int height, InstrumentKind? instrument = null, bool[] channelVisible = null)
         {
-            return Renderer.Render(Buffers.Selected, width, height, Zoom, instrument ?? Timebase.Instrument, Timebase.TimePerDivision, channelVisible);
+            var buffer = Buffers.Selected;
+            return Renderer.Render(buffer, width, height, Zoom, instrument ?? Timebase.Instrument,
+                buffer != null ? buffer.Duration / GraphRenderer.HorizontalDivisions : Timebase.TimePerDivision, channelVisible);
         }
 
         public void Dispose()
