@@ -25,6 +25,8 @@ namespace Velbebex.ViewModels.WaveformNavigator
         private Size _thumbnailMatrixDimensions;
         private int _xOffset;
         private int _total;
+        private bool _syncing;
+        private bool _resync;
 
         public ThumbnailViewerViewModel(CaptureSession session)
         {
@@ -91,13 +93,25 @@ namespace Velbebex.ViewModels.WaveformNavigator
         });
 
         /// <summary>
-        /// Brings the thumbnails in line with the store: the listed buffers in the window get a
-        /// thumbnail at their column and row (the view fills each column top down), the others
-        /// lose theirs; the selected one is marked.
+        /// Brings the thumbnails in line with the store. A change of the thumbnails makes the view
+        /// scroll, which sets <see cref="XOffset"/> and calls this again: that call only asks for
+        /// one more pass once the current one is done.
         /// </summary>
         private void Sync()
         {
             if (IsDisposed) return;
+            if (_syncing) { _resync = true; return; }
+            _syncing = true;
+            do { _resync = false; SyncWindow(); } while (_resync && !IsDisposed);
+            _syncing = false;
+        }
+
+        /// <summary>
+        /// The listed buffers in the window get a thumbnail at their column and row (the view fills
+        /// each column top down), the others lose theirs; the selected one is marked.
+        /// </summary>
+        private void SyncWindow()
+        {
             var buffers = _session.Buffers.ToList().ToList();
             // A filter other than "All" lists only the buffers with its mark, e.g. those a mask test failed on.
             string filter = _session.Navigator.Filter;
