@@ -20,8 +20,9 @@ namespace Velbebex.ViewModels.Toolbars
 
         public TimebaseToolbarViewModel(CaptureSession session) : base(session)
         {
-            Previous = new RelayCommand(() => Session.Timebase.Step(-1));
-            Next = new RelayCommand(() => Session.Timebase.Step(1));
+            // In spectrum mode the toolbar shows the span, which narrows as the time per division grows.
+            Previous = new RelayCommand(() => Session.Timebase.Step(ScopeIsSelected ? -1 : 1));
+            Next = new RelayCommand(() => Session.Timebase.Step(ScopeIsSelected ? 1 : -1));
             _panel = new PanelLink<TimebaseOptionsPanelViewModel>(open => UiThread.Run(() => IsPanelOpen = open));
             ShowPanel = new RelayCommand(() => _panel.Toggle());
         }

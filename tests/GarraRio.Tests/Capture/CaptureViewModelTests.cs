@@ -147,6 +147,17 @@ namespace GarraRio.Tests.Capture
         }
 
         [Fact]
+        public void SpectrumToolbarMinusNarrowsTheSpan()
+        {
+            var session = OpenSession();
+            session.Timebase.Instrument = InstrumentKind.Spectrum;
+            var toolbar = new TimebaseToolbarViewModel(session);
+            double before = toolbar.DisplayValue.Value;
+            toolbar.Previous.Execute(null);
+            Assert.True(toolbar.DisplayValue.Value < before);
+        }
+
+        [Fact]
         public void PlaybackGoesToTheFirstAndTheLastBuffer()
         {
             var session = OpenSession();
