@@ -206,7 +206,7 @@ namespace GarraRioViews
             // 1, column 1.
             int x = position / 3;
             int num = position % 3;
-            FixedButton valueButton = new FixedButton(number.GetValueString(0), true, true)
+            FixedButton valueButton = new FixedButton(number.Mantissa.ToString("0.##", System.Globalization.CultureInfo.CurrentCulture), true, true)
             {
                 Hexpand = true,
                 Sensitive = ((TimebaseViewModelBase)viewModel).IsAvailable,

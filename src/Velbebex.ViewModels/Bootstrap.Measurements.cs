@@ -67,6 +67,19 @@ namespace Velbebex.ViewModels
                 renderer.Overlays.Add(new MeasurementIndicatorsOverlay(measurements).Draw);
                 ApplyAxis();
                 spectrum.Changed += (s, e) => ApplyAxis();
+                renderer.SpectrumAxis = spectrum.AxisFraction;
+                // The figures (bin width, collection time, span) follow the timebase.
+                var timebase = ioc.Resolve<CaptureSession>().Timebase;
+                void ApplyTimebase()
+                {
+                    if (spectrum.SampleInterval == timebase.SampleInterval && spectrum.SampleCount == timebase.SampleCount) return;
+                    spectrum.SampleInterval = timebase.SampleInterval;
+                    spectrum.SampleCount = timebase.SampleCount;
+                    spectrum.RaiseChanged();
+                }
+
+                ApplyTimebase();
+                timebase.Changed += (s, e) => UiDispatcher.Run(ApplyTimebase);
                 renderer.SpectrumDisplay = (channel, data, dt) =>
                 {
                     var values = spectrum.Display(channel, data, dt);

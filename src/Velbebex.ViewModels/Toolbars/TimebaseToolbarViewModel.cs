@@ -1,8 +1,10 @@
 using System.Windows.Input;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.Interfaces.Timebase;
 using Velbebex.MVVM.Commands;
+using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.CaptureSupport;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Timebase;
@@ -16,6 +18,7 @@ namespace Velbebex.ViewModels.Toolbars
     public class TimebaseToolbarViewModel : TimebaseViewModelBase
     {
         private readonly PanelLink<TimebaseOptionsPanelViewModel> _panel;
+        private readonly SpectrumSettingsModel _spectrum = VelbebexIoC.Default.Resolve<SpectrumSettingsModel>();
         private bool _isPanelOpen;
 
         public TimebaseToolbarViewModel(CaptureSession session) : base(session)
@@ -25,6 +28,7 @@ namespace Velbebex.ViewModels.Toolbars
             Next = new RelayCommand(() => Session.Timebase.Step(ScopeIsSelected ? 1 : -1));
             _panel = new PanelLink<TimebaseOptionsPanelViewModel>(open => UiThread.Run(() => IsPanelOpen = open));
             ShowPanel = new RelayCommand(() => _panel.Toggle());
+            _spectrum.Changed += OnModelChanged;
         }
 
         public ICommand Previous { get; }
@@ -52,7 +56,7 @@ namespace Velbebex.ViewModels.Toolbars
 
         public EngineeringNumber SampleRate => Engineering.Create(Session.Timebase.SampleRate, "S/s");
 
-        public int BinsNumber => Session.Renderer.SpectrumBins;
+        public int BinsNumber => _spectrum.NumberOfBins;
 
         public bool IsUsingEts => false;
 
@@ -62,7 +66,12 @@ namespace Velbebex.ViewModels.Toolbars
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing) _panel.Dispose();
+            if (disposing)
+            {
+                _panel.Dispose();
+                _spectrum.Changed -= OnModelChanged;
+            }
+
             base.Dispose(disposing);
         }
     }

@@ -17,6 +17,8 @@ using Velbebex.ViewModels.SerialDecoding.Table;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.Settings;
+using Velbebex.ViewModels.Timebase;
+using Velbebex.ViewModels.Toolbars;
 using Xunit;
 using Bootstrap = Velbebex.ViewModels.Bootstrap;
 
@@ -151,6 +153,32 @@ namespace GarraRio.Tests.Measurements
             {
                 OptionsPanelService.Instance.Close();
                 main.Dispose();
+                Bootstrap.ShutDown();
+            }
+        }
+
+        [Fact]
+        public void Spectrum_figures_follow_the_span_chosen_in_the_frequency_tab()
+        {
+            MainWindowRun.StartProgram();
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
+            var tab = new TimebaseCollectionConfigViewModel(session);
+            var toolbar = new TimebaseToolbarViewModel(session);
+            try
+            {
+                session.Timebase.Instrument = InstrumentKind.Spectrum;
+                tab.Current = tab.Choices.Single(c => Math.Abs(c.Value - 5000) < 1e-6);
+
+                Assert.Equal(5000, toolbar.DisplayValue.Value, 6);
+                Assert.Equal(5000, tab.SpectrumDisplayZoomOptionVm.StopZoom.Value, 6);
+                Assert.Equal(tab.SpectrumCurrentSettingsInfoVm.NumberOfBins, (uint)toolbar.BinsNumber);
+                // The FFT takes 8192 of the 10 000 samples (100 µs apart).
+                Assert.Equal(0.8192, tab.SpectrumCurrentSettingsInfoVm.CollectionTime.Value, 6);
+            }
+            finally
+            {
+                toolbar.Dispose();
+                tab.Dispose();
                 Bootstrap.ShutDown();
             }
         }

@@ -32,6 +32,9 @@ namespace Velbebex.GarraRio.Model.Capture
         /// </summary>
         public Func<int, float[], double, double[]> SpectrumDisplay { get; set; }
 
+        /// <summary>When set, the fraction of the full frequency span at a fraction of the spectrum's X axis (as <see cref="SpectrumDisplay"/> drew it).</summary>
+        public Func<double, double> SpectrumAxis { get; set; }
+
         /// <summary>The unit of the spectrum's Y axis, between SpectrumBottomDb and SpectrumTopDb.</summary>
         public string SpectrumUnit { get; set; } = "dBV";
 
@@ -193,7 +196,8 @@ namespace Velbebex.GarraRio.Model.Capture
             string unit = instrument == InstrumentKind.Spectrum ? "Hz" : "s";
             for (int i = 0; i <= HorizontalDivisions; i += 2)
             {
-                double value = (x0 + vw * i / HorizontalDivisions) * total;
+                double fraction = x0 + vw * i / HorizontalDivisions;
+                double value = (instrument == InstrumentKind.Spectrum && SpectrumAxis != null ? SpectrumAxis(fraction) : fraction) * total;
                 double x = i * (width - 1) / (double)HorizontalDivisions;
                 cr.MoveTo(Math.Min(width - 40, x + 2), height - 3);
                 cr.ShowText(Format(value, unit));

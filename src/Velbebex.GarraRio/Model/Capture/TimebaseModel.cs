@@ -120,9 +120,12 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>Samples per channel that the memory holds with the enabled channels.</summary>
         public long MaxSamplesPerChannel => (DeviceInfo?.MemorySamples ?? 256000000L) / _enabledChannels;
 
-        public double SampleInterval => _sampleMode == CaptureSampleMode.Time
-            ? TimebaseCalculator.IntervalForSampleTarget(CollectionTime, (int)Math.Min(_targetSamples, MaxSamplesPerChannel), MaxSampleRate)
-            : Math.Max(TimebaseCalculator.IntervalForRateTarget(_targetSampleRate, MaxSampleRate), CollectionTime / MaxSamplesPerChannel);
+        public double SampleInterval => SampleIntervalAt(_timePerDivision);
+
+        /// <summary>The sample interval that this time per division gives with the current settings.</summary>
+        public double SampleIntervalAt(double timePerDivision) => _sampleMode == CaptureSampleMode.Time
+            ? TimebaseCalculator.IntervalForSampleTarget(timePerDivision * Divisions, (int)Math.Min(_targetSamples, MaxSamplesPerChannel), MaxSampleRate)
+            : Math.Max(TimebaseCalculator.IntervalForRateTarget(_targetSampleRate, MaxSampleRate), timePerDivision * Divisions / MaxSamplesPerChannel);
 
         public double SampleRate => 1.0 / SampleInterval;
 

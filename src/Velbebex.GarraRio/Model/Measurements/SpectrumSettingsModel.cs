@@ -18,6 +18,9 @@ namespace Velbebex.GarraRio.Model.Measurements
         /// <summary>Sample interval of the capture that the spectrum is computed from, in seconds.</summary>
         public double SampleInterval { get; set; } = 1e-6;
 
+        /// <summary>Samples a channel captures; the FFT uses at most 2·bins of them.</summary>
+        public int SampleCount { get; set; } = 10000;
+
         /// <summary>Magnitude, Average or PeakHold.</summary>
         public string YDisplayMode { get; set; } = "Magnitude";
 
@@ -52,12 +55,24 @@ namespace Velbebex.GarraRio.Model.Measurements
         }
 
         private readonly Dictionary<int, (double[] Values, int Count)> _held = new Dictionary<int, (double[], int)>();
+        private double _heldInterval;
+        private (double Low, double High, int Nyquist, bool Log) _axis = (0, 1, 1, false);
 
-        /// <summary>Frequency step between bins: half the sample rate spread over the bins.</summary>
-        public double BinWidth => 1.0 / (2 * NumberOfBins * SampleInterval);
+        /// <summary>
+        /// The fraction of the full span (0 … half the sample rate) that the last <see cref="Display"/>
+        /// drew at this fraction of its width: its start/stop span, linear or logarithmic.
+        /// </summary>
+        public double AxisFraction(double x)
+        {
+            var a = _axis;
+            return (a.Log ? a.Low * Math.Pow(a.High / a.Low, x) : a.Low + x * (a.High - a.Low)) / a.Nyquist;
+        }
+
+        /// <summary>Frequency step between bins: the sample rate over the FFT's length (2·bins, or fewer when fewer samples are captured).</summary>
+        public double BinWidth => 1.0 / CollectionTime;
 
         /// <summary>Time needed to collect the samples of one FFT.</summary>
-        public double CollectionTime => 2 * NumberOfBins * SampleInterval;
+        public double CollectionTime => Spectrum.FftLength(Math.Min(SampleCount, 2 * NumberOfBins)) * SampleInterval;
 
         public double MaximumFrequency => 1.0 / (2 * SampleInterval);
 
@@ -89,7 +104,7 @@ namespace Velbebex.GarraRio.Model.Measurements
         /// </summary>
         public double[] Display(int channel, float[] samples, double sampleInterval)
         {
-            if (sampleInterval > 0 && sampleInterval != SampleInterval) { SampleInterval = sampleInterval; _held.Clear(); }
+            if (sampleInterval > 0 && sampleInterval != _heldInterval) { _heldInterval = sampleInterval; _held.Clear(); }
             var values = ComputeDisplay(samples.Select(v => (double)v).ToArray(), out _);
             if (YDisplayMode != "Magnitude")
             {
@@ -110,11 +125,13 @@ namespace Velbebex.GarraRio.Model.Measurements
 
             int first = (int)(Math.Max(0, Math.Min(1, StartZoom)) * (values.Length - 1));
             int last = Math.Max(first + 1, (int)(Math.Max(0, Math.Min(1, StopZoom)) * (values.Length - 1)));
+            _axis = (first, last + 1, values.Length - 1, false);
             if (XScale != "Logarithmic") return values.Skip(first).Take(last - first + 1).ToArray();
             // Logarithmic: Decades decades below the stop frequency, sampled at 1024 points.
             const int points = 1024;
             double low = Math.Max(first, 1), high = Math.Max(low + 1, last);
             low = Math.Max(low, high / Math.Pow(10, Math.Max(1, Decades)));
+            _axis = (low, high, values.Length - 1, true);
             var result = new double[points];
             for (int p = 0; p < points; p++)
                 result[p] = values[(int)Math.Round(low * Math.Pow(high / low, p / (double)(points - 1)))];
