@@ -2,6 +2,11 @@ using System;
 using System.Linq;
 using System.Reactive.Linq;
 using Velbebex.GarraRio.Model.Capture;
+using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.Measurements;
+using Velbebex.GarraRio.Model.SerialDecoding;
+using Velbebex.MVVM.IoC;
+using Velbebex.MVVM.Resources;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.Graph;
 using Velbebex.ViewModels.Viewports;
@@ -27,7 +32,7 @@ namespace Velbebex.ViewModels.OptionsPanel
             AddViewportViewModel = new AddViewsViewModel(grids);
             LayoutViewsViewModel = new LayoutViewsViewModel(grids);
             ManageGraphViewModel = new ManageGraphViewModel(grids);
-            AxisLayoutViewModel = new AxisLayoutViewModel(grids);
+            AxisLayoutViewModel = new AxisLayoutViewModel(grids, () => SelectedGraph);
             ViewportNameViewModel = new ViewNameViewModel(() => SelectedViewport?.MainMember);
             ViewportSquareViewModel = new ViewSquareViewModel(() => SelectedViewport);
             ViewportChannelToggleViewModel = new ViewChannelToggleViewModel(session, () => SelectedGraph);
@@ -36,6 +41,15 @@ namespace Velbebex.ViewModels.OptionsPanel
             DeepMeasureToggleViewModel = new DeepMeasureToggleViewModel();
             DigitalToggleViewModel = new DigitalToggleViewModel();
             MaskToggleViewModel = new MaskToggleViewModel(null, () => SelectedGraph);
+            // The sources of the other rows: time or a channel (XY) for the X axis, the decoders,
+            // DeepMeasure while on, and the digital channels and groups.
+            var ioc = VelbebexIoC.Default;
+            var channels = ioc.Resolve<ChannelSettingsModel>();
+            var deepMeasure = ioc.Resolve<DeepMeasureModel>();
+            XAxisToggleViewModel.SetSources(new[] { ioc.Resolve<Localizer>().GetString("CommonTerms.Time") }.Concat(session.Devices.Info?.AnalogChannels ?? new string[0]).ToList());
+            SerialDecodingToggleViewModel.SetSources(ioc.Resolve<SerialDecodingModel>().Decoders.Select(d => d.Name).ToList());
+            DeepMeasureToggleViewModel.SetSources(deepMeasure.Enabled ? new[] { deepMeasure.Name } : new string[0]);
+            DigitalToggleViewModel.SetSources(channels.DigitalPins.Select(p => p.Name).Concat(channels.DigitalGroups.Select(g => g.Name)).ToList());
             MaskToggleViewModel.MaskToggleItems.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(MaskToggleIsVisible));
             _selectionSubscription = grids.MainGrid.WhenPropertyChanged
                 .Where(p => p == nameof(ViewportGridViewModel.SelectedViewport))

@@ -8,6 +8,7 @@ using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.Interfaces.Viewports.Enums;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.MoreTools;
+using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.Viewports;
 using Velbebex.ViewModels.Viewports.UtilityViewports;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ChannelLabels;
@@ -100,6 +101,24 @@ namespace GarraRio.Tests.MainWindow
                 Pump();
                 Assert.Same(second, main.MainGrid.Viewports.Single().MemberHeaders.Single());
                 Assert.True(second.Body.IsVisible);
+            });
+        }
+
+        [Fact]
+        public void ScopePerChannel_GivesEachEnabledChannelItsOwnScopeView()
+        {
+            Run(window =>
+            {
+                var main = Grids.Main;
+                var panel = new ViewportsOptionsPanelViewModel(VelbebexIoC.Default.Resolve<CaptureSession>(), main);
+                Assert.True(panel.XAxisToggleIsVisible);
+                panel.LayoutViewsViewModel.OnePerViewport.Execute(null);
+                Pump();
+                var graphs = main.Graphs;
+                Assert.Equal(2, graphs.Length); // the demo's A and B
+                Assert.True(graphs[0].IsChannelVisible(0) && !graphs[0].IsChannelVisible(1));
+                Assert.True(graphs[1].IsChannelVisible(1) && !graphs[1].IsChannelVisible(0));
+                panel.Dispose();
             });
         }
 

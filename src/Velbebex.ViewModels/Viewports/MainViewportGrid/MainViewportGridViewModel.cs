@@ -50,6 +50,22 @@ namespace Velbebex.ViewModels.Viewports.MainViewportGrid
             return viewport;
         }
 
+        /// <summary>Gives each enabled channel its own scope view (showing only that channel) in place of the main grid's views.</summary>
+        public void ScopePerChannel()
+        {
+            int count = _session.Devices.Info?.AnalogChannels.Count ?? 0;
+            var enabled = Enumerable.Range(0, count).Where(i => _session.Engine.Channels.GetChannelSettings(i)?.Enabled == true).ToList();
+            if (enabled.Count == 0) return;
+            var old = MainGrid.Viewports.SelectMany(v => v.MemberHeaders).ToList();
+            foreach (int channel in enabled)
+            {
+                var graph = AddView(InstrumentKind.Scope).MemberHeaders.OfType<GraphMemberHeaderViewModel>().First().Graph;
+                for (int i = 0; i < count; i++) graph.SetChannelVisible(i, i == channel);
+            }
+
+            foreach (var header in old) header.CloseCommand.Execute(null);
+        }
+
         private void EnsureMainGrid(ObservableCollection<ViewportGridViewModel> grids)
         {
             if (!grids.Contains(MainGrid)) grids.Add(MainGrid);

@@ -5,12 +5,12 @@ using Velbebex.ViewModels.Viewports.MainViewportGrid;
 
 namespace Velbebex.ViewModels.Viewports.ViewsOptionsPanel
 {
-    /// <summary>Lays the views out one per viewport, in a near-square grid.</summary>
+    /// <summary>Scope per channel: one scope view for each enabled channel.</summary>
     public class LayoutViewsViewModel : ViewModelBase
     {
         public LayoutViewsViewModel(MainViewportGridViewModel grids)
         {
-            OnePerViewport = new RelayCommand(() => grids.MainGrid.Arrange());
+            OnePerViewport = new RelayCommand(() => grids.ScopePerChannel());
         }
 
         public ICommand OnePerViewport { get; }

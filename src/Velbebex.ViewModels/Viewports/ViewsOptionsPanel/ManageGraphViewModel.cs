@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using Velbebex.Common.Types.Collections;
 using Velbebex.MVVM.Base;
@@ -26,9 +27,21 @@ namespace Velbebex.ViewModels.Viewports.ViewsOptionsPanel
 
         private void OnViewportsChanged(object sender, NotifyCollectionChangedEventArgs e) => Rebuild();
 
+        private void OnMemberChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(MemberHeaderViewModel.Name)) Rebuild();
+        }
+
+        /// <summary>The choices again, on add/remove and on a rename of a view.</summary>
         private void Rebuild()
         {
             var grid = _grids.MainGrid;
+            foreach (var member in grid.Viewports.SelectMany(v => v.MemberHeaders))
+            {
+                member.PropertyChanged -= OnMemberChanged;
+                member.PropertyChanged += OnMemberChanged;
+            }
+
             _members.Reset(grid.Viewports.Select(v => new ViewportMemberChoiceViewModel(v,
                 () => ReferenceEquals(grid.SelectedViewport, v),
                 () => grid.SelectedViewport = v)).ToList());
@@ -41,7 +54,12 @@ namespace Velbebex.ViewModels.Viewports.ViewsOptionsPanel
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing) _grids.MainGrid.Viewports.CollectionChanged -= OnViewportsChanged;
+            if (disposing)
+            {
+                _grids.MainGrid.Viewports.CollectionChanged -= OnViewportsChanged;
+                foreach (var member in _grids.MainGrid.Viewports.SelectMany(v => v.MemberHeaders)) member.PropertyChanged -= OnMemberChanged;
+            }
+
             base.Dispose(disposing);
         }
 
