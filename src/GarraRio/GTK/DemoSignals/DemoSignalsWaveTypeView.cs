@@ -123,7 +123,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 	void BuildPopup()
 	{
 
-		_button=new FixedButton(string.Empty, true, true)
+		_button=new FixedButton(string.Empty, false, true)
 		{
 			Hexpand=true,
 			Halign=Align.Start,
@@ -141,7 +141,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 
 		_disposable.Add(_button.Localize(ChangeTypeRef));
 
-		var customButton=new FixedButton(string.Empty, true, true)
+		var customButton=new FixedButton(string.Empty, false, true)
 		{
 			Hexpand=true,
 			Halign=Align.Start,

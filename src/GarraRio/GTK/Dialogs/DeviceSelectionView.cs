@@ -291,7 +291,6 @@ namespace GarraRio.GTK.Dialogs
                 () =>
                 {
                     _okayButton.Sensitive = value;
-                    _okayButton.Realize();
                 });
         }
 
