@@ -105,8 +105,9 @@ namespace GarraRioViews {
 		}
 		void BindViewModel () {
 			this.disposables.Add(this.Localize(() => this.Title, "Viewports.Title"));
-			// Each binding keeps the visibility of a row in step with a flag on the view model.
-			// The subscription is kept until disposal.
+			// Each binding keeps the visibility of a row in step with a flag on the view model (a
+			// hidden row is also kept out of the panel's ShowAll). The subscription is kept until
+			// disposal.
 			this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.XAxisToggleIsVisible, this.SetXAxisToggleVisible));
 			this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.DecoderToggleIsVisible, this.SetDecoderToggleVisible));
 			this.disposables.Add(this.viewModel.AttachMethodUp(() => this.viewModel.DeepMeasureToggleIsVisible, this.SetDeepMeasureToggleVisible));
@@ -118,19 +119,25 @@ namespace GarraRioViews {
 		/// </summary>
 		void SetXAxisToggleVisible (bool visible) {
 			this.xAxisToggleView.Visible = visible;
+			this.xAxisToggleView.NoShowAll = !visible;
 			this.viewportSquareView.Visible = visible;
+			this.viewportSquareView.NoShowAll = !visible;
 		}
 		void SetDecoderToggleVisible (bool visible) {
 			this.serialDecodingToggleView.Visible = visible;
+			this.serialDecodingToggleView.NoShowAll = !visible;
 		}
 		void SetDeepMeasureToggleVisible (bool visible) {
 			this.deepMeasureToggleView.Visible = visible;
+			this.deepMeasureToggleView.NoShowAll = !visible;
 		}
 		void SetDigitalToggleVisible (bool visible) {
 			this.digitalToggleView.Visible = visible;
+			this.digitalToggleView.NoShowAll = !visible;
 		}
 		void SetMaskToggleVisible (bool visible) {
 			this.maskToggleView.Visible = visible;
+			this.maskToggleView.NoShowAll = !visible;
 		}
 		protected override void Dispose (bool disposing) {
 			if (disposing) {

@@ -187,8 +187,8 @@ namespace GarraRio.GTK.Controls
     }
     
     /// <summary>
-    /// Setting the count reconfigures the scrollbars at once; the item views themselves are not
-    /// touched.
+    /// Setting the count reconfigures the scrollbars at once and reports the (possibly clamped)
+    /// offset; the item views themselves are not touched.
     /// </summary>
     public int ItemCount 
     { 
@@ -197,6 +197,7 @@ namespace GarraRio.GTK.Controls
       {
         _itemCount = value;
         RebalanceScrollbars();
+        OnScrollValueChanged(null, null);
       }
     }
 
@@ -364,6 +365,9 @@ namespace GarraRio.GTK.Controls
       add(toAdd);
       remove(toRemove);
       RebalanceScrollbars();
+      // The new views are laid out now: GTK does not reach them through the layout otherwise (the
+      // strip stayed blank after the store shrank).
+      QueueAllocate();
     }
 
     public void SetItemSize(int width, int height)

@@ -125,7 +125,7 @@ namespace Velbebex.GarraRio.Model.Measurements
 
             int first = (int)(Math.Max(0, Math.Min(1, StartZoom)) * (values.Length - 1));
             int last = Math.Max(first + 1, (int)(Math.Max(0, Math.Min(1, StopZoom)) * (values.Length - 1)));
-            _axis = (first, last + 1, values.Length - 1, false);
+            _axis = (first, last, values.Length - 1, false);
             if (XScale != "Logarithmic") return values.Skip(first).Take(last - first + 1).ToArray();
             // Logarithmic: Decades decades below the stop frequency, sampled at 1024 points.
             const int points = 1024;
