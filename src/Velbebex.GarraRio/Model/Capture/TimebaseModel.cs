@@ -120,14 +120,15 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>Samples per channel that the memory holds with the enabled channels.</summary>
         public long MaxSamplesPerChannel => (DeviceInfo?.MemorySamples ?? 256000000L) / _enabledChannels;
 
-        public double SampleInterval => IntervalFor(CollectionTime);
+        public double SampleInterval => SampleIntervalAt(_timePerDivision);
+
+        /// <summary>The sample interval that this time per division gives with the current settings.</summary>
+        public double SampleIntervalAt(double timePerDivision) => _sampleMode == CaptureSampleMode.Time
+            ? TimebaseCalculator.IntervalForSampleTarget(timePerDivision * Divisions, (int)Math.Min(_targetSamples, MaxSamplesPerChannel), MaxSampleRate)
+            : Math.Max(TimebaseCalculator.IntervalForRateTarget(_targetSampleRate, MaxSampleRate), timePerDivision * Divisions / MaxSamplesPerChannel);
 
         /// <summary>The sample rate a time per division would give with the other settings as they are.</summary>
-        public double SampleRateFor(double timePerDivision) => 1.0 / IntervalFor(timePerDivision * Divisions);
-
-        private double IntervalFor(double collectionTime) => _sampleMode == CaptureSampleMode.Time
-            ? TimebaseCalculator.IntervalForSampleTarget(collectionTime, (int)Math.Min(_targetSamples, MaxSamplesPerChannel), MaxSampleRate)
-            : Math.Max(TimebaseCalculator.IntervalForRateTarget(_targetSampleRate, MaxSampleRate), collectionTime / MaxSamplesPerChannel);
+        public double SampleRateFor(double timePerDivision) => 1.0 / SampleIntervalAt(timePerDivision);
 
         public double SampleRate => 1.0 / SampleInterval;
 
