@@ -471,7 +471,8 @@ namespace GarraRio.GTK.Controls
       _horizontalScrollbar.Adjustment.ValueChanged -= OnScrollValueChanged;
 
       double totalRows = Math.Ceiling((double)ItemCount / (double)VerticalItemsFit);
-      double totalCols = Math.Ceiling((double)ItemCount / (double)VerticalRowSize);
+      // VerticalRowSize is 0 before the first allocation (an infinite upper).
+      double totalCols = Math.Ceiling((double)ItemCount / (double)Math.Max(1, VerticalRowSize));
       var hbar = _horizontalScrollbar.Adjustment;
       var vbar = _verticalScrollbar.Adjustment;
 

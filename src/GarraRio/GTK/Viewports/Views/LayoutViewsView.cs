@@ -54,7 +54,7 @@ namespace GarraRio.GTK.Viewports.Views
 
             disposable.Add(lblHeader);
 
-            cmdSelectLayout = new FixedButton(true, true)
+            cmdSelectLayout = new FixedButton(false, true)
             {
                 HeightRequest = 22,
                 Valign = Align.Center,
@@ -65,10 +65,10 @@ namespace GarraRio.GTK.Viewports.Views
 
             disposable.Add(cmdSelectLayout);
 
-            // The header spans two columns while the single button fills only the first of them,
-            // so the button takes half the width.
+            // The header and the single button span both columns (half the panel is narrower than
+            // the button's text).
             Attach(lblHeader, 0, 0, 2, 1);
-            Attach(cmdSelectLayout, 0, 1, 1, 1);
+            Attach(cmdSelectLayout, 0, 1, 2, 1);
 
             Theme();
         }
