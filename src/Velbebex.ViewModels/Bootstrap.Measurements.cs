@@ -48,7 +48,13 @@ namespace Velbebex.ViewModels
                 foreach (var c in channels) measurements.SourceNames.Add(c.Letter);
                 measurements.SourceUnit = i => i >= 0 && i < channels.Count ? channels[i].Unit : "V";
                 rulers.SignalRulers.Clear();
-                for (int i = 0; i < channels.Count; i++) rulers.SignalRulers.Add(new RulerPair(i, channels[i].Letter, channels[i].Unit));
+                foreach (var c in channels)
+                {
+                    // The signal rulers are in the channel's unit, which follows its probe.
+                    var pair = new RulerPair(rulers.SignalRulers.Count, c.Letter, c.Unit);
+                    c.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(ChannelSettings.Unit)) pair.Unit = c.Unit; };
+                    rulers.SignalRulers.Add(pair);
+                }
             }
 
             // Spectrum mode draws the FFT that the spectrum settings drive, in their unit.

@@ -489,7 +489,7 @@ namespace GarraRio.GTK.ChannelOptions
         {
             // When the channel is enabled, the resource key comes from the current range. If
             // CurrentRange is null, the key passed to GetString is null.
-            var rangeResourceKey = _vm.IsEnabled ? _vm.CurrentRange?.ToResourceString(1, true) : "CommonTerms.Off";
+            var rangeResourceKey = _vm.IsEnabled ? _vm.CurrentRange?.ToResourceString(3, true) : "CommonTerms.Off";
             _channelRange.ContentText = _localizer.GetString(rangeResourceKey);
         }
 

@@ -124,6 +124,8 @@ namespace Velbebex.GarraRio.Model.Files
                     channel.Add(new XAttribute("enabled", settings.Enabled),
                         new XAttribute("range", settings.RangeVolts.ToString("R", Invariant)),
                         new XAttribute("probeScale", settings.ProbeScale.ToString("R", Invariant)),
+                        new XAttribute("rangeMin", settings.RangeMin.ToString("R", Invariant)),
+                        new XAttribute("rangeMax", settings.RangeMax.ToString("R", Invariant)),
                         new XAttribute("unit", settings.Unit ?? string.Empty),
                         new XAttribute("acCoupled", settings.AcCoupled),
                         new XAttribute("offset", settings.OffsetVolts.ToString("R", Invariant)),
@@ -166,6 +168,9 @@ namespace Velbebex.GarraRio.Model.Files
                         Enabled = (bool)channel.Attribute("enabled"),
                         RangeVolts = Double(channel.Attribute("range"), 5),
                         ProbeScale = Double(channel.Attribute("probeScale"), 1),
+                        // Files without the axis ends had it over ± range × probe scale.
+                        RangeMin = Double(channel.Attribute("rangeMin"), -Double(channel.Attribute("range"), 5) * Double(channel.Attribute("probeScale"), 1)),
+                        RangeMax = Double(channel.Attribute("rangeMax"), Double(channel.Attribute("range"), 5) * Double(channel.Attribute("probeScale"), 1)),
                         Unit = (string)channel.Attribute("unit") ?? "V",
                         AcCoupled = (bool?)channel.Attribute("acCoupled") ?? false,
                         OffsetVolts = Double(channel.Attribute("offset"), 0),

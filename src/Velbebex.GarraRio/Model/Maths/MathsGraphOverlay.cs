@@ -50,7 +50,7 @@ namespace Velbebex.GarraRio.Model.Maths
             }
 
             foreach (var r in _references.References.Where(r => r.IsVisible).ToList())
-                DrawTrace(cr, r.DisplaySamples, r.SampleInterval, r.Delay, duration, low, high, ParseColour(r.Colour), 1, width, height, zoom);
+                DrawTrace(cr, r.DisplaySamples, r.SampleInterval, r.Delay, duration, double.IsNaN(r.AxisMin) ? low : r.AxisMin, double.IsNaN(r.AxisMax) ? high : r.AxisMax, ParseColour(r.Colour), 1, width, height, zoom);
 
             var samples = buffer.Samples.Select(ch => ch?.Select(v => (double)v).ToArray()).ToList();
             foreach (var c in _maths.All.Where(c => c.Active).ToList())

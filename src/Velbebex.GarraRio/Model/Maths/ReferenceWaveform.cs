@@ -33,6 +33,10 @@ namespace Velbebex.GarraRio.Model.Maths
         /// <summary>Time shift in seconds.</summary>
         public double Delay { get; set; }
 
+        /// <summary>Bottom and top of the source's axis when the reference was made, where it is drawn; NaN for the first channel's axis.</summary>
+        public double AxisMin { get; set; } = double.NaN;
+        public double AxisMax { get; set; } = double.NaN;
+
         /// <summary>The samples as drawn: scaled and offset.</summary>
         public double[] DisplaySamples => Samples.Select(v => v * Scale + Offset).ToArray();
 

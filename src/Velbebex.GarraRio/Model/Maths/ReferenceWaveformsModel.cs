@@ -11,8 +11,8 @@ namespace Velbebex.GarraRio.Model.Maths
     /// </summary>
     public class ReferenceWaveformsModel
     {
-        private readonly Dictionary<string, (double[] Samples, double SampleInterval, string Unit)> _sources =
-            new Dictionary<string, (double[], double, string)>();
+        private readonly Dictionary<string, (double[] Samples, double SampleInterval, string Unit, double AxisMin, double AxisMax)> _sources =
+            new Dictionary<string, (double[], double, string, double, double)>();
 
         public ObservableCollection<ReferenceWaveform> References { get; } = new ObservableCollection<ReferenceWaveform>();
 
@@ -25,10 +25,10 @@ namespace Velbebex.GarraRio.Model.Maths
 
         public void RaiseChanged() => Changed?.Invoke(this, EventArgs.Empty);
 
-        /// <summary>Records the latest samples of a source.</summary>
-        public void SetSource(string name, double[] samples, double sampleInterval, string unit)
+        /// <summary>Records the latest samples of a source and the bottom and top of its axis (NaN for none).</summary>
+        public void SetSource(string name, double[] samples, double sampleInterval, string unit, double axisMin = double.NaN, double axisMax = double.NaN)
         {
-            _sources[name] = (samples, sampleInterval, unit);
+            _sources[name] = (samples, sampleInterval, unit, axisMin, axisMax);
             if (!SourceNames.Contains(name)) SourceNames.Add(name);
             RaiseChanged();
         }
@@ -50,7 +50,7 @@ namespace Velbebex.GarraRio.Model.Maths
             var s = _sources[source];
             int n = 1;
             while (References.Any(r => r.Name == "Ref " + source + (n == 1 ? "" : " " + n))) n++;
-            var reference = new ReferenceWaveform("Ref " + source + (n == 1 ? "" : " " + n), s.Samples, s.SampleInterval, s.Unit);
+            var reference = new ReferenceWaveform("Ref " + source + (n == 1 ? "" : " " + n), s.Samples, s.SampleInterval, s.Unit) { AxisMin = s.AxisMin, AxisMax = s.AxisMax };
             References.Add(reference);
             Selected = reference;
             RaiseChanged();

@@ -5,6 +5,7 @@ using Velbebex.Common.Types.Ranges;
 using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.MVVM.IoC;
 
 namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
 {
@@ -52,7 +53,7 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
 
         public int ThresholdSignificantFigures => 4;
 
-        public string Unit => Measurement.Definition.UnitFor("V") ?? string.Empty;
+        public string Unit => Measurement.Definition.UnitFor(VelbebexIoC.Default.IsRegistered<MeasurementsModel>() ? VelbebexIoC.Default.Resolve<MeasurementsModel>().UnitOf(Measurement.ChannelIndex) : "V") ?? string.Empty;
 
         public EngineeringNumber CurrentValue
         {
