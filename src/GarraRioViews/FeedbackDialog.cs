@@ -117,6 +117,7 @@ namespace GarraRioViews
             };
             _dontShowCheckBox = new CheckButton
             {
+                Active = _viewModel.DoNotShowAgain,
                 Halign = Align.Start,
                 Valign = Align.End,
                 MarginTop = 10,

@@ -107,9 +107,7 @@ namespace Velbebex.ViewModels
             tools.RegisterOpenAction("Annotations", AddAnnotation);
             tools.RegisterOpenAction("Help", () => Browser.Open(Browser.HelpUrl));
             tools.RegisterOpenAction("SendFeedback", () =>
-            {
-                if (!preferences.FeedbackDoNotShowAgain) FileActions.ShowModal(new FeedbackDialogViewModel(FeedbackModel.Instance, preferences));
-            });
+                FileActions.ShowModal(new FeedbackDialogViewModel(FeedbackModel.Instance, preferences)));
             tools.RegisterOpenAction("About", () =>
                 Lightboxes.Open(new AboutBoxViewModel(ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null)));
             ReactiveTracer.WriteLine(TraceLevel.Info, "Settings models registered", "Settings");

@@ -173,8 +173,9 @@ namespace GarraRio.GTK.Toolbars {
                 } else {
                     validItem = false;
                     // Hidden items are moved to a negative y equal to their height (their height
-                    // request before the first layout), which places them just above the visible area.
-                    favourites.Move(item, 0, 0 - Math.Max(item.AllocatedHeight, item.HeightRequest));
+                    // request before the first layout) and the strip's, which places them above the
+                    // visible area together with the caption a tile draws below its height.
+                    favourites.Move(item, 0, 0 - Math.Max(item.AllocatedHeight, item.HeightRequest) - (int)favourites.Height);
                 }
             }
             SetBorders(false);
