@@ -820,9 +820,10 @@ namespace GarraRio.GTK.Controls
 			var magnitudes = this.reactor?.Magnitudes ?? new List<string>();
 
 
-			// Button visibility follows the label layout below. One magnitude uses M1 (unless it is
-			// blank: a plain number with no unit, such as a year), two use M1 and M2, three use M0
-			// to M2 and four use all buttons. M0 therefore needs at least three entries and M3 needs exactly four.
+			// Button visibility follows the label layout below. One magnitude uses M1 (none when it
+			// is blank: a plain number with no unit, such as a year), two use M1 and M2, three use
+			// M0 to M2 and four use all buttons. M0 therefore needs at least three entries and M3
+			// needs exactly four.
 			this.magnitudeButton0.Visible = magnitudes.Count >= 3;
 			this.magnitudeButton1.Visible = magnitudes.Any(m => m.Length > 0);
 			this.magnitudeButton2.Visible = magnitudes.Count >= 2;
