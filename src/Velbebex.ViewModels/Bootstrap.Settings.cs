@@ -11,6 +11,7 @@ using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.GarraRio.Model.Settings;
 using Velbebex.Helpers.Files;
 using Velbebex.MVVM.IoC;
+using Velbebex.Services.Feedback;
 using Velbebex.MVVM.Resources;
 using Velbebex.Services.EventPublishers;
 using Velbebex.Services.OptionsPanel;
@@ -108,6 +109,14 @@ namespace Velbebex.ViewModels
             tools.RegisterOpenAction("Help", () => Browser.Open(Browser.HelpUrl));
             tools.RegisterOpenAction("SendFeedback", () =>
                 FileActions.ShowModal(new FeedbackDialogViewModel(FeedbackModel.Instance, preferences)));
+            // The feedback prompt also shows as the main window closes, unless "do not show again" was ticked.
+            ioc.RegisterInstance<IUsageTimeService>(new UsageTimeService
+            {
+                Message = () =>
+                {
+                    if (!preferences.FeedbackDoNotShowAgain) FileActions.ShowModal(new FeedbackDialogViewModel(FeedbackModel.Instance, preferences));
+                }
+            });
             tools.RegisterOpenAction("About", () =>
                 Lightboxes.Open(new AboutBoxViewModel(ioc.IsRegistered<CaptureSession>() ? ioc.Resolve<CaptureSession>() : null)));
             ReactiveTracer.WriteLine(TraceLevel.Info, "Settings models registered", "Settings");

@@ -5,8 +5,8 @@ using Velbebex.Common.Types.Tracer;
 namespace Velbebex.Services.Feedback
 {
     /// <summary>
-    /// Usage time from the moment the service is created (at start-up); reported to the log
-    /// once per session when the main window closes.
+    /// Usage time from the moment the service is created (at start-up); reported to the log,
+    /// with the <see cref="Message"/> shown, once per session when the main window closes.
     /// </summary>
     public sealed class UsageTimeService : IUsageTimeService
     {
@@ -14,6 +14,9 @@ namespace Velbebex.Services.Feedback
         private bool _reported;
 
         public TimeSpan UsageTime => _stopwatch.Elapsed;
+
+        /// <summary>What is shown when the main window closes (the feedback prompt); null for nothing.</summary>
+        public Action Message { get; set; }
 
         public void ShowMessage()
         {
@@ -24,6 +27,7 @@ namespace Velbebex.Services.Feedback
 
             _reported = true;
             ReactiveTracer.WriteLine(TraceLevel.Info, $"Usage time this session: {UsageTime:hh\\:mm\\:ss}", "Application");
+            Message?.Invoke();
         }
     }
 }

@@ -28,9 +28,11 @@ namespace GarraRio.Tests.MainWindow
                 window.Hidden += (s, e) => hidden = true;
                 try
                 {
+                    FeedbackPrompts = 0;
                     ApplicationStateModel.Instance.ToolboxBusy = true;
                     Assert.Equal("WaveformLibrary.ToolboxBusyConfirmation", CloseAndAnswer(window, yes: false));
                     Assert.True(window.Visible);
+                    Assert.Equal(1, FeedbackPrompts);
 
                     ApplicationStateModel.Instance.ToolboxBusy = false;
                     Assert.Equal("CommonTerms.DiscardUserDataConfirmation", CloseAndAnswer(window, yes: true));
@@ -174,6 +176,8 @@ namespace GarraRio.Tests.MainWindow
             return count;
         }
 
+        private static int FeedbackPrompts;
+
         /// <summary>Asks the window to close as a window manager does, answers the confirmation, returns its message key.</summary>
         private static string CloseAndAnswer(Gtk.Window window, bool yes)
         {
@@ -181,6 +185,15 @@ namespace GarraRio.Tests.MainWindow
             string text = null;
             GLib.Timeout.Add(50, () =>
             {
+                // The feedback prompt that closing shows first (unless "do not show again" was ticked) is answered No.
+                var feedback = Gtk.Window.ListToplevels().FirstOrDefault(t => t.Visible && t.GetType().Name == "FeedbackDialog");
+                if (feedback != null)
+                {
+                    FeedbackPrompts++;
+                    Descendants(feedback).OfType<FixedButton>().ElementAt(1).Click();
+                    return true;
+                }
+
                 var dialog = Gtk.Window.ListToplevels().FirstOrDefault(t => t.Visible && t.GetType().Name == "ConfirmationDialog");
                 if (dialog == null)
                 {
