@@ -61,5 +61,20 @@ namespace GarraRio.Tests.Masks
                 Assert.Equal(900e-6, measurement.UpperLimit.Value, 9);
             }
         }
+
+        [Fact]
+        public void A_limit_above_the_measured_value_is_typed_though_typing_resets_the_statistics()
+        {
+            var measurement = new ActiveMeasurement(MeasurementEngine.Find("Frequency"), 0);
+            using (var vm = new FailureLimitsViewModel(measurement))
+            {
+                vm.UpperLimitsViewModel.OnCmd.Execute(null); // on before a value was measured: 0 Hz
+                measurement.Statistics.Add(1000);
+                using var reactor = new CalculatorInputReactor<FailureLimitsViewModelBase>(vm.UpperLimitsViewModel, m => m.CurrentValue, m => m.Range, () => 3, CalculatorCommitModel.OnClose);
+                foreach (var key in new[] { "1", ".", "5", "k" }) reactor.Input.OnNext(key);
+
+                Assert.Equal(1500, measurement.UpperLimit.Value, 9);
+            }
+        }
     }
 }

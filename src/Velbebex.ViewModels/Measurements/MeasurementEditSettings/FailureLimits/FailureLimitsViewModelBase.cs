@@ -5,6 +5,7 @@ using Velbebex.Common.Types.Ranges;
 using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.MVVM.IoC;
 
 namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
 {
@@ -16,6 +17,7 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
     {
         private double _value;
         private bool _valueChosen;
+        private double _scale;
 
         protected FailureLimitsViewModelBase(ActiveMeasurement measurement)
         {
@@ -52,7 +54,7 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
 
         public int ThresholdSignificantFigures => 4;
 
-        public string Unit => Measurement.Definition.UnitFor("V") ?? string.Empty;
+        public string Unit => Measurement.Definition.UnitFor(VelbebexIoC.Default.IsRegistered<MeasurementsModel>() ? VelbebexIoC.Default.Resolve<MeasurementsModel>().UnitOf(Measurement.ChannelIndex) : "V") ?? string.Empty;
 
         public EngineeringNumber CurrentValue
         {
@@ -68,13 +70,15 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
 
         /// <summary>
         /// Either side of zero, up to a thousand times the prefix of the measurement's scale (the
-        /// larger of its measured value and the limit), in its unit: 1.2 ms gives ±1 s.
+        /// largest of its measured value and the limit so far, as typing a limit resets the
+        /// statistics), in its unit: 1.2 ms gives ±1 s.
         /// </summary>
         public Range<EngineeringNumber> Range
         {
             get
             {
-                double limit = Math.Pow(10, EngineeringNumber.MagnitudeOf(Math.Max(Math.Abs(_value), Math.Abs(DefaultValue()))) + 3);
+                _scale = Math.Max(_scale, Math.Max(Math.Abs(_value), Math.Abs(DefaultValue())));
+                double limit = Math.Pow(10, EngineeringNumber.MagnitudeOf(_scale) + 3);
                 return new Range<EngineeringNumber>(new EngineeringNumber(-limit, Unit), new EngineeringNumber(limit, Unit));
             }
         }
