@@ -163,6 +163,8 @@ namespace Velbebex.Stubs.DemoDevice
             }
             else
             {
+                // A new block may start before the end of the last (blocks overlap in device time): the burst and edge found later are not yet.
+                if (t < _burstStart) _burstStart = _lastExt = double.NaN;
                 double ext = _signals[1].ValueAt(t);
                 bool gate = _extType == ExtTriggerType.GateHigh ? ext > _extThreshold : ext < _extThreshold;
                 bool wasGate = _extType == ExtTriggerType.GateHigh ? _lastExt > _extThreshold : _lastExt < _extThreshold;

@@ -124,6 +124,34 @@ namespace GarraRio.Tests.SignalGenerator
         }
 
         [Fact]
+        public void With_external_triggers_each_capture_plays_one_cycle_per_rising_edge_of_the_input()
+        {
+            MainWindowRun.StartProgram();
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
+            var settings = VelbebexIoC.Default.Resolve<SignalGeneratorSettings>();
+            try
+            {
+                if (session.Devices.Device == null) session.Devices.OpenFirst();
+                session.Engine.Stop();
+                session.Timebase.TimePerDivision = 1e-3;
+                settings.Frequency = 1000;
+                settings.TriggerSource = TriggerSource.External; // B's 500 Hz square rising through 0 V
+                settings.TriggerEnabled = true;
+                settings.Enabled = true;
+
+                // A 1 ms sine cycle in each 2 ms period of B, also when the captures come faster than the blocks last.
+                for (int k = 0; k < 10; k++)
+                    Assert.InRange(session.Engine.CaptureOnce().Samples[0].Count(v => Math.Abs(v) > 0.5), 3000, 3700);
+            }
+            finally
+            {
+                Bootstrap.ShutDown();
+                session.Engine.Stop();
+                session.Devices.Close();
+            }
+        }
+
+        [Fact]
         public void A_frequency_above_the_device_maximum_is_refused()
         {
             var settings = new SignalGeneratorSettings();
