@@ -4,6 +4,9 @@ using GarraRio.Tests.MainWindow;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Themes;
+using Velbebex.GarraRio.Model.MainWindow;
+using Velbebex.ViewModels.Dialogs.GuidedFlow;
+using Velbebex.ViewModels.SerialDecoding.Wizard.Decoders;
 using Xunit;
 
 namespace GarraRio.Tests.SerialDecoding
@@ -57,6 +60,27 @@ namespace GarraRio.Tests.SerialDecoding
 
                 Assert.NotNull(store);
                 Assert.Same(store, tree.Model);
+            });
+        }
+
+        [Fact]
+        public void The_wizards_last_page_shows_the_name_of_the_protocol_chosen_on_its_first()
+        {
+            MainWindowRun.Run(window =>
+            {
+                var model = VelbebexIoC.Default.Resolve<SerialDecodingModel>();
+                model.StartNew();
+                MainWindowRun.Pump();
+                var wizard = (TabbedLightboxViewModel)LightboxModel.Instance.Current;
+                new SerialDecoderChoiceViewModel(model, "I2C").SelectCommand.Execute(null);
+                wizard.NextCommand.Execute(null);
+                MainWindowRun.Pump();
+                wizard.NextCommand.Execute(null);
+                MainWindowRun.Pump();
+
+                var name = MainWindowRun.Descendants(window).Single(w => w.GetType().Name == "SerialDecodingNameOptionView" && w.IsMapped);
+                Assert.Equal("I2C 1", MainWindowRun.Descendants(name).OfType<Gtk.Entry>().Single().Text);
+                wizard.CancelCommand.Execute(null);
             });
         }
     }

@@ -26,5 +26,8 @@ namespace Velbebex.ViewModels.SerialDecoding.Wizard.Display
         public SerialDecodingTableContentsViewModel TableContentsViewModel { get; }
 
         public SerialDecodingTimeRulersViewModel TimeRulers { get; }
+
+        /// <summary>The name shown is the one the protocol chosen on page 1 gave the decoder.</summary>
+        public override void OnSelected() => SerialDecodingNameOptionViewModel.Invalidate();
     }
 }
