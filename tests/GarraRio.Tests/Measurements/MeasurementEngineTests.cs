@@ -85,6 +85,14 @@ namespace GarraRio.Tests.Measurements
         }
 
         [Fact]
+        public void A_sine_with_a_1_percent_third_harmonic_has_a_thd_of_1_percent_with_the_default_search_range()
+        {
+            var samples = Sine().Zip(Sine(0.02, 3000), (a, b) => a + b).ToArray();
+
+            Assert.InRange(new ActiveMeasurement(MeasurementEngine.Find("Thd"), 0).Update(samples, null, SampleInterval), 0.9, 1.1);
+        }
+
+        [Fact]
         public void Time_rulers_1ms_apart_show_delta_1ms_and_1kHz()
         {
             var rulers = new RulersModel();

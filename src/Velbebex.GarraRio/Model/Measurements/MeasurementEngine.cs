@@ -355,8 +355,8 @@ namespace Velbebex.GarraRio.Model.Measurements
             double p = 0;
             for (int h = 2; h <= i.HighestHarmonic && h * f < bins.Length; h++)
             {
-                // The harmonic's peak within the search range (nearer to it than to the next harmonics); below the noise floor it is noise.
-                int range = Math.Min(i.HarmonicSearchRange, f / 2);
+                // The harmonic's peak within the search range (so near that its band stays clear of the fundamental's and the next harmonics' bands); below the noise floor it is noise.
+                int range = Math.Min(i.HarmonicSearchRange, Math.Max(0, (f - 1) / 2 - i.PeakSpan));
                 int k = Enumerable.Range(h * f - range, 2 * range + 1).Where(b => b > 0 && b < bins.Length).OrderByDescending(b => bins[b]).First();
                 double power = Spectrum.BandPower(bins, k, i.PeakSpan);
                 if (10 * Math.Log10(power) >= i.HarmonicNoiseFloor) p += power;
