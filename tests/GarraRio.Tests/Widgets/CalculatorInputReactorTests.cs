@@ -6,6 +6,8 @@ using Velbebex.Common.Types.Ranges;
 using Velbebex.GarraRio.Model.Maths;
 using Velbebex.MVVM.Base;
 using Velbebex.ViewModels.MathsChannels.ValidatingTabs;
+using Velbebex.ViewModels.VehicleDetails;
+using Velbebex.ViewModels.VehicleDetails.Properties;
 using Xunit;
 
 namespace GarraRio.Tests.Widgets
@@ -98,6 +100,15 @@ namespace GarraRio.Tests.Widgets
             reactor.CommitValue();
 
             Assert.Equal(-0.5, vm.Value.Value, 6);
+        }
+
+        [Fact]
+        public void EngineCapacityOffersMillilitresAndLitresOnly()
+        {
+            var litres = new VehicleDetailsCapacityLitresViewModel(new VehicleDetailsDraft());
+            using var reactor = new CalculatorInputReactor<VehicleDetailsCapacityLitresViewModel>(litres, m => m.Litres, m => m.Range, () => 2, CalculatorCommitModel.OnClose);
+
+            Assert.Equal(new[] { "mL", "L" }, reactor.Magnitudes); // no nL or µL
         }
     }
 }

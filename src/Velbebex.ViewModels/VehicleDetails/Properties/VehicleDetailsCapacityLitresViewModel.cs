@@ -28,7 +28,8 @@ namespace Velbebex.ViewModels.VehicleDetails.Properties
             set => Number = value;
         }
 
-        public Range<EngineeringNumber> Range => NumberRange;
+        /// <summary>Steps of 0.1 litre (smallest step), so the calculator offers mL and L only.</summary>
+        public Range<EngineeringNumber> Range => new Range<EngineeringNumber>(NumberRange.Min, NumberRange.Max, new EngineeringNumber(Step, "L"));
 
         public ICommand NextValue { get; }
 
