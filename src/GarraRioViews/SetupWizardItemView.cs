@@ -184,11 +184,12 @@ namespace GarraRioViews
                 lblSettingOffValue.ShowAll();
             }
             //min, max and probe name are hidden
-            //when no preset is shown; a channel that is on shows its coupling
-            lblRangeMin.Visible = vm.IsPresetVisible;
-            lblRangeMax.Visible = vm.IsPresetVisible;
-            lblRangeCoupling.Visible = vm.IsEnabled;
-            lblProbeName.Visible = vm.IsPresetVisible;
+            //when no preset is shown; a channel that is on shows its coupling.
+            //Hidden by opacity, so each keeps its column's width and the dialog's ShowAll leaves them so
+            lblRangeMin.Opacity = vm.IsPresetVisible ? 1 : 0;
+            lblRangeMax.Opacity = vm.IsPresetVisible ? 1 : 0;
+            lblRangeCoupling.Opacity = vm.IsEnabled ? 1 : 0;
+            lblProbeName.Opacity = vm.IsPresetVisible ? 1 : 0;
             // Keeps the toggle state in line with IsEnabled after the command runs.
             btnEnable.Toggled = vm.IsEnabled;
         }
