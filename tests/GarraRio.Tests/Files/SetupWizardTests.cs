@@ -56,5 +56,15 @@ namespace GarraRio.Tests.Files
 
             Assert.Equal(200, channels.Channels[0].CurrentRange.Max, 3);
         }
+
+        [Fact]
+        public void AGuidedTestSummaryGivesTheRangeInItsProbesUnit()
+        {
+            var guided = new GuidedTestsViewModel(NewChannels(), new TimebaseModel(null));
+            var tests = guided.SelectTest.SelectTestAutoCompleteVm;
+            tests.SelectedItem = tests.ItemSource.First(i => i.Name == "Starter current");
+
+            Assert.Contains("±500 A", guided.SelectTest.Summary);
+        }
     }
 }

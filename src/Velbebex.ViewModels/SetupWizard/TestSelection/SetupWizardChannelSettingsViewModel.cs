@@ -1,4 +1,6 @@
 using System.Globalization;
+using System.Linq;
+using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Model.SetupWizard;
 using Velbebex.MVVM.Base;
 
@@ -19,12 +21,14 @@ namespace Velbebex.ViewModels.SetupWizard.TestSelection
 
         public string ProbeName => Preset?.ProbeId ?? string.Empty;
 
-        public string Range => Preset == null ? string.Empty : "±" + Preset.Range.ToString("G4", CultureInfo.CurrentCulture);
+        /// <summary>The range in the preset probe's unit, e.g. "±20 V".</summary>
+        public string Range => Preset == null ? string.Empty : "±" + Preset.Range.ToString("G4", CultureInfo.CurrentCulture)
+            + " " + (ProbeLibrary.BuiltInProbes().FirstOrDefault(p => p.Id == Preset.ProbeId)?.Unit ?? "V");
 
         public string Coupling => Preset == null ? string.Empty
             : Preset.Coupling == Velbebex.Interfaces.DalDefinitions.Coupling.Ac || Preset.Coupling == Velbebex.Interfaces.DalDefinitions.Coupling.Ac1M ? "AC" : "DC";
 
-        /// <summary>One line, e.g. "A: x1, ±20, DC".</summary>
+        /// <summary>One line, e.g. "A: x1, ±20 V, DC".</summary>
         public string Description => $"{ChannelName}: {ProbeName}, {Range}, {Coupling}";
     }
 }

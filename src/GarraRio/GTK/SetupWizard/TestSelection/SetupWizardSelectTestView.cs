@@ -123,6 +123,7 @@ namespace GarraRio.GTK.SetupWizard.TestSelection
 
             _parameterGrid = new Grid
             {
+                ColumnSpacing = (uint)_padding,
                 MarginTop = _padding
             };
             _subscribers.Add(_parameterGrid);
