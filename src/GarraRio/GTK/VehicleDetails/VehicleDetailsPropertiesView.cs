@@ -579,6 +579,8 @@ namespace GarraRio.GTK.VehicleDetails
         private void CreateNotesHeader()
         {
             var cell = CreateVehicleColumnHeader("ChannelLabels.ChannelLabelsToolWindowTitle");
+            // Alone in its row, the header's FixedBox keeps only its own height: one label row's.
+            cell.HeightRequest = 27;
             cell.MarginBottom = 5;
             _grid.Attach(cell, 0, 14, 1, 1);
 
