@@ -15,13 +15,6 @@ namespace Velbebex.ViewModels.ChannelOptions
         public ChannelFrequencyCountingRangesViewModel(ChannelSettings channel)
             : base(channel)
         {
-            var r = channel.CurrentRange;
-            if (r != null && channel.FrequencyUpperThreshold == 0 && channel.FrequencyLowerThreshold == 0)
-            {
-                channel.FrequencyUpperThreshold = r.Max / 10;
-                channel.FrequencyLowerThreshold = -r.Max / 10;
-            }
-
             IncreaseUpperThresholdValue = new RelayCommand(() => Channel.FrequencyUpperThreshold += Step);
             DecreaseUpperThresholdValue = new RelayCommand(() => Channel.FrequencyUpperThreshold -= Step);
             IncreaseLowerThresholdValue = new RelayCommand(() => Channel.FrequencyLowerThreshold += Step);

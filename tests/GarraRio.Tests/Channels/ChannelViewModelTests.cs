@@ -199,6 +199,34 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
+        public void Frequency_counting_thresholds_follow_a_probe_and_range_change()
+        {
+            var model = NewModel();
+            var session = new CaptureSession(new DemoDeviceDriver());
+            Assert.True(session.Devices.OpenFirst());
+            model.ApplyDeviceInfo(session.Devices.Info);
+            session.Engine.Channels = model;
+            var c = model.Channels[2];
+            var counting = new ChannelFrequencyCountingViewModel(c);
+            c.Mode = ChannelMode.Manual;
+            c.Probe = model.ProbeLibrary.Find("pressure");
+            c.StepRange(-1);
+            c.StepRange(-1);
+            counting.Enable.Execute(null);
+            try
+            {
+                var buffer = session.Engine.CaptureOnce();
+
+                // The demo's 2 kHz triangle on C reads -8.5 ... 0 bar through the transducer, on -12.75 ... 4.25 bar (1 V).
+                Assert.InRange(buffer.Samples[2].Last(), 1980, 2020);
+            }
+            finally
+            {
+                session.Dispose();
+            }
+        }
+
+        [Fact]
         public void The_inverted_ht_pickup_mode_flips_the_channels_samples()
         {
             var model = NewModel();

@@ -52,6 +52,7 @@ namespace GarraRio.Tests.Masks
         public void A_period_limit_is_typed_in_micro_seconds()
         {
             var measurement = new ActiveMeasurement(MeasurementEngine.Find("Period"), 0);
+            measurement.Statistics.Add(1e-3);
             using (var vm = new FailureLimitsViewModel(measurement))
             {
                 vm.UpperLimitsViewModel.OnCmd.Execute(null);
@@ -74,6 +75,37 @@ namespace GarraRio.Tests.Masks
                 foreach (var key in new[] { "1", ".", "5", "k" }) reactor.Input.OnNext(key);
 
                 Assert.Equal(1500, measurement.UpperLimit.Value, 9);
+            }
+        }
+
+        [Fact]
+        public void A_frequency_limit_switched_on_before_any_value_takes_5_kHz()
+        {
+            var measurement = new ActiveMeasurement(MeasurementEngine.Find("Frequency"), 0);
+            using (var vm = new FailureLimitsViewModel(measurement))
+            {
+                vm.UpperLimitsViewModel.OnCmd.Execute(null);
+                using var reactor = new CalculatorInputReactor<FailureLimitsViewModelBase>(vm.UpperLimitsViewModel, m => m.CurrentValue, m => m.Range, () => 3, CalculatorCommitModel.OnClose);
+                foreach (var key in new[] { "5", "k" }) reactor.Input.OnNext(key);
+
+                Assert.Equal(5000, measurement.UpperLimit.Value, 9);
+            }
+        }
+
+        [Fact]
+        public void An_unchanged_limit_written_back_keeps_the_statistics()
+        {
+            var measurement = new ActiveMeasurement(MeasurementEngine.Find("Maximum"), 0);
+            using (var vm = new FailureLimitsViewModel(measurement))
+            {
+                vm.UpperLimitsViewModel.OnCmd.Execute(null);
+                vm.UpperLimitsViewModel.CurrentValue = new EngineeringNumber(1.0, "V");
+                measurement.Update(new[] { 0.0, 2.0 }, null, 1e-6);
+
+                // Closing the calculator writes the value back as it is.
+                vm.UpperLimitsViewModel.CurrentValue = vm.UpperLimitsViewModel.CurrentValue;
+
+                Assert.Equal(1, measurement.Statistics.FailCount);
             }
         }
     }

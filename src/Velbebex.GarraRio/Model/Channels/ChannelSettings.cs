@@ -46,8 +46,9 @@ namespace Velbebex.GarraRio.Model.Channels
         private string _htPickupMode = "Standard";
         private string _accelerometerAxis = "X";
         private bool _frequencyCounting;
-        private double _frequencyLowerThreshold;
-        private double _frequencyUpperThreshold;
+        // Shares of the input range either side of its middle (-1 its minimum, 1 its maximum).
+        private double _frequencyLowerThreshold = -0.1;
+        private double _frequencyUpperThreshold = 0.1;
         private int _frequencyRangeIndex = 3;
         private string _label = string.Empty;
         private string _labelStatus = "None";
@@ -330,33 +331,33 @@ namespace Velbebex.GarraRio.Model.Channels
             set => SetProperty(ref _frequencyCounting, value);
         }
 
-        /// <summary>Lower threshold of frequency counting, in the probe's unit; kept below the upper and inside the range.</summary>
+        /// <summary>Lower threshold of frequency counting, in the probe's unit; kept below the upper and inside the range, at its share of the range, so it follows the range and the probe.</summary>
         public double FrequencyLowerThreshold
         {
-            get => _frequencyLowerThreshold;
+            get => FromShare(_frequencyLowerThreshold);
             set
             {
-                var r = CurrentRange;
-                var gap = r == null ? 0 : (r.Max - r.Min) / 100;
-                var v = r == null ? value : Math.Max(r.Min, Math.Min(r.Max - gap, value));
-                if (SetProperty(ref _frequencyLowerThreshold, v) && _frequencyUpperThreshold < v + gap)
-                    FrequencyUpperThreshold = v + gap;
+                var v = Math.Max(-1, Math.Min(1 - 0.02, ToShare(value)));
+                if (SetProperty(ref _frequencyLowerThreshold, v) && _frequencyUpperThreshold < v + 0.02)
+                    FrequencyUpperThreshold = FromShare(v + 0.02);
             }
         }
 
-        /// <summary>Upper threshold of frequency counting, in the probe's unit; kept above the lower and inside the range.</summary>
+        /// <summary>Upper threshold of frequency counting, in the probe's unit; kept above the lower and inside the range, at its share of the range, so it follows the range and the probe.</summary>
         public double FrequencyUpperThreshold
         {
-            get => _frequencyUpperThreshold;
+            get => FromShare(_frequencyUpperThreshold);
             set
             {
-                var r = CurrentRange;
-                var gap = r == null ? 0 : (r.Max - r.Min) / 100;
-                var v = r == null ? value : Math.Max(r.Min + gap, Math.Min(r.Max, value));
-                if (SetProperty(ref _frequencyUpperThreshold, v) && _frequencyLowerThreshold > v - gap)
-                    FrequencyLowerThreshold = v - gap;
+                var v = Math.Max(-1 + 0.02, Math.Min(1, ToShare(value)));
+                if (SetProperty(ref _frequencyUpperThreshold, v) && _frequencyLowerThreshold > v - 0.02)
+                    FrequencyLowerThreshold = FromShare(v - 0.02);
             }
         }
+
+        private double FromShare(double share) => CurrentRange == null ? share : (CurrentRange.Min + CurrentRange.Max + share * (CurrentRange.Max - CurrentRange.Min)) / 2;
+
+        private double ToShare(double value) => CurrentRange == null ? value : (2 * value - CurrentRange.Min - CurrentRange.Max) / (CurrentRange.Max - CurrentRange.Min);
 
         /// <summary>The frequency range (index into <see cref="FrequencyRangesHz"/>) the channel is shown on while counting.</summary>
         public int FrequencyRangeIndex

@@ -39,7 +39,8 @@ namespace Velbebex.GarraRio.Model.Measurements
                     cr.MoveTo(x, 0);
                     cr.LineTo(x, height);
                     cr.Stroke();
-                    cr.MoveTo(x + 2, 11);
+                    // Below the top axis label (GraphRenderer draws it on the line at 11 px).
+                    cr.MoveTo(x + 2, 24);
                     cr.ShowText(GraphRenderer.Format(_model.PhaseAt(time), unit));
                 }
 

@@ -61,7 +61,8 @@ namespace Velbebex.ViewModels.Masks.OptionsPanel.Channel
         /// <summary>The tolerance can be set while the editor is open.</summary>
         public bool IsAvailable => Model.IsEditorOpen;
 
-        private string Unit => Model.YUnits == MaskToleranceUnits.Percentage ? "%" : "V";
+        /// <summary>Percent, or the unit of the source channel in the buffer the mask is made from.</summary>
+        private string Unit => Model.YUnits == MaskToleranceUnits.Percentage ? "%" : Model.LatestBuffer?.Channels.ElementAtOrDefault(Model.EditorSource[0] - 'A')?.Unit ?? "V";
 
         private double Maximum => Model.YUnits == MaskToleranceUnits.Percentage ? 100 : 100;
 

@@ -17,7 +17,6 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
     {
         private double _value;
         private bool _valueChosen;
-        private double _scale;
 
         protected FailureLimitsViewModelBase(ActiveMeasurement measurement)
         {
@@ -61,27 +60,16 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
             get => new EngineeringNumber(_value, Unit);
             set
             {
-                if (value != null && value.IsValid)
+                // Closing the calculator writes the value back; an unchanged value changes nothing.
+                if (value != null && value.IsValid && value.Value != _value)
                 {
                     SetValue(value.Value);
                 }
             }
         }
 
-        /// <summary>
-        /// Either side of zero, up to a thousand times the prefix of the measurement's scale (the
-        /// largest of its measured value and the limit so far, as typing a limit resets the
-        /// statistics), in its unit: 1.2 ms gives ±1 s.
-        /// </summary>
-        public Range<EngineeringNumber> Range
-        {
-            get
-            {
-                _scale = Math.Max(_scale, Math.Max(Math.Abs(_value), Math.Abs(DefaultValue())));
-                double limit = Math.Pow(10, EngineeringNumber.MagnitudeOf(_scale) + 3);
-                return new Range<EngineeringNumber>(new EngineeringNumber(-limit, Unit), new EngineeringNumber(limit, Unit));
-            }
-        }
+        /// <summary>Either side of zero, wide enough for any limit in the measurement's unit.</summary>
+        public Range<EngineeringNumber> Range => new Range<EngineeringNumber>(new EngineeringNumber(-1e12, Unit), new EngineeringNumber(1e12, Unit));
 
         /// <summary>The measurement's limit (null while off).</summary>
         protected abstract double? Limit { get; set; }
