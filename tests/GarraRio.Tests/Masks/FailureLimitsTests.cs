@@ -1,4 +1,5 @@
 using GarraRio.GTK.Controls;
+using GarraRio.Tests.Framework;
 using Velbebex.GarraRio.Model.Masks;
 using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits;
@@ -7,6 +8,7 @@ using Xunit;
 
 namespace GarraRio.Tests.Masks
 {
+    [Collection("Gtk")]
     public class FailureLimitsTests
     {
         [Fact]
@@ -93,19 +95,31 @@ namespace GarraRio.Tests.Masks
         }
 
         [Fact]
-        public void An_unchanged_limit_written_back_keeps_the_statistics()
+        public void Closing_the_calculator_on_an_unchanged_limit_keeps_the_statistics()
         {
+            GtkFixture.Init();
             var measurement = new ActiveMeasurement(MeasurementEngine.Find("Maximum"), 0);
+            measurement.Update(new[] { 0.0, 0.99993 }, null, 1e-6);
             using (var vm = new FailureLimitsViewModel(measurement))
             {
-                vm.UpperLimitsViewModel.OnCmd.Execute(null);
-                vm.UpperLimitsViewModel.CurrentValue = new EngineeringNumber(1.0, "V");
+                vm.UpperLimitsViewModel.OnCmd.Execute(null); // at the measured 999.93 mV, shown as 999.9 mV
                 measurement.Update(new[] { 0.0, 2.0 }, null, 1e-6);
+                var entry = new CalculatorEntry<FailureLimitsViewModelBase>(vm.UpperLimitsViewModel, m => m.CurrentValue, m => m.Range);
+                var window = new Gtk.Window("limit");
+                window.Add(entry);
+                window.ShowAll();
+                try
+                {
+                    entry.ShowPopup();
+                    entry.OnClosed(null, System.EventArgs.Empty);
 
-                // Closing the calculator writes the value back as it is.
-                vm.UpperLimitsViewModel.CurrentValue = vm.UpperLimitsViewModel.CurrentValue;
-
-                Assert.Equal(1, measurement.Statistics.FailCount);
+                    Assert.Equal(1, measurement.Statistics.FailCount);
+                }
+                finally
+                {
+                    window.Destroy();
+                    entry.Dispose();
+                }
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Input;
 using Velbebex.Common.Types.Engineering;
 using Velbebex.Common.Types.Ranges;
@@ -60,8 +61,9 @@ namespace Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits
             get => new EngineeringNumber(_value, Unit);
             set
             {
-                // Closing the calculator writes the value back; an unchanged value changes nothing.
-                if (value != null && value.IsValid && value.Value != _value)
+                // Closing the calculator writes the shown value back (rounded to the shown figures); a value that shows as before changes nothing.
+                string figures = "G" + ThresholdSignificantFigures;
+                if (value != null && value.IsValid && value.Value.ToString(figures, CultureInfo.InvariantCulture) != _value.ToString(figures, CultureInfo.InvariantCulture))
                 {
                     SetValue(value.Value);
                 }
