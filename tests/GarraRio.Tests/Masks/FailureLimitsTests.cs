@@ -1,4 +1,5 @@
 using GarraRio.GTK.Controls;
+using GarraRio.Tests.Framework;
 using Velbebex.GarraRio.Model.Masks;
 using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.ViewModels.Measurements.MeasurementEditSettings.FailureLimits;
@@ -7,6 +8,7 @@ using Xunit;
 
 namespace GarraRio.Tests.Masks
 {
+    [Collection("Gtk")]
     public class FailureLimitsTests
     {
         [Fact]
@@ -52,6 +54,7 @@ namespace GarraRio.Tests.Masks
         public void A_period_limit_is_typed_in_micro_seconds()
         {
             var measurement = new ActiveMeasurement(MeasurementEngine.Find("Period"), 0);
+            measurement.Statistics.Add(1e-3);
             using (var vm = new FailureLimitsViewModel(measurement))
             {
                 vm.UpperLimitsViewModel.OnCmd.Execute(null);
@@ -74,6 +77,49 @@ namespace GarraRio.Tests.Masks
                 foreach (var key in new[] { "1", ".", "5", "k" }) reactor.Input.OnNext(key);
 
                 Assert.Equal(1500, measurement.UpperLimit.Value, 9);
+            }
+        }
+
+        [Fact]
+        public void A_frequency_limit_switched_on_before_any_value_takes_5_kHz()
+        {
+            var measurement = new ActiveMeasurement(MeasurementEngine.Find("Frequency"), 0);
+            using (var vm = new FailureLimitsViewModel(measurement))
+            {
+                vm.UpperLimitsViewModel.OnCmd.Execute(null);
+                using var reactor = new CalculatorInputReactor<FailureLimitsViewModelBase>(vm.UpperLimitsViewModel, m => m.CurrentValue, m => m.Range, () => 3, CalculatorCommitModel.OnClose);
+                foreach (var key in new[] { "5", "k" }) reactor.Input.OnNext(key);
+
+                Assert.Equal(5000, measurement.UpperLimit.Value, 9);
+            }
+        }
+
+        [Fact]
+        public void Closing_the_calculator_on_an_unchanged_limit_keeps_the_statistics()
+        {
+            GtkFixture.Init();
+            var measurement = new ActiveMeasurement(MeasurementEngine.Find("Maximum"), 0);
+            measurement.Update(new[] { 0.0, 0.99993 }, null, 1e-6);
+            using (var vm = new FailureLimitsViewModel(measurement))
+            {
+                vm.UpperLimitsViewModel.OnCmd.Execute(null); // at the measured 999.93 mV, shown as 999.9 mV
+                measurement.Update(new[] { 0.0, 2.0 }, null, 1e-6);
+                var entry = new CalculatorEntry<FailureLimitsViewModelBase>(vm.UpperLimitsViewModel, m => m.CurrentValue, m => m.Range);
+                var window = new Gtk.Window("limit");
+                window.Add(entry);
+                window.ShowAll();
+                try
+                {
+                    entry.ShowPopup();
+                    entry.OnClosed(null, System.EventArgs.Empty);
+
+                    Assert.Equal(1, measurement.Statistics.FailCount);
+                }
+                finally
+                {
+                    window.Destroy();
+                    entry.Dispose();
+                }
             }
         }
     }
