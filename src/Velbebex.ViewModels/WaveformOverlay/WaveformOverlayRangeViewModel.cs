@@ -23,13 +23,16 @@ namespace Velbebex.ViewModels.WaveformOverlay
             _session = session;
             NextLowerLimit = new RelayCommand(() => SetLower(_session.Navigator.OverlayLower + 1));
             PreviousLowerLimit = new RelayCommand(() => SetLower(_session.Navigator.OverlayLower - 1));
-            NextUpperLimit = new RelayCommand(() => SetUpper(_session.Navigator.OverlayUpper + 1));
-            PreviousUpperLimit = new RelayCommand(() => SetUpper(_session.Navigator.OverlayUpper - 1));
+            NextUpperLimit = new RelayCommand(() => SetUpper(Upper + 1));
+            PreviousUpperLimit = new RelayCommand(() => SetUpper(Upper - 1));
             _session.Buffers.Changed += OnChanged;
             _session.Navigator.Changed += OnChanged;
         }
 
         private int Count => Math.Max(1, _session.Buffers.Count);
+
+        /// <summary>The upper limit within the stored buffers (the last one until one is chosen).</summary>
+        private int Upper => Math.Min(Count, _session.Navigator.OverlayUpper);
 
         public EngineeringNumber LowerLimit
         {
@@ -39,7 +42,7 @@ namespace Velbebex.ViewModels.WaveformOverlay
 
         public EngineeringNumber UpperLimit
         {
-            get => Engineering.Create(_session.Navigator.OverlayUpper, "");
+            get => Engineering.Create(Upper, "");
             set { if (value != null) SetUpper((int)Math.Round(value.Value)); }
         }
 
@@ -63,7 +66,7 @@ namespace Velbebex.ViewModels.WaveformOverlay
 
         private void SetLower(int value)
         {
-            _session.Navigator.OverlayLower = Math.Max(1, Math.Min(value, _session.Navigator.OverlayUpper));
+            _session.Navigator.OverlayLower = Math.Max(1, Math.Min(value, Upper));
         }
 
         private void SetUpper(int value)

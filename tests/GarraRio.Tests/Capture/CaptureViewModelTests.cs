@@ -125,6 +125,16 @@ namespace GarraRio.Tests.Capture
         }
 
         [Fact]
+        public void OverlayRangeReadsTheStoredBuffers()
+        {
+            var session = OpenSession();
+            for (int i = 0; i < 3; i++) session.Engine.CaptureOnce();
+            var range = new Velbebex.ViewModels.WaveformOverlay.WaveformOverlayRangeViewModel(session);
+            Assert.Equal(1, range.LowerLimit.Value);
+            Assert.Equal(3, range.UpperLimit.Value);
+        }
+
+        [Fact]
         public void RegriddingRemovesSplittersOneByOne()
         {
             var grid = new ViewportGridViewModel();

@@ -571,6 +571,9 @@ namespace GarraRio.GTK.Controls
       RebalanceScrollbars();
       
       SizeChanged?.Invoke(_columnsFit, _rowsFit);
+      // The listeners place the items for the new size; they are laid out in this pass too (the
+      // strip kept the old places, its last thumbnail cut off at the end).
+      base.OnSizeAllocated(allocation);
     }
     
     protected override void Dispose(bool disposing)

@@ -133,11 +133,11 @@ namespace GarraRio.GTK.Controls
         }
 
         /// <summary>
-        /// Creates a new instance of the <see cref="VelbebexTitleBar"/> class.
+        /// Wraps a title bar GTK already built, as GTK# does when it signals one whose wrapper was
+        /// disposed (its panel being destroyed); its children are there, so none are added again.
         /// </summary>
         public VelbebexTitleBar(IntPtr raw) : base(raw)
         {
-            this.Initialize();
         }
 
         #endregion

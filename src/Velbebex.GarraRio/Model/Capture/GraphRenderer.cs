@@ -203,6 +203,8 @@ namespace Velbebex.GarraRio.Model.Capture
             {
                 double fraction = x0 + vw * i / HorizontalDivisions;
                 double value = (instrument == InstrumentKind.Spectrum && SpectrumAxis != null ? SpectrumAxis(fraction) : fraction) * total;
+                // A start/stop or logarithmic spectrum axis falls between bins: shown to three figures, as the others read.
+                if (instrument == InstrumentKind.Spectrum && value > 0) { double step = Math.Pow(10, Math.Floor(Math.Log10(value)) - 2); value = Math.Round(value / step) * step; }
                 double x = i * (width - 1) / (double)HorizontalDivisions;
                 cr.MoveTo(Math.Min(width - 40, x + 2), height - 3);
                 cr.ShowText(Format(value, unit));

@@ -14,7 +14,7 @@ namespace Velbebex.GarraRio.Model.Capture
         private bool _captureTimeVisible = true;
         private bool _triggerTimestampVisible;
         private int _overlayLower = 1;
-        private int _overlayUpper = 1;
+        private int _overlayUpper = int.MaxValue;
 
         public event EventHandler Changed;
 
@@ -30,7 +30,7 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>First buffer number overlaid (1-based).</summary>
         public int OverlayLower { get => _overlayLower; set => Set(ref _overlayLower, Math.Max(1, value)); }
 
-        /// <summary>Last buffer number overlaid (1-based).</summary>
+        /// <summary>Last buffer number overlaid (1-based); at first the last stored buffer.</summary>
         public int OverlayUpper { get => _overlayUpper; set => Set(ref _overlayUpper, Math.Max(1, value)); }
 
         private void Set<T>(ref T field, T value)
