@@ -175,16 +175,15 @@ namespace GarraRio.Tests.Maths
                     System.Threading.Thread.Sleep(20);
                 }
 
-                var before = graph.Image;
                 new MathLibraryChannelViewModel(maths, sum, null).Active = true; // its tick box in the maths panel
-                for (int i = 0; i < 150 && graph.Image == before; i++)
+                bool HasSum() => Enumerable.Range(0, 200).SelectMany(x => Enumerable.Range(0, 100).Select(y => ((RgbaImage)graph.Image).RgbAt(x, y))).Contains(0xFF0000u);
+                for (int i = 0; i < 250 && !HasSum(); i++)
                 {
                     MainWindowRun.Pump();
                     System.Threading.Thread.Sleep(20);
                 }
 
-                var image = (RgbaImage)graph.Image;
-                Assert.Contains(0xFF0000u, Enumerable.Range(0, 200).SelectMany(x => Enumerable.Range(0, 100).Select(y => image.RgbAt(x, y))));
+                Assert.True(HasSum());
             }
             finally
             {
