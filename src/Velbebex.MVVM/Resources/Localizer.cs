@@ -146,14 +146,15 @@ namespace Velbebex.MVVM.Resources
 
         /// <summary>
         /// A resource object: the bytes of a file under resources/ named after the key (images, sounds),
-        /// or the text of a string key. A key naming an image that does not exist gives a blank image;
+        /// or the text of a string key (a key that has a text gives its text). A key naming an image that
+        /// does not exist gives a blank image;
         /// any other missing key gives the key itself.
         /// </summary>
         public object GetObject(string key)
         {
             if (string.IsNullOrEmpty(key)) return null;
             var image = LooksLikeImage(key);
-            if (!image && HasString(key)) return GetString(key);
+            if (HasString(key)) return GetString(key);
             var file = FindFile(key);
             if (file != null)
             {

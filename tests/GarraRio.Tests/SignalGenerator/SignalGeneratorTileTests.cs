@@ -1,7 +1,10 @@
 using System.Linq;
+using GarraRio.GTK.SignalGenerator.OptionsPanel.BasicTab;
+using GarraRio.Tests.Framework;
 using GarraRio.Tests.MainWindow;
 using Velbebex.GarraRio.Model.SignalGenerator;
 using Velbebex.ViewModels.SignalGenerator;
+using Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab;
 using Xunit;
 
 namespace GarraRio.Tests.SignalGenerator
@@ -35,6 +38,20 @@ namespace GarraRio.Tests.SignalGenerator
                 // The title and "Off"; the frequency and sweep labels stay hidden.
                 Assert.Equal(2, shown.Count);
             });
+        }
+
+        [Fact]
+        public void The_output_filter_buttons_read_None_and_50_MHz()
+        {
+            // "AnalogOutputFilter" holds "logo", so its keys were taken for images and gave blank pictures.
+            GtkFixture.Init();
+            using (var view = new SignalGeneratorFilterEnabledView(new SignalGeneratorFilterEnabledViewModel(new SignalGeneratorSettings())))
+            {
+                var texts = MainWindowRun.Descendants(view).OfType<Gtk.Label>().Select(l => l.Text).ToList();
+
+                Assert.Contains("None", texts);
+                Assert.Contains("50 MHz", texts);
+            }
         }
     }
 }
