@@ -1,10 +1,13 @@
 using System.Linq;
+using GarraRio.GTK.Controls;
 using GarraRio.GTK.SignalGenerator.OptionsPanel.BasicTab;
+using GarraRio.GTK.SignalGenerator.OptionsPanel.TriggersTab;
 using GarraRio.Tests.Framework;
 using GarraRio.Tests.MainWindow;
 using Velbebex.GarraRio.Model.SignalGenerator;
 using Velbebex.ViewModels.SignalGenerator;
 using Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab;
+using Velbebex.ViewModels.SignalGenerator.OptionsPanel.TriggersTab;
 using Xunit;
 
 namespace GarraRio.Tests.SignalGenerator
@@ -51,6 +54,19 @@ namespace GarraRio.Tests.SignalGenerator
 
                 Assert.Contains("None", texts);
                 Assert.Contains("50 MHz", texts);
+            }
+        }
+
+        [Fact]
+        public void The_trigger_source_buttons_read_their_texts()
+        {
+            GtkFixture.Init();
+            using (var view = new SignalGeneratorTriggersSourceView(new SignalGeneratorTriggersSourceViewModel(new SignalGeneratorSettings())))
+            {
+                var texts = MainWindowRun.Descendants(view).OfType<FixedSizedTextBox>().Select(l => l.ContentText).ToList();
+
+                // The buttons read the enum's names ("ScopeTrigger").
+                Assert.Contains("Scope", texts);
             }
         }
     }

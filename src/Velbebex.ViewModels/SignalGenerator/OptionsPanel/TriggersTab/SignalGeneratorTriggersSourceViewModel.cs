@@ -8,6 +8,9 @@ namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.TriggersTab
     /// <summary>What starts the triggered output: the scope trigger, the external input or "Trigger now".</summary>
     public class SignalGeneratorTriggersSourceViewModel : ViewModelBase
     {
+        // The choices are the sources' text keys: the view shows each choice through the localizer.
+        private const string KeyPrefix = "SigGen.TriggerSource.";
+
         private readonly SignalGeneratorSettings _settings;
 
         public SignalGeneratorTriggersSourceViewModel(SignalGeneratorSettings settings)
@@ -15,7 +18,7 @@ namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.TriggersTab
             _settings = settings;
             foreach (TriggerSource s in Enum.GetValues(typeof(TriggerSource)))
             {
-                AvailableChoices.Add(s.ToString());
+                AvailableChoices.Add(KeyPrefix + s);
             }
 
             _settings.Changed += OnChanged;
@@ -25,10 +28,10 @@ namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.TriggersTab
 
         public string CurrentChoice
         {
-            get => _settings.TriggerSource.ToString();
+            get => KeyPrefix + _settings.TriggerSource;
             set
             {
-                if (value != null && Enum.TryParse(value, out TriggerSource s)) _settings.TriggerSource = s;
+                if (value != null && Enum.TryParse(value.Replace(KeyPrefix, ""), out TriggerSource s)) _settings.TriggerSource = s;
             }
         }
 
