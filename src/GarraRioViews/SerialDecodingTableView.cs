@@ -545,7 +545,10 @@ button:active,
   /// </summary>
   private void SizeChanged(int width)
   {
-    if (width >= _topRowGrid.AllocatedWidth)
+    // The toolbar fits when its natural width does: the Layout gives the grid only its minimum
+    // width, at which the button texts wrap mid-word and are cut off ("Column-").
+    _topRowGrid.GetPreferredWidth(out _, out int naturalWidth);
+    if (width >= naturalWidth)
     {
       // Widening undoes a step only after the toolbar has grown past the width that was recorded
       // when that step ran.

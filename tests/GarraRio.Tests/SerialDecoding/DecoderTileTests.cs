@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Runtime.InteropServices;
+using GarraRio.GTK.Controls.Themed;
 using GarraRio.Tests.MainWindow;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.MVVM.IoC;
@@ -60,6 +61,31 @@ namespace GarraRio.Tests.SerialDecoding
 
                 Assert.NotNull(store);
                 Assert.Same(store, tree.Model);
+            });
+        }
+
+        [Fact]
+        public void The_tables_toolbar_shows_a_button_text_whole_or_gives_way_to_the_icon()
+        {
+            MainWindowRun.Run(window =>
+            {
+                var model = VelbebexIoC.Default.Resolve<SerialDecodingModel>();
+                model.StartNew();
+                model.FinishEditing();
+                MainWindowRun.Pump();
+                var table = MainWindowRun.Find(window, "SerialDecodingTableView");
+
+                // A text squeezed below its width broke mid-word ("Column-") and was cut off.
+                for (var width = 1000; width <= 1800; width += 20)
+                {
+                    window.Resize(width, 900);
+                    MainWindowRun.Pump();
+                    foreach (var label in MainWindowRun.Descendants(table).OfType<ThemedImageLabelButton>().SelectMany(b => MainWindowRun.Descendants(b).OfType<Gtk.Label>()).Where(l => l.IsMapped))
+                    {
+                        label.GetPreferredWidth(out _, out var natural);
+                        Assert.True(label.MarginStart + label.AllocatedWidth + label.MarginEnd >= natural, label.Text + " is squeezed at a window width of " + width);
+                    }
+                }
             });
         }
 
