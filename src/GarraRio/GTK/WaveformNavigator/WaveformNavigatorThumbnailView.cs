@@ -169,9 +169,7 @@ namespace GarraRio.GTK.WaveformNavigator
             };
 
             disposer.Add(grhThumbnail);
-            // Drawn pushes the last allocated size back onto the header and main grid;
-            // SizeAllocated records that size and reports it to the view model.
-            grhThumbnail.Drawn += GraphAreaThumb_Drawn;
+            // SizeAllocated records the graph area's size and reports it to the view model.
             grhThumbnail.SizeAllocated += GraphAreaThumb_SizeAllocated;
 
             //BufferNumber
@@ -343,16 +341,6 @@ namespace GarraRio.GTK.WaveformNavigator
             lblTriggerPreviousTimestamp.Visible = value;
         }
 
-        /// <summary>
-        /// Runs on every redraw; the sizes are the ones last stored by
-        /// GraphAreaThumb_SizeAllocated, and both start at 0 until the first allocation.
-        /// </summary>
-        private void GraphAreaThumb_Drawn(object o, DrawnArgs args)
-        {
-            grdHeader.WidthRequest = resizeWidth;
-            grdMain.HeightRequest = resizeHeight;
-        }
-
         private void GraphAreaThumb_SizeAllocated(object o, SizeAllocatedArgs args)
         {
             int width = args.Allocation.Width;
@@ -397,7 +385,6 @@ namespace GarraRio.GTK.WaveformNavigator
             if (disposing)
             {
                 grhThumbnail.SizeAllocated -= GraphAreaThumb_SizeAllocated;
-                grhThumbnail.Drawn -= GraphAreaThumb_Drawn;
                 disposer.Dispose();
             }
 

@@ -1,5 +1,5 @@
-using System.Globalization;
 using System.Linq;
+using Velbebex.Common.Types.Engineering;
 using Velbebex.GarraRio.Model.Channels;
 using Velbebex.GarraRio.Model.SetupWizard;
 using Velbebex.MVVM.Base;
@@ -19,11 +19,14 @@ namespace Velbebex.ViewModels.SetupWizard.TestSelection
 
         public SetupWizardPreset Preset { get; }
 
-        public string ProbeName => Preset?.ProbeId ?? string.Empty;
+        private ProbeDefinition Probe => ProbeLibrary.BuiltInProbes().FirstOrDefault(p => p.Id == Preset?.ProbeId);
 
-        /// <summary>The range in the preset probe's unit, e.g. "±20 V".</summary>
-        public string Range => Preset == null ? string.Empty : "±" + Preset.Range.ToString("G4", CultureInfo.CurrentCulture)
-            + " " + (ProbeLibrary.BuiltInProbes().FirstOrDefault(p => p.Id == Preset.ProbeId)?.Unit ?? "V");
+        /// <summary>The preset probe's short name, as the setup wizard shows it.</summary>
+        public string ProbeName => Preset == null ? string.Empty : Probe?.ShortName ?? Preset.ProbeId;
+
+        /// <summary>The range in the preset probe's unit, e.g. "±20 V" or "±20 kV".</summary>
+        public string Range => Preset == null ? string.Empty
+            : "±" + EngineeringNumber.FormatSignificantFigures(Preset.Range, Probe?.Unit ?? "V", 3);
 
         public string Coupling => Preset == null ? string.Empty
             : Preset.Coupling == Velbebex.Interfaces.DalDefinitions.Coupling.Ac || Preset.Coupling == Velbebex.Interfaces.DalDefinitions.Coupling.Ac1M ? "AC" : "DC";

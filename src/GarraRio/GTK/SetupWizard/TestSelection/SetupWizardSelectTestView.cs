@@ -9,6 +9,7 @@ using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.ViewModels.SetupWizard.TestSelection;
 using GarraRio.GTK.Controls.Themed;
+using GarraRio.GTK.Helpers.Extensions;
 using PSV = GarraRio.GTK.Views.SetupWizard;
 using Velbebex;
 
@@ -282,11 +283,11 @@ namespace GarraRio.GTK.SetupWizard.TestSelection
         /// </summary>
         void SetVisibility(bool showCollatedData)
         {
-            _timeBaseHeaderLabel.Visible = showCollatedData;
-            _sampleIntervalLabel.Visible = showCollatedData;
-            _summaryLabel.Visible = showCollatedData;
-            _parameterGrid.Visible = showCollatedData;
-            _probeVelbebexDescriptionLabel.Visible = showCollatedData;
+            // NoShowAll keeps the dialog's ShowAll from showing the hidden parts before a test is chosen.
+            foreach (var widget in new Widget[] { _timeBaseHeaderLabel, _sampleIntervalLabel, _summaryLabel, _parameterGrid, _probeVelbebexDescriptionLabel })
+            {
+                if (showCollatedData) widget.ShowAndEnableShowAll(); else widget.HideAndDisableShowAll();
+            }
         }
     }
 }
