@@ -66,5 +66,15 @@ namespace GarraRio.Tests.Files
 
             Assert.Contains("±500 A", guided.SelectTest.Summary);
         }
+
+        [Fact]
+        public void AGuidedTestSummaryGivesTheProbesShortNameAndAnEngineeringRange()
+        {
+            var guided = new GuidedTestsViewModel(NewChannels(), new TimebaseModel(null));
+            var tests = guided.SelectTest.SelectTestAutoCompleteVm;
+            tests.SelectedItem = tests.ItemSource.First(i => i.Name == "Ignition secondary");
+
+            Assert.Contains("A: HT, ±20 kV, DC", guided.SelectTest.Summary);
+        }
     }
 }
