@@ -78,7 +78,7 @@ namespace Velbebex.ViewModels
                         {
                             if (samples[i] == null) continue;
                             string name = ((char)('A' + i)).ToString();
-                            references.SetSource(name, samples[i], dt, maths.ChannelUnit(i), buffer.Channels[i].RangeMin, buffer.Channels[i].RangeMax);
+                            references.SetSource(name, samples[i], dt, maths.ChannelUnit(i), buffer.Channels[i].AxisBottom, buffer.Channels[i].AxisTop);
                         }
 
                         maths.ProcessCapture(samples, dt);

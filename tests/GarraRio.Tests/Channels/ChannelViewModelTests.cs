@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Velbebex.GarraRio.Model.Capture;
 using Velbebex.GarraRio.Model.Channels;
+using Velbebex.GarraRio.Model.Maths;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs;
@@ -133,6 +134,23 @@ namespace GarraRio.Tests.Channels
             var image = new GraphRenderer().Render(buffer, 100, 81, null, InstrumentKind.Scope, 1e-4);
             Assert.NotEqual(0xFFFFFFu, image.RgbAt(55, 16));
             Assert.Equal(0xFFFFFFu, image.RgbAt(55, 32));
+        }
+
+        [Fact]
+        public void The_axis_scale_and_offset_of_the_display_tab_move_the_persistence_with_the_trace()
+        {
+            var model = NewModel();
+            var tab = new AxisScaleDisplayTabViewModel(model.Channels[0]);
+            tab.ScaleNext.Execute(null); // x2
+            tab.Offset = ChannelValues.Number(10, "%");
+            var persistence = new PersistenceModel { Enabled = true, LineDrawing = "Points" };
+            var renderer = new GraphRenderer();
+            renderer.Overlays.Add(new MathsGraphOverlay(new MathsModel(), new ReferenceWaveformsModel(), persistence, new WaveformOverlayModel(), null).Draw);
+            var buffer = new CaptureBuffer(new[] { Enumerable.Repeat(1f, 1000).ToArray() }, new[] { model.GetChannelSettings(0) }, 1e-6, 0, 0, System.DateTime.Now);
+
+            renderer.Render(buffer, 100, 81, null, InstrumentKind.Scope, 1e-4);
+            Assert.True(persistence.Intensity[55, 16] > 0); // on the trace's row, not the unscaled row 32
+            Assert.Equal(0, persistence.Intensity[55, 32]);
         }
 
         [Fact]

@@ -55,6 +55,10 @@ namespace Velbebex.GarraRio.Model.Capture
         /// <summary>Upward shift of the channel's axis on the graph, as a fraction of the graph height.</summary>
         public double AxisOffset { get; set; }
 
+        /// <summary>Values at the bottom and top of the graph's full view, where the axis scale and offset put the trace.</summary>
+        public double AxisBottom => (RangeMax + RangeMin) / 2 - (1 + 2 * AxisOffset) * (RangeMax - RangeMin) / 2 / AxisScale;
+        public double AxisTop => (RangeMax + RangeMin) / 2 + (1 - 2 * AxisOffset) * (RangeMax - RangeMin) / 2 / AxisScale;
+
         /// <summary>The channel's DSP (deskew, low-pass, resolution enhancement, frequency counting) on its scaled samples, given the sample interval; null for none.</summary>
         public Action<float[], double> Process { get; set; }
 

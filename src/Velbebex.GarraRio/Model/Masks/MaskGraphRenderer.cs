@@ -101,7 +101,7 @@ namespace Velbebex.GarraRio.Model.Masks
                     continue;
                 }
                 ChannelCaptureSettings settings = buffer.Channels[ch];
-                double mid = (settings.RangeMax + settings.RangeMin) / 2, full = (settings.RangeMax - settings.RangeMin) / 2;
+                double mid = (settings.AxisTop + settings.AxisBottom) / 2, full = (settings.AxisTop - settings.AxisBottom) / 2;
                 double X(double t) => ((buffer.TriggerIndex + t / buffer.SampleInterval) / n - x0) / vw * width;
                 double Y(double v) => ((1 - ((v - mid) / full + 1) / 2) - y0) / vh * (height - 1);
                 IReadOnlyList<MaskPoint> points = mask.Points;

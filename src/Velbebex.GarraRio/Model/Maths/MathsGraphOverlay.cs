@@ -45,7 +45,7 @@ namespace Velbebex.GarraRio.Model.Maths
                 for (int ch = 0; ch < b.Samples.Length; ch++)
                 {
                     if (b.Samples[ch] == null) continue;
-                    DrawTrace(cr, b.Samples[ch].Select(v => (double)v).ToArray(), b.SampleInterval, 0, duration, b.Channels[ch].RangeMin, b.Channels[ch].RangeMax, b.Channels[ch].Colour, 0.35, width, height, zoom);
+                    DrawTrace(cr, b.Samples[ch].Select(v => (double)v).ToArray(), b.SampleInterval, 0, duration, b.Channels[ch].AxisBottom, b.Channels[ch].AxisTop, b.Channels[ch].Colour, 0.35, width, height, zoom);
                 }
             }
 
@@ -72,7 +72,7 @@ namespace Velbebex.GarraRio.Model.Maths
                 {
                     var data = buffer.Samples[ch];
                     if (data == null) continue;
-                    double min = buffer.Channels[ch].RangeMin, max = buffer.Channels[ch].RangeMax;
+                    double min = buffer.Channels[ch].AxisBottom, max = buffer.Channels[ch].AxisTop;
                     _persistence.Accumulate(data.Select(v => (v - min) / (max - min)).ToArray(), width, height);
                 }
             }
