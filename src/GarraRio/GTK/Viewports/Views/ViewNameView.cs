@@ -73,7 +73,7 @@ public class ViewNameView : Grid
               border-style: solid;
               border-width: 1px;
               font-size: {{$mediumFont}};
-              padding: 1
+              padding: 1px
             }
 
             .validName {
@@ -82,7 +82,7 @@ public class ViewNameView : Grid
               border-width: 1px;
               color: {{MainWindowForegroundColor}};
               font-size: {{$mediumFont}};
-              padding: 1
+              padding: 1px
             }
             .validName:selected {
               background-color: {{TextBoxEnabledBorderColor}};
