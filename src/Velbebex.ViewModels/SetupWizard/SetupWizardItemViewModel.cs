@@ -6,6 +6,7 @@ using Velbebex.GarraRio.Model.SetupWizard;
 using Velbebex.Interfaces.DalDefinitions;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.Common.Types.Engineering;
 
 namespace Velbebex.ViewModels.SetupWizard
 {
@@ -66,9 +67,9 @@ namespace Velbebex.ViewModels.SetupWizard
 
         private string Unit => _channels?.ProbeLibrary.Find(Preset?.ProbeId ?? string.Empty)?.Unit ?? "V";
 
-        public string RangeMin => Preset == null ? string.Empty : (-Preset.Range).ToString("G4", CultureInfo.CurrentCulture) + " " + Unit;
+        public string RangeMin => Preset == null ? string.Empty : EngineeringNumber.FormatSignificantFigures(-Preset.Range, Unit, 3);
 
-        public string RangeMax => Preset == null ? string.Empty : "+" + Preset.Range.ToString("G4", CultureInfo.CurrentCulture) + " " + Unit;
+        public string RangeMax => Preset == null ? string.Empty : "+" + EngineeringNumber.FormatSignificantFigures(Preset.Range, Unit, 3);
 
         /// <summary>"DC" or "AC": the preset's coupling, or with no preset the channel's own.</summary>
         public string Coupling
