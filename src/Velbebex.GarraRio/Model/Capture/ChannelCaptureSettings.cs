@@ -59,6 +59,9 @@ namespace Velbebex.GarraRio.Model.Capture
         public double AxisBottom => (RangeMax + RangeMin) / 2 - (1 + 2 * AxisOffset) * (RangeMax - RangeMin) / 2 / AxisScale;
         public double AxisTop => (RangeMax + RangeMin) / 2 + (1 - 2 * AxisOffset) * (RangeMax - RangeMin) / 2 / AxisScale;
 
+        /// <summary>Where a value lies on the graph's full view: 0 at its top, 1 at its bottom.</summary>
+        public double AxisFraction(double value) => (AxisTop - value) / (AxisTop - AxisBottom);
+
         /// <summary>The channel's DSP (deskew, low-pass, resolution enhancement, frequency counting) on its scaled samples, given the sample interval; null for none.</summary>
         public Action<float[], double> Process { get; set; }
 

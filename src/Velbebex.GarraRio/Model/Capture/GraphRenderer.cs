@@ -121,7 +121,6 @@ namespace Velbebex.GarraRio.Model.Capture
                 var data = buffer.Samples[ch];
                 if (data == null || data.Length == 0 || !IsVisible(channelVisible, ch)) continue;
                 var s = buffer.Channels[ch];
-                double mid = (s.RangeMax + s.RangeMin) / 2, full = (s.RangeMax - s.RangeMin) / 2 / s.AxisScale, yc = y0 + s.AxisOffset;
                 SetColour(cr, s.Colour);
                 int n = data.Length;
                 // Visible sample span, then one min/max column per pixel when there are more
@@ -141,8 +140,8 @@ namespace Velbebex.GarraRio.Model.Capture
                         if (data[i] > max) max = data[i];
                     }
 
-                    double yMin = ToY(min - mid, full, yc, vh, height);
-                    double yMax = ToY(max - mid, full, yc, vh, height);
+                    double yMin = ToY(s.AxisFraction(min), y0, vh, height);
+                    double yMax = ToY(s.AxisFraction(max), y0, vh, height);
                     if (!started) { cr.MoveTo(px, yMin); started = true; }
                     cr.LineTo(px, yMin);
                     if (yMax != yMin) cr.LineTo(px, yMax);
@@ -152,11 +151,10 @@ namespace Velbebex.GarraRio.Model.Capture
             }
         }
 
-        /// <summary>Pixel row for a value from the axis middle: +full at the top of the full view, -full at the bottom.</summary>
-        private static double ToY(double value, double full, double y0, double vh, int height)
+        /// <summary>Pixel row for a fraction of the full view (0 at its top), in the zoomed view.</summary>
+        private static double ToY(double fraction, double y0, double vh, int height)
         {
-            double frac = (1 - (value / full + 1) / 2 - y0) / vh;
-            return frac * (height - 1);
+            return (fraction - y0) / vh * (height - 1);
         }
 
         private void DrawSpectrum(Cairo.Context cr, CaptureBuffer buffer, int width, int height, ZoomState zoom, bool[] channelVisible)
@@ -233,7 +231,7 @@ namespace Velbebex.GarraRio.Model.Capture
                 {
                     var s = buffer.Channels[firstChannel];
                     SetColour(cr, s.Colour);
-                    text = Format((s.RangeMax + s.RangeMin) / 2 + (1 - 2 * (frac + s.AxisOffset)) * (s.RangeMax - s.RangeMin) / 2 / s.AxisScale, s.Unit);
+                    text = Format(s.AxisTop - frac * (s.AxisTop - s.AxisBottom), s.Unit);
                 }
 
                 double y = j * (height - 1) / (double)VerticalDivisions;

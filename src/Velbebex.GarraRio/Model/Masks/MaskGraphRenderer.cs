@@ -101,9 +101,8 @@ namespace Velbebex.GarraRio.Model.Masks
                     continue;
                 }
                 ChannelCaptureSettings settings = buffer.Channels[ch];
-                double mid = (settings.AxisTop + settings.AxisBottom) / 2, full = (settings.AxisTop - settings.AxisBottom) / 2;
                 double X(double t) => ((buffer.TriggerIndex + t / buffer.SampleInterval) / n - x0) / vw * width;
-                double Y(double v) => ((1 - ((v - mid) / full + 1) / 2) - y0) / vh * (height - 1);
+                double Y(double v) => (settings.AxisFraction(v) - y0) / vh * (height - 1);
                 IReadOnlyList<MaskPoint> points = mask.Points;
                 int step = Math.Max(1, points.Count / Math.Max(1, 2 * width));
                 cr.MoveTo(X(points[0].Time), Y(points[0].Upper));

@@ -30,7 +30,6 @@ namespace Velbebex.GarraRio.Model.Measurements
                 if (!m.IsIndicated || indicator == null || ch < 0 || ch >= buffer.Samples.Length || buffer.Samples[ch] == null || buffer.Samples[ch].Length == 0) continue;
                 var s = buffer.Channels[ch];
                 double n = buffer.Samples[ch].Length;
-                double mid = (s.AxisTop + s.AxisBottom) / 2, full = (s.AxisTop - s.AxisBottom) / 2;
                 double xa = (indicator.StartIndex / n - x0) / vw * (width - 1);
                 double xb = (indicator.EndIndex / n - x0) / vw * (width - 1);
                 cr.SetSourceRGB(((s.Colour >> 16) & 0xFF) / 255.0, ((s.Colour >> 8) & 0xFF) / 255.0, (s.Colour & 0xFF) / 255.0);
@@ -44,7 +43,7 @@ namespace Velbebex.GarraRio.Model.Measurements
 
                 foreach (var level in indicator.Levels)
                 {
-                    double y = ((1 - ((level - mid) / full + 1) / 2) - y0) / vh * (height - 1);
+                    double y = (s.AxisFraction(level) - y0) / vh * (height - 1);
                     cr.MoveTo(Math.Max(0, xa), Math.Round(y) + 0.5);
                     cr.LineTo(Math.Min(width, xb), Math.Round(y) + 0.5);
                 }

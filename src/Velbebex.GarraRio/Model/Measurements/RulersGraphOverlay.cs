@@ -88,7 +88,7 @@ namespace Velbebex.GarraRio.Model.Measurements
             foreach (var r in _model.SignalRulers.Where(r => Shows(r, buffer)).ToList())
             {
                 var s = buffer.Channels[r.ChannelIndex];
-                Func<int, double> value = py => (s.RangeMax + s.RangeMin) / 2 + (1 - 2 * ((zoom?.OffsetY ?? 0) + s.AxisOffset + (zoom?.VisibleHeight ?? 1) * py / (height - 1))) * (s.RangeMax - s.RangeMin) / 2 / s.AxisScale;
+                Func<int, double> value = py => s.AxisTop - ((zoom?.OffsetY ?? 0) + (zoom?.VisibleHeight ?? 1) * py / (height - 1)) * (s.AxisTop - s.AxisBottom);
                 if (Math.Abs(Y(r.First, s, height, zoom) - y) <= GrabDistance) return (px, py) => r.First = value(py);
                 if (r.IsSecondActive && Math.Abs(Y(r.Second, s, height, zoom) - y) <= GrabDistance) return (px, py) => r.Second = value(py);
             }
@@ -105,7 +105,7 @@ namespace Velbebex.GarraRio.Model.Measurements
 
         /// <summary>Pixel row of a channel's value, where its trace is drawn.</summary>
         private static double Y(double value, ChannelCaptureSettings s, int height, ZoomState zoom) =>
-            (1 - ((value - (s.RangeMax + s.RangeMin) / 2) * s.AxisScale / ((s.RangeMax - s.RangeMin) / 2) + 1) / 2 - (zoom?.OffsetY ?? 0) - s.AxisOffset) / (zoom?.VisibleHeight ?? 1) * (height - 1);
+            (s.AxisFraction(value) - (zoom?.OffsetY ?? 0)) / (zoom?.VisibleHeight ?? 1) * (height - 1);
 
         private static void SetColour(Cairo.Context cr, uint rgb) =>
             cr.SetSourceRGB(((rgb >> 16) & 0xFF) / 255.0, ((rgb >> 8) & 0xFF) / 255.0, (rgb & 0xFF) / 255.0);
