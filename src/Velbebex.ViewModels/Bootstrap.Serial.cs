@@ -6,7 +6,6 @@ using Velbebex.GarraRio.Model.MainWindow;
 using Velbebex.GarraRio.Model.Measurements;
 using Velbebex.GarraRio.Model.SerialDecoding;
 using Velbebex.GarraRio.SerialDecoding.Helpers;
-using Velbebex.GarraRio.Services;
 using Velbebex.Interfaces.Helpers;
 using Velbebex.MVVM.IoC;
 using Velbebex.ViewModels.Helpers;
@@ -45,11 +44,7 @@ namespace Velbebex.ViewModels
             // The decoded packets are drawn over the traces.
             session?.Renderer.Overlays.Add(new SerialDecodingGraphOverlay(model).Draw);
             // ... and drawn again when a decoder or its table changes, also while the capture is stopped.
-            EventHandler redraw = (s, e) => UiDispatcher.Run(() =>
-            {
-                var graphs = ioc.IsRegistered<UtilityViewportGridViewModel>() ? ioc.Resolve<UtilityViewportGridViewModel>().Main?.Graphs : null;
-                foreach (var graph in graphs ?? new Graph.GraphViewModel[0]) graph.RequestRender();
-            });
+            EventHandler redraw = (s, e) => session?.Renderer.RaiseOverlaysChanged();
             model.Decoders.CollectionChanged += (s, e) =>
             {
                 foreach (SerialDecoderConfiguration decoder in e.NewItems ?? new SerialDecoderConfiguration[0]) decoder.Table.Changed += redraw;

@@ -36,9 +36,9 @@ namespace Velbebex.ViewModels
         /// Registers the preferences, keyboard shortcuts and feedback models; applies the
         /// preferences (theme, usage statistics, language, trace line thickness, measurement
         /// system, start-up behaviour); attaches the chosen shortcut configuration to the keyboard
-        /// service; adds the usage-statistics notice to the start-up dialogs; and registers what
-        /// opens the Settings, Notes, Annotations, Help, Send feedback (unless "do not show again"
-        /// was ticked) and About tools.
+        /// service; adds the usage-statistics notice to the start-up dialogs; registers what opens the
+        /// Settings, Notes, Annotations, Help, Send feedback and About tools; and shows the feedback
+        /// prompt as the main window closes, unless "do not show again" was ticked.
         /// </summary>
         static partial void RegisterSettingsModels()
         {

@@ -61,8 +61,8 @@ namespace Velbebex.GarraRio.Model.SignalGenerator
             double[] sweep = settings.SweepEnabled ? settings.SweepFrequencies().ToArray() : null;
             double interval = settings.SweepInterval;
             double[] arbitrary = settings.IsArbitrary ? settings.ArbitraryWaveform.ToArray() : null;
-            double middle = arbitrary?.Length > 0 ? (arbitrary.Max() + arbitrary.Min()) / 2 : 0;
-            double scale = arbitrary?.Length > 0 && arbitrary.Max() > arbitrary.Min() ? settings.Amplitude / (arbitrary.Max() - arbitrary.Min()) : 1;
+            double max = arbitrary?.Length > 0 ? arbitrary.Max() : 0, min = arbitrary?.Length > 0 ? arbitrary.Min() : 0;
+            double middle = (max + min) / 2, scale = max > min ? settings.Amplitude / (max - min) : 1;
             // Read only by the capture thread, which calls the route one block at a time.
             var wave = new DemoSignalSettings { WaveType = settings.WaveType, Amplitude = half, Offset = offset, Frequency = frequency };
 
