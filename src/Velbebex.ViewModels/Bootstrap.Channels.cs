@@ -72,6 +72,20 @@ namespace Velbebex.ViewModels
                 };
 
                 ioc.RegisterInstance(monitor);
+                // The stored buffers (the shown one too, stopped or navigated) take a channel's axis scale, offset and colour as they change, and are drawn again.
+                foreach (var channel in model.Channels)
+                    channel.PropertyChanged += (s, e) =>
+                    {
+                        if (e.PropertyName != nameof(ChannelSettings.AxisScale) && e.PropertyName != nameof(ChannelSettings.AxisOffset) && e.PropertyName != nameof(ChannelSettings.Colour)) return;
+                        foreach (var settings in session.Buffers.ToList().Select(b => b.Channels).Where(c => channel.Index < c.Length))
+                        {
+                            settings[channel.Index].AxisScale = channel.AxisScale;
+                            settings[channel.Index].AxisOffset = channel.AxisOffset;
+                            settings[channel.Index].Colour = channel.Colour;
+                        }
+
+                        session.Renderer.RaiseOverlaysChanged();
+                    };
             }
 
             // Files keep the channels' probes, ranges, couplings and whether each is on; a file's ranges

@@ -137,6 +137,42 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
+        public void With_capture_stopped_the_display_tabs_axis_scale_redraws_the_shown_trace()
+        {
+            MainWindow.MainWindowRun.StartProgram();
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
+            session.Engine.Stop();
+            session.Engine.CaptureOnce();
+            var graph = new Velbebex.ViewModels.Graph.GraphViewModel(session) { Size = new Velbebex.Common.Types.Drawing.Size(200, 100) };
+            var tab = new AxisScaleDisplayTabViewModel(VelbebexIoC.Default.Resolve<ChannelSettingsModel>().Channels[0]);
+            try
+            {
+                WaitFor(() => graph.Image != null);
+                var before = ((RgbaImage)graph.Image).Pixels;
+
+                tab.ScaleNext.Execute(null);
+
+                WaitFor(() => !((RgbaImage)graph.Image).Pixels.SequenceEqual(before));
+                Assert.False(((RgbaImage)graph.Image).Pixels.SequenceEqual(before));
+            }
+            finally
+            {
+                tab.Dispose();
+                graph.Dispose();
+                Velbebex.ViewModels.Bootstrap.ShutDown();
+            }
+        }
+
+        private static void WaitFor(System.Func<bool> done)
+        {
+            for (int i = 0; i < 150 && !done(); i++)
+            {
+                MainWindow.MainWindowRun.Pump();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        [Fact]
         public void The_axis_scale_and_offset_of_the_display_tab_move_the_persistence_with_the_trace()
         {
             var model = NewModel();

@@ -277,5 +277,37 @@ namespace GarraRio.Tests.Measurements
                 Bootstrap.ShutDown();
             }
         }
+
+        [Fact]
+        public void A_spectrum_at_a_2_5_kHz_span_shows_the_1_kHz_sines_peak()
+        {
+            MainWindowRun.StartProgram();
+            var session = VelbebexIoC.Default.Resolve<CaptureSession>();
+            var tab = new TimebaseCollectionConfigViewModel(session);
+            try
+            {
+                session.Engine.Stop();
+                session.Timebase.Instrument = InstrumentKind.Spectrum;
+                tab.Current = tab.Choices.Single(c => Math.Abs(c.Value - 2500) < 1e-6);
+                int captured = 0;
+                session.Engine.BufferCaptured += (s, b) => captured++;
+                session.Engine.Start();
+                for (int i = 0; i < 500 && captured == 0; i++) System.Threading.Thread.Sleep(20);
+                System.Threading.Thread.Sleep(300); // the next capture is under way when the capture stops
+                session.Engine.Stop();
+
+                // Channel A's trace (the only coloured pixels) is highest at 1 kHz.
+                var image = session.RenderSelected(500, 200, InstrumentKind.Spectrum, new[] { true, false, false, false });
+                bool Trace(int x, int y) { uint c = image.RgbAt(x, y); return (c >> 16) != (c & 0xFF) || ((c >> 8) & 0xFF) != (c & 0xFF); }
+                var peak = Enumerable.Range(0, 200).SelectMany(y => Enumerable.Range(0, 500).Where(x => Trace(x, y)).Select(x => (double)x)).First();
+                double hz = session.Renderer.SpectrumAxis(peak / 499) * 0.5 / session.Buffers.Selected.SampleInterval;
+                Assert.InRange(hz, 950, 1050);
+            }
+            finally
+            {
+                tab.Dispose();
+                Bootstrap.ShutDown();
+            }
+        }
     }
 }

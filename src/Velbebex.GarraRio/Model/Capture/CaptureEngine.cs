@@ -213,13 +213,13 @@ namespace Velbebex.GarraRio.Model.Capture
 
         /// <summary>
         /// Lets the buffer's samples arrive over its collection time, as in streaming mode: with
-        /// <see cref="TimebaseModel.PreviousBufferMode"/> the store gets the buffer when it is full (the
-        /// previous one stays on show), otherwise at once, its samples not yet arrived NaN, and shows
-        /// it growing. False when the capture stops first.
+        /// <see cref="TimebaseModel.PreviousBufferMode"/> or a spectrum (computed from whole samples) the store
+        /// gets the buffer when it is full (the previous one stays on show), otherwise at once, its samples
+        /// not yet arrived NaN, and shows it growing. False when the capture stops first.
         /// </summary>
         private bool Stream(CaptureBuffer buffer)
         {
-            bool live = !_timebase.PreviousBufferMode;
+            bool live = !_timebase.PreviousBufferMode && _timebase.Instrument != InstrumentKind.Spectrum;
             var full = live ? buffer.Samples.Select(s => (float[])s?.Clone()).ToArray() : null;
             if (live)
             {
