@@ -147,12 +147,12 @@ namespace GarraRio.Tests.Channels
             var tab = new AxisScaleDisplayTabViewModel(VelbebexIoC.Default.Resolve<ChannelSettingsModel>().Channels[0]);
             try
             {
-                WaitFor(() => graph.Image != null);
+                MainWindow.MainWindowRun.PumpUntil(() => graph.Image != null);
                 var before = ((RgbaImage)graph.Image).Pixels;
 
                 tab.ScaleNext.Execute(null);
 
-                WaitFor(() => !((RgbaImage)graph.Image).Pixels.SequenceEqual(before));
+                MainWindow.MainWindowRun.PumpUntil(() => !((RgbaImage)graph.Image).Pixels.SequenceEqual(before));
                 Assert.False(((RgbaImage)graph.Image).Pixels.SequenceEqual(before));
             }
             finally
@@ -160,15 +160,6 @@ namespace GarraRio.Tests.Channels
                 tab.Dispose();
                 graph.Dispose();
                 Velbebex.ViewModels.Bootstrap.ShutDown();
-            }
-        }
-
-        private static void WaitFor(System.Func<bool> done)
-        {
-            for (int i = 0; i < 150 && !done(); i++)
-            {
-                MainWindow.MainWindowRun.Pump();
-                System.Threading.Thread.Sleep(20);
             }
         }
 

@@ -68,6 +68,16 @@ namespace GarraRio.Tests.MainWindow
             }
         }
 
+        /// <summary>Lets the main loop run until <paramref name="done"/> holds, for at most three seconds.</summary>
+        public static void PumpUntil(Func<bool> done)
+        {
+            for (var i = 0; i < 150 && !done(); i++)
+            {
+                Pump();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
         public static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget root)
         {
             yield return root;

@@ -292,7 +292,7 @@ namespace GarraRio.Tests.Measurements
                 int captured = 0;
                 session.Engine.BufferCaptured += (s, b) => captured++;
                 session.Engine.Start();
-                for (int i = 0; i < 500 && captured == 0; i++) System.Threading.Thread.Sleep(20);
+                WaitFor(() => captured > 0);
                 System.Threading.Thread.Sleep(300); // the next capture is under way when the capture stops
                 session.Engine.Stop();
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using GarraRio.GTK.Controls.Themed;
 using GarraRio.Tests.MainWindow;
 using Velbebex.GarraRio.Model.MainWindow;
@@ -13,15 +12,6 @@ namespace GarraRio.Tests.Settings
     [Collection("Gtk")]
     public class TextAnnotationTests
     {
-        private static void PumpUntil(Func<bool> done)
-        {
-            for (var i = 0; i < 150 && !done(); i++)
-            {
-                MainWindowRun.Pump();
-                Thread.Sleep(20);
-            }
-        }
-
         private static void ClickButtonWithIcon(Gtk.Widget box, string icon) =>
             MainWindowRun.Descendants(box).OfType<ThemedImageButton>()
                 .First(b => MainWindowRun.Descendants(b).OfType<ThemedImageBase>().Any(i => i.MaskResourceId == icon))
@@ -36,7 +26,7 @@ namespace GarraRio.Tests.Settings
                 var box = MainWindowRun.Find(window, "TextAnnotationBox");
                 var graph = box.Parent;
                 // The note is placed in the middle of the graph once the graph has its size.
-                PumpUntil(() => box.Allocation.X > graph.Allocation.Width / 4 && box.Allocation.Y > graph.Allocation.Height / 4);
+                MainWindowRun.PumpUntil(() => box.Allocation.X > graph.Allocation.Width / 4 && box.Allocation.Y > graph.Allocation.Height / 4);
                 Assert.InRange(box.Allocation.X, graph.Allocation.Width / 4, graph.Allocation.Width / 2);
                 Assert.InRange(box.Allocation.Y, graph.Allocation.Height / 4, graph.Allocation.Height / 2);
 
@@ -48,7 +38,7 @@ namespace GarraRio.Tests.Settings
 
                 var y = box.Allocation.Y;
                 ClickButtonWithIcon(box, "IconsImages.AddArrow_52x64png");
-                PumpUntil(() => box.Allocation.Y > y);
+                MainWindowRun.PumpUntil(() => box.Allocation.Y > y);
                 Assert.True(box.Allocation.Y > y);
 
                 ClickButtonWithIcon(box, "IconsImages.Delete_64x64");
