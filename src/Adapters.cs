@@ -306,9 +306,12 @@ internal partial class PreferenceDialog : Gtk.Dialog, IPreferencesDialogGui
 
 	private void Apply(object sender, EventArgs e)
 	{
-		// Saves and then destroys the dialog without checking IsCloseRequested.
+		// Saves and destroys the dialog only when the view model asks to close.
 		viewModel.SavePreferencesAndClose();
-		Destroy();
+		if (viewModel.IsCloseRequested)
+		{
+			Destroy();
+		}
 	}
 
 	/// <summary>
@@ -525,12 +528,12 @@ internal partial class ViewModelDialog : Dialog, IView<SizeAndLocationViewModel>
 		UpdateGraphicalDetailsFromViewModel();
 	}
 	/// <summary>
-	/// On Ok the view model values are reset before the base response is raised, so response
+	/// On Cancel the view model values are reset before the base response is raised, so response
 	/// handlers see the reset state.
 	/// </summary>
 	protected override void OnResponse(ResponseType response_id)
 	{
-		if (response_id == ResponseType.Ok)
+		if (response_id == ResponseType.Cancel)
 		{
 			ViewModel.ResetValues();
 		}
