@@ -23,7 +23,7 @@ namespace GarraRio.GTK.Awg.OptionsPanel.FromChannel
     /// Shared by every instance and resolved from the container when the class is first used.
     /// </summary>
     static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(
-      "VelbebexIoC.DefaultInstanceName");
+      VelbebexIoC.DefaultInstanceName);
 
     private readonly AwgImportWholeTraceViewModel viewModel;
 
