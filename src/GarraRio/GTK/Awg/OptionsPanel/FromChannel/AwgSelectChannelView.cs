@@ -38,7 +38,7 @@ namespace GarraRio.GTK.Awg.OptionsPanel.FromChannel
     /// Resolved from the container each time a view is created.
     /// </summary>
     private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(
-      "VelbebexIoC.DefaultInstanceName");
+      VelbebexIoC.DefaultInstanceName);
 
     #endregion
     #region Constructors
