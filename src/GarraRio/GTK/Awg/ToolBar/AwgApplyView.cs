@@ -25,7 +25,7 @@ namespace GarraRio.GTK.Awg.ToolBar
         /// <summary>
         /// Shared localizer used to resolve the button's label text at construction.
         /// </summary>
-        private static readonly Localizer Resources = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly Localizer Resources = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         private readonly string _imageName = "SigGen.Apply";
 
