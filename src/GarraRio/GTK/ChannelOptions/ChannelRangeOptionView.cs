@@ -20,7 +20,7 @@ namespace GarraRio.GTK.ChannelOptions
     private Grid _mainGrid;
 
     private readonly CompositeDisposable _disposables = new ();
-    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     public ChannelRangeOptionView(ChannelRangeOptionViewModel vm)
     {
