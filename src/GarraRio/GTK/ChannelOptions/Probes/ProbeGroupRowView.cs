@@ -14,7 +14,7 @@ public class ProbeGroupRowView : RowExpanderView
 {
     private Box mBoxKfactor;
     private readonly ProbeGroupRowViewModel mViewModel;
-    private readonly IViewLocator mViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator mViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
     private readonly CompositeDisposable mDisposables = [];
 
     public ProbeGroupRowView (ProbeGroupRowViewModel vm)
