@@ -36,7 +36,7 @@ public class ProbeScalingView : VBox
 }
 ";
     private readonly CompositeDisposable mDisposables = [];
-    private readonly IViewLocator mViewLocator        =VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator mViewLocator        =VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     public ProbeScalingView (ProbeScalingViewModel viewModel)
     {
