@@ -43,7 +43,7 @@ public class AutoCompleteListBox : FixedTextButton
     private FixedButton _clearButton;
     private FilterableListControl<AutoCompleteListBoxListItem> _autoCompleteList;
 
-    private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+    private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
     private readonly CompositeDisposable _disposable = new();
 
     public AutoCompleteListBox(
@@ -139,7 +139,7 @@ public class AutoCompleteListBox : FixedTextButton
             Margin = 0,
         }.DisposeWith(_disposable);
 
-        var box = new Box(Orientation.Vertical, 0) { Halign = Align.Fill, Valign = Align.Fill };
+        var box = new Box(Orientation.Horizontal, 0) { Halign = Align.Fill, Valign = Align.Fill };
 
         box.PackStart(_valueTextLabel, false, true, 0);
         box.PackEnd(imageView, false, true, 0);
