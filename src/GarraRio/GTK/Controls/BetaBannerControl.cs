@@ -12,7 +12,7 @@ public class BetaBannerControl : Image
 {
     public BetaBannerControl(int width, int height)
     {
-        var localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        var localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
         // Scales the badge image to the requested width and height.
         Pixbuf = new Pixbuf((localizer).GetObject("IconsImages.BetaIcon_216x136") as byte[], width, height);
         Visible = true;
