@@ -1273,7 +1273,10 @@ namespace GarraRio.GTK.Controls
 		/// </summary>
 		protected override void OnShown()
 		{
-			this.SetSliderRange();
+			if (this.valueRange != null)
+			{
+				this.SetSliderRange();
+			}
 			this.SetFromViewModel();
 			this.isHidden = false;
 			base.OnShown();
