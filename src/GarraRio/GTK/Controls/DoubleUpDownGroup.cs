@@ -153,7 +153,7 @@ namespace GarraRio.GTK.Controls
         /// </summary>
         private void Initialize()
         {
-            Name = "DoubleUpDownGroupBox";
+            Name = "UpDownGroupBox";
             // Each button requests half of this height, so two stacked buttons fill the control's
             // height.
             HeightRequest = UpDownGroupDimensions.NormalHeight;
