@@ -52,7 +52,7 @@ namespace GarraRio.GTK.Controls
 
 .highlighted,
 .highlighted * {
-  color: @gb_fg_normal;
+  color: @gb_bg_normal;
   background-color: @gb_bg_Highlighted;
   border-color: transparent;
 }
