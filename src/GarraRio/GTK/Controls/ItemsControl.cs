@@ -19,7 +19,7 @@ namespace GarraRio.GTK.Controls
   /// </summary>
   public class ItemsControl<TViewModel, TView> : Box where TViewModel : ViewModelBase where TView : Gtk.Widget
   {
-    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     private readonly CompositeDisposable _disposables             = [];
     private readonly CompositeDisposable _currentViewsDisposables = [];
