@@ -100,7 +100,7 @@ namespace GarraRio.GTK.Controls
 }
 
 .ftb_single,
-.ftb_single* {
+.ftb_single * {
   border-radius: {{$largeCornerRadius}};
 }
 ";
