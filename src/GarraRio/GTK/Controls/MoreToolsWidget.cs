@@ -257,7 +257,7 @@ namespace GarraRio.GTK.Controls
         /// Resolved while the field initializers run, before the constructor body, so Loc is ready
         /// when InitializeComponents uses it.
         /// </summary>
-        protected readonly Localizer Loc = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        protected readonly Localizer Loc = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
 #endregion Fields
 
