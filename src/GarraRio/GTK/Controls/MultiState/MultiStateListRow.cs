@@ -494,6 +494,8 @@ namespace GarraRio.GTK.Controls.MultiState
 				// Subscriptions are disposed first so no view-model notification reaches buttons
 				// that are being torn down.
 				NotifyPropertyChanges.Dispose();
+				if (_availableChoicesList is not null)
+					_availableChoicesList.CollectionChanged -= AvailableChoicesList_CollectionChanged;
 				// Clean up the button memory.
 				while ( items.Count > 0 )
 				{
