@@ -220,7 +220,7 @@ namespace GarraRio.GTK.Controls.MultiState
 
 .ptib_button:{{{{$disabled}}}},
 .ptib_button:{{{{$disabled}}}} * {{
-  color: @ptib_bg_disabled;
+  color: @ptib_fg_disabled;
   background-color: @ptib_bg_disabled;
   background-image: none;
 }}
