@@ -40,7 +40,7 @@ public class ColouredImageLabelButton : ThemedGridButton
     /// Resource ids are resolved through this localizer, so images and texts follow the active
     /// language when the ids are set again.
     /// </summary>
-    private readonly Velbebex.MVVM.Resources.Localizer localizer = VelbebexIoC.Default.Resolve<Velbebex.MVVM.Resources.Localizer>("VelbebexIoC.DefaultInstanceName");
+    private readonly Velbebex.MVVM.Resources.Localizer localizer = VelbebexIoC.Default.Resolve<Velbebex.MVVM.Resources.Localizer>(VelbebexIoC.DefaultInstanceName);
 
     public ColouredImageLabelButton(string labelResourceId, string imageResourceId, PositionType labelPosition, bool isInverted, int imageWidth = -1, int imageHeight = -1, Gtk.Align gridVerticalAlign = Gtk.Align.Center, Gtk.Align gridHorizontalAlign = Gtk.Align.Center, string alternateTitleResourceId = null) :
         base(isInverted, gridVerticalAlign, gridHorizontalAlign)
