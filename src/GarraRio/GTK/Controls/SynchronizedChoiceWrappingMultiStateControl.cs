@@ -53,6 +53,8 @@ public class SynchronizedChoiceWrappingMultiStateControl : EventBox
         : this(columnWidthRequest, rowHeightRequest, columnCount, itemsSource)
     {
         _getButtonText = getButtonText;
+        Reset();
+        ApplyItemSource();
     }
 
     private void ItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
