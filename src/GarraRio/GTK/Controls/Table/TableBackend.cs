@@ -245,9 +245,9 @@ public class TableBackend : ITableBackend
                     // After the user has selected another row, navigation restarts from the
                     // nearest hit in the chosen direction from that row.
                     int newSearchResultPivot = backwards
-                        ? searchResults.LastOrDefault(i => i <= selectedIndex)
-                        : searchResults.FirstOrDefault(i => i >= selectedIndex);
-                    currentSearchResultIndex = searchResults.IndexOf(newSearchResultPivot);
+                        ? Array.FindLastIndex(searchResults, i => i <= selectedIndex)
+                        : Array.FindIndex(searchResults, i => i >= selectedIndex);
+                    currentSearchResultIndex = newSearchResultPivot < 0 && !backwards ? searchResults.Length : newSearchResultPivot;
                 }
             }
 
