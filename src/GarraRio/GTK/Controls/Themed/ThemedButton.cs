@@ -183,7 +183,7 @@ border-radius: {{$noneCornerRadius}} {{$normalCornerRadius}} {{$normalCornerRadi
 }
 
 .topright_cornered{
-border-radius: {{$noneCornerRadius}} {{$normalCornerRadius}} {{$noneCornerRadius}} {{$normalCornerRadius}};
+border-radius: {{$noneCornerRadius}} {{$normalCornerRadius}} {{$noneCornerRadius}} {{$noneCornerRadius}};
 }
 
 .bottomright_cornered{
