@@ -33,14 +33,12 @@ namespace GarraRio.GTK.Controls.Themed
 
     public void SetLeftTopCornered()
     {
-      // Adds the same class as SetRightTopCornered, so both calls round the same corners.
-      StyleContext.AddClass("topright_cornered");
+      StyleContext.AddClass("topleft_cornered");
     }
 
     public void SetLeftBottomCornered()
     {
-      // Adds the same class as SetRightBottomCornered.
-      StyleContext.AddClass("bottomright_cornered");
+      StyleContext.AddClass("bottomleft_cornered");
     }
 
     public void SetRightSideCornered()
