@@ -8,7 +8,7 @@ namespace GarraRio.GTK.Controls.Themed
 {
   /// <summary>
   /// Themed image from the general icon provider, which also receives the predetermined colour. The
-  /// shorter constructors pass 1 for width and height, not -1.
+  /// shorter constructors pass -1 for width and height.
   /// </summary>
   public class ThemedImage : ThemedImageBase
   {
@@ -20,12 +20,12 @@ namespace GarraRio.GTK.Controls.Themed
 
     }
 
-    public ThemedImage(string maskResourceId) : this(maskResourceId, false, 1, 1)
+    public ThemedImage(string maskResourceId) : this(maskResourceId, false, -1, -1)
     {
 
     }
 
-    public ThemedImage(string maskResourceId, bool isInverted) : this(maskResourceId, isInverted, 1, 1)
+    public ThemedImage(string maskResourceId, bool isInverted) : this(maskResourceId, isInverted, -1, -1)
     {
 
     }
