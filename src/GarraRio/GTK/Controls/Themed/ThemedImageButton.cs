@@ -95,8 +95,10 @@ namespace GarraRio.GTK.Controls.Themed
             {
                 Images[maskResourceId].Visible = true;
                 this.ThemedImage = Images[maskResourceId];
-                // An image that already exists returns before the state is reapplied, so it keeps
-                // whatever state it last had.
+                // An image that already exists gets the button's current state reapplied before
+                // returning.
+                OnStateChanged(State);
+                ThemedImage.QueueDraw();
                 return;
             }
             else
