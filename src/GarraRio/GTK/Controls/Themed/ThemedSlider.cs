@@ -34,7 +34,7 @@ namespace GarraRio.GTK.Controls.Themed
         /// <summary>
         /// Resolved once per instance at field initialisation, before the constructor body runs.
         /// </summary>
-        private readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable _compositeDisposable = new CompositeDisposable();
         private readonly bool _hasVerticalScrollBar;
         private readonly bool _hasHorizontalScrollBar;
