@@ -627,6 +627,11 @@ namespace GarraRio.GTK.Controls
 
             this.lockStartWindowX = 0;
             this.lockStartWindowY = 0;
+            if (this.lockMovementStarted)
+            {
+                if (this.hasMovedPointer) this.SwitchToOpenGrabCursor(); else this.SwitchToNormalCursor();
+                this.Released?.Invoke();
+            }
             this.lockMovementStarted = false;
 
             this.Locked?.Invoke(false);
@@ -747,6 +752,7 @@ namespace GarraRio.GTK.Controls
             {
                 this.viewModelDisposables.Dispose();
                 this.DisconnectEvents();
+                if (this.isLocked) this.mainWindow.ConfigureEvent -= this.OnMainWindowConfigureEvent;
             }
 
             base.Dispose(disposing);
