@@ -315,6 +315,10 @@ public class WrapPanel : EventBox
         {
             _rows.Remove(current);
             _rows.Add(current - 1, grid);
+            foreach(var w in _rowMap.Where(kv => kv.Value == current).Select(kv => kv.Key).ToArray())
+                _rowMap[w] = current - 1;
+            _mainGrid.Remove(grid);
+            _mainGrid.Attach(grid, 0, current - 1, 1, 1);
             current++;
         }
     }
