@@ -45,9 +45,9 @@ namespace GarraRio.GTK.Controls
 
 		private void addbefore(ZOrderControl before)
 		{
-			// A control goes in after the last control whose Priority is one higher than its own.
+			// A control goes in after the last control whose Priority is higher than its own.
 			// If there is none, IndexOf returns -1 and it goes in at index 0.
-			var onebelow = controlsList.LastOrDefault(control => control.Priority == (before.Priority + 1));
+			var onebelow = controlsList.LastOrDefault(control => control.Priority > before.Priority);
 			var index    = controlsList.IndexOf(onebelow);
 
 			controlsList.Insert(index + 1, before);
