@@ -26,6 +26,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 	private readonly DemoSignalsWaveTypeViewModel _vm;
 	private readonly IViewLocator _viewLocator=VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
 	readonly CompositeDisposable _disposable=new();
+	private CompositeDisposable _choiceDisposable=new();
 	private readonly ThemedCssProvider _fontThemeProvider;
 	private FixedButton _button;
 	private VBox _currentVbox;
@@ -195,6 +196,8 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 			_popoverGrid.Remove(w);
 			w?.Dispose();
 		}
+		_choiceDisposable.Dispose();
+		_choiceDisposable=new CompositeDisposable();
 
 		var grid=CreatePopup();
 		_popoverGrid.Attach(grid,0,0,1,1);// left, top, width, height
@@ -227,9 +230,9 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 	Widget CreateButton(DemoSignalsWaveTypeChoiceViewModel vm)
 	{
 		var viewTypeResponse=_viewLocator.CreateView(vm) as Widget;
-		// Each created choice view goes into the view-level disposable, so all of them stay alive
-		// until this view is disposed, even after the grid is cleared.
-		_disposable.Add(viewTypeResponse);
+		// Each created choice view goes into the choice disposable, which is released whenever
+		// the grid is rebuilt or this view is disposed.
+		_choiceDisposable.Add(viewTypeResponse);
 		var retVal=new FixedBox(true,true);
 		retVal.Add(viewTypeResponse);
 		// Falls back to 64x64 when the locator returns nothing usable as a Widget, which matches
@@ -266,6 +269,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 		{
 			// Hides the popover before its contents and the popover itself are disposed.
 			HidePopup();
+			_choiceDisposable.Dispose();
 			_disposable.Dispose();
 		}
 
