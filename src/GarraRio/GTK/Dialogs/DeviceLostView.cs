@@ -153,6 +153,7 @@ namespace GarraRio.GTK.Dialogs
                 switch(stage.Value)
                 {
                     case DeviceRecoveryStage.RecoveryFailed:
+                        return "DeviceOpening.RecoveryFailed";
                     case DeviceRecoveryStage.RecoveryStarted:
                     case DeviceRecoveryStage.ConflictEncountered:
                     case DeviceRecoveryStage.DeviceLost:
