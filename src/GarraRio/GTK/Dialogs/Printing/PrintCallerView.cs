@@ -177,9 +177,9 @@ namespace GarraRio.GTK.Dialogs.Printing
             g.Paint();
 
             image.Dispose();
-            // Each page's graph is released once it has been drawn, so the same page cannot be
-            // drawn a second time.
-            graph.Dispose();
+            // The pixels go back to the native order after drawing, so the same page can be drawn
+            // again when a preview is followed by a print. Graphs are released with the view.
+            PixelFormatHelpers.MixToNativeColors(graph);
 
             g.Dispose();
         }
@@ -200,6 +200,10 @@ namespace GarraRio.GTK.Dialogs.Printing
                 // Unhooks the print handlers so the PrintOperation does not call back into a
                 // disposed view.
                 DetachGtkPrintHandlers();
+                if (vm != null)
+                {
+                    for (int i = 0; i < vm.PrintOut.Count; i++) { vm.PrintOut[i].Graph.Dispose(); }
+                }
             }
 
             base.Dispose(disposing);
