@@ -375,12 +375,12 @@ namespace GarraRio.GTK.Dialogs.ProbeMismatch
             Widget mainControl, Label disabledLabel, Label unavailableLabel, bool channelEnabled, bool available )
         {
             // The three flags are mutually exclusive. Enabled and available shows the main
-            // control, disabled and available shows the "channel off" label, and disabled and
-            // unavailable shows the "unavailable" label. Each call sets all three widgets, so a
+            // control, disabled and available shows the "channel off" label, and any
+            // unavailable channel shows the "unavailable" label. Each call sets all three widgets, so a
             // later call fully replaces an earlier one.
             mainControl.Visible = channelEnabled & available;
             disabledLabel.Visible = !channelEnabled & available;
-            unavailableLabel.Visible = !channelEnabled && !available;
+            unavailableLabel.Visible = !available;
         }
 
         private Widget CreateActualFrameWidget()
@@ -525,13 +525,14 @@ namespace GarraRio.GTK.Dialogs.ProbeMismatch
         }
 
         /// <summary>
-        /// Only IntergenerationMatch, Incompatible and ReducedMatch get their own mask colours.
-        /// Every other state, including Full, uses the alert colour.
+        /// Only Full, IntergenerationMatch, Incompatible and ReducedMatch get their own mask colours.
+        /// Every other state uses the alert colour.
         /// </summary>
         private static Velbebex.Common.Types.Drawing.Color PredeterminedColourId(ProbeMatchItemState state)
         {
             switch (state)
             {
+                case ProbeMatchItemState.Full:
                 case ProbeMatchItemState.IntergenerationMatch:
                 {
                     return ThemeArgs.MaskOk.ToResourcedHTMLColour();
