@@ -359,6 +359,7 @@ namespace GarraRio.GTK.Dialogs
 
         private void NoButtonClicked(object? sender, EventArgs e)
         {
+            alreadyResponded = true;
             viewModel.No.Execute(null);
             Dispose(true);
         }
@@ -369,6 +370,7 @@ namespace GarraRio.GTK.Dialogs
         /// </summary>
         private void YesButtonClicked(object? sender, EventArgs e)
         {
+            alreadyResponded = true;
             viewModel.Yes.Execute(null);
             Dispose(true);
         }
