@@ -109,9 +109,9 @@ namespace GarraRio.GTK.Dialogs.ZeroOffset
             // Over-range and failure are exclusive: only one of the two label sources is set up.
             if (_viewModel.IsOverrangeWarning)
             {
-                // This subscription is not added to _disposables, so it is not released when the
+                // This subscription is added to _disposables, so it is released when the
                 // view is disposed.
-                _viewModel.AttachMethodUp(() => _viewModel.OverrangedRange, OverangedObserver);
+                _disposables.Add(_viewModel.AttachMethodUp(() => _viewModel.OverrangedRange, OverangedObserver));
                 // Called once directly so the label is filled before the first change notification
                 // arrives.
                 OverangedObserver(_viewModel.OverrangedRange);
