@@ -180,7 +180,7 @@ namespace GarraRio.GTK.Graph
 
     private void KeepPanelsInside(int newWidth)
     {
-      var views = Children.OfType<FloatingPanel>().Where(c => c.Visible);
+      var views = graphSurface.Children.OfType<FloatingPanel>().Where(c => c.Visible);
 
       foreach (var v in views)
       {
