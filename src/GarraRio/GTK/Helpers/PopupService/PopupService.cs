@@ -79,6 +79,7 @@ public class PopupService : PopupServiceBase
         }
         catch (PositionNotResolvable)
         {
+            PopDown(popup);
             return null;
         }
     }
