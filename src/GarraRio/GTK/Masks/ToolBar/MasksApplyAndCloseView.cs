@@ -29,7 +29,7 @@ namespace GarraRio.GTK.Masks.ToolBar
 		/// <summary>
 		/// Resolved once for all instances from the default container.
 		/// </summary>
-		private static readonly Localizer Localizer = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+		private static readonly Localizer Localizer = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<Localizer>(Velbebex.MVVM.IoC.VelbebexIoC.DefaultInstanceName);
 		private const string MasksApplyAndClose = "Masks.Toolbar.ApplyAndClose";
 		private const string MasksApply = "Masks.Toolbar.Apply";
 		private readonly string buttonStyle = """
