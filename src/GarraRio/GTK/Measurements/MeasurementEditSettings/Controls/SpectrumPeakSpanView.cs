@@ -75,7 +75,7 @@ namespace GarraRio.GTK.Measurements.MeasurementEditSettings.Controls
         {
             Gtk.Button headerButton = null;
 
-            var localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+            var localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
             // Decimal-place format with zero places, so the span shows as a whole number; the
             // localized string is shown when there is no value.
