@@ -17,7 +17,7 @@ namespace GarraRio.GTK.Measurements.MeasurementEditSettings
     public class SpectrumMeasurementWithHarmonicsEditView : MeasurementEditViewBase
     {
         private readonly SpectrumMeasurementWithHarmonicsEditViewModel spectrumWithHarmonicsViewModel;
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable disposable = new CompositeDisposable();
 
         public SpectrumMeasurementWithHarmonicsEditView(SpectrumMeasurementWithHarmonicsEditViewModel viewModel) : base(viewModel)
