@@ -53,6 +53,11 @@ namespace GarraRio.GTK.ProgressBars
 
             BuildUi();
             BindCommands();
+
+            foreach (var item in ((System.Collections.IEnumerable)_viewModel.ProgressBars).OfType<ProgressBarItemViewModel>())
+            {
+                AddProgressBar(item);
+            }
         }
 
         /// <summary>
