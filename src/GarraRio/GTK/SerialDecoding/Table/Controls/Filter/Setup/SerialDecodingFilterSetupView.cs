@@ -68,8 +68,8 @@ public class SerialDecodingFilterSetupView : Grid
                                  }
                            
                                  .view:{{$disabled}} {
-                                   color: @view_fg_normal;
-                                   background: @view_bg_normal;
+                                   color: @view_fg_disabled;
+                                   background: @view_bg_disabled;
                                  }
                            
                                  .placeholder_entry {
@@ -97,7 +97,7 @@ public class SerialDecodingFilterSetupView : Grid
         _vm = vm;
         // The view locator maps each child view model to its widget; CreateItemView depends on it
         // being resolved before Initialise runs.
-        _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         // Order matters: labels must exist before InitialiseColor themes them and before
         // InitialiseView localizes them.
         Initialise();
