@@ -118,7 +118,8 @@ public class SerialDecodingLookupItemView : FixedTextButton
     }
     else
     {
-      // Hide leaves NoShowAll false, so after this a parent's ShowAll shows the button again.
+      // NoShowAll is set again before Hide, so a parent's ShowAll keeps the button hidden.
+      NoShowAll = true;
       Hide();
     }
   }
