@@ -62,7 +62,7 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource
             """;
         private ThemeCssProvider themeApplicator = null!;
         private ThemedImageButton inverButton;
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private VBox collectionOfDataSources;
         private readonly List<EdgeDecoderInputCollectionItemView> collectionItems = [];
 
