@@ -25,7 +25,7 @@ public class SignalGeneratorSweepTabView : Grid
     {
         _signalGeneratorSweepTabViewModel = viewModel;
         // The view locator is resolved once here and reused for every child view.
-        _viewLocatorService = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        _viewLocatorService = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         InitializeComponent();
         _signalGeneratorSweepTabViewModel.Invalidate();
     }
