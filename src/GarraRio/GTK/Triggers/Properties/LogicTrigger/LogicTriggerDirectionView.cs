@@ -28,7 +28,7 @@ public class LogicTriggerDirectionView : Grid
 	/// <summary>
 	/// View locator instance.
 	/// </summary>
-	private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+	private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 	/// <summary>
 	/// Composite disposable object used to help manage object lifecycle including disposal of attached event handlers etc.
