@@ -13,7 +13,7 @@ namespace GarraRio.GTK.Triggers.Properties.LogicTrigger;
 /// </summary>
 public class LogicTriggerView : Grid {
   private Grid _contentGrid;
-  private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+  private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
   private readonly LogicTriggerViewModel _viewModel;
   private readonly CompositeDisposable _disposables = new CompositeDisposable();
 
