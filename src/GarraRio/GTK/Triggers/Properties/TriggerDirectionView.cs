@@ -26,7 +26,7 @@ public class TriggerDirectionView : VBox
     /// <summary>
     /// Static, so one localizer is shared by every instance.
     /// </summary>
-    private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+    private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
     private readonly CompositeDisposable disposables = new();
     private readonly int maxWidth;
     private MultiStateListRow<TriggerDirectionViewModel> directionRow;
