@@ -69,7 +69,7 @@ namespace GarraRio.GTK.VehicleDetails
             _viewModel = viewModel;
             // Child views for mileage, hours and test conditions come from this locator, keyed by
             // the runtime type of each child view model.
-            _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
             _mDisposable = new CompositeDisposable();
             _themeDecorator = new GarraRioViews.ThemeCssProvider(conStyleSheet, null);
