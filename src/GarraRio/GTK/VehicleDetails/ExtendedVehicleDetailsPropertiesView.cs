@@ -24,6 +24,7 @@ namespace GarraRio.GTK.VehicleDetails
             _requiredForUploadMarkerVisible = requiredForUploadMarkerVisible;
             _iViewLocator       = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
             _mDisposable       = new CompositeDisposable();
+            Destroyed += (sender, e) => _mDisposable.Dispose();
             _InitializeComponents();
         }
 
