@@ -23,7 +23,7 @@ public class MaskToggleView : Grid
     /// Resolved when the field is initialised, before the constructor runs, so it is ready when the
     /// buttons are created.
     /// </summary>
-    private readonly IViewLocator          mViewLocator               = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator          mViewLocator               = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
     private readonly CompositeDisposable   mViewDisposables           = new();
     /// <summary>
     /// Kept apart from mViewDisposables so the buttons can be disposed and rebuilt on their own
