@@ -20,7 +20,7 @@ namespace GarraRio.GTK.Viewports.Views
         /// The view locator is taken from the IoC container when the field is set, before the
         /// constructor body runs.
         /// </summary>
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable disposable = new CompositeDisposable();
 
         private Label lblHeader;
