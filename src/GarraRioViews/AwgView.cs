@@ -22,7 +22,7 @@ namespace GarraRioViews
     /// </summary>
     internal sealed class AwgView : Grid
     {
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable disposables = new CompositeDisposable();
         private readonly Layout graphLayout;
         /// <summary>
