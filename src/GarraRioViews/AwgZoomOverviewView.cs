@@ -26,7 +26,7 @@ namespace GarraRioViews
         /// Child views are created from their view models through this locator; any that are not a
         /// Widget are left out of the layout.
         /// </summary>
-        readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         
         private readonly AwgZoomOverviewViewModel _viewModel;
 
