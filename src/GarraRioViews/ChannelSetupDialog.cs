@@ -31,8 +31,8 @@ namespace GarraRioViews
     {
         private readonly ChannelSetupViewModel _viewModel;
         private readonly CompositeDisposable _disposables = new();
-        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
-        private static readonly Localizer _converter = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
+        private static readonly Localizer _converter = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
         private Gtk.Label _messageLabel;
         private Gtk.Image _image;
         private Label _fastSampleRateLabel;
