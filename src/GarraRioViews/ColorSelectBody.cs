@@ -41,7 +41,7 @@ namespace GarraRioViews
         public ColorSelectBody(TViewModel viewModel, Expression<Func<TViewModel, Color>> callback, System.Action action)
         {
             disposables = new CompositeDisposable();
-            synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+            synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
             bodyBox = new VBox
             {
                 Name = "ColorSelectBodyHBox",
