@@ -28,11 +28,12 @@ internal sealed class EmptyInsertableItemView: VBox
   [IoCConstructorAttribute]
   public EmptyInsertableItemView(EmptyInsertableItemViewModel viewModel, Int32 width) {
     // The box is given the button height and the cell width, so an empty cell is sized like an
-    // insertable item; it is kept only for disposal.
+    // insertable item; it is packed into the view and also kept for disposal.
     this.disposables = new FixedSizedTextBox {
       HeightRequest = 22,
       WidthRequest = width
     };
+    this.PackStart(this.disposables, false, false, 0);
   }
 
   // -----------------------------------------------------------------
