@@ -20,7 +20,7 @@ namespace GarraRioViews
     internal sealed class FeedbackDialog : DialogView
     {
         private readonly FeedbackDialogViewModel _viewModel;
-        private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
         private EventBox _labelEventBox;
         private Label _messageLabel;
         private Label _dontShowLabel;
