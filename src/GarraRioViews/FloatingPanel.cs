@@ -43,7 +43,7 @@ internal class FloatingPanel : ZOrderControl
     private double pendingWidthDelta;
     private double pendingHeightDelta;
     private bool isDragging;
-    private int lastContentHeight;
+    private int lastContentHeight = -1;
     private int lastContentWidth = -1;
     private int topLimit;
     private int restoredWidth;
