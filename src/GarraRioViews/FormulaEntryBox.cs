@@ -27,7 +27,7 @@ internal sealed class FormulaEntryBox: HBox
   /// The synchronizer is resolved by a fixed instance name from the shared container, so every box
   /// marshals onto the same main-thread dispatcher.
   /// </summary>
-  private readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+  private readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
   private readonly CompositeDisposable disposables;
 
   // -----------------------------------------------------------------
