@@ -41,8 +41,9 @@ namespace GarraRioViews
 
         protected override void Dispose(bool disposing)
         {
-            // This runs on both dispose paths, not only when disposing is true.
-            _disposables.Dispose();
+            // This runs only when disposing is true, not from the finalizer.
+            if (disposing)
+                _disposables.Dispose();
 
             base.Dispose(disposing);
         }
