@@ -25,7 +25,7 @@ namespace GarraRioViews
 		private readonly MeasurementMainGridViewModel           _viewModel;
 		private readonly List<MeasurementBaseLozengeWidget>     _lozenges     = new List<MeasurementBaseLozengeWidget>();
 		private readonly CompositeDisposable                    _disposables  = new CompositeDisposable();
-		private readonly IViewLocator                           _viewLocator  = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		private readonly IViewLocator                           _viewLocator  = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 		private ThemedSlider                                          _themedSliderLozengeList;
 		private Grid                                                  _lozengeList;
