@@ -179,8 +179,10 @@ namespace GarraRioViews
 			{
 				using (var cc = new Context(cst))
 				{
+					cc.PushGroup();
 					widget.Draw(cc);
-					// PaintWithAlpha paints the context source over what the body drew, at 65%
+					cc.PopGroupToSource();
+					// PaintWithAlpha paints what the body drew onto the surface, at 65%
 					// opacity.
 					cc.PaintWithAlpha(0.65);
 				}
