@@ -49,8 +49,8 @@ internal sealed class MultiStateIconButton : ThemedGridButton
 
     protected override void OnStateChanged(StateType previous_state)
     {
-        // Only the most recently created icon follows state changes; icons that already existed
-        // keep their last state when shown again.
+        // Only the currently shown icon follows state changes; an icon shown again is given the
+        // button's state when it is selected.
         switch (State)
         {
             case StateType.Normal:
@@ -77,7 +77,7 @@ internal sealed class MultiStateIconButton : ThemedGridButton
     /// </summary>
     public void SelectIcon(string buttonText)
     {
-        // All other icons are hidden first, and an existing icon is then just made visible.
+        // All other icons are hidden first, and an existing icon is then made visible and current.
         foreach (var key in iconsByKey.Keys.Where(x => !x.Equals(buttonText)))
         {
             iconsByKey[key].Visible = false;
@@ -85,7 +85,9 @@ internal sealed class MultiStateIconButton : ThemedGridButton
 
         if (iconsByKey.ContainsKey(buttonText))
         {
-            iconsByKey[buttonText].Visible = true;
+            _iconWithoutText = iconsByKey[buttonText];
+            _iconWithoutText.Visible = true;
+            OnStateChanged(State);
             return;
         }
 
