@@ -26,7 +26,7 @@ namespace GarraRioViews
         private HBox tabButtonHolder;
         private Grid tabs;
 
-        private readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         private readonly CompositeDisposable disposables = new CompositeDisposable();
         /// <summary>
