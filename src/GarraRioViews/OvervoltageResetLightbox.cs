@@ -34,7 +34,7 @@ namespace GarraRioViews
         private readonly int cancelButtonMargin = 10;
         private readonly int trippedChannelSpace = 10;
 
-        private readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         private readonly CompositeDisposable disposables = new CompositeDisposable();
 
