@@ -263,12 +263,13 @@ internal sealed class ProbeUnitsView
                                  .Where(viewModel => viewLookup.ContainsKey(viewModel))
                                  .Select(viewModel => viewLookup[viewModel])
                                  .Where(view => view != null);
-        // The removed widget is disposed, but its entry stays in viewLookup.
+        // The removed widget is disposed, and its entry is taken out of viewLookup.
         foreach (var view in views)
         {
             unitTypesGrid.Remove(view);
             view.Dispose();
         }
+        foreach (var oldItem in oldItems.OfType<UnitSourceItemViewModel>()) viewLookup.Remove(oldItem);
     } //HandleUnitTypesCollectionRemovedEvent
     #endregion
     #region View Updates
