@@ -153,9 +153,9 @@ namespace GarraRioViews
                     Bootstrap.ShutDown();
                     model.Dispose();
                 });
-                while (Gtk.Application.EventsPending())
+                while (!shutdownTask.IsCompleted)
                 {
-                    Gtk.Application.RunIteration();
+                    Gtk.Application.RunIteration(false);
                 }
                 shutdownTask.Wait();
                 // The trace listener is closed only after shutdown has finished, so the shutdown
