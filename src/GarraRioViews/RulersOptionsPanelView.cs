@@ -26,7 +26,7 @@ internal sealed class RulersOptionsPanelView : OptionsPanelViewBase<RulersOption
 		rulersViewModel = viewModel;
 		// Resolved before BuildLayout runs, since every child view is created through this
 		// locator.
-		viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 		BuildLayout();
 		BindLocalization();
 		// Invalidate runs only after layout and bindings exist, so the first state push reaches
