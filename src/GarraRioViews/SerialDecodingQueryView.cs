@@ -68,6 +68,16 @@ internal sealed class SerialDecodingQueryView : HBox
         HeightRequest = 22;
     }
     #endregion
+    #region Methods - Dispose
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            _disposable.Dispose();
+        }
+        base.Dispose(disposing);
+    }
+    #endregion
     #region Methods - Initialise
     private void Initialise()
     {
