@@ -43,7 +43,7 @@ internal sealed class SignalGeneratorOptionsPanelView : OptionsPanelViewBase<Sig
 	public SignalGeneratorOptionsPanelView(SignalGeneratorOptionsPanelViewModel viewModel) : base(viewModel, false)
 	{
 		signalGeneratorViewModel = viewModel;
-		viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 		BuildTabs();
         signalGeneratorViewModel.Invalidate();
 	}
