@@ -65,7 +65,7 @@ namespace GarraRioViews
 
         private PlusMinusGroup GetPlusMinusGroup()
         {
-            var localization = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+            var localization = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
             // Zero SI decimal places show the harmonic as a whole number, for example 7 and not
             // 7.00. Both formats use the same localized placeholder text.
             INumberFormatSiDecimalPlaces si = NumberFormatSiDecimalPlaces.CreateSiDecimalPlaces(() => 0, localization.GetString("CommonTerms.--.--"));
