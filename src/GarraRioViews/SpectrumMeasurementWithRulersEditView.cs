@@ -20,7 +20,7 @@ namespace GarraRioViews
     internal sealed class SpectrumMeasurementWithRulersEditView : MeasurementEditViewBase
     {
         private readonly SpectrumMeasurementWithRulersEditViewModel spectrumViewModel;
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable disposable = new CompositeDisposable();
 
         private Container channelChoicesContainer;
