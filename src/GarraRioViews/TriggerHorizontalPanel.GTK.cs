@@ -40,10 +40,11 @@ internal sealed class TriggerHorizontalPanel
 		//Initial invalidate.
 		this.triggerOptionsPanelHorizontalCategoryViewModel.Invalidate();
 
-		// Invalidating after binding pushes the current visibility into the handlers; the holdoff
-		// view model is not invalidated here.
+		// Invalidating after binding pushes the current visibility into the handlers for all three
+		// child view models.
 		this.triggerOptionsPanelHorizontalCategoryViewModel.TriggerPreTriggerVM.Invalidate();
 		this.triggerOptionsPanelHorizontalCategoryViewModel.TriggerTimeDelayVM.Invalidate();
+		this.triggerOptionsPanelHorizontalCategoryViewModel.TriggerHoldoffVM.Invalidate();
 	}
 
 	#endregion
