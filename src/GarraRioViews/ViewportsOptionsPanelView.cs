@@ -22,7 +22,7 @@ namespace GarraRioViews {
 		Widget digitalToggleView;
 		Widget maskToggleView;
 		readonly CompositeDisposable disposables = new CompositeDisposable();
-		readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 		/// <summary>
 		/// Build the layout first, then bind, then Invalidate, so the visibility callbacks find the
 		/// toggle widgets already created.
