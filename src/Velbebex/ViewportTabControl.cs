@@ -95,10 +95,10 @@ namespace Velbebex
             // ShowAll runs after the widget is packed so the new view and its children become
             // visible. Packed but unshown Gtk widgets stay hidden.
             this.ShowAll();
-            // Enter is raised directly with null sender and args, so it throws a
-            // NullReferenceException when no handler is attached. Handlers must not rely on either
+            // Enter is raised with null sender and args, and only when a handler is attached.
+            // Handlers must not rely on either
             // argument.
-            this.Enter(null, null);
+            this.Enter?.Invoke(null, null);
         }
 
         public void RemoveTabPage(IViewportChild viewportChild)
