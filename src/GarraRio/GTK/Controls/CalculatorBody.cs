@@ -932,9 +932,9 @@ namespace GarraRio.GTK.Controls
 				return;
 			}
 
-			// Slider values outside the current range are dropped, not clamped. valueRange must be
-			// non-null here, because this runs only after OnShown has cleared isHidden.
-			if (floatval > this.valueRange.Max.Value || floatval < this.valueRange.Min.Value) return;
+			// Slider values outside the current range are dropped, not clamped, and so are all of
+			// them while there is no range.
+			if (this.valueRange == null || floatval > this.valueRange.Max.Value || floatval < this.valueRange.Min.Value) return;
 
 			var engineeringnumberval = this.valueProperty?.GetValue(ViewModel) as EngineeringNumber;
 
