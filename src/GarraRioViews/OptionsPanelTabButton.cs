@@ -265,7 +265,8 @@ namespace GarraRioViews
         protected override void Dispose(bool disposing)
         {
             // _colorStyling is always created in the constructor, so it is non-null here.
-            _colorStyling.Dispose();
+            if (disposing)
+                _colorStyling.Dispose();
             base.Dispose(disposing);
         }
     }

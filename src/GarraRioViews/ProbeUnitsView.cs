@@ -306,10 +306,10 @@ internal sealed class ProbeUnitsView
         if (disposing)
         {
             _disposables.Dispose();
+            // Item widgets are disposed only on the disposing path.
+            foreach (var view in viewLookup.Values) view.Dispose();
         } //if
 
-        // Item widgets are disposed on both the disposing and finalizing paths.
-        foreach (var view in viewLookup.Values) view.Dispose();
         base.Dispose(disposing);
     }//Dispose
 }//ProbeUnitsView

@@ -194,7 +194,8 @@ namespace GarraRioViews
         protected override void Dispose(bool disposing)
         {
             // Theme() runs in the constructor, so gtkThemeStyling is set before any Dispose.
-            gtkThemeStyling.Dispose();
+            if (disposing)
+                gtkThemeStyling.Dispose();
             base.Dispose(disposing);
         }
 

@@ -106,9 +106,9 @@ namespace GarraRio.GTK.Persistence
 
         protected override void Dispose(bool disposing)
         {
-            // Disposed without checking disposing, so the composite is also released when called
-            // from a finalizer path.
-            _compositeDisposable.Dispose();
+            // The composite is released only when disposing is true, not from the finalizer.
+            if (disposing)
+                _compositeDisposable.Dispose();
             base.Dispose(disposing);
         }
     }

@@ -188,10 +188,10 @@ namespace GarraRio.GTK.WaveformNavigator
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			// Pause runs before the disposing check, so playback is stopped on both dispose paths.
-			_vm.Pause.Execute(null);
+			// Playback is paused only on the disposing path, not from the finalizer.
 			if (disposing)
 			{
+				_vm.Pause.Execute(null);
 				_disposable.Dispose();
 			}
 			base.Dispose(disposing);

@@ -240,7 +240,8 @@ public class PopupWindow : VelbebexTitleWindow, IPopupWindow, IPopupSize
 
     protected override void Dispose(bool disposing)
     {
-        subscriptions.Dispose();
+        if (disposing)
+            subscriptions.Dispose();
 
         // The window is closed only during explicit disposal and only if it is still open, and the
         // handlers are detached only after that close.

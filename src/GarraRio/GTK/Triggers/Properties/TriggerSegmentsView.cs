@@ -103,8 +103,9 @@ namespace GarraRio.GTK.Triggers.Properties
 
         protected override void Dispose(bool disposing)
         {
-            // The disposables are released on every call, whether disposing is true or false.
-            _disposer.Dispose();           
+            // The disposables are released only when disposing is true, not from the finalizer.
+            if (disposing)
+                _disposer.Dispose();
             base.Dispose(disposing);
         }
     }
