@@ -117,5 +117,14 @@ namespace GarraRio.GTK.SetupWizard.Warnings
         {
             _closureCheckBox.Active = o;
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _subscribers.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }
