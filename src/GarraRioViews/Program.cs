@@ -45,9 +45,9 @@ namespace GarraRioViews
                 // same way the windowed path does.
                 Bootstrapper.Initialize();
                 Bootstrapper.RegisterViewModels();
-                PPS.ln batchCommand = new PPS.ln();
+                PPS.BatchConvertCommand batchCommand = new PPS.BatchConvertCommand();
                 ReactiveTracer.WriteLine(TraceLevel.Info, $"Running {batchCommand}");
-                batchCommand.a(args, Velbebex.GarraRio.Bootstrap.c().ck);
+                batchCommand.Run(args, Velbebex.GarraRio.Bootstrap.Root().Session);
                 ReactiveTracer.WriteLine(TraceLevel.Info, $"Closing {batchCommand}");
                 Bootstrap.ShutDown();
             }
@@ -56,7 +56,7 @@ namespace GarraRioViews
                 // With the single-instance limit off and another instance already running, a new
                 // window opens unless the first argument is an associated file, which goes to the
                 // existing instance instead.
-                if (!SingleApplicationInstanceHandler.SingleInstanceLimitActive && applicationInstanceHandler.HasExistingInstance() && (args.Length == 0 || args.Length != 0 && !PPS.ake.a(args[0])))
+                if (!SingleApplicationInstanceHandler.SingleInstanceLimitActive && applicationInstanceHandler.HasExistingInstance() && (args.Length == 0 || args.Length != 0 && !PPS.AssociatedFiles.IsAssociated(args[0])))
                 {
                     RunApplication(args);
                 }
@@ -109,7 +109,7 @@ namespace GarraRioViews
                 if (args.Length == 0)
                     return;
                 string localPath = args[0];
-                if (PPS.ake.a(localPath))
+                if (PPS.AssociatedFiles.IsAssociated(localPath))
                 {
                     OpenAssociatedFile(localPath);
                 }
@@ -127,12 +127,12 @@ namespace GarraRioViews
 
         private static void LoadFile(string path)
         {
-            Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.gu(LoadFileSettings.CreateFromProgress(path, true), out GarraRioFileType _, false);
+            Velbebex.GarraRio.Bootstrap.Root().Session.Files.FileLoader.Load(LoadFileSettings.CreateFromProgress(path, true), out GarraRioFileType _, false);
         }
 
         private static void OpenAssociatedFile(string path)
         {
-            PPS.ake.b(path);
+            PPS.AssociatedFiles.Open(path);
         }
 
         private static void RunMainWindow(string filePath)
@@ -141,7 +141,7 @@ namespace GarraRioViews
             GarraRio.GTK.MainWindow.MainWindow mainWindow = new GarraRio.GTK.MainWindow.MainWindow(model);
             VelbebexIoC.Default.Register<IPopupService, GarraRio.GTK.Helpers.PopupService.PopupService>().PreCreateInstance();
             // A missing path is passed as a single null entry, not as an empty array.
-            PPS.jd.a(new string[1] { filePath }, model.SetupDialogs, Velbebex.GarraRio.Bootstrap.c().ck.oj);
+            PPS.StartUp.Run(new string[1] { filePath }, model.SetupDialogs, Velbebex.GarraRio.Bootstrap.Root().Session.Files);
             mainWindow.Show();
             AnalyticsReporter.PostTimedEvent("ApplicationBootTime", DateTime.Now.Subtract(bootStartTime), "ApplicationLifeTime");
             mainWindow.Hidden += (sender, e) =>

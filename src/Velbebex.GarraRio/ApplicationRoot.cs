@@ -1,11 +1,11 @@
 namespace Velbebex.GarraRio
 {
     /// <summary>
-    /// The root of the program's model (returned by Bootstrap.c()): the session.
+    /// The root of the program's model (returned by Bootstrap.Root()): the session.
     /// </summary>
     public sealed class ApplicationRoot
     {
         /// <summary>The session.</summary>
-        public ApplicationSession ck { get; } = new ApplicationSession();
+        public ApplicationSession Session { get; } = new ApplicationSession();
     }
 }

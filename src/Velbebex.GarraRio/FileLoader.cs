@@ -8,7 +8,7 @@ using Velbebex.Helpers.Files;
 namespace Velbebex.GarraRio
 {
     /// <summary>
-    /// Loads a file into the program (reached as Bootstrap.c().ck.oj.hd). The loading itself is
+    /// Loads a file into the program (reached as Bootstrap.Root().Session.Files.FileLoader). The loading itself is
     /// the files area's: it sets <see cref="Loader"/>. Until it does, a load only reports that the
     /// file could not be opened.
     /// </summary>
@@ -28,7 +28,7 @@ namespace Velbebex.GarraRio
         /// its type (from its extension, Data when it has none known). The last argument is kept for the files area. Returns
         /// whether the file was loaded.
         /// </summary>
-        public bool gu(LoadFileSettings settings, out GarraRioFileType fileType, bool a)
+        public bool Load(LoadFileSettings settings, out GarraRioFileType fileType, bool a)
         {
             fileType = GarraRioFileTypeExtensions.FromPath(settings?.Path) ?? GarraRioFileType.Data;
             if (settings == null || string.IsNullOrEmpty(settings.Path))

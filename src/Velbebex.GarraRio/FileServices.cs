@@ -1,11 +1,11 @@
 namespace Velbebex.GarraRio
 {
     /// <summary>
-    /// The file services of the running program (reached as Bootstrap.c().ck.oj): the loader.
+    /// The file services of the running program (reached as Bootstrap.Root().Session.Files): the loader.
     /// </summary>
     public sealed class FileServices
     {
         /// <summary>Loads files.</summary>
-        public FileLoader hd { get; } = new FileLoader();
+        public FileLoader FileLoader { get; } = new FileLoader();
     }
 }

@@ -28,7 +28,7 @@ namespace Velbebex.ViewModels
     {
         /// <summary>
         /// Registers the files, vehicle details and setup wizard models; makes the program's file
-        /// loader (Bootstrap.c().ck.oj.hd) open data and settings files and the batch command
+        /// loader (Bootstrap.Root().Session.Files.FileLoader) open data and settings files and the batch command
         /// convert them; and registers what opens the Save, Open, Print, Copy as image, Copy as
         /// text, Vehicle details, Setup wizard and Guided tests tools.
         /// </summary>
@@ -44,7 +44,7 @@ namespace Velbebex.ViewModels
             ioc.RegisterInstance(files);
             ioc.RegisterInstance(VehicleDetailsModel.Instance);
 
-            Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.Loader = (settings, type) => files.Open(settings.Path);
+            Velbebex.GarraRio.Bootstrap.Root().Session.Files.FileLoader.Loader = (settings, type) => files.Open(settings.Path);
             files.AnnotationsSource = () => MainGraph()?.TextAnnotations
                 .Select(a => new TextAnnotationData(a.Value, a.ProportionalX, a.ProportionalY, a.AbsoluteWidth, a.AbsoluteHeight)).ToList();
             files.AnnotationsLoaded -= ShowAnnotations;

@@ -109,13 +109,13 @@ namespace Velbebex.ViewModels.MainWindow
 
             // The same path as a file given on the command line: associated files go to their
             // handler, any other is loaded.
-            if (PPS.ake.a(path))
+            if (PPS.AssociatedFiles.IsAssociated(path))
             {
-                PPS.ake.b(path);
+                PPS.AssociatedFiles.Open(path);
             }
             else
             {
-                Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.gu(LoadFileSettings.CreateFromProgress(path, true), out _, false);
+                Velbebex.GarraRio.Bootstrap.Root().Session.Files.FileLoader.Load(LoadFileSettings.CreateFromProgress(path, true), out _, false);
             }
         }
 

@@ -44,7 +44,7 @@ namespace Velbebex.ViewModels.SaveFileProcess
         /// <summary>Opens the file through the program's file loader; reports a failure.</summary>
         public static bool Open(string path)
         {
-            var opened = Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.gu(LoadFileSettings.CreateFromProgress(path, true), out _, false);
+            var opened = Velbebex.GarraRio.Bootstrap.Root().Session.Files.FileLoader.Load(LoadFileSettings.CreateFromProgress(path, true), out _, false);
             if (!opened)
             {
                 ReactiveTracer.WriteLine(TraceLevel.Warning, "File not opened: " + path, "Files");

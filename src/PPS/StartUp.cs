@@ -10,26 +10,26 @@ namespace PPS
     /// The start-up of the main window's content: opens the start-up file, if one was given, and
     /// then shows the start-up dialogs.
     /// </summary>
-    public static class jd
+    public static class StartUp
     {
         /// <summary>
-        /// Opens <paramref name="a"/>[0] when it is a path (an associated file through
-        /// <see cref="ake"/>, any other through the file loader of <paramref name="c"/>), then
-        /// runs <paramref name="b"/>, which shows the start-up dialogs. A file that fails to open
+        /// Opens <paramref name="args"/>[0] when it is a path (an associated file through
+        /// <see cref="AssociatedFiles"/>, any other through the file loader of <paramref name="files"/>), then
+        /// runs <paramref name="showStartUpDialogs"/>, which shows the start-up dialogs. A file that fails to open
         /// is logged and start-up goes on.
         /// </summary>
-        public static void a(string[] a, Action b, FileServices c)
+        public static void Run(string[] args, Action showStartUpDialogs, FileServices files)
         {
-            var path = a != null && a.Length > 0 ? a[0] : null;
+            var path = args != null && args.Length > 0 ? args[0] : null;
             if (!string.IsNullOrEmpty(path))
             {
                 try
                 {
-                    if (ake.a(path))
+                    if (AssociatedFiles.IsAssociated(path))
                     {
-                        ake.b(path);
+                        AssociatedFiles.Open(path);
                     }
-                    else if (!c.hd.gu(LoadFileSettings.CreateFromProgress(path, true), out _, false))
+                    else if (!files.FileLoader.Load(LoadFileSettings.CreateFromProgress(path, true), out _, false))
                     {
                         ReactiveTracer.WriteLine(TraceLevel.Warning, "Start-up file not opened: " + path, "Application");
                     }
@@ -40,7 +40,7 @@ namespace PPS
                 }
             }
 
-            b?.Invoke();
+            showStartUpDialogs?.Invoke();
         }
     }
 }

@@ -11,13 +11,13 @@ namespace PPS
     /// the arguments name to CSV or text (<see cref="BatchConverter"/>), and sets a non-zero exit
     /// code when any conversion fails. Nothing on its path waits for a GTK main loop.
     /// </summary>
-    public sealed class ln
+    public sealed class BatchConvertCommand
     {
         /// <summary>Converts the files; null uses <see cref="BatchConverter.Run"/>.</summary>
         public static Func<string[], ApplicationSession, bool> Converter { get; set; }
 
         /// <summary>Runs the conversion the arguments describe (the first is "BatchConvert").</summary>
-        public void a(string[] args, ApplicationSession session)
+        public void Run(string[] args, ApplicationSession session)
         {
             var converter = Converter ?? ((arguments, _) => BatchConverter.Run(arguments));
             bool ok;

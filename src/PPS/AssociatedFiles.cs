@@ -13,7 +13,7 @@ namespace PPS
     /// extension. The program's own data and settings files are associated, so that a second launch
     /// with one hands it to the running instance, which opens it through the file loader.
     /// </summary>
-    public static class ake
+    public static class AssociatedFiles
     {
         private static readonly Dictionary<string, Action<string>> Handlers =
             new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase)
@@ -24,14 +24,14 @@ namespace PPS
 
         private static void OpenWithLoader(string path)
         {
-            if (!Velbebex.GarraRio.Bootstrap.c().ck.oj.hd.gu(LoadFileSettings.CreateFromProgress(path, true), out _, false))
+            if (!Velbebex.GarraRio.Bootstrap.Root().Session.Files.FileLoader.Load(LoadFileSettings.CreateFromProgress(path, true), out _, false))
             {
                 ReactiveTracer.WriteLine(TraceLevel.Warning, "File not opened: " + path, "Files");
             }
         }
 
         /// <summary>Whether the path is an associated file.</summary>
-        public static bool a(string path)
+        public static bool IsAssociated(string path)
         {
             if (string.IsNullOrEmpty(path))
             {
@@ -45,7 +45,7 @@ namespace PPS
         }
 
         /// <summary>Opens an associated file with its handler.</summary>
-        public static void b(string path)
+        public static void Open(string path)
         {
             Action<string> open;
             lock (Handlers)
