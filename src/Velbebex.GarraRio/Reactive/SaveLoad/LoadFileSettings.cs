@@ -1,5 +1,3 @@
-// Minimal shell for the settings of a file load, so that the start-up path compiles; the files
-// issue (12) extends it with what loading needs.
 namespace Velbebex.GarraRio.Reactive.SaveLoad
 {
     /// <summary>
