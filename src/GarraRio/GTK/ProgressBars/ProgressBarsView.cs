@@ -54,7 +54,7 @@ namespace GarraRio.GTK.ProgressBars
             BuildUi();
             BindCommands();
 
-            foreach (var item in ((System.Collections.IEnumerable)_viewModel.ProgressBars).OfType<ProgressBarItemViewModel>())
+            foreach (var item in _viewModel.ProgressBars)
             {
                 AddProgressBar(item);
             }
