@@ -13,7 +13,7 @@ namespace GarraRioViews
 	internal sealed class ActionOptionsPanelView : OptionsPanelViewBase<ActionOptionsPanelViewModel>
 	{
 		private readonly ActionOptionsPanelViewModel viewModel;
-		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator> ("VelbebexIoC.DefaultInstanceName");
+		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator> (VelbebexIoC.DefaultInstanceName);
 		private readonly CompositeDisposable compositeDisposable = new CompositeDisposable ();
 
 

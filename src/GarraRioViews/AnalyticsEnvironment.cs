@@ -48,7 +48,7 @@ namespace GarraRioViews
         {
             if (mainWindow == null && VelbebexIoC.Default.IsRegistered<IViewLocator>())
             {
-                mainWindow = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName").MainView as Window;
+                mainWindow = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName).MainView as Window;
             }
 
             return mainWindow;

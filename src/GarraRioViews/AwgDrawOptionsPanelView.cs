@@ -13,7 +13,7 @@ namespace GarraRioViews
     {
         private readonly AwgDrawOptionsPanelViewModel vm;
         private readonly CompositeDisposable d = new CompositeDisposable();
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         public AwgDrawOptionsPanelView(AwgDrawOptionsPanelViewModel vm)
         {

@@ -21,7 +21,7 @@ namespace GarraRioViews
     /// </summary>
     internal sealed class AwgOptionsPanelView : FixedBox
     {
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly AwgOptionsPanelViewModel viewModel;
         private readonly CompositeDisposable disposables = new CompositeDisposable();
         private ThemedSlider slider;

@@ -20,7 +20,7 @@ namespace GarraRioViews
     /// </summary>
     internal sealed class AwgToolBarView : HBox
     {
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly AwgToolBarViewModel viewModel;
         private readonly CompositeDisposable disposables = new CompositeDisposable();
 

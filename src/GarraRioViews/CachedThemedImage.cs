@@ -11,7 +11,7 @@ namespace GarraRioViews
         /// <summary>
         /// The cache is resolved once per type and shared by every instance.
         /// </summary>
-        private static readonly PixbufTitleBarIconProvider cache = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<PixbufTitleBarIconProvider>("VelbebexIoC.DefaultInstanceName");
+        private static readonly PixbufTitleBarIconProvider cache = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<PixbufTitleBarIconProvider>(Velbebex.MVVM.IoC.VelbebexIoC.DefaultInstanceName);
         
         /// <summary>
         /// The base class receives delegates to subscribe and unsubscribe CacheChanged, so the

@@ -23,7 +23,7 @@ namespace GarraRioViews
 			new System.Reactive.Disposables.CompositeDisposable();
 
 		private readonly IViewLocator _viewLocator =
-			VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+			VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 		public ChannelOptionsPanel(ChannelOptionsPanelVerticalTabViewModel vm)
 		{

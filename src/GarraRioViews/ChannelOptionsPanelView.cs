@@ -18,8 +18,8 @@ namespace GarraRioViews
 		/// <summary>
 		/// Shared by all instances, so these are resolved once when the type is first used.
 		/// </summary>
-		private static readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator> ("VelbebexIoC.DefaultInstanceName");
-		private static readonly IOptionsPanelService optionsPanelService = VelbebexIoC.Default.Resolve<IOptionsPanelService> ("VelbebexIoC.DefaultInstanceName");
+		private static readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator> (VelbebexIoC.DefaultInstanceName);
+		private static readonly IOptionsPanelService optionsPanelService = VelbebexIoC.Default.Resolve<IOptionsPanelService> (VelbebexIoC.DefaultInstanceName);
 		private readonly ChannelOptionsPanelViewModel viewModel;
 		private OptionsPanelTabTray tabControl;
 		private readonly CompositeDisposable compositeDisposable = new CompositeDisposable ();

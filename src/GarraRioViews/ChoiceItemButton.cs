@@ -29,7 +29,7 @@ namespace GarraRioViews
         private readonly int _height;
         private FixedSizedTextBox _captureText;
 
-        private readonly Localizer Localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Localizer Localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         /// <summary>
         /// width fixes the requested width of the button, its grid and the text box; height -1

@@ -9,7 +9,7 @@ namespace GarraRioViews
 {
     internal sealed class ClipboardService : IClipboard
     {
-        private readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
         private readonly Atom clipboardAtom = Atom.Intern("CLIPBOARD", false);
 
         public void SetText(string text)

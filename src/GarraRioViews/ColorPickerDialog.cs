@@ -39,7 +39,7 @@ namespace GarraRioViews
         {
             _viewModel = viewModel;
 
-            _dialogService = VelbebexIoC.Default.Resolve<IDialogService>("VelbebexIoC.DefaultInstanceName");
+            _dialogService = VelbebexIoC.Default.Resolve<IDialogService>(VelbebexIoC.DefaultInstanceName);
 
             _disposables = new CompositeDisposable();
 

@@ -29,7 +29,7 @@ namespace GarraRioViews
     {
         private readonly ConfirmationViewModel _viewModel;
         private readonly CompositeDisposable _disposables = new();
-        private static readonly Localizer _converter = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly Localizer _converter = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
         private Gtk.Label _messageLabel;
         private Gtk.Image _image;
         private FixedButton _yesButton;

@@ -61,7 +61,7 @@ internal sealed class ConnectDetectChannelGridView : Grid
 
     private CompositeDisposable viewportAttachments = [];
     private readonly CompositeDisposable widgetAttachments = [];
-    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 #endregion
 

@@ -15,7 +15,7 @@ namespace GarraRioViews;
 internal sealed class DigitalGroupPinRow : Grid
 {
     private CompositeDisposable pinDisposables;
-    private static readonly Velbebex.MVVM.ViewLocation.IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private static readonly Velbebex.MVVM.ViewLocation.IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>(VelbebexIoC.DefaultInstanceName);
     private readonly CompositeDisposable disposables = new ();
     private Button moveUpButton;
     private Button moveDownButton;

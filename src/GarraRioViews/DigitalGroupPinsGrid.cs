@@ -24,7 +24,7 @@ internal sealed class DigitalGroupPinsGrid : Grid
 {
     private readonly DigitalGroupPinsViewModel pinsViewModel;
     private Grid includedPinsGrid;
-    private static readonly Velbebex.MVVM.ViewLocation.IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private static readonly Velbebex.MVVM.ViewLocation.IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>(VelbebexIoC.DefaultInstanceName);
     private readonly CompositeDisposable includedPinDisposables;
     private Grid excludedPinsGrid;
     private readonly CompositeDisposable excludedPinDisposables;

@@ -38,7 +38,7 @@ namespace GarraRioViews
       if (owner == null)
       {
         // Default owner to main window
-        IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         ParentWindow = viewLocator.MainView as Window;
       }
       else
@@ -117,7 +117,7 @@ namespace GarraRioViews
     DialogResults IShowFileDialog.ShowDialog()
     {
       // Default owner to main window
-      IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+      IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
       Window owner = viewLocator.MainView as Window;
       return ShowDialog(owner);
     }

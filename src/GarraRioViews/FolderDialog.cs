@@ -28,7 +28,7 @@ namespace GarraRioViews
     public FolderDialog(FolderDialogViewModelBase viewModel, Window owner)
     {
       m_viewModel = viewModel;
-      m_localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+      m_localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
     }
 
     /// <inheritdoc/>

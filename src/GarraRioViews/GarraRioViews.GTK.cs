@@ -115,7 +115,7 @@ namespace GarraRioViews
                 // The handler is resolved once, here, and captured by the lambda. Later changes to
                 // the container registration do not affect which handler receives crashes.
                 var exceptionHandler = VelbebexIoC.Default.Resolve<ISynchronizedExceptionHandler>(
-                    "VelbebexIoC.DefaultInstanceName");
+                    VelbebexIoC.DefaultInstanceName);
 
                 // GLib raises this event for exceptions that escape callbacks run on its main
                 // loop.
@@ -156,7 +156,7 @@ namespace GarraRioViews
             // IEventPublisher is resolved inside the factory. It therefore only has to be
             // registered by the time the dialog service is first resolved, not at this line.
             container.Register<Velbebex.Services.Dialogs.IDialogService, GtkDialogService>()
-                .Factory(type => new GtkDialogService(container.Resolve<IEventPublisher>("VelbebexIoC.DefaultInstanceName")));
+                .Factory(type => new GtkDialogService(container.Resolve<IEventPublisher>(VelbebexIoC.DefaultInstanceName)));
             container.Register<IApplicationModel, ApplicationLifetimeModel>();
 
             container.Register<PixbufThemedIconProvider>();
@@ -216,7 +216,7 @@ namespace GarraRioViews
         {
             // Resolved from the container, so this fails unless RegisterViewLocator has already
             // run.
-            var viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            var viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
             viewLocator.Register<ViewModels.Toolbars.ToolbarTrayViewModel, GTK.Toolbars.ToolbarTrayView>();
             viewLocator.Register<ViewModels.Toolbars.NotificationLogoToolbarViewModel, GTK.Toolbars.NotificationLogoToolbarView>();

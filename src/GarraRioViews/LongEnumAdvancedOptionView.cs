@@ -17,7 +17,7 @@ namespace GarraRioViews
         /// View Locator to be used for creating the boilerplate view for the enum view.
         /// </summary>
         private readonly IViewLocator viewLocator =
-            LocatorIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            LocatorIoC.Default.Resolve<IViewLocator>(LocatorIoC.DefaultInstanceName);
 
         #region Constructors
 

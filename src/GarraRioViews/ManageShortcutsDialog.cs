@@ -21,7 +21,7 @@ internal sealed class ManageShortcutsDialog : LightBoxView
   private readonly CompositeDisposable disposables = new CompositeDisposable();
   private readonly ManageShortcutsViewModel? viewModel;
   private FixedButton okButton;
-  private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+  private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
   private ThemedSlider slider;
   private VBox categoriesBox;
 

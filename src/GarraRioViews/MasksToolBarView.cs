@@ -16,7 +16,7 @@ namespace GarraRioViews
 	internal sealed class MasksToolBarView : HBox
 	{
 		private readonly MasksToolBarViewModel vm;
-		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 		private readonly CompositeDisposable disposable = new CompositeDisposable();
 
 		public MasksToolBarView(MasksToolBarViewModel vm)

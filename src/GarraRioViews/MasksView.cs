@@ -30,7 +30,7 @@ namespace GarraRioViews
 		  color: {{MainWindowForegroundColor}}; ;
 		}
 		""";
-		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 		private readonly CompositeDisposable disposable = new CompositeDisposable();
 
 		public MasksView(MasksViewModel vm)

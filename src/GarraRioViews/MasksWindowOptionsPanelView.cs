@@ -20,7 +20,7 @@ namespace GarraRioViews
 		private readonly MasksWindowOptionsPanelViewModel vm;
 		private GarraRio.GTK.Controls.Themed.ThemedSlider _mainArea = null!;
 		private Grid _mainListBox = null!;
-		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 		private readonly CompositeDisposable disposable = new CompositeDisposable();
 
 		public MasksWindowOptionsPanelView(MasksWindowOptionsPanelViewModel vm) : base(true, false)

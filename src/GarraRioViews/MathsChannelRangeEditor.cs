@@ -67,7 +67,7 @@ internal sealed class MathsChannelRangeEditor : VBox
     /// <summary>
     /// Source of localized strings.
     /// </summary>
-    private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>( "VelbebexIoC.DefaultInstanceName" );
+    private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>( VelbebexIoC.DefaultInstanceName );
 
     /// <summary>
     /// Builds the panel for one range view model. The layout stacks the Max row above a row holding

@@ -15,7 +15,7 @@ namespace GarraRioViews
 	internal sealed class PersistenceOptionsPanelView : Grid
 	{
 		private readonly PersistenceOptionsPanelViewModel viewModel;
-		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator> ("VelbebexIoC.DefaultInstanceName");
+		private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator> (VelbebexIoC.DefaultInstanceName);
 		private readonly CompositeDisposable compositeDisposable = new CompositeDisposable ();
 
 

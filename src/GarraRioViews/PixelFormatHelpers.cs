@@ -40,7 +40,7 @@ internal static class PixelFormatHelpers
     public static void MixFromNativeColors(this Velbebex.Common.Types.Drawing.Interfaces.IImage coloredImage)
     {
         using Velbebex.Common.Types.Drawing.Interfaces.IRenderTarget sweepGenImageTarget = Velbebex.MVVM.IoC.VelbebexIoC.Default.
-            Resolve<Velbebex.Common.Types.Drawing.Interfaces.IRenderTargetFactory>("VelbebexIoC.DefaultInstanceName").
+            Resolve<Velbebex.Common.Types.Drawing.Interfaces.IRenderTargetFactory>(Velbebex.MVVM.IoC.VelbebexIoC.DefaultInstanceName).
             FromImage(coloredImage, new Velbebex.Common.Types.Drawing.ScaleFactor());
 
         sweepGenImageTarget.MixColorsFromNative();
@@ -52,7 +52,7 @@ internal static class PixelFormatHelpers
     public static void MixToNativeColors(this Velbebex.Common.Types.Drawing.Interfaces.IImage coloredImage)
     {
         using Velbebex.Common.Types.Drawing.Interfaces.IRenderTarget sweepGenImageTarget = Velbebex.MVVM.IoC.VelbebexIoC.Default.
-            Resolve<Velbebex.Common.Types.Drawing.Interfaces.IRenderTargetFactory>("VelbebexIoC.DefaultInstanceName").
+            Resolve<Velbebex.Common.Types.Drawing.Interfaces.IRenderTargetFactory>(Velbebex.MVVM.IoC.VelbebexIoC.DefaultInstanceName).
             FromImage(coloredImage, new Velbebex.Common.Types.Drawing.ScaleFactor());
 
         sweepGenImageTarget.MixColorsToNative();

@@ -18,7 +18,7 @@ namespace GarraRioViews
 
         private readonly SettingsPreferencesViewModel _vm;
 
-        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         private readonly CompositeDisposable _compositeDisposable = new CompositeDisposable();
 

@@ -33,7 +33,7 @@ internal sealed class ProbeUnitsView
     private Grid unitTypesGrid;
 
     //The view locator for the unit types
-    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     /// <summary>
     /// Is used to keep track of the position within the grid for the next unit type button

@@ -35,7 +35,7 @@ namespace GarraRioViews
             Bootstrapper.Initialize();
             SingleApplicationInstanceHandler applicationInstanceHandler = new SingleApplicationInstanceHandler();
             applicationInstanceHandler.NewInstanceStarted += OnNewInstanceStarted;
-            VelbebexIoC.Default.Resolve<IApplicationDisposables>("VelbebexIoC.DefaultInstanceName").Add(Disposable.Create(() => applicationInstanceHandler.NewInstanceStarted -= OnNewInstanceStarted));
+            VelbebexIoC.Default.Resolve<IApplicationDisposables>(VelbebexIoC.DefaultInstanceName).Add(Disposable.Create(() => applicationInstanceHandler.NewInstanceStarted -= OnNewInstanceStarted));
             // Batch conversion runs headless without the single-instance check, so it can work
             // while a windowed instance is open.
             if (args.Length != 0 && args[0] == "BatchConvert")
@@ -103,7 +103,7 @@ namespace GarraRioViews
         /// </summary>
         public static void OpenFilesOnMainThread(string[] args)
         {
-            VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName").InvokeOnMainThread(() =>
+            VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName).InvokeOnMainThread(() =>
             {
                 ResolveMainWindow();
                 if (args.Length == 0)
@@ -122,7 +122,7 @@ namespace GarraRioViews
 
         private static void ResolveMainWindow()
         {
-            _ = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName").MainView as GarraRio.GTK.MainWindow.MainWindow;
+            _ = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName).MainView as GarraRio.GTK.MainWindow.MainWindow;
         }
 
         private static void LoadFile(string path)

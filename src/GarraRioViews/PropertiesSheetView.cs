@@ -137,7 +137,7 @@ internal sealed class PropertiesSheetView : Layout
       _compositeDisposable.Add(_dataSourceContainer);
       _dataSourceContainer.Name = "_scrollContainer";
 
-      _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+      _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
       _mainContent = new Grid();
       _mainContent.Name = "_dataSourceContainer";

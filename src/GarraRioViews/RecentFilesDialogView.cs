@@ -23,7 +23,7 @@ namespace GarraRioViews;
 /// </summary>
 sealed class RecentFilesDialogView : LightBoxView
 {
-    private static readonly Localizer s_localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName")!;
+    private static readonly Localizer s_localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName)!;
     private readonly RecentFilesDialogViewModel _viewModel;
 
     // Theme resources
@@ -50,7 +50,7 @@ sealed class RecentFilesDialogView : LightBoxView
     private Button _browseButton = null!;
     private Grid _grid = null!;
     private ThemedSlider _slider = null!;
-    readonly IViewLocator locator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName")!;
+    readonly IViewLocator locator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName)!;
 
     public RecentFilesDialogView(RecentFilesDialogViewModel vm) : base(vm)
     {

@@ -34,7 +34,7 @@ namespace GarraRioViews
             m_RecentVehicles = recentVehicles;
             // The view locator is resolved once here and must exist before BuildForm, which uses
             // it to create the picker.
-            m_ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            m_ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
             m_CompositeDisposable = new CompositeDisposable();
             // BuildForm must run before AttachObservers, because the observer is attached to the
             // clear button it creates.

@@ -26,7 +26,7 @@ internal sealed class SerialDecodingFilterAddView : ThemedImageLabelButton
 {
     private readonly SerialDecodingFilterAddViewModel viewModel;
     private readonly CompositeDisposable disposables = [];
-    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     private ThemedPopover popover;
 

@@ -159,9 +159,9 @@ button:active,
   private TreeView _tableView;
   private readonly ThemeCssProvider _themeController;
   private readonly IViewLocator _viewLocator =
-    VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
   private readonly TableBackendStore _tableBackendStore =
-    VelbebexIoC.Default.Resolve<TableBackendStore>("VelbebexIoC.DefaultInstanceName");
+    VelbebexIoC.Default.Resolve<TableBackendStore>(VelbebexIoC.DefaultInstanceName);
   /// <summary>
   /// Stack of toolbar widths recorded each time a shrink step ran; the top entry is the width that
   /// must be exceeded before that step is undone.

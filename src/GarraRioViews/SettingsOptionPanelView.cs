@@ -36,7 +36,7 @@ internal sealed class SettingsOptionPanelView : OptionsPanelViewBase<SettingsOpt
     /// <summary>
     /// Static, so one locator is resolved for the type and shared by every instance.
     /// </summary>
-    private static readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private static readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     private readonly CompositeDisposable disposables = new CompositeDisposable();
 

@@ -35,7 +35,7 @@ namespace GarraRioViews
         /// The view locator maps each channel item view model to its row view when the channel rows
         /// are rebuilt.
         /// </summary>
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private FixedButton applyButton;
         private FixedButton cancelButton;
         private HBox headerRow;

@@ -9,8 +9,8 @@ namespace GarraRioViews;
 
 internal sealed class SoftwareFilterSelectionView : Grid {
     private readonly List<UnitSourceToggleButton> siblingButtons = [];
-    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
-    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
+    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
     private readonly CompositeDisposable disposables = [];
 
     /// <summary>

@@ -18,11 +18,11 @@ internal sealed class AplaySound : ISound, IDisposable {
 
     private readonly Process process;
 
-    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
     private readonly object syncLock = new object();
 
-    private readonly Velbebex.MVVM.Interfaces.ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<Velbebex.MVVM.Interfaces.ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+    private readonly Velbebex.MVVM.Interfaces.ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<Velbebex.MVVM.Interfaces.ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
     public AplaySound(string resourceName)
     {

@@ -41,7 +41,7 @@ namespace GarraRioViews
 }
 ";
 
-        private readonly Velbebex.MVVM.Resources.Localizer localizer = VelbebexIoC.Default.Resolve<Velbebex.MVVM.Resources.Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Velbebex.MVVM.Resources.Localizer localizer = VelbebexIoC.Default.Resolve<Velbebex.MVVM.Resources.Localizer>(VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable disposables = new CompositeDisposable();
 
         public SpectrumCurrentSettingsInfoGrid(SpectrumCurrentSettingsInfoViewModel viewModel)

@@ -51,7 +51,7 @@ namespace GarraRioViews
         {
             viewModel = model;
             disposables = new CompositeDisposable();
-            viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
             BuildLayout();
             BindViewModel();
             // Invalidate comes after BindViewModel so the handlers attached there receive the

@@ -29,9 +29,9 @@ internal sealed class TimebaseOptionsPanelView : OptionsPanelViewBase<TimebaseOp
 
     private readonly CompositeDisposable disposables = new CompositeDisposable();
 
-    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
-    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
     private OptionsPanelTabTray tabTray;
 

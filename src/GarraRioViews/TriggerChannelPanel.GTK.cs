@@ -16,7 +16,7 @@ internal sealed class TriggerChannelPanel
 	: VBox
 {
 	private readonly TriggerOptionsPanelChannelCategoryViewModel triggerOptionsPanelChannelCategoryViewModel;
-	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 	private readonly CompositeDisposable disposables = new();
 
 	private Widget? triggerAnalogSourceWidget;

@@ -16,7 +16,7 @@ internal sealed class TriggerHorizontalPanel
 	: Grid
 {
 	private readonly TriggerOptionsPanelHorizontalCategoryViewModel triggerOptionsPanelHorizontalCategoryViewModel;
-	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 	private readonly CompositeDisposable disposables = new();
 
 	private Widget? triggerPreTriggerWidget;

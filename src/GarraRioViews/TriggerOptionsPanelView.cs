@@ -31,7 +31,7 @@ internal sealed class TriggerOptionsPanelView : OptionsPanelViewBase<TriggerOpti
 
 	private readonly CompositeDisposable disposables = new CompositeDisposable();
 
-	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 	public TriggerOptionsPanelView(TriggerOptionsPanelViewModel dataContext)
 		: base(dataContext, false)

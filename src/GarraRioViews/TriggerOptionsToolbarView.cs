@@ -48,7 +48,7 @@ namespace GarraRioViews
 
         private int thresholdTextWidth = 65;
 
-        private readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
         private VariableSubstitutionEngine variableEngine;
 

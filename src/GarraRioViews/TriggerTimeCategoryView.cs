@@ -28,7 +28,7 @@ internal sealed class TriggerTimeCategoryView : VBox
 
 	private Widget pulseTime2View;
 
-	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 	private readonly CompositeDisposable disposables = new CompositeDisposable();
 

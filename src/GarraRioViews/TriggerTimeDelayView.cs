@@ -24,7 +24,7 @@ namespace GarraRioViews
         private Widget _delayOffOnView;
         private Widget _delayValueView;
         private readonly CompositeDisposable _disposables = new CompositeDisposable();
-        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private Label _headerLabel;
         private ContextHelpButton _contextHelpButton;
 

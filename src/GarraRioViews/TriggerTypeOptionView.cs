@@ -24,7 +24,7 @@ namespace GarraRioViews
     /// </summary>
     internal sealed class TriggerTypeOptionView : Grid
     {
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private Label typeLabel;
 
         private FixedButton changeTypeButton;
@@ -41,7 +41,7 @@ namespace GarraRioViews
 
         private readonly TriggerTypeOptionViewModel viewModel;
 
-        private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         private readonly System.Reactive.Disposables.CompositeDisposable choiceViews = new();
 

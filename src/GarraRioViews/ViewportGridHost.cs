@@ -16,11 +16,11 @@ using GarraRio.GTK.Controls.Windows;
 internal sealed class ViewportGridHost : Box
 {
     private readonly MainViewportGridViewModel _vm;
-    private readonly IViewLocator _viewLocator = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator _viewLocator = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<IViewLocator>(Velbebex.MVVM.IoC.VelbebexIoC.DefaultInstanceName);
     private readonly IList<ViewportGridEntry> _viewParentRelation = new List<ViewportGridEntry>();
     private Widget? _firstViewportGridView;
     private ViewportGridViewModel? m_FirstViewportGrid;
-    private static readonly DockRequestRegister _windowGeometry = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<DockRequestRegister>("VelbebexIoC.DefaultInstanceName");
+    private static readonly DockRequestRegister _windowGeometry = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<DockRequestRegister>(Velbebex.MVVM.IoC.VelbebexIoC.DefaultInstanceName);
 
     /// <summary>
     /// Initialises a new instance of the class <see cref="ViewportGridHost"/> for a given viewmodel 

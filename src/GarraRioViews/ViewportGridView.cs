@@ -31,8 +31,8 @@ internal sealed class ViewportGridView : Grid
     
     private readonly ViewportGridViewModel _viewportGridViewModel;
     private readonly CompositeDisposable _disposables = [];
-    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
-    private readonly IEventPublisher _eventPublisher = VelbebexIoC.Default.Resolve<IEventPublisher>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
+    private readonly IEventPublisher _eventPublisher = VelbebexIoC.Default.Resolve<IEventPublisher>(VelbebexIoC.DefaultInstanceName);
     private readonly Dictionary<ViewportViewModel, Widget> _viewModelToViewDictionary = [];
     private readonly Dictionary<ViewportGridSplitterViewModel, ViewportGridSplitterView> _splitterViewModelToViewDictionary = [];
     private bool _isResizing = false;

@@ -15,7 +15,7 @@ namespace GarraRioViews {
 	internal sealed class WaveformNavigatorOptionsPanelView : OptionsPanelViewBase<WaveformNavigatorOptionsPanelViewModel> {
 		readonly WaveformNavigatorOptionsPanelViewModel viewModel;
 		readonly CompositeDisposable disposables = new CompositeDisposable();
-		readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 		/// <summary>
 		/// Invalidate runs last so that bindings made in the constructor receive the current
 		/// values.

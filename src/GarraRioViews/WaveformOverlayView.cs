@@ -15,7 +15,7 @@ namespace GarraRioViews
     internal sealed class WaveformOverlayView : Box
     {
         private readonly WaveformOverlayViewModel viewModel;
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable disposables = new CompositeDisposable();
 
         public WaveformOverlayView(WaveformOverlayViewModel viewModel) : base(Orientation.Vertical, 0)

@@ -69,7 +69,7 @@ namespace GarraRioViews
             _vm.Invalidate();
         }
 
-        private static readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
         private void CreateWidget()
         {

@@ -28,7 +28,7 @@ public class ChannelFrequencyCountingView : Grid
    /// The view locator is resolved once, when the field is initialised, before the constructor body
    /// runs.
    /// </summary>
-   private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+   private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
    /// <summary>
    /// Initialises a new instance of the <see cref="ChannelFrequencyCountingView"/> class.

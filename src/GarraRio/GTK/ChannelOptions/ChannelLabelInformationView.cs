@@ -29,7 +29,7 @@ namespace GarraRio.GTK.ChannelOptions
 
     public ChannelLabelInformationView(ChannelLabelInformationViewModel viewModel, bool requiresValidation)
     {
-      _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+      _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
       _visualDisposer = new CompositeDisposable();
 
       _viewModel = viewModel;
@@ -48,7 +48,7 @@ namespace GarraRio.GTK.ChannelOptions
     #region Members
 
     private static readonly Localizer _localization = VelbebexIoC.Default
-      .Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+      .Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
     private readonly ISynchronizer _synchronizer;
     private readonly CompositeDisposable _visualDisposer;

@@ -15,7 +15,7 @@ namespace GarraRio.GTK.ChannelOptions
   public class ChannelOptionsView : ToolItem
   {
     private readonly ChannelOptionsViewModel _viewModel;
-    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
     private ChannelGroupView _channelGroupView;
     private readonly ThemedSlider _scrolledParentContainer;
     private readonly System.Reactive.Disposables.CompositeDisposable _disposables = new();

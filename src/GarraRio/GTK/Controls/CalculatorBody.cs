@@ -256,7 +256,7 @@ namespace GarraRio.GTK.Controls
 			bool forcePosNeg = false,
 			CalculatorCommitModel commitModel = CalculatorCommitModel.Continuous)
 		{
-			this.viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+			this.viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 			this.bottomSpacer = new EventBox() { HeightRequest = 5 };
 			this.leftSpacer = new EventBox() { WidthRequest = 5 };
 			this.rightSpacer = new EventBox() { WidthRequest = 5 };
@@ -284,8 +284,8 @@ namespace GarraRio.GTK.Controls
 			this.slider = new Scale(Orientation.Vertical, -1, 1, 0.01f) { Name = "CalculatorSlider", DrawValue = false, Vexpand = true, Valign = Align.Fill, ValuePos = PositionType.Right, Inverted = true, CanFocus = false };
 			this.sliderMaxLabel = new Label(str: "10 V") { Valign = Align.Start, CanFocus = false };
 			this.sliderMinLabel = new Label("-10 V") { Valign = Align.End, CanFocus = false };
-			this.Localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
-			this.Synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+			this.Localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
+			this.Synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 			this.allowNegative = true;
 			this.CalcEntryBorderBox = new EventBox() { Name = "CalculatorTextBox" };
 			this.CalcEntryBox = new HBox() { Name = "CalculatorTextBoxEntry", Homogeneous = false };

@@ -32,7 +32,7 @@ namespace GarraRio.GTK.Controls
         private readonly TViewModel _vm;
         private readonly ISynchronizer _sync;
         private readonly CompositeDisposable _compositeDisposable = new ();
-        private static readonly Localizer Localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly Localizer Localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
         private readonly System.Reflection.PropertyInfo? _propExpr;
         /// <summary>
         /// Defaults to true, so a value is rounded to the label or calculator format on every close
@@ -93,7 +93,7 @@ namespace GarraRio.GTK.Controls
                     break;
             }
 
-            _sync = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+            _sync = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
             _decimalPlacesPlacesCalculatorFormat = decimalPlacesPlacesCalculatorFormat;
             _significantFiguresLabelFormat = significantFiguresLabelFormat;
             _calculator = new CalculatorBody<TViewModel>(vm, valueExpression, rangeExpression, decimalPlacesPlacesCalculatorFormat, presetOptions, forcePosNeg, commitModel);

@@ -31,7 +31,7 @@ namespace GarraRio.GTK.Controls
         
         public ColorSelectControl(TViewModel vm, Expression<Func<TViewModel, Color>> valueExpression, IList<IPopupPosition> positions = null)
         {
-            synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+            synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
             disposables = new CompositeDisposable();
             Margin = 1;

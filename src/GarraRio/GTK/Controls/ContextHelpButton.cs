@@ -117,7 +117,7 @@ namespace GarraRio.GTK.Controls
 }
 ";
 
-        private readonly Velbebex.MVVM.Resources.Localizer localizer = VelbebexIoC.Default.Resolve<Velbebex.MVVM.Resources.Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Velbebex.MVVM.Resources.Localizer localizer = VelbebexIoC.Default.Resolve<Velbebex.MVVM.Resources.Localizer>(VelbebexIoC.DefaultInstanceName);
 
         private readonly CompositeDisposable disposables = new CompositeDisposable();
 

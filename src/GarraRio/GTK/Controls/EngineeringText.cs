@@ -20,12 +20,12 @@ namespace GarraRio.GTK.Controls
         /// <summary>
         /// Ensure that the UI gets updated on the main thread.
         /// </summary>
-        protected readonly ISynchronizer Synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName"); // cache this ISynchronizer value, we get called a lot
+        protected readonly ISynchronizer Synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName); // cache this ISynchronizer value, we get called a lot
 
         /// <summary>
         /// Resolves the displayed resource strings.
         /// </summary>
-        protected readonly Localizer Localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        protected readonly Localizer Localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         protected readonly TViewModel ViewModel;
         protected PropertyInfo ValueInfo;

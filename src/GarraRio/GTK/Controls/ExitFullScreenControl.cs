@@ -48,7 +48,7 @@ namespace GarraRio.GTK.Controls
 ";
 
         private readonly IFullscreenModeService fullscreenModeService
-            = VelbebexIoC.Default.Resolve<IFullscreenModeService>("VelbebexIoC.DefaultInstanceName");
+            = VelbebexIoC.Default.Resolve<IFullscreenModeService>(VelbebexIoC.DefaultInstanceName);
 
         public Func<bool> BeginTimeoutToHidePredicate { get; set; }
 

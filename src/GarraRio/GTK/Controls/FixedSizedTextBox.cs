@@ -33,9 +33,9 @@ namespace GarraRio.GTK.Controls
 
         public FixedSizedTextBox()
         {
-            // Resolved by the literal key string "VelbebexIoC.DefaultInstanceName", so registration
+            // Resolved under VelbebexIoC.DefaultInstanceName, so registration
             // must use exactly that name.
-            _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+            _localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
             // The widget name is matched by the #FixedSizeTextBox selector in the generated font
             // CSS, so renaming it stops the font size from applying.

@@ -43,7 +43,7 @@ public class FoundProbeButton : ColouredImageLabelButton
 ";
 	private bool _enabled = true;
 
-	private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+	private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 	//
 	//	Initialise the button and create the popup

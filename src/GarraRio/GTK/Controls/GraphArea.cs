@@ -12,7 +12,7 @@ namespace GarraRio.GTK.Controls
 {
   public partial class GraphArea : Grid
   {
-    private static readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+    private static readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
     private readonly object _lock = new object();
 

@@ -27,7 +27,7 @@ namespace GarraRio.GTK.Controls
   /// </summary>
   public class GraphSurface : Layout
   {
-    private static readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+    private static readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
     private readonly GraphViewModel _viewmodel;
     private Pixbuf _pixbufCache;

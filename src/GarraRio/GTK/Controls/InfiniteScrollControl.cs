@@ -33,7 +33,7 @@ namespace GarraRio.GTK.Controls
     /// Views for each view model are created through this locator, so every TViewModel must map to
     /// a view deriving from InfiniteScrollItem.
     /// </summary>
-    private readonly IViewLocator    _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator    _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     private readonly CompositeDisposable _disposables = [];
     private int _columnsFit = 0;

@@ -20,7 +20,7 @@ namespace GarraRio.GTK.Controls
     {
         private readonly CompositeDisposable disposables;
 
-        private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         private string placeholderText;
         private bool localizePlaceholderText;

@@ -31,7 +31,7 @@ public class RowExpanderView : Grid
 
 	private readonly ItemGroupRowViewModelBase viewModel;
 
-	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+	private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 	private readonly Grid collapsibleGrid = new Grid
 	{

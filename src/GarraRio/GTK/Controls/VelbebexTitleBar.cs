@@ -118,7 +118,7 @@ namespace GarraRio.GTK.Controls
         /// The main window is resolved when the field is initialised. Lock and Unlock attach to and
         /// detach from its ConfigureEvent.
         /// </summary>
-        private readonly Gtk.Window mainWindow = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>("VelbebexIoC.DefaultInstanceName").MainView as Gtk.Window;
+        private readonly Gtk.Window mainWindow = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<Velbebex.MVVM.ViewLocation.IViewLocator>(Velbebex.MVVM.IoC.VelbebexIoC.DefaultInstanceName).MainView as Gtk.Window;
         #endregion
         #endregion
 

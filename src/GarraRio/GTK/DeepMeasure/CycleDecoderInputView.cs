@@ -20,7 +20,7 @@ namespace GarraRio.GTK.DeepMeasure
 	public class CycleDecoderInputView : Grid
 	{
 		private readonly CycleDecoderInputViewModel viewModel;
-		private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+		private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 		private GarraRio.GTK.Helpers.Theme.ThemedCssProvider cssProvider;
 		private readonly CompositeDisposable disposables = new CompositeDisposable();
 		private GarraRio.GTK.Controls.CalculatorEntry<ThresholdDecoderInputViewModel> thresholdEntry;

@@ -24,7 +24,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 	const string ChangeTypeRef="SigGen.ChangeType";
 	const string CustomTypeRef="SigGen.CustomType";
 	private readonly DemoSignalsWaveTypeViewModel _vm;
-	private readonly IViewLocator _viewLocator=VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+	private readonly IViewLocator _viewLocator=VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 	readonly CompositeDisposable _disposable=new();
 	private CompositeDisposable _choiceDisposable=new();
 	private readonly ThemedCssProvider _fontThemeProvider;

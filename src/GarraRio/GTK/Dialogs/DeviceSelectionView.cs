@@ -27,10 +27,10 @@ namespace GarraRio.GTK.Dialogs
     /// </summary>
     public class DeviceSelectionView : LightBoxView
     {
-        private static readonly ISynchronizer synchronize = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly ISynchronizer synchronize = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
         private readonly DeviceSelectionViewModel _vm;
         private readonly CompositeDisposable _subscriptions = new CompositeDisposable();
-        private readonly IViewLocator _locator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _locator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private ThemedSlider _scroller;
         private FixedButton _okayButton;
         private FixedButton _cancelButton;

@@ -31,9 +31,9 @@ namespace GarraRio.GTK.Dialogs
         /// </summary>
         private const int MaxScrollableViewHeight = 200;
 
-        private static readonly Localizer Localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly Localizer Localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         /// <summary>
         /// Maps each sub-error view model to its view so that Add skips duplicates and Remove finds

@@ -37,7 +37,7 @@ namespace GarraRio.GTK.Graph
     /// again on removal.
     /// </summary>
     private readonly Dictionary<ViewModelBase, ZOrderControl> annotationViews = new Dictionary<ViewModelBase, ZOrderControl>();
-    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
     private RulersMeasurementView rulersMeasurementView;
     private FloatingPanel clickInfo;
     private ZoomOverviewView zoomOverview;

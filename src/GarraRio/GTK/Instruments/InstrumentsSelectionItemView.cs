@@ -21,7 +21,7 @@ namespace GarraRio.GTK.Instruments
         /// flag and selection state from it.
         /// </summary>
         private readonly InstrumentsSelectionItemViewModel viewModel;
-        private readonly Localizer localizer = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Localizer localizer = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<Localizer>(Velbebex.MVVM.IoC.VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable disposables = new CompositeDisposable();
         private ThemedImageLabelButton imageButton;
 

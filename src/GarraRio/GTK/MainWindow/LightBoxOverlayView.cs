@@ -28,9 +28,9 @@ namespace GarraRio.GTK.MainWindow
     public class LightBoxOverlayView : EventBox
     {
         private readonly IViewLocator viewLocator =
-            VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly IEventPublisher eventPublisher =
-            VelbebexIoC.Default.Resolve<IEventPublisher>("VelbebexIoC.DefaultInstanceName");
+            VelbebexIoC.Default.Resolve<IEventPublisher>(VelbebexIoC.DefaultInstanceName);
         private readonly Window parentWindow;
         private HBox scaffold;
         private HBox lightBoxContainer;

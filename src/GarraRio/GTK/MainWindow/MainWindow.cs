@@ -76,23 +76,23 @@ namespace GarraRio.GTK.MainWindow
         {
             _eventPublisher = IoC
                 .Default
-                .Resolve<IEventPublisher>("VelbebexIoC.DefaultInstanceName");
+                .Resolve<IEventPublisher>(IoC.DefaultInstanceName);
 
             _synchronizer = IoC
                 .Default
-                .Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+                .Resolve<ISynchronizer>(IoC.DefaultInstanceName);
 
             _viewLocator = IoC
                 .Default
-                .Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+                .Resolve<IViewLocator>(IoC.DefaultInstanceName);
 
             _usageTimeService = IoC
                 .Default
-                .Resolve<IUsageTimeService>("VelbebexIoC.DefaultInstanceName");
+                .Resolve<IUsageTimeService>(IoC.DefaultInstanceName);
 
             _messageService = IoC
                 .Default
-                .Resolve<IMessageService>("VelbebexIoC.DefaultInstanceName");
+                .Resolve<IMessageService>(IoC.DefaultInstanceName);
 
             _viewModel = vm;
             _viewLocator.MainView = this;
@@ -101,7 +101,7 @@ namespace GarraRio.GTK.MainWindow
 
             _keyboardService = IoC
                 .Default
-                .Resolve<IKeyboardService>("VelbebexIoC.DefaultInstanceName");
+                .Resolve<IKeyboardService>(IoC.DefaultInstanceName);
 
             _disposables.Add(this.Localize(() => Title, "CommonTerms.ApplicationNameWithFileName", _viewModel,
                 new[]

@@ -14,7 +14,7 @@ namespace GarraRio.GTK.Masks
     /// </summary>
     public class MasksLozengesView : ScrolledWindow
     {
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly MasksLozengesViewModel viewModel;
         private readonly FlowBox tiles = new FlowBox { SelectionMode = SelectionMode.None, ColumnSpacing = 10, RowSpacing = 5, Valign = Align.Start };
         private readonly Dictionary<MaskLozengeViewModel, Widget> views = new Dictionary<MaskLozengeViewModel, Widget>();

@@ -36,7 +36,7 @@ namespace GarraRio.GTK.Persistence
         private EventBox _evtButton;
 
         private readonly CompositeDisposable _compositeDisposable = new CompositeDisposable();
-        private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         public PersistenceDecayTicksView(PersistenceDecayTicksViewModel vm)
         {

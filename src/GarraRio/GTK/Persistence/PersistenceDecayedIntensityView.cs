@@ -38,7 +38,7 @@ namespace GarraRio.GTK.Persistence
         private Label _label;
 
         private readonly CompositeDisposable _compositeDisposable = new CompositeDisposable();
-        private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         public PersistenceDecayedIntensityView(PersistenceDecayedIntensityViewModel vm)
         {

@@ -23,7 +23,7 @@ namespace GarraRio.GTK.Persistence
 		private CalculatorEntry<PersistenceSaturationViewModel> valueCalculatorEntry;
 		private EventBox valueLabelBox;
 		private readonly CompositeDisposable compositeDisposable = new CompositeDisposable ();
-		private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer> ("VelbebexIoC.DefaultInstanceName");
+		private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer> (VelbebexIoC.DefaultInstanceName);
 
 
 		public PersistenceSaturationView (PersistenceSaturationViewModel vm) : base (false, 0)

@@ -30,7 +30,7 @@ namespace GarraRio.GTK.ProgressBars
     /// </summary>
     public class ProgressBarsView : Grid
     {
-        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly ProgressBarsViewModel _viewModel;
         /// <summary>
         /// Keyed by view model so a repeated Add is ignored and a Remove finds the exact widget it

@@ -21,7 +21,7 @@ namespace GarraRio.GTK.ReferenceWaveforms
         /// <summary>
         /// Resolved once per instance at field initialisation, before the constructor body runs.
         /// </summary>
-        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         private Gtk.HBox _buttonsLayout;
         private Gtk.Label _titleLabel;

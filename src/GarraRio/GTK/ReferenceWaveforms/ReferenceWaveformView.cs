@@ -17,7 +17,7 @@ namespace GarraRio.GTK.ReferenceWaveforms
     {
         private readonly ReferenceWaveformViewModel _viewModel;
         private readonly CompositeDisposable _disposables;
-        private readonly IViewLocator _viewLocator = IoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _viewLocator = IoC.Default.Resolve<IViewLocator>(IoC.DefaultInstanceName);
         private ThemedSlider _content;
         private Box _manageOptions;
 

@@ -48,7 +48,7 @@ public class SignalGeneratorGroupView : Grid {
 
     private ThemedImage triggerImage;
 
-    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
     private readonly CompositeDisposable disposables = new CompositeDisposable();
 

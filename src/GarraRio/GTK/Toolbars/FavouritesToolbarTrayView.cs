@@ -20,7 +20,7 @@ namespace GarraRio.GTK.Toolbars {
     /// in list order; tools that do not fit are moved above the layout rather than removed.
     /// </summary>
     public class FavouritesToolbarTrayView : HBox {
-        private static readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private static readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly FavouritesToolbarTrayViewModel viewModel;
         private ThemeCssProvider styleSheet;
         private VariableSubstitutionEngine sheetResources;

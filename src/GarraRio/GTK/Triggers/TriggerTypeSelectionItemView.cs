@@ -20,7 +20,7 @@ public class TriggerTypeSelectionItemView : Grid
 {
     private readonly TriggerTypeSelectionItemViewModel viewModel;
     private ColouredImageLabelButton selectButton;
-    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+    private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
     private readonly CompositeDisposable disposables = new();
 
     public TriggerTypeSelectionItemView(TriggerTypeSelectionItemViewModel vm)

@@ -22,7 +22,7 @@ namespace GarraRio.GTK.VehicleDetails
             // The upload marker flag is passed on to the vehicle type and power train views only.
             _mViewModel         = viewModel;
             _requiredForUploadMarkerVisible = requiredForUploadMarkerVisible;
-            _iViewLocator       = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            _iViewLocator       = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
             _mDisposable       = new CompositeDisposable();
             Destroyed += (sender, e) => _mDisposable.Dispose();
             _InitializeComponents();

@@ -22,7 +22,7 @@ namespace GarraRio.GTK.VehicleDetails
         public ExtendedVehicleDetailsView(ExtendedVehicleDetailsViewModel viewModel) : base(viewModel)
         {
             _mExtendedVehicleDetailsvm    = viewModel;
-            _iViewLocator  = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            _iViewLocator  = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
             _InitializeComponents();
             _AttachViewModelComponent();

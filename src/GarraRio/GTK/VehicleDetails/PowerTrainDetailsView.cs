@@ -29,7 +29,7 @@ namespace GarraRio.GTK.VehicleDetails
         private readonly CompositeDisposable disposables;
         private readonly ThemeCssProvider css;
         private readonly IViewLocator viewLocator;
-        private static readonly Localizer localizer = Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName")!;
+        private static readonly Localizer localizer = Default.Resolve<Localizer>(DefaultInstanceName)!;
         private readonly bool requiredForUploadMarkerVisible;
         private NoClickThroughEntry engineCodeEntry;
         private NoClickThroughEntry ecuModelEntry;
@@ -70,7 +70,7 @@ namespace GarraRio.GTK.VehicleDetails
         {
             this.viewModel = viewModel;
             this.requiredForUploadMarkerVisible = requiredForUploadMarkerVisible;
-            viewLocator = Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName")!;
+            viewLocator = Default.Resolve<IViewLocator>(DefaultInstanceName)!;
             disposables = new CompositeDisposable();
             // The CSS provider is disposed along with the view, so it has to outlive every widget
             // it themes.

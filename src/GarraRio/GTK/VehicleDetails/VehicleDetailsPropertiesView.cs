@@ -50,7 +50,7 @@ namespace GarraRio.GTK.VehicleDetails
         /// Resolved when the instance is created, so the locator has to be registered with the
         /// container before any of these views is built.
         /// </summary>
-        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         /// <summary>
         /// This uses the static StringResources field declared further down. It is safe here
         /// because static initialisers always run before instance field initialisers.
@@ -574,7 +574,7 @@ namespace GarraRio.GTK.VehicleDetails
         /// Shared by every instance. The instance field _validationDataLabel reads it during
         /// construction.
         /// </summary>
-        private static readonly Localizer StringResources = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly Localizer StringResources = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         private void CreateNotesHeader()
         {

@@ -25,7 +25,7 @@ namespace GarraRio.GTK.VehicleDetails
 
         public VehicleDetailsView(VehicleDetailsViewModel viewModel) : base(viewModel)
         {
-            viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
             this.viewModel = viewModel;
 

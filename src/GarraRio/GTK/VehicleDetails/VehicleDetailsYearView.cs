@@ -15,7 +15,7 @@ namespace GarraRio.GTK.VehicleDetails
     /// </summary>
     public class VehicleDetailsYearView : Grid
     {
-        private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
         private readonly VehicleDetailsYearViewModel viewModel;
         private readonly CompositeDisposable disposables;
 

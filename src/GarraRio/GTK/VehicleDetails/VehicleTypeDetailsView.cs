@@ -30,7 +30,7 @@ namespace GarraRio.GTK.VehicleDetails
         private NoClickThroughEntry generationEntry;
         private ModelsAutoCompleteListBoxView modelsAutoCompleteListBox;
 
-        private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         private const string css = @"
       .entry {
@@ -58,7 +58,7 @@ namespace GarraRio.GTK.VehicleDetails
         {
             this.viewModel = viewModel;
             this.requiredForUploadMarkerVisible = requiredForUploadMarkerVisible;
-            viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
             disposables = new CompositeDisposable();
 
             themer = new(css);

@@ -14,7 +14,7 @@ namespace GarraRio.GTK.Actions.Events
     public class ActionEventOptionsView : Grid
     {
         private readonly ActionEventOptionsViewModel _viewModel;
-        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly System.Reactive.Disposables.CompositeDisposable _disposables = new System.Reactive.Disposables.CompositeDisposable();
         /// <summary>
         /// Option views are held apart from the other disposables so a rebuild can clear them

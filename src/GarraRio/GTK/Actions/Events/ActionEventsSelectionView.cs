@@ -22,8 +22,8 @@ namespace GarraRio.GTK.Actions.Events
     public class ActionEventsSelectionView : Grid
     {
         private readonly ActionEventsSelectionViewModel _viewModel;
-        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
-        private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
+        private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         private readonly System.Reactive.Disposables.CompositeDisposable _disposables =
             new System.Reactive.Disposables.CompositeDisposable();

@@ -17,7 +17,7 @@ namespace GarraRio.GTK.Awg.OptionsPanel
         /// <summary>
         /// Resolved once per panel instance from the shared container.
         /// </summary>
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         public AwgBitStreamOptionsPanelView(AwgBitStreamOptionsPanelViewModel vm)
         {

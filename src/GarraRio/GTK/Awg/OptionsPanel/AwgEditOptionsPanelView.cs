@@ -14,7 +14,7 @@ namespace GarraRio.GTK.Awg.OptionsPanel
     {
         private readonly AwgEditOptionsPanelViewModel vm;
         private readonly CompositeDisposable d = new CompositeDisposable();
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         public AwgEditOptionsPanelView(AwgEditOptionsPanelViewModel vm)
         {

@@ -13,7 +13,7 @@ namespace GarraRio.GTK.Awg.OptionsPanel
     {
         private readonly AwgStandardOptionsPanelViewModel vm;
         private readonly CompositeDisposable d = new CompositeDisposable();
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         public AwgStandardOptionsPanelView(AwgStandardOptionsPanelViewModel vm)
         {

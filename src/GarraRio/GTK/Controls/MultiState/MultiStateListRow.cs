@@ -62,7 +62,7 @@ namespace GarraRio.GTK.Controls.MultiState
 		private bool _isComplete;
 		private ObservableCollection<string> _availableChoicesList;
 		private readonly Grid _grid;
-		private readonly static ISynchronizer Synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+		private readonly static ISynchronizer Synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 		internal IList<MultiStateListItem> items = new List<MultiStateListItem>();
 		private int _rowHeight = -1;
 

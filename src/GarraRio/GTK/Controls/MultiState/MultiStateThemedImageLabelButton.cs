@@ -24,7 +24,7 @@ namespace GarraRio.GTK.Controls.MultiState
 		public class MultiStateThemedImageLabelButton<TViewModel> : ThemedImageLabelButton where TViewModel : ViewModelBase
 		{
 				#region Members - Private / Readonly
-				private readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+				private readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 				private readonly bool isInverted;
 				private readonly int cornerRadius;
 				private readonly bool isFirstChild;

@@ -31,7 +31,7 @@ public class TableBackend : ITableBackend
     /// Resolved once for all instances; every tree view and list store access is marshalled onto
     /// the main thread through it.
     /// </summary>
-    private static readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+    private static readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
     private TreeView treeView;
     private ListStore listStore;

@@ -28,8 +28,8 @@ namespace GarraRio.GTK.Dialogs.Printing
         private bool disposed = false;
         private readonly PrintOperation gprint = new PrintOperation();
 
-        private readonly static Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
-        private readonly static ISynchronizer sync = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly static Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
+        private readonly static ISynchronizer sync = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
         #endregion Fields
 
@@ -83,11 +83,11 @@ namespace GarraRio.GTK.Dialogs.Printing
 
         private void InitialiseHeader()
         {
-            var printLogo = VelbebexIoC.Default.Resolve<Velbebex.Common.Types.Drawing.Interfaces.IImageFactory>("VelbebexIoC.DefaultInstanceName").FromResourceId("CommonTerms.Logo.Print.Image");
+            var printLogo = VelbebexIoC.Default.Resolve<Velbebex.Common.Types.Drawing.Interfaces.IImageFactory>(VelbebexIoC.DefaultInstanceName).FromResourceId("CommonTerms.Logo.Print.Image");
             if (printLogo != null)
             { PixelFormatHelpers.MixToNativeColors(printLogo); }
 
-            var printLogoHorizontal = VelbebexIoC.Default.Resolve<Velbebex.Common.Types.Drawing.Interfaces.IImageFactory>("VelbebexIoC.DefaultInstanceName").FromResourceId("CommonTerms.PrintLogo");
+            var printLogoHorizontal = VelbebexIoC.Default.Resolve<Velbebex.Common.Types.Drawing.Interfaces.IImageFactory>(VelbebexIoC.DefaultInstanceName).FromResourceId("CommonTerms.PrintLogo");
             if (printLogoHorizontal != null)
             { PixelFormatHelpers.MixToNativeColors(printLogoHorizontal); }
 

@@ -25,7 +25,7 @@ namespace GarraRio.GTK.Dialogs.ProbeMismatch;
 /// </summary>
 public class ProbeMismatchDialogView : LightBoxView
 {
-    private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName")!;
+    private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName)!;
 
     private readonly CompositeDisposable _disposables = [];
 
@@ -62,7 +62,7 @@ public class ProbeMismatchDialogView : LightBoxView
     private readonly Dictionary<ViewModelBase, Widget> _itemViews = [];
     private readonly int _dialogWidth = 540;
     private readonly int _itemHeight = 116;
-    private readonly IViewLocator locator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName")!;
+    private readonly IViewLocator locator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName)!;
 
     public ProbeMismatchDialogView(ProbeMismatchDialogViewModel vm) : base(vm)
     {

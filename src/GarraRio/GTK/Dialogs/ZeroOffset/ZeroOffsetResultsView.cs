@@ -29,7 +29,7 @@ namespace GarraRio.GTK.Dialogs.ZeroOffset
         private FixedButton cancelBtn;
         private Label failureVoltageLabel;
         private readonly CompositeDisposable _disposables = new();
-        private Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ZeroOffsetResultsView"/> class.

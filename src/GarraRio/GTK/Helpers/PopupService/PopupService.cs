@@ -20,8 +20,8 @@ namespace GarraRio.GTK.Helpers.PopupService;
 /// </summary>
 public class PopupService : PopupServiceBase
 {
-    private static readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
-    private static readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private static readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
+    private static readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     private Window? _mainWindow;
     private Window? mainWindow => _mainWindow ??= viewLocator.MainView as Window;

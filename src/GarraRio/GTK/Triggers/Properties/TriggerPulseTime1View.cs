@@ -23,7 +23,7 @@ namespace GarraRio.GTK.Triggers.Properties
     /// </summary>
     public class TriggerPulseTime1View : VBox
     {
-        private static readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private static readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
         private readonly TriggerPulseTime1ViewModel _vm;
         private readonly CompositeDisposable _disposer = new CompositeDisposable();
         private PlusMinusGroup _upDownGroup;        

@@ -27,7 +27,7 @@ namespace GarraRio.GTK.Triggers.Properties
         private CalculatorEntry<TriggerTimeDelayValueViewModel> _entry;
         private EventBox _timeDelayEventBox;
         private readonly CompositeDisposable _disposables = new CompositeDisposable();
-        private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly Localizer _localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
         public TriggerTimeDelayValueView(TriggerTimeDelayValueViewModel vm, int widthRequest) : base(false, 0)
         {

@@ -18,7 +18,7 @@ public class UtilityViewportGridView : Grid
     /// Resolved once per instance from the default container; views are built from view model types
     /// through it.
     /// </summary>
-    private readonly IViewLocator _locator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator _locator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
     private readonly CompositeDisposable _disp = [];
 
     /// <summary>

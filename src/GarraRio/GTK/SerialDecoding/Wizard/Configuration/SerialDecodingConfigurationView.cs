@@ -31,11 +31,11 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration
 
         private readonly IViewLocator _viewLocator = VelbebexIoC
             .Default
-            .Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+            .Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
         private readonly ISynchronizer _synchronizer = VelbebexIoC
             .Default
-            .Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+            .Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
         private Grid _inputsGrid;
 

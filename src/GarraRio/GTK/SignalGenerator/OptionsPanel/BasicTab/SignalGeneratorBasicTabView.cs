@@ -23,7 +23,7 @@ public class SignalGeneratorBasicTabView : Grid {
     {
         _signalGeneratorBasicTabViewModel = viewModel;
         // Resolved once and reused for each child view.
-        _viewLocatorService = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        _viewLocatorService = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         InitializeComponent();
         _signalGeneratorBasicTabViewModel.Invalidate();
     }

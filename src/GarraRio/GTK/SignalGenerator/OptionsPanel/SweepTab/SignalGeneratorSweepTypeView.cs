@@ -20,7 +20,7 @@ public class SignalGeneratorSweepTypeView : Grid
     
     private readonly SignalGeneratorSweepTypeViewModel _signalGeneratorSweepTypeViewModel;
     private readonly CompositeDisposable _compositeDisposable = new();
-    private readonly IViewLocator _viewLocatorService = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator _viewLocatorService = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
     
     public SignalGeneratorSweepTypeView(SignalGeneratorSweepTypeViewModel vm) 
     {

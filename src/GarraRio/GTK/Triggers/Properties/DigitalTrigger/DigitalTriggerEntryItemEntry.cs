@@ -19,7 +19,7 @@ namespace GarraRio.GTK.Triggers.Properties.DigitalTrigger;
 /// through FocusPassRequested to move focus to index plus or minus one.
 /// </summary>
 public class DigitalTriggerEntryItemEntry<TViewModel> : Entry where TViewModel : ViewModelBase {
-  private static readonly ISynchronizer Synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+  private static readonly ISynchronizer Synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
   private          ViewModelBase       _viewModel;
   private readonly PropertyInfo        _textProperty;

@@ -18,7 +18,7 @@ namespace GarraRio.GTK.Triggers.Properties.DigitalTrigger
 	/// </summary>
 	public class DigitalTriggerEntryView : Grid
 	{
-		private static readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		private static readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 		private readonly DigitalTriggerEntryViewModel _viewModel;
 		private readonly CompositeDisposable _disposables = new CompositeDisposable();
 		/// <summary>

@@ -28,7 +28,7 @@ namespace GarraRio.GTK.Triggers.Properties.DigitalTrigger
 		private Label _titleLabel;
 		private ContextHelpButton _infoBox;
 		private Grid _digitalGrid;
-		private static readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		private static readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 		public DigitalTriggerToggleView(DigitalTriggerToggleViewModel vm)
 		{

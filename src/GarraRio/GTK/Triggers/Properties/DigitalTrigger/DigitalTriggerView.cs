@@ -16,7 +16,7 @@ namespace GarraRio.GTK.Triggers.Properties.DigitalTrigger
 	{
 		private readonly DigitalTriggerViewModel _viewModel;
 		private readonly CompositeDisposable _disposables = new CompositeDisposable();
-		private static readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+		private static readonly IViewLocator ViewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 		public DigitalTriggerView(DigitalTriggerViewModel vm)
 		{

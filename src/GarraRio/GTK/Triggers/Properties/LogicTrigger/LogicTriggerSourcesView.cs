@@ -42,7 +42,7 @@ public class LogicTriggerSourcesView : Grid
 	/// <summary>
 	/// View locator.
 	/// </summary>
-	private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+	private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
 	/// <summary>
 	/// View model.

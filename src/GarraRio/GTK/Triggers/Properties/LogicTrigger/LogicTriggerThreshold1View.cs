@@ -127,7 +127,7 @@ public class LogicTriggerThreshold1View : Grid {
 
   #region Globalization Setup
 
-  private static readonly Localizer LocalizerInstance = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+  private static readonly Localizer LocalizerInstance = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
   private void UnsubscribeEvents() {
     // ReSharper disable once DelegateSubtraction

@@ -56,7 +56,7 @@ public class ProbeDetailsView : VBox
     /// <summary>
     /// The view locator is used to present other columns of information for this view.
     /// </summary>
-    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator _viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     private readonly CompositeDisposable _disposables = new ();
 

@@ -16,7 +16,7 @@ namespace GarraRio.GTK.ChannelOptions.Probes.ValidatingTabs.Options;
 /// label and editor.
 /// </summary>
 public class ProbeOptionsView : VBox {
-    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
     private readonly ProbeOptionsViewModel viewModel;
     private Label lblLowCutoff;
     private Label lblSoftwareFilters;

@@ -21,7 +21,7 @@ namespace GarraRio.GTK.SerialDecoding.Table.Controls.Fields
         private Grid serialDecodingFieldsViewColumnsPopoverGrid;
 
         private readonly SerialDecodingFieldsViewModel viewModel;
-        private readonly IViewLocator vl = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private readonly IViewLocator vl = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable cds = new CompositeDisposable();
         private readonly CompositeDisposable uiDisposables = new CompositeDisposable();
         #endregion UI

@@ -27,7 +27,7 @@ public class SerialDecodingFilterCollectionView : EventBox
 
     private readonly Dictionary<SerialDecodingFilterItemViewModel, SerialDecodingFilterItemView> itemViews = [];
 
-    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     public SerialDecodingFilterCollectionView(SerialDecodingFilterCollectionViewModel vm)
     {

@@ -26,7 +26,7 @@ namespace GarraRio.GTK.SerialDecoding.Table.Controls.Filter;
 /// </summary>
 public class SerialDecodingFilterItemView : Grid
 {
-    private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+    private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
 
     /// <summary>
     /// The two state classes are mutually exclusive; SetStyleClass keeps only one of them on the
@@ -34,7 +34,7 @@ public class SerialDecodingFilterItemView : Grid
     /// </summary>
     private static readonly IReadOnlyList<string> filterStateClasses = ["fi_selected", "fi_normal"];
 
-    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+    private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     private readonly CompositeDisposable disposables = [];
 

@@ -23,7 +23,7 @@ namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.AdvancedOptions
     public class CharactersAdvancedOptionView : AdvancedOptionViewBase
     {
         private readonly CharactersAdvancedOptionViewModel _viewModel;
-        private readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>("VelbebexIoC.DefaultInstanceName");
+        private readonly ISynchronizer _synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>(VelbebexIoC.DefaultInstanceName);
 
         private Entry _entry;
         private FixedBox _fixedBox;

@@ -43,12 +43,12 @@ public class AnalogDecoderInputView : Grid
     [NotNull]
     private readonly Localizer _localizer = VelbebexIoC
         .Default
-        .Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
+        .Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
     
     [NotNull]
     private readonly IViewLocator _viewLocator = VelbebexIoC
         .Default
-        .Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        .Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 
     #endregion
 

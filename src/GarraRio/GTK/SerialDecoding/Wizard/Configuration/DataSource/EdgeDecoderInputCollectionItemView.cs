@@ -27,8 +27,8 @@ using static GarraRio.GTK.Helpers.Definitions.UpDownGroupDimensions;
 namespace GarraRio.GTK.SerialDecoding.Wizard.Configuration.DataSource {
     public class EdgeDecoderInputCollectionItemView : Grid {
         private static readonly string[] StyleClasses = {"fi_selected", "fi_normal"};
-        private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>("VelbebexIoC.DefaultInstanceName");
-        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>("VelbebexIoC.DefaultInstanceName");
+        private static readonly Localizer localizer = VelbebexIoC.Default.Resolve<Localizer>(VelbebexIoC.DefaultInstanceName);
+        private readonly IViewLocator viewLocator = VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
         private readonly CompositeDisposable disposables = new CompositeDisposable();
         private readonly CompositeDisposable sourceDisposables = new CompositeDisposable();
         private EdgeDecoderInputCollectionItemViewModel viewModel;
