@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using GarraRio.Tests.Framework;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.MainWindow;
@@ -52,6 +53,18 @@ namespace GarraRio.Tests.MainWindow
         {
             Descendants(widget).OfType<Gtk.Button>().First().Click();
             Pump();
+        }
+
+        /// <summary>Gives the widget a left-button event as GDK delivers it; true when the widget stopped it.</summary>
+        public static bool SendLeftButton(Gtk.Widget widget, Gdk.EventType type)
+        {
+            var evnt = Gdk.EventHelper.New(type);
+            // GdkEventButton: type, window (8), ..., state (48), button (52) (x86-64 layout).
+            Marshal.WriteIntPtr(evnt.Handle, 8, widget.Window.Handle);
+            Marshal.WriteInt32(evnt.Handle, 52, 1);
+            var handled = widget.ProcessEvent(evnt);
+            Pump();
+            return handled;
         }
 
         public static Gtk.Widget Find(Gtk.Widget root, string typeName) =>

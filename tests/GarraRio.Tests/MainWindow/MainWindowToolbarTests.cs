@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Runtime.InteropServices;
 using Velbebex.MVVM.Resources;
 using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.OptionsPanel;
@@ -17,18 +16,6 @@ namespace GarraRio.Tests.MainWindow
     [Collection("Gtk")]
     public class MainWindowToolbarTests
     {
-        /// <summary>Gives the widget a left-button event as GDK delivers it; true when the widget stopped it.</summary>
-        private static bool SendLeftButton(Gtk.Widget widget, Gdk.EventType type)
-        {
-            var evnt = Gdk.EventHelper.New(type);
-            // GdkEventButton: type, window (8), ..., state (48), button (52) (x86-64 layout).
-            Marshal.WriteIntPtr(evnt.Handle, 8, widget.Window.Handle);
-            Marshal.WriteInt32(evnt.Handle, 52, 1);
-            var handled = widget.ProcessEvent(evnt);
-            Pump();
-            return handled;
-        }
-
         [Fact]
         public void ToolbarMoreToolsTile_OpensThePanel_AndItsReleaseDoesNotCloseIt()
         {

@@ -7,6 +7,7 @@ using Velbebex.GarraRio.Model.Triggers;
 using Velbebex.Interfaces.Triggers;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
+using Velbebex.Services.OptionsPanel;
 using Velbebex.ViewModels.MainWindow;
 using Velbebex.ViewModels.OptionsPanel;
 using Xunit;
@@ -53,6 +54,34 @@ namespace GarraRio.Tests.Triggers
                 model.Dispose();
                 Bootstrap.ShutDown();
             }
+        }
+
+        [Fact]
+        public void Choosing_a_type_in_the_reopened_trigger_panel_raises_no_gtk_critical()
+        {
+            MainWindowRun.Run(window =>
+            {
+                var summary = MainWindowRun.Descendants(window).OfType<Gtk.EventBox>().First(e => e.Accessible.Name == "AdvancedTriggerOptionsButton");
+                // Open, close (its views are disposed) and open again with the same view model.
+                MainWindowRun.SendLeftButton(summary, Gdk.EventType.ButtonRelease);
+                MainWindowRun.SendLeftButton(summary, Gdk.EventType.ButtonRelease);
+                MainWindowRun.SendLeftButton(summary, Gdk.EventType.ButtonRelease);
+                var panel = (TriggerOptionsPanelViewModel)OptionsPanelService.Instance.CurrentViewModel;
+                var criticals = new List<string>();
+                GLib.LogFunc log = (domain, level, message) => criticals.Add(message);
+                uint handler = GLib.Log.SetLogHandler("Gtk", GLib.LogLevelFlags.Critical, log);
+                try
+                {
+                    panel.TriggerTypeVM.Choices.Single(c => c.TriggerType == TriggerType.Window).SelectTriggerTypeCommand.Execute(null);
+                    MainWindowRun.Pump();
+                }
+                finally
+                {
+                    GLib.Log.RemoveLogHandler("Gtk", handler);
+                }
+
+                Assert.Empty(criticals);
+            });
         }
 
         /// <summary>Whether a widget of the type is drawn: it and all its parents are visible.</summary>
