@@ -34,18 +34,18 @@ namespace GarraRio.GTK.Controls.MultiState
     {
         #region -  fields & constants  -
 
-        private readonly ISynchronizer aa      = VelbebexIoC.Default.Resolve<ISynchronizer>();
-        private readonly Localizer     ch      = VelbebexIoC.Default.Resolve<Localizer>();
-        private readonly PropertyInfo  cj;
-        private readonly TViewModel    ect;
-        private readonly ThemedImage   t;
-        private readonly FixedSizedTextBox bg = new FixedSizedTextBox();
+        private readonly ISynchronizer synchronizer = VelbebexIoC.Default.Resolve<ISynchronizer>();
+        private readonly Localizer     localizer    = VelbebexIoC.Default.Resolve<Localizer>();
+        private readonly PropertyInfo  isSelectedProperty;
+        private readonly TViewModel    viewModel;
+        private readonly ThemedImage   themedImage;
+        private readonly FixedSizedTextBox captionTextBox = new FixedSizedTextBox();
         
         /// <summary>
         /// CSS template; the upper-case tokens are replaced per button in PrepareStyleTemplate, and
         /// the {{...}} parts are resolved by the substitution engine and theme provider.
         /// </summary>
-        private const string k = @"
+        private const string StyleTemplate = @"
 @define-color ptib_fg_normal {{MultiStateNormalForegroundColor}};
 @define-color ptib_fg_pressed {{MultiStatePressedForegroundColor}};
 @define-color ptib_fg_disabled {{MultiStateDisabledForegroundColor}};
@@ -139,14 +139,14 @@ namespace GarraRio.GTK.Controls.MultiState
   border-color: @ptib_border_normal;
 }
 ";
-        private readonly bool                  ci;
-        private readonly bool                  ck;
-        private readonly bool                  cl;
-        private readonly bool                  cm;
-        private readonly bool                  cn;
-        private readonly bool                  co;
-        private readonly bool                  cp;
-        private readonly MultiStateListOrientation cq;
+        private readonly bool                  isFixedSize;
+        private readonly bool                  isFirstChild;
+        private readonly bool                  isLastChild;
+        private readonly bool                  isLeft;
+        private readonly bool                  isRight;
+        private readonly bool                  isTop;
+        private readonly bool                  isBottom;
+        private readonly MultiStateListOrientation orientation;
 
         #endregion - fields & constants -
 
@@ -154,42 +154,42 @@ namespace GarraRio.GTK.Controls.MultiState
             string resourceId = null, bool isFirst = false, bool isLast = false, bool isLeft = false, bool isRight = false, bool isTop=false, bool isBottom = false, int width = -1, int height = -1, bool fixedSize = true, MultiStateListOrientation orientation = MultiStateListOrientation.Horizontal,
             bool isLocalized = true, int titleMargin = 0) : base(false, Align.Fill, Align.Fill)
         {
-            ect = vm;
-            ci = fixedSize;
-            ck = isFirst;
-            cl = isLast;
-            cm = isLeft;
-            cn = isRight;
-            co = isTop;
-            cp = isBottom;
-            cq = orientation;
+            viewModel = vm;
+            isFixedSize = fixedSize;
+            isFirstChild = isFirst;
+            isLastChild = isLast;
+            this.isLeft = isLeft;
+            this.isRight = isRight;
+            this.isTop = isTop;
+            this.isBottom = isBottom;
+            this.orientation = orientation;
             
             if (cmd != null)
             {
                 Disposable.Add(this.AttachObserver(cmd));
             }
                         
-            if (ect != null && isSelectedExpression != null)
+            if (viewModel != null && isSelectedExpression != null)
             { 
                 // The expression body must be a plain member access such as vm => vm.Prop;
                 // anything else throws an InvalidCastException here, and a field gives null, which
                 // turns the binding off.
-                cj = ((MemberExpression)isSelectedExpression.Body).Member as PropertyInfo;
+                isSelectedProperty = ((MemberExpression)isSelectedExpression.Body).Member as PropertyInfo;
                 
-                if (cj != null)
+                if (isSelectedProperty != null)
                 {
                     // Seeds the selection from the view model before subscribing, so the first
                     // style matches the current value.
-                    this.Selected = (bool)cj.GetValue(ect);
+                    this.Selected = (bool)isSelectedProperty.GetValue(viewModel);
                     // Reacts only to changes of the bound property, on the main scheduler, because
                     // GTK widgets must be touched on the UI thread.
-                    Disposable.Add(vm.WhenPropertyChanged.Where(a => a.Equals(cj.Name)).ObserveOn(aa.MainScheduler).Subscribe( a =>
+                    Disposable.Add(vm.WhenPropertyChanged.Where(a => a.Equals(isSelectedProperty.Name)).ObserveOn(synchronizer.MainScheduler).Subscribe( a =>
                     {
                         // Events can still arrive after the view model is disposed; reading it
                         // then is skipped.
                         if (!vm.IsDisposed)
                         {
-                            this.IsSelected = (bool)cj.GetValue(ect);
+                            this.IsSelected = (bool)isSelectedProperty.GetValue(viewModel);
                             OnStateChanged(State);
                         }
                     }));
@@ -202,15 +202,15 @@ namespace GarraRio.GTK.Controls.MultiState
             {
                 // A resource holding bytes is taken as an image; otherwise the id is used as a
                 // text key, or as literal text when isLocalized is false.
-                if(ch.GetObject(resourceId) is byte[] )
+                if(localizer.GetObject(resourceId) is byte[] )
                 {
-                    t = new ThemedImage(resourceId, width, height);
-                    ContentGrid.Add(t);
-                    Disposable.Add(t);
+                    themedImage = new ThemedImage(resourceId, width, height);
+                    ContentGrid.Add(themedImage);
+                    Disposable.Add(themedImage);
                 }
-                if(t == null && isLocalized)
+                if(themedImage == null && isLocalized)
                 {
-                    bg = new FixedSizedTextBox
+                    captionTextBox = new FixedSizedTextBox
                          {
                              Hexpand     = true,
                              Vexpand     = false,
@@ -225,12 +225,12 @@ namespace GarraRio.GTK.Controls.MultiState
                              MarginLeft  = titleMargin,
                              MarginRight = titleMargin
                          };
-                    ContentGrid.Add(bg);
-                    bg.LocalizeContentText(resourceId);
+                    ContentGrid.Add(captionTextBox);
+                    captionTextBox.LocalizeContentText(resourceId);
                 }
-                if(t == null && !isLocalized)
+                if(themedImage == null && !isLocalized)
                 {
-                    bg = new FixedSizedTextBox
+                    captionTextBox = new FixedSizedTextBox
                          {
                              Hexpand     = true,
                              Vexpand     = false,
@@ -244,31 +244,32 @@ namespace GarraRio.GTK.Controls.MultiState
                              ContentText = resourceId,
                              MaxWidth    = width > -1 || !fixedSize? width - 4 : 10,
                          };
-                    ContentGrid.Add(bg);
+                    ContentGrid.Add(captionTextBox);
                 }
             }
 
-            // Must come after bg is set up, since the text style class is applied to the final bg.
+            // Must come after captionTextBox is set up, since the text style class is applied to the final
+            // captionTextBox.
             SetupStyle();
         }
 
         protected override void OnStateChanged(StateType previousState)
         {
-            if (t != null)
+            if (themedImage != null)
             {
                 switch (State)
                 {
                     case  StateType.Normal:
-                        t.CurrentState = IsSelected ? ThemedIconState.HighlightedNormal : ThemedIconState.Normal;
+                        themedImage.CurrentState = IsSelected ? ThemedIconState.HighlightedNormal : ThemedIconState.Normal;
                         break;
                     case StateType.Prelight :
-                        t.CurrentState = ThemedIconState.HighlightedHover;
+                        themedImage.CurrentState = ThemedIconState.HighlightedHover;
                         break;
                     case StateType.Active :
-                        t.CurrentState = ThemedIconState.HighlightedPressed;
+                        themedImage.CurrentState = ThemedIconState.HighlightedPressed;
                         break;
                     case StateType.Insensitive:
-                        t.CurrentState = ThemedIconState.Disabled;
+                        themedImage.CurrentState = ThemedIconState.Disabled;
                         break;
                 }
             }
@@ -284,9 +285,9 @@ namespace GarraRio.GTK.Controls.MultiState
         /// </summary>
         protected override void IsSelectedPropertyChange()
         {
-            if (cj != null && cj.CanWrite && ((bool)cj.GetValue(ect) != Selected))
+            if (isSelectedProperty != null && isSelectedProperty.CanWrite && ((bool)isSelectedProperty.GetValue(viewModel) != Selected))
             {
-                cj.SetValue(ect, Selected);
+                isSelectedProperty.SetValue(viewModel, Selected);
             }
             SelectTextStyle(IsSelected);
             OnStateChanged(State);
@@ -309,7 +310,7 @@ namespace GarraRio.GTK.Controls.MultiState
             string buttonBorderBottomRightCorner = IsLastChild || IsBottom && IsRight? $"{radius}px" : "0px";
             string buttonBorderBottomLeftCorner  = IsBottom && (IsLeft || IsFirstChild) ? $"{radius}px"  : "0px";
 
-            return k.Replace("BORDER_LEFT_WIDTH", buttonBorderLeft)
+            return StyleTemplate.Replace("BORDER_LEFT_WIDTH", buttonBorderLeft)
                     .Replace("BORDER_TOP_WIDTH" , buttonBorderTop)
                     .Replace("TOP_LEFT_RADIUS",   buttonBorderTopLeftCorner)
                     .Replace("TOP_RIGHT_RADIUS",  buttonBorderTopRightCorner)
@@ -331,7 +332,7 @@ namespace GarraRio.GTK.Controls.MultiState
             th.ThemeWidget(this, classes, true);
 
             string substrate = Selected ? "msb_selected_text" : "msb_normal_text";
-            th.ThemeWidget(bg, substrate, true);
+            th.ThemeWidget(captionTextBox, substrate, true);
             Disposable.Add(th);
         }
         /// <summary>
@@ -357,30 +358,30 @@ namespace GarraRio.GTK.Controls.MultiState
 
         private void SelectTextStyle(bool isSelected)
         {
-            ApplyClass(isSelected ? "msb_selected_text" : "msb_normal_text", "text",  bg);
+            ApplyClass(isSelected ? "msb_selected_text" : "msb_normal_text", "text",  captionTextBox);
         }
 
-        public bool IsFirstChild => ck;
+        public bool IsFirstChild => isFirstChild;
 
-        public bool IsLastChild => cl;
+        public bool IsLastChild => isLastChild;
 
-        public bool IsLeft => cm;
+        public bool IsLeft => isLeft;
 
-        public bool IsRight => cn;
+        public bool IsRight => isRight;
 
-        public bool IsTop => co;
+        public bool IsTop => isTop;
 
-        public bool IsBottom => cp;
+        public bool IsBottom => isBottom;
 
-        public MultiStateListOrientation Orientation => cq;
+        public MultiStateListOrientation Orientation => orientation;
 
         protected override void OnSizeAllocated(Gdk.Rectangle allocation)
         {
             base.OnSizeAllocated(allocation);
             // In fixed-size mode the caption follows the allocated width, leaving 4 px of margin.
-            if(bg != null && ci)
+            if(captionTextBox != null && isFixedSize)
             {
-                bg.MaxWidth = allocation.Width - 4;
+                captionTextBox.MaxWidth = allocation.Width - 4;
             }
         }
     }
