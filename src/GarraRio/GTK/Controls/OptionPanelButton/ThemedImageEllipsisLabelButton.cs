@@ -17,18 +17,18 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
     {
         #region -  fields & constants  -
 
-        private FixedSizedTextBox      bg;
-        private readonly string        bh;
-        private readonly string        bv;
-        private readonly PositionType  bi;
-        private readonly bool          ak;
-        private readonly Align         by;
-        private readonly Align         bz;
-        private readonly int           ca;
-        private readonly int           cb;
-        private readonly bool          cg;
-        private ThemedImage            be;
-        private readonly Localizer     cc = VelbebexIoC.Default.Resolve<Localizer>();
+        private FixedSizedTextBox      label;
+        private readonly string        labelResourceId;
+        private readonly string        imageResourceId;
+        private readonly PositionType  labelPosition;
+        private readonly bool          isInverted;
+        private readonly Align         gridVerticalAlign;
+        private readonly Align         gridHorizontalAlign;
+        private readonly int           imageWidth;
+        private readonly int           imageHeight;
+        private readonly bool          multiLine;
+        private ThemedImage            themedImage;
+        private readonly Localizer     localizer = VelbebexIoC.Default.Resolve<Localizer>();
 
         #endregion - fields & constants -
 
@@ -42,18 +42,18 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
                                               bool  multiLine = false) 
             : base(isInverted, gridVerticalAlign, gridHorizontalAlign)
         {
-            bh = labelResourceId;
-            bv = imageResourceId;
-            bi = labelPosition;
-            ak = isInverted;
-            by = gridVerticalAlign;
-            bz = gridHorizontalAlign;
-            cb = imageHeight;
-            ca = imageWidth;
-            cg = multiLine;
-            // The base constructor has already called Initialize, so bg exists here; this
-            // re-applies the flag because cg was still false when Initialize ran.
-            bg.MultiLine = cg;
+            this.labelResourceId = labelResourceId;
+            this.imageResourceId = imageResourceId;
+            this.labelPosition = labelPosition;
+            this.isInverted = isInverted;
+            this.gridVerticalAlign = gridVerticalAlign;
+            this.gridHorizontalAlign = gridHorizontalAlign;
+            this.imageHeight = imageHeight;
+            this.imageWidth = imageWidth;
+            this.multiLine = multiLine;
+            // The base constructor has already called Initialize, so label exists here; this
+            // re-applies the flag because multiLine was still false when Initialize ran.
+            label.MultiLine = this.multiLine;
             
             SetupContent();
             SetupBindings();
@@ -66,8 +66,8 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
         protected override void Initialize()
         {
             // Runs from the base constructor, before the fields below the base call are assigned,
-            // so cg is still false at this point.
-            bg = new FixedSizedTextBox
+            // so multiLine is still false at this point.
+            label = new FixedSizedTextBox
                      {
                          Ellipsize  = Pango.EllipsizeMode.End,
                          Hexpand = false,
@@ -79,9 +79,9 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
                          MarginLeft = 0,
                          MaxFontSize = GarraRioViews.FontSizeVariables.DefaultFontSize,
                          CropText = true, 
-                         MultiLine = cg
+                         MultiLine = multiLine
                      };
-            Disposable.Add(bg);
+            Disposable.Add(label);
         }
         
         private void SetupContent()
@@ -89,7 +89,7 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
             #region -  content  -
 
             var spacer = 3;
-            ThemedImage = new ThemedImage(bv, ak, ca, cb) {Visible = true, NoShowAll = true};
+            ThemedImage = new ThemedImage(imageResourceId, isInverted, imageWidth, imageHeight) {Visible = true, NoShowAll = true};
             Disposable.Add(ThemedImage);
 
             Layout layoutSpacerLeft   = new Layout(null, null) {WidthRequest  = 2, HeightRequest = 2};
@@ -101,16 +101,16 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
             Layout layoutSpacerMiddle = new Layout(null, null) {WidthRequest = 2, HeightRequest = 2};
             Disposable.Add(layoutSpacerMiddle);
 
-            ThemedImage.Valign = by;
-            ThemedImage.Halign = bz;
+            ThemedImage.Valign = gridVerticalAlign;
+            ThemedImage.Halign = gridHorizontalAlign;
             
-            bg.Halign = bz;
+            label.Halign = gridHorizontalAlign;
 
             // The caption may be at most the icon width plus a spacer on each side, e.g. a 32 px
             // icon gives 38 px; with the default width of -1 it gives 5.
-            bg.MaxWidth = ca + spacer + spacer;
+            label.MaxWidth = imageWidth + spacer + spacer;
 
-            Layout labelLayout = bg.AddToLayout(bg.WidthRequest, false, bg.HeightRequest);
+            Layout labelLayout = label.AddToLayout(label.WidthRequest, false, label.HeightRequest);
 
             //Start of the Grid 
             ContentGrid.Attach(layoutSpacerLeft  , 0, 0, 1, 1);
@@ -120,15 +120,15 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
 
             // Any other label position throws, so a caller passing Top, Left or Right fails at
             // construction time.
-            switch (bi)
+            switch (labelPosition)
             {
                 case PositionType.Bottom:
-                    Layout imageMiddleSpacer = new Layout(null, null) {WidthRequest = ca, HeightRequest = 2};
+                    Layout imageMiddleSpacer = new Layout(null, null) {WidthRequest = imageWidth, HeightRequest = 2};
                     Disposable.Add(imageMiddleSpacer);
 
                     // A spacer as wide as the icon sits under it, in row 2, and the caption spans
                     // columns 1 to 3 in row 3 below that.
-                    ContentGrid.AttachNextTo(imageMiddleSpacer, ThemedImage, bi, 1, 1);
+                    ContentGrid.AttachNextTo(imageMiddleSpacer, ThemedImage, labelPosition, 1, 1);
                     ContentGrid.Attach(labelLayout, 1, 3, 3, 1);
                 break;
                 default:
@@ -150,17 +150,17 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
 
         protected ThemedImage ThemedImage
         {
-            get => be;
-            private set => be = value;
+            get => themedImage;
+            private set => themedImage = value;
         }
 
         /// <summary>
-        /// Must run after SetupContent, since it reads bg and ThemedImage; the first UpdateContent
+        /// Must run after SetupContent, since it reads label and ThemedImage; the first UpdateContent
         /// fills the caption before any culture change is reported.
         /// </summary>
         private void SetupBindings()
         {
-            Disposable.Add(cc.CultureChanged.Subscribe(UpdateContent));
+            Disposable.Add(localizer.CultureChanged.Subscribe(UpdateContent));
             UpdateContent();
             // Syncs the icon with the button's current state once, because no state change has
             // fired yet.
@@ -170,7 +170,7 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
 
         private void UpdateContent()
         {
-            bg.ContentText = cc.GetString(bh);
+            label.ContentText = localizer.GetString(labelResourceId);
         }
 
         /// <summary>

@@ -16,16 +16,16 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
     {
         #region -  fields & constants  -
 
-        private Label                  bg;
-        private readonly string        bh;
-        private readonly string        bv;
-        private readonly PositionType  bi;
-        private readonly bool          ak;
-        private readonly Align         by;
-        private readonly Align         bz;
-        private readonly int           ca;
-        private readonly int           cb;
-        private ThemedImage            be;
+        private Label                  label;
+        private readonly string        labelResourceId;
+        private readonly string        imageResourceId;
+        private readonly PositionType  labelPosition;
+        private readonly bool          isInverted;
+        private readonly Align         gridVerticalAlign;
+        private readonly Align         gridHorizontalAlign;
+        private readonly int           imageWidth;
+        private readonly int           imageHeight;
+        private ThemedImage            themedImage;
 
         #endregion - fields & constants -
 
@@ -38,14 +38,14 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
                                       Align gridHorizontalAlign = Align.Center) 
             : base(isInverted, gridVerticalAlign, gridHorizontalAlign)
         {
-            bh = labelResourceId;
-            bv = imageResourceId;
-            bi = labelPosition;
-            ak = isInverted;
-            by = gridVerticalAlign;
-            bz = gridHorizontalAlign;
-            cb = imageHeight;
-            ca = imageWidth;
+            this.labelResourceId = labelResourceId;
+            this.imageResourceId = imageResourceId;
+            this.labelPosition = labelPosition;
+            this.isInverted = isInverted;
+            this.gridVerticalAlign = gridVerticalAlign;
+            this.gridHorizontalAlign = gridHorizontalAlign;
+            this.imageHeight = imageHeight;
+            this.imageWidth = imageWidth;
 
             SetupContent();
             SetupBindings();
@@ -61,13 +61,13 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
         /// </summary>
         protected override void Initialize()
         {
-            bg = new Label
+            label = new Label
                  {
                      LineWrap = true,
                      LineWrapMode = Pango.WrapMode.WordChar,
                      Justify  = Justification.Center
                  };
-            Disposable.Add(bg);
+            Disposable.Add(label);
         }
         
         private void SetupContent()
@@ -75,7 +75,7 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
             #region -  content  -
 
             var spacer = 3;
-            ThemedImage = new ThemedImage(bv, ak, ca, cb) {Visible = true, NoShowAll = true};
+            ThemedImage = new ThemedImage(imageResourceId, isInverted, imageWidth, imageHeight) {Visible = true, NoShowAll = true};
             Disposable.Add(ThemedImage);
 
             Layout layoutSpacerLeft   = new Layout(null, null) {WidthRequest  = 2, HeightRequest = 2};
@@ -87,17 +87,17 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
             Layout layoutSpacerMiddle = new Layout(null, null) {WidthRequest = 2, HeightRequest = 2};
             Disposable.Add(layoutSpacerMiddle);
 
-            ThemedImage.Valign = by;
-            ThemedImage.Halign = bz;
+            ThemedImage.Valign = gridVerticalAlign;
+            ThemedImage.Halign = gridHorizontalAlign;
             
-            bg.Halign = bz;
+            label.Halign = gridHorizontalAlign;
 
             // Fixed width of the icon width plus 3 px on each side, e.g. 32 becomes 38; with the
             // default -1 it is 5.
-            bg.WidthRequest    = ca + spacer + spacer;
-            bg.HeightRequest   = 24;
+            label.WidthRequest    = imageWidth + spacer + spacer;
+            label.HeightRequest   = 24;
 
-            Layout labelLayout = bg.AddToLayout(bg.WidthRequest, false, 24);
+            Layout labelLayout = label.AddToLayout(label.WidthRequest, false, 24);
             
             //Start of the Grid 
             ContentGrid.Attach(layoutSpacerLeft  , 0, 0, 1, 1);
@@ -106,13 +106,13 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
             
 
             // Only Bottom is implemented; any other position throws during construction.
-            switch (bi)
+            switch (labelPosition)
             {
                 case PositionType.Bottom:
-                    Layout imageMiddleSpacer = new Layout(null, null) {WidthRequest = ca, HeightRequest = 2};
+                    Layout imageMiddleSpacer = new Layout(null, null) {WidthRequest = imageWidth, HeightRequest = 2};
                     Disposable.Add(imageMiddleSpacer);
 
-                    ContentGrid.AttachNextTo(imageMiddleSpacer, ThemedImage, bi, 1, 1);
+                    ContentGrid.AttachNextTo(imageMiddleSpacer, ThemedImage, labelPosition, 1, 1);
                     ContentGrid.Attach(labelLayout, 1, 3, 3, 1);
                 break;
                 default:
@@ -135,15 +135,15 @@ namespace GarraRio.GTK.Controls.OptionPanelButton
 
         protected ThemedImage ThemedImage
         {
-            get => be;
-            private set => be = value;
+            get => themedImage;
+            private set => themedImage = value;
         }
 
         private void SetupBindings()
         {
             // The returned subscription keeps the label text in step with the culture and is
             // released with the button.
-            Disposable.Add(bg.Localize(bh));
+            Disposable.Add(label.Localize(labelResourceId));
             OnStateChanged(State);
             ThemedImage.QueueDraw();
         }
