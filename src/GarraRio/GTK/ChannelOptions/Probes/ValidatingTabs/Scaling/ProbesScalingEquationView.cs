@@ -31,7 +31,7 @@ public class ProbesScalingEquationView : VBox
     /// shared edge between the two cells therefore gets one line, and .table supplies the top line
     /// of the grid.
     /// </summary>
-    private static string s_ =>
+    private static string CssTemplate =>
         @"
 
 @define-color table_fg {{TextBoxFontColor}};
@@ -98,7 +98,7 @@ public class ProbesScalingEquationView : VBox
             new VariableMapping(null,                  "disabled")
         });
         // @formatter:on
-        _th = new ThemeCssProvider(s_, vse);
+        _th = new ThemeCssProvider(CssTemplate, vse);
         // The provider is disposed with this view through _cd.
         _cd.Add(_th);
 
@@ -232,10 +232,10 @@ public class ProbesScalingEquationView : VBox
         // the view model. Each handler is detached on dispose so the buffer no longer calls into
         // this view.
         var buf = m.Buffer;
-        buf.DeletedText += onmdel;
-        _cd.Add(Disposable.Create(() => buf.DeletedText -= onmdel));
-        buf.InsertedText += onminsert;
-        _cd.Add(Disposable.Create(() => buf.InsertedText -= onminsert));
+        buf.DeletedText += OnGradientTextDeleted;
+        _cd.Add(Disposable.Create(() => buf.DeletedText -= OnGradientTextDeleted));
+        buf.InsertedText += OnGradientTextInserted;
+        _cd.Add(Disposable.Create(() => buf.InsertedText -= OnGradientTextInserted));
 
         return tbd;
     }
@@ -271,10 +271,10 @@ public class ProbesScalingEquationView : VBox
         // As with the gradient buffer, every edit is forwarded, and the handlers are removed on
         // dispose.
         var buf = b.Buffer;
-        buf.DeletedText += onbdel;
-        _cd.Add(Disposable.Create(() => buf.DeletedText -= onbdel));
-        buf.InsertedText += onbinsert;
-        _cd.Add(Disposable.Create(() => buf.InsertedText -= onbinsert));
+        buf.DeletedText += OnOffsetTextDeleted;
+        _cd.Add(Disposable.Create(() => buf.DeletedText -= OnOffsetTextDeleted));
+        buf.InsertedText += OnOffsetTextInserted;
+        _cd.Add(Disposable.Create(() => buf.InsertedText -= OnOffsetTextInserted));
 
         return tbd;
     }
@@ -390,14 +390,14 @@ public class ProbesScalingEquationView : VBox
 
     #region mBuffer
 
-    private void onmdel(object o, DeletedTextArgs args) => onm(o as EntryBuffer);
+    private void OnGradientTextDeleted(object o, DeletedTextArgs args) => OnGradientTextChanged(o as EntryBuffer);
 
-    private void onminsert(object o, InsertedTextArgs args) => onm(o as EntryBuffer);
+    private void OnGradientTextInserted(object o, InsertedTextArgs args) => OnGradientTextChanged(o as EntryBuffer);
 
     /// <summary>
     /// A null buffer, from a sender that is not an EntryBuffer, is ignored.
     /// </summary>
-    private void onm(EntryBuffer buffer)
+    private void OnGradientTextChanged(EntryBuffer buffer)
     {
         if (buffer == null)
         {
@@ -416,11 +416,11 @@ public class ProbesScalingEquationView : VBox
 
     #region bBuffer
 
-    private void onbdel(object o, DeletedTextArgs args) => onb(o as EntryBuffer);
+    private void OnOffsetTextDeleted(object o, DeletedTextArgs args) => OnOffsetTextChanged(o as EntryBuffer);
 
-    private void onbinsert(object o, InsertedTextArgs args) => onb(o as EntryBuffer);
+    private void OnOffsetTextInserted(object o, InsertedTextArgs args) => OnOffsetTextChanged(o as EntryBuffer);
 
-    private void onb(EntryBuffer buffer)
+    private void OnOffsetTextChanged(EntryBuffer buffer)
     {
         if (buffer == null)
         {
