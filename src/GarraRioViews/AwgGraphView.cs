@@ -119,18 +119,18 @@ namespace GarraRioViews
             // The cross cursor takes priority over the hand cursor when the model flags both.
             if (viewModel.ShowCrossCursor)
             {
-                Window.Cursor = CursorFactory.a(Window.Display,
-                                                Cursors.Cross);
+                Window.Cursor = CursorFactory.CreateCursor(Window.Display,
+                                                           Cursors.Cross);
             }
             else if (viewModel.ShowHandCursor)
             {
-                Window.Cursor = CursorFactory.a(Window.Display,
-                                                Cursors.Grab);
+                Window.Cursor = CursorFactory.CreateCursor(Window.Display,
+                                                           Cursors.Grab);
             }
             else
             {
-                Window.Cursor = CursorFactory.a(Window.Display,
-                                                Cursors.Arrow);
+                Window.Cursor = CursorFactory.CreateCursor(Window.Display,
+                                                           Cursors.Arrow);
             }
         }
 
@@ -138,8 +138,8 @@ namespace GarraRioViews
         {
             viewModel.MouseOverGraph = false;
             // Leaving the graph always restores the arrow, whatever mode is active.
-            Window.Cursor = CursorFactory.a(Window.Display,
-                                            Cursors.Arrow);
+            Window.Cursor = CursorFactory.CreateCursor(Window.Display,
+                                                       Cursors.Arrow);
         }
 
         private void BindUi()
