@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using GarraRio.Tests.Framework;
 using GarraRio.GTK.Controls.MultiState;
 using GarraRio.Tests.MainWindow;
@@ -84,6 +85,49 @@ namespace GarraRio.Tests.Measurements
                 var time = VelbebexIoC.Default.Resolve<RulersMeasurementViewModel>().RulerList.Single();
                 Assert.True(time.IsSecondActive);
             });
+        }
+
+        [Fact]
+        public void Rulers_panel_dragged_to_the_graphs_right_edge_is_moved_back_onto_the_graph_when_the_window_narrows()
+        {
+            MainWindowRun.Run(window =>
+            {
+                var rulers = VelbebexIoC.Default.Resolve<RulersModel>();
+                try
+                {
+                    rulers.TimeRulers.Mode = "Both";
+                    var panel = MainWindowRun.Find(window, "RulersMeasurementView");
+                    var graph = MainWindowRun.Find(window, "GraphView");
+                    MainWindowRun.PumpUntil(() => panel.Allocation.X > 0); // shown, centred on the graph
+                    var wide = graph.AllocatedWidth;
+                    Drag(MainWindowRun.Descendants(panel).OfType<Gtk.EventBox>().First(e => e.Child is Gtk.Label), 600); // its title bar
+                    MainWindowRun.PumpUntil(() => panel.Allocation.X + panel.Allocation.Width == wide);
+                    Assert.Equal(wide, panel.Allocation.X + panel.Allocation.Width);
+
+                    window.Resize(1024, 700);
+                    MainWindowRun.PumpUntil(() => graph.AllocatedWidth < wide && panel.Allocation.Right <= graph.AllocatedWidth);
+                    Assert.True(graph.AllocatedWidth < wide && panel.Allocation.Right <= graph.AllocatedWidth, $"the panel reaches x = {panel.Allocation.Right} on a graph {graph.AllocatedWidth} wide");
+                }
+                finally
+                {
+                    rulers.TimeRulers.Reset();
+                }
+            });
+        }
+
+        /// <summary>Drags the widget to the right with the left button as GDK delivers it (x86-64 event layouts).</summary>
+        private static void Drag(Gtk.Widget widget, int dx)
+        {
+            foreach (var (type, x) in new[] { (Gdk.EventType.ButtonPress, 10), (Gdk.EventType.MotionNotify, 10 + dx), (Gdk.EventType.ButtonRelease, 10 + dx) })
+            {
+                var evnt = Gdk.EventHelper.New(type);
+                Marshal.WriteIntPtr(evnt.Handle, 8, widget.Window.Handle); // window
+                Marshal.WriteInt64(evnt.Handle, 24, BitConverter.DoubleToInt64Bits(x)); // x
+                Marshal.WriteInt64(evnt.Handle, 32, BitConverter.DoubleToInt64Bits(5)); // y
+                if (type != Gdk.EventType.MotionNotify) Marshal.WriteInt32(evnt.Handle, 52, 1); // button
+                widget.ProcessEvent(evnt);
+                MainWindowRun.Pump();
+            }
         }
 
         private static void WaitFor(Func<bool> done)
