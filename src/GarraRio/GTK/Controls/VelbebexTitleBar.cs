@@ -629,8 +629,7 @@ namespace GarraRio.GTK.Controls
             this.lockStartWindowY = 0;
             if (this.lockMovementStarted)
             {
-                if (this.hasMovedPointer) this.SwitchToOpenGrabCursor(); else this.SwitchToNormalCursor();
-                this.Released?.Invoke();
+                this.StopMovement();
             }
             this.lockMovementStarted = false;
 
