@@ -55,13 +55,19 @@ namespace GarraRio.Tests.MainWindow
             Pump();
         }
 
-        /// <summary>Gives the widget a left-button event as GDK delivers it; true when the widget stopped it.</summary>
-        public static bool SendLeftButton(Gtk.Widget widget, Gdk.EventType type)
+        /// <summary>
+        /// Gives the widget a left-button event (or, for a motion, the pointer's move with the button held) at
+        /// (<paramref name="x"/>, <paramref name="y"/>) as GDK delivers it; true when the widget stopped it.
+        /// </summary>
+        public static bool SendLeftButton(Gtk.Widget widget, Gdk.EventType type, double x = 0, double y = 0)
         {
             var evnt = Gdk.EventHelper.New(type);
-            // GdkEventButton: type, window (8), ..., state (48), button (52) (x86-64 layout).
+            // GdkEventButton and GdkEventMotion: type, window (8), ..., x (24), y (32), ..., state (48),
+            // button (52; a motion's is_hint) (x86-64 layout).
             Marshal.WriteIntPtr(evnt.Handle, 8, widget.Window.Handle);
-            Marshal.WriteInt32(evnt.Handle, 52, 1);
+            Marshal.WriteInt64(evnt.Handle, 24, BitConverter.DoubleToInt64Bits(x));
+            Marshal.WriteInt64(evnt.Handle, 32, BitConverter.DoubleToInt64Bits(y));
+            if (type != Gdk.EventType.MotionNotify) Marshal.WriteInt32(evnt.Handle, 52, 1);
             var handled = widget.ProcessEvent(evnt);
             Pump();
             return handled;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using GarraRio.Tests.Framework;
 using GarraRio.GTK.Controls.MultiState;
 using GarraRio.Tests.MainWindow;
@@ -115,19 +114,12 @@ namespace GarraRio.Tests.Measurements
             });
         }
 
-        /// <summary>Drags the widget to the right with the left button as GDK delivers it (x86-64 event layouts).</summary>
+        /// <summary>Drags the widget to the right with the left button.</summary>
         private static void Drag(Gtk.Widget widget, int dx)
         {
-            foreach (var (type, x) in new[] { (Gdk.EventType.ButtonPress, 10), (Gdk.EventType.MotionNotify, 10 + dx), (Gdk.EventType.ButtonRelease, 10 + dx) })
-            {
-                var evnt = Gdk.EventHelper.New(type);
-                Marshal.WriteIntPtr(evnt.Handle, 8, widget.Window.Handle); // window
-                Marshal.WriteInt64(evnt.Handle, 24, BitConverter.DoubleToInt64Bits(x)); // x
-                Marshal.WriteInt64(evnt.Handle, 32, BitConverter.DoubleToInt64Bits(5)); // y
-                if (type != Gdk.EventType.MotionNotify) Marshal.WriteInt32(evnt.Handle, 52, 1); // button
-                widget.ProcessEvent(evnt);
-                MainWindowRun.Pump();
-            }
+            MainWindowRun.SendLeftButton(widget, Gdk.EventType.ButtonPress, 10, 5);
+            MainWindowRun.SendLeftButton(widget, Gdk.EventType.MotionNotify, 10 + dx, 5);
+            MainWindowRun.SendLeftButton(widget, Gdk.EventType.ButtonRelease, 10 + dx, 5);
         }
 
         private static void WaitFor(Func<bool> done)
