@@ -95,11 +95,6 @@ namespace GarraRio.GTK.Controls.Themed
             {
                 Images[maskResourceId].Visible = true;
                 this.ThemedImage = Images[maskResourceId];
-                // An image that already exists gets the button's current state reapplied before
-                // returning.
-                OnStateChanged(State);
-                ThemedImage.QueueDraw();
-                return;
             }
             else
             {
@@ -113,8 +108,8 @@ namespace GarraRio.GTK.Controls.Themed
                 Disposable.Add(this.ThemedImage);
             }
 
-            // Gives the new image the state that matches the button's current state; it would
-            // otherwise start as Normal.
+            // Gives the shown image the state that matches the button's current state; a new one
+            // would otherwise start as Normal, and one shown again keep the state it was hidden with.
             OnStateChanged(State);
             ThemedImage.QueueDraw();
         }
