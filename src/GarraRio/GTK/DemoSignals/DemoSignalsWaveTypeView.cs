@@ -26,7 +26,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 	private readonly DemoSignalsWaveTypeViewModel _vm;
 	private readonly IViewLocator _viewLocator=VelbebexIoC.Default.Resolve<IViewLocator>(VelbebexIoC.DefaultInstanceName);
 	readonly CompositeDisposable _disposable=new();
-	private CompositeDisposable _choiceDisposable=new();
+	private readonly CompositeDisposable _choiceDisposable=new();
 	private readonly ThemedCssProvider _fontThemeProvider;
 	private FixedButton _button;
 	private VBox _currentVbox;
@@ -196,8 +196,7 @@ public class DemoSignalsWaveTypeView:Gtk.Grid
 			_popoverGrid.Remove(w);
 			w?.Dispose();
 		}
-		_choiceDisposable.Dispose();
-		_choiceDisposable=new CompositeDisposable();
+		_choiceDisposable.Clear();
 
 		var grid=CreatePopup();
 		_popoverGrid.Attach(grid,0,0,1,1);// left, top, width, height
