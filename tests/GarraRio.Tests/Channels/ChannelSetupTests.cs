@@ -214,6 +214,35 @@ namespace GarraRio.Tests.Channels
         }
 
         [Fact]
+        public void A_probe_of_the_same_name_but_another_scaling_gets_the_mismatch_border_in_the_dialog()
+        {
+            MainWindowRun.StartProgram();
+            var model = VelbebexIoC.Default.Resolve<ChannelSettingsModel>();
+            var library = new ProbeDefinition { Name = "Clamp 7", Unit = "A", Scaling = ProbeScaling.Gain(7) };
+            var window = new Gtk.Window("t");
+            try
+            {
+                model.ProbeLibrary.AddOrUpdate(library);
+                var expected = new ProbeDefinition { Name = "Clamp 7", Unit = "A", Scaling = ProbeScaling.Gain(10) };
+                var item = new ProbeMismatchItemViewModel(model, model.Channels[0], expected, true);
+                Assert.Equal(ProbeMatchItemState.Incompatible, item.State);
+                window.Add((Gtk.Widget)VelbebexIoC.Default.Resolve<IViewLocator>().CreateView(typeof(ProbeMismatchItemViewModel), item));
+                window.ShowAll();
+                MainWindowRun.Pump();
+
+                var found = MainWindowRun.Find(window, "FoundProbeButton");
+                Assert.True(found.StyleContext.HasClass("incompatible_button"));
+                Assert.Equal(1, found.StyleContext.GetBorder(Gtk.StateFlags.Normal).Left);
+            }
+            finally
+            {
+                window.Destroy();
+                model.ProbeLibrary.Delete(model.ProbeLibrary.Find(library.Id));
+                Bootstrap.ShutDown();
+            }
+        }
+
+        [Fact]
         public void Setup_by_channel_label_opens_its_list_and_a_picked_label_sets_up_the_first_channel_that_is_off()
         {
             var tools = MoreToolsModel.Instance;

@@ -127,6 +127,11 @@ public class FoundProbeButton : ColouredImageLabelButton
 				new VariableMapping(new GtkVersion(3, 18), "insensitive"),
 				new VariableMapping(null, "disabled")
 			]);
+
+		//	Apply the style sheet to the button; the provider is released with the button
+		var cssProvider = new GarraRioViews.ThemeCssProvider(cssDataToUse, conditionalVariables);
+		cssProvider.ThemeWidget(this, new string[0], true);
+		Disposable.Add(cssProvider);
 	}
 
 	protected override bool OnButtonReleaseEvent(Gdk.EventButton evnt)
