@@ -103,17 +103,17 @@ namespace GarraRio.GTK.Controls
           return;
         }
 
-        // The pixbuf is reallocated only when the image dimensions change, so same-size frames
-        // reuse one buffer.
-        if (_pixbufCache == null || _pixbufCache.Width != a.Width
-            || _pixbufCache.Height != a.Height)
-        {
-          _pixbufCache?.Dispose();
-          _pixbufCache = new Pixbuf(Colorspace.Rgb, true, 8, a.Width, a.Height);
-        }
-
         lock (_locker)
         {
+          // The pixbuf is reallocated only when the image dimensions change, so same-size frames
+          // reuse one buffer. This is done under the lock, so a draw never paints a disposed one.
+          if (_pixbufCache == null || _pixbufCache.Width != a.Width
+              || _pixbufCache.Height != a.Height)
+          {
+            _pixbufCache?.Dispose();
+            _pixbufCache = new Pixbuf(Colorspace.Rgb, true, 8, a.Width, a.Height);
+          }
+
           // The byte count assumes the image rows are packed without the padding a pixbuf
           // rowstride may add, e.g. 100 x 50 x 4 channels = 20000.
           a.CopyPixelData(_pixbufCache.Pixels, _pixbufCache.Width * _pixbufCache.Height * _pixbufCache.NChannels);
