@@ -362,8 +362,9 @@ namespace GarraRio.GTK.Controls
       var toAdd = collection.Except(_items.Keys).ToArray();
       var toRemove = _items.Keys.Except(collection).ToArray();
       
-      add(toAdd);
+      // Removed first, so the views that go make room under the on-screen limit for the new ones.
       remove(toRemove);
+      add(toAdd);
       RebalanceScrollbars();
       // The new views are laid out now: GTK does not reach them through the layout otherwise (the
       // strip stayed blank after the store shrank).
