@@ -30,13 +30,11 @@ namespace GarraRio.GTK.Controls.MultiState
 		}
 
 		/// <summary>
-		///		Implements <see cref="MultiStateListRow{TViewModel}.CreateNewButton(int, string, bool, bool)"/> to ensure that buttons are appropriately sized.
+		///		Implements <see cref="MultiStateListRow{TViewModel}.CreateNewButton(int, string, bool, bool, bool, bool, bool, bool)"/>, the overload the row's own layout calls, to ensure that buttons are appropriately sized.
 		/// </summary>
-		protected override MultiStateListItem CreateNewButton( int buttonIndex, string choice, bool isFirst, bool isLast )
+		protected override MultiStateListItem CreateNewButton( int buttonIndex, string choice, bool isFirst, bool isLast, bool isLeft, bool isRight, bool isTop, bool isBottom )
 		{
-			// Only this four-flag overload is resized. The row's own layout calls the eight-flag
-			// overload, so those buttons keep their default width.
-			MultiStateListItem newButton = base.CreateNewButton( buttonIndex , choice , isFirst , isLast );
+			MultiStateListItem newButton = base.CreateNewButton( buttonIndex , choice , isFirst , isLast , isLeft , isRight , isTop , isBottom );
 			// A fixed request of 26 pixels keeps channel buttons narrow and the same width.
 			newButton.WidthRequest = 26;
 			return newButton;
