@@ -246,6 +246,7 @@ namespace Velbebex {
 			}
 			set {
 				_text = value;
+				_label.Text = value;
 			}
 		}
 		bool IVisible.Visible {
