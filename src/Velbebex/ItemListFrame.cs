@@ -39,7 +39,7 @@ namespace Velbebex
 
             for (int i = 0; i < children.Length; i++)
             {
-                if (((Label)children[i]).Text.Contains(desc))
+                if (((Label)children[i]).Text.StartsWith(desc + ": ", StringComparison.Ordinal))
                 {
                     Label label = (Label)children[i];
 
@@ -65,7 +65,7 @@ namespace Velbebex
             {
                 Label label = (Label)children[i];
 
-                if (label.Text.Contains(desc))
+                if (label.Text.StartsWith(desc + ": ", StringComparison.Ordinal))
                 {
                     mContainer.Remove(label);
 
