@@ -302,7 +302,7 @@ namespace Velbebex
         {
             this.harmonicCountSpin.Value = settings.HarmonicCount;
             this.harmonicLimitSpin.Value = settings.HarmonicLimit;
-            this.harmonicThresholdSpin.Value = (float) settings.HarmonicCount;
+            this.harmonicThresholdSpin.Value = (float) settings.HarmonicThreshold;
             this.peakSpanSpin.Value = settings.PeakSpan;
         }
 
@@ -324,13 +324,13 @@ namespace Velbebex
         {
             get
             {
-                return this.rulerRadioTwo.Checked;
+                return this.rulerRadioOne.Checked;
             }
             set
             {
                 bool flag = value;
-                this.rulerRadioTwo.Checked = flag;
-                this.rulerRadioOne.Checked = !flag;
+                this.rulerRadioOne.Checked = flag;
+                this.rulerRadioTwo.Checked = !flag;
             }
         }
 
