@@ -135,7 +135,8 @@ namespace Velbebex
 
 		private void cbFadeTimer_Tick(object sender, ElapsedEventArgs e)
 		{
-			Hide();
+			fadeTimer.Stop();
+			Gtk.Application.Invoke(delegate { Hide(); });
 		}
 		
 		private void UpdateSliders(object sender, EventArgs e)
