@@ -26,7 +26,7 @@ namespace Velbebex
 			configsFrame.Add(configContainer);
 			VBox.PackStart(configsFrame, false, false, 5);
 
-			AddButton(Common.Controls.Properties.Resources.__n3750e03a0135a49769112a84, ResponseType.DeleteEvent);
+			AddButton(Common.Controls.Properties.Resources.__n3750e03a0135a49769112a84, ResponseType.Ok);
 			AddButton(Common.Controls.Properties.Resources.__nc1f2b4b3c8d9f1c2cb5cc969, ResponseType.Close);
 
 			PropertiesChangedHandler();
@@ -53,7 +53,7 @@ namespace Velbebex
 		{
 			switch (response_id)
 			{
-				case Gtk.ResponseType.DeleteEvent:
+				case Gtk.ResponseType.Ok:
 					ViewModel.Commit();
 					break;
 				default:
