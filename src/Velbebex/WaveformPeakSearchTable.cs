@@ -73,6 +73,10 @@ namespace Velbebex
 				{
 					this.pulseTimer.Start();
 				}
+				else
+				{
+					this.pulseTimer.Stop();
+				}
 
 				this.ShowAll();
 			});
