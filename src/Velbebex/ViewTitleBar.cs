@@ -152,6 +152,7 @@ namespace Velbebex
 
         public override void Dispose()
         {
+            compositeDisposal.ForEach(d => d.Dispose());
             base.Dispose();
         }
 
