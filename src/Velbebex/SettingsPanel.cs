@@ -98,7 +98,7 @@ namespace Velbebex
             c_ViewSelectorPassState.GetPrimary().Dispose();
             c_ViewSelectorPassState.GetSecondary().Dispose();
             c_PassStateData.Dispose();
-            return true;
+            return false;
        }
     }
 }
