@@ -817,7 +817,7 @@ internal class PersistenceOptionsDialog : Table2, PersistanceConfigurationContro
 		_comboModes.Changed -= _comboModes_SelectedIndexChanged;
 		// The adaptor lists are converted with 'as List<string>', so each one must be a
 		// List<string>. Any other type gives null, and ToArray then throws.
-		_comboModes.FillWithStrings((adaptor.PersistanceModes as List<string>).ToArray());
+		_comboModes.FillWithStrings((adaptor.Modes as List<string>).ToArray());
 		_comboModes.SetToActiveText(adaptor.ModesEnum);
 		_comboModes.Changed += _comboModes_SelectedIndexChanged;
 		_decayTick.ValueChanged -= _decayTick_ValueChanged;
@@ -851,7 +851,7 @@ internal class PersistenceOptionsDialog : Table2, PersistanceConfigurationContro
 		_comboDataHold.SetToActiveText(adaptor.DataHoldEnum);
 		_comboDataHold.Changed += _comboDataHold_SelectedIndexChanged;
 		_comboPersistanceMode.Changed -= _comboPersistanceMode_SelectedIndexChanged;
-		_comboPersistanceMode.FillWithStrings((adaptor.Modes as List<string>).ToArray());
+		_comboPersistanceMode.FillWithStrings((adaptor.PersistanceModes as List<string>).ToArray());
 		_comboPersistanceMode.SetToActiveText(adaptor.PersistanceModeEnum);
 		_comboPersistanceMode.Changed += _comboPersistanceMode_SelectedIndexChanged;
 	}
