@@ -54,7 +54,7 @@ namespace Velbebex{
 			foreach (var column in _dataGrid.Columns)
 			{
 				if (column.Title != name) continue;
-				_filterBar.Children[0].Visible = (c as CheckMenuItem).Active;
+				_filterBar.Children[_dataGrid.Columns.ToList().IndexOf(column)].Visible = (c as CheckMenuItem).Active;
 				column.Visible = (c as CheckMenuItem).Active;
 				return;
 			}
