@@ -68,7 +68,7 @@ namespace Velbebex
             if (_bandwidthLimitCombo == null)
                 return;
 
-            _bandwidthLimitCombo.SetOptions(choices.Select(c => (Enum) c), (Enum) (BandwidthLimit) index);
+            _bandwidthLimitCombo.SetOptions(choices.Select(c => (Enum) c), (Enum) choices[index]);
         }
 
         public void PopulateSweepModeOn(bool on)
