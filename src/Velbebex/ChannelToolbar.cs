@@ -209,6 +209,7 @@ namespace Velbebex
 				return;
 			}
 
+			this.couplingPopups [channel].Sensitive = enabled && availiable;
 			this.couplingPopups [channel].Visible = this.couplingPopups [channel].Model.Items.Count > 0 ? true : false;
 		}
 
